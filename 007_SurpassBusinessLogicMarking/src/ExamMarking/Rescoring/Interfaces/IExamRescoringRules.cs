@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace Surpass.BusinessLogic.Marking.ExamMarking.Rescoring.Interfaces
+{
+    public interface IExamRescoringRules
+    {
+        List<ItemRescoringRules> ItemRescoringrules { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace Surpass.BusinessLogic.Marking.Exceptions
+{
+    public class InvalidCandidateResponseException : Exception
+    {
+        public InvalidCandidateResponseException(string message) : base(message)
+        {
+        }
+    }
+}

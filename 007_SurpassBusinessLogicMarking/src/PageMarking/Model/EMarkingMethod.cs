@@ -1,0 +1,9 @@
+namespace Surpass.BusinessLogic.Marking.PageMarking.Model
+{
+    internal enum EMarkingMethod
+    {
+        Cumulative,
+        Absolute,
+        NotMarked,
+    }
+}

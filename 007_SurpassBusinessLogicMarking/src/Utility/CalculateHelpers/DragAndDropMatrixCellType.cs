@@ -1,0 +1,9 @@
+namespace Surpass.BusinessLogic.Marking.Utility.CalculateHelpers
+{
+    internal enum DragAndDropMatrixCellType
+    {
+        None = 0,
+        Zero,
+        ConcurrentZero
+    }
+}

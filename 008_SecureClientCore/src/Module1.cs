@@ -1,0 +1,6 @@
+using SecureClient.Common;
+using SecureClient.Common.Localization;
+
+internal class Module1
+{
+}

@@ -1,0 +1,27 @@
+namespace SecureClientCore.AssessmentService {
+    using System.Xml.Serialization;
+    using System.Web.Services.Protocols;
+    using System.Web.Services;
+    
+    
+    public partial class AssessmentService : System.Web.Services.Protocols.SoapHttpClientProtocol {
+
+        /// <remarks/>
+        public event MarkExamForQualityReviewCompletedEventHandler MarkExamForQualityReviewCompleted;
+        
+        /// <remarks/>
+        public event GetTestScoringDetailsCompletedEventHandler GetTestScoringDetailsCompleted;
+        
+        /// <remarks/>
+        public event ResetQualityReviewExamCompletedEventHandler ResetQualityReviewExamCompleted;
+        
+        /// <remarks/>
+        public event DownloadQualityReviewCommentsCompletedEventHandler DownloadQualityReviewCommentsCompleted;
+        
+        /// <remarks/>
+        public event SubmitSectionCompletedEventHandler SubmitSectionCompleted;
+        
+        /// <remarks/>
+        public event SubmitSectionOutcomeCompletedEventHandler SubmitSectionOutcomeCompleted;
+    }
+}

@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+
+namespace SecureClientCore.CDNResources
+{
+    public class CdnResource
+    {
+        public string FolderName { get; set; }
+        public List<string> FileNames { get; set; }
+    }
+}

@@ -1,0 +1,18 @@
+using System.IO;
+using Surpass.Common.Signature;
+
+namespace SecureClientCore.Data.Services.Documents
+{
+    public class SignatureAnalyzeWrapper : ISignatureAnalyzeWrapper
+    {
+        public bool CheckType(Stream file, string fileName)
+        {
+            return SignatureAnalyzeHelper.CheckType(file, fileName);
+        }
+
+        public bool SupportSignatureCheck(string fileName)
+        {
+            return SignatureAnalyzeHelper.SupportSignatureCheck(fileName);
+        }
+    }
+}

@@ -1,0 +1,73 @@
+namespace SecureClientCore.StyleProfile
+{
+    using System.Linq;
+    using System.Xml.Linq;
+
+    public class StyleProfileManifest
+    {
+        private const string AttributesNodeName = "attributes";
+
+        private const string StylesNodeName = "styles";
+
+        private const string ContentManifestNodeName = "contentmanifest";
+
+        private const string DefaultStyleProfile = @"<?xml version=""1.0"" encoding=""utf-8""?><manifest><profile itembankID=""1"" version=""2""><styles><style name=""HeaderFooterColourBackground"" value=""3D505A"" /><style name=""HeaderFooterColourText"" value=""FFFFFF"" /><style name=""FinishButtonColourBackground"" value=""F7D78C"" /><style name=""FinishButtonColourText"" value=""3D505A"" /><style name=""PrimaryButtonColourBackground"" value=""2b9ed8"" /><style name=""PrimaryButtonColourText"" value=""FFFFFF"" /><style name=""SecondaryButtonColourBackground"" value=""3D505A"" /><style name=""SecondaryButtonColourText"" value=""FFFFFF"" /></styles><attributes><attribute name=""CandidateFirstNameEnable"" value=""True"" /><attribute name=""CandidateLastNameEnable"" value=""True"" /><attribute name=""CandidateDOBEnable"" value=""False"" /><attribute name=""CandidateGenderEnable"" value=""False"" /><attribute name=""CandidateReferenceEnable"" value=""False"" /><attribute name=""DeliveryWindowPosition"" value=""Centre"" /></attributes><images><image itembankImageID=""1"" name=""ProviderLogoColourID"" ContentType=""image/png"" file=""8CF11B73-D04B-4FC7-BA8E-26840D0466E3.png"" /><image itembankImageID=""2"" name=""ProviderLogoMonochromeID"" ContentType=""image/png"" file=""A5705F2E-8AB8-44EB-8575-43180FE1A2FA.png"" /><images /></images><styleProfileBasePath>StylePackages/3V/55</styleProfileBasePath></profile></manifest>";
+
+        private readonly bool _isSourceMaterialCloseEnabled;
+
+        private IStyles _styles;
+
+        private StyleProfileAttributes _styleProfileAttributes;
+
+        private ContentManifest _contentManifest;
+
+        public StyleProfileManifest()
+        {
+            SerializeManifestXml(DefaultStyleProfile, string.Empty);
+        }
+
+        public StyleProfileManifest(string manifestXml)
+        {
+            if (!string.IsNullOrEmpty(manifestXml))
+            {
+                SerializeManifestXml(manifestXml, string.Empty);
+            }
+        }
+
+        public StyleProfileManifest(string manifestXml, string manifestPath)
+        {
+            if (!string.IsNullOrEmpty(manifestXml))
+            {
+                SerializeManifestXml(manifestXml, manifestPath);
+            }
+        }
+
+        public StyleProfileManifest(StyleProfileSettings styleProfileSettings)
+        {
+            _styles = new Styles(styleProfileSettings.StyleSettings);
+            _styleProfileAttributes = new StyleProfileAttributes(styleProfileSettings.HorizontalAlignment);
+            _contentManifest = new ContentManifest(styleProfileSettings.ContentManifest);
+            _isSourceMaterialCloseEnabled = styleProfileSettings.IsSourceMaterialCloseEnabled;
+        }
+
+        public virtual IStyles Styles => _styles;
+
+        public virtual StyleProfileAttributes StyleProfileAttributes => _styleProfileAttributes;
+
+        public virtual ContentManifest ContentManifest => _contentManifest;
+
+        public virtual bool IsSourceMaterialCloseEnabled => _isSourceMaterialCloseEnabled;
+
+        private void SerializeManifestXml(string manifestXml, string manifestPath = null)
+        {
+            var doc = XDocument.Parse(manifestXml);
+            var stylesNode = doc.Descendants("styles");
+            var attributesNode = doc.Descendants("attributes");
+            var contentManifestNode = doc.Descendants("contentmanifest").FirstOrDefault();
+
+            _styles = new Styles(stylesNode);
+            _styleProfileAttributes = new StyleProfileAttributes(attributesNode);
+            _contentManifest = new ContentManifest(contentManifestNode, manifestPath);
+        }
+    }
+}

@@ -1,0 +1,47 @@
+using System.Collections.Generic;
+using SecureClientCore.Sync.ConfigObjects;
+
+namespace SecureClientCore.Sync.ConfigObjects
+{
+    public class CSyncJobsConfigObject : ISyncJobsConfigObject
+    {
+        public bool Enabled { get; set; }
+
+        public List<CSyncJobRunnerConfigSync> Syncs { get; set; }
+
+        public bool CleanupEnabled { get; set; }
+
+        public bool IsCleaningUpOnExit { get; set; }
+
+        public CSyncJobsConfigObject()
+        {
+            Syncs = new List<CSyncJobRunnerConfigSync>();
+        }
+
+        public bool IsSame(ISyncJobsConfigObject another)
+        {
+            if (Enabled != another.Enabled) return false;
+
+            if (CleanupEnabled != another.CleanupEnabled) return false;
+
+            if (IsCleaningUpOnExit != another.IsCleaningUpOnExit) return false;
+
+            if (Syncs.Count != another.Syncs.Count) return false;
+
+            foreach (var oldSync in Syncs)
+            {
+                var existsInNew = false;
+                foreach (var newSync in another.Syncs)
+                {
+                    if (newSync.IsSame(oldSync))
+                    {
+                        existsInNew = true;
+                    }
+                }
+
+                if (!existsInNew) return false;
+            }
+            return true;
+        }
+    }
+}

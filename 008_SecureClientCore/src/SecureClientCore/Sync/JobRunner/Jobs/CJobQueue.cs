@@ -1,0 +1,90 @@
+using System.Collections.Generic;
+using System.Linq;
+
+namespace SecureClientCore.Sync.JobRunner.Jobs
+{
+    public class CJobQueue
+    {
+        private readonly List<IJob> m_jobs;
+        private bool m_dirty;
+        private IJob m_lastRequestedJob;
+
+        public List<IJob> Jobs
+        {
+            get { return m_jobs; }
+        }
+
+        public int RunnableJobs
+        {
+            get { lock (m_jobs) return m_jobs.Count(a => a.Runnable); }
+        }
+
+        public CJobQueue()
+        {
+            m_jobs = new List<IJob>();
+        }
+
+        public void Add(IJob aJob)
+        {
+            m_dirty = true;
+            lock (m_jobs)
+            {
+                foreach (IJob j in m_jobs)
+                {
+                    if (j.KeyCode == aJob.KeyCode && j.GetType() == aJob.GetType())
+                        return;
+                }
+                m_jobs.Add(aJob);
+                Sort();
+            }
+        }
+
+        public IJob GetNextJob()
+        {
+            IJob aJob;
+
+            lock (m_jobs)
+            {
+                if (RunnableJobs == 0) return null;
+                aJob = m_jobs.FirstOrDefault(a => a.Runnable);
+            }
+
+            m_lastRequestedJob = aJob;
+            return aJob;
+        }
+
+        public void RemoveNextJob()
+        {
+            if (RunnableJobs == 0) return;
+
+            lock (m_jobs)
+            {
+                m_jobs.Remove(m_lastRequestedJob);
+            }
+        }
+
+        public void Wipe()
+        {
+            lock (m_jobs)
+            {
+                m_lastRequestedJob = null;
+                while (m_jobs.Count > 0)
+                {
+                    m_jobs.RemoveAt(0);
+                }
+            }
+        }
+
+        private void Sort()
+        {
+            if (m_dirty)
+            {
+                lock (m_jobs)
+                {
+                    m_jobs.Sort();
+                }
+            }
+            m_dirty = false;
+        }
+    }
+}

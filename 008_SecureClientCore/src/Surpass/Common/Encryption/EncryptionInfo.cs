@@ -1,0 +1,11 @@
+namespace Surpass.Common.Encryption
+{
+    internal class EncryptionInfo
+    {
+        #region Properties
+        public byte[] Key { get; set; }
+
+        public byte[] Salt { get; set; }
+        #endregion Properties
+    }
+}

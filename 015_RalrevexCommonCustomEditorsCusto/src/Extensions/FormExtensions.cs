@@ -1,0 +1,26 @@
+using System;
+using System.Windows.Forms;
+
+namespace Ralrevex.Common.CustomEditors.CustomEditorForm.Extensions
+{
+    public static class FormExtensions
+    {
+        /// <summary>
+        /// Value 1 makes the window appear black in screen captures.
+        /// </summary>
+        private static readonly int DisplayAffinityMonitor = 1;
+        [System.Runtime.InteropServices.DllImport("user32.dll")]
+        public static extern bool SetWindowDisplayAffinity(IntPtr hwnd, int displayAffinity);
+
+        /// <summary>
+        /// Does nothing for a null or disposed form; reading Handle creates the window if it does
+        /// not exist yet.
+        /// </summary>
+        public static void DisableRecording(this Form form)
+        {
+            if (form == null || form.IsDisposed)
+                return;
+            SetWindowDisplayAffinity(form.Handle, DisplayAffinityMonitor);
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace SecureClient.AdminConsole.Interfaces
+{
+    public interface ISecureAssessSettingsStorage
+    {
+        bool? IsOfflineDistributionEnabled { get; }
+
+        void Initialize(string keycode, string invigilateToken);
+        void Reset();
+    }
+}

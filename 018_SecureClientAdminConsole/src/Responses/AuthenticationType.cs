@@ -1,0 +1,8 @@
+namespace SecureClient.AdminConsole.Responses
+{
+	public enum AuthenticationType
+    {
+		Online,
+		Offline
+	}
+}

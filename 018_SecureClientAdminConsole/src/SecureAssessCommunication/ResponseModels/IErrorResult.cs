@@ -1,0 +1,7 @@
+namespace SecureClient.AdminConsole.SecureAssessCommunication.ResponseModels
+{
+    public interface IErrorResult
+    {
+        int ErrorCode { get; set; }
+    }
+}

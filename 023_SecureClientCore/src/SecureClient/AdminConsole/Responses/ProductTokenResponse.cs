@@ -1,0 +1,7 @@
+namespace SecureClient.AdminConsole.Responses
+{
+    public class ProductTokenResponse
+    {
+        public string Token { get; set; }
+    }
+}

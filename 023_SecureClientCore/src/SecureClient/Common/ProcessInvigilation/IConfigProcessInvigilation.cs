@@ -1,0 +1,8 @@
+namespace SecureClient.Common.ProcessInvigilation
+{
+	public interface IConfigProcessInvigilation
+	{
+		int ProcessInvigilationDelay { get; set; }
+		bool ProcessInvigilationEnabled { get; set; }
+	}
+}

@@ -1,0 +1,7 @@
+namespace SecureClientCore.Analytics
+{
+    public interface IGoogleAnalyticsPageRequest
+    {
+        void Send();
+    }
+}

@@ -1,0 +1,35 @@
+namespace SecureClientCore.AssessmentService {
+    using System.Diagnostics;
+    using System.Web.Services;
+    using System.ComponentModel;
+    using System.Web.Services.Protocols;
+    using System.Xml.Serialization;
+    
+    
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Web.Services", "4.8.9221.0")]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.ComponentModel.DesignerCategoryAttribute("code")]
+    [System.Web.Services.WebServiceBindingAttribute(Name="AssessmentServiceSoap", Namespace="http://vendor.example/secureassess/")]
+    [System.Xml.Serialization.XmlIncludeAttribute(typeof(CWebServiceReturnBase))]
+    public partial class AssessmentService : System.Web.Services.Protocols.SoapHttpClientProtocol {
+        
+        /// <remarks/>
+        public event ValidateKeycodeCompletedEventHandler ValidateKeycodeCompleted;
+        
+        /// <remarks/>
+        public event ValidateKeycodeForHtmlCompletedEventHandler ValidateKeycodeForHtmlCompleted;
+        
+        /// <remarks/>
+        public event ConfirmCandidateDetailsCompletedEventHandler ConfirmCandidateDetailsCompleted;
+        
+        /// <remarks/>
+        public event ConfirmCandidateDetailsForHtmlCompletedEventHandler ConfirmCandidateDetailsForHtmlCompleted;
+        
+        /// <remarks/>
+        public event ConfirmCandidateDetailsForSecureClientCompletedEventHandler ConfirmCandidateDetailsForSecureClientCompleted;
+        
+        /// <remarks/>
+        public event GetExamScriptForSecureClientCompletedEventHandler GetExamScriptForSecureClientCompleted;
+    }
+}

@@ -1,0 +1,142 @@
+namespace SecureClientCore.AssessmentService {
+    public partial class AssessmentService : System.Web.Services.Protocols.SoapHttpClientProtocol {
+        
+        public event GetDocumentListForItemCompletedEventHandler GetDocumentListForItemCompleted {
+            add {
+                GetDocumentListForItemCompletedEventHandler h0;
+                GetDocumentListForItemCompletedEventHandler h2 = ebc;
+                do {
+                    h0 = h2;
+                    GetDocumentListForItemCompletedEventHandler h1 = h0;
+                    h1 += value;
+                    h2 = System.Threading.Interlocked.CompareExchange(ref ebc, h1, h0);
+                } while (!ReferenceEquals(h2, h0));
+            }
+            remove {
+                GetDocumentListForItemCompletedEventHandler h0;
+                GetDocumentListForItemCompletedEventHandler h2 = ebc;
+                do {
+                    h0 = h2;
+                    GetDocumentListForItemCompletedEventHandler h1 = h0;
+                    h1 -= value;
+                    h2 = System.Threading.Interlocked.CompareExchange(ref ebc, h1, h0);
+                } while (!ReferenceEquals(h2, h0));
+            }
+        }
+        
+        public event GetDocumentListForItemHtmlCompletedEventHandler GetDocumentListForItemHtmlCompleted {
+            add {
+                GetDocumentListForItemHtmlCompletedEventHandler h0;
+                GetDocumentListForItemHtmlCompletedEventHandler h2 = ebd;
+                do {
+                    h0 = h2;
+                    GetDocumentListForItemHtmlCompletedEventHandler h1 = h0;
+                    h1 += value;
+                    h2 = System.Threading.Interlocked.CompareExchange(ref ebd, h1, h0);
+                } while (!ReferenceEquals(h2, h0));
+            }
+            remove {
+                GetDocumentListForItemHtmlCompletedEventHandler h0;
+                GetDocumentListForItemHtmlCompletedEventHandler h2 = ebd;
+                do {
+                    h0 = h2;
+                    GetDocumentListForItemHtmlCompletedEventHandler h1 = h0;
+                    h1 -= value;
+                    h2 = System.Threading.Interlocked.CompareExchange(ref ebd, h1, h0);
+                } while (!ReferenceEquals(h2, h0));
+            }
+        }
+        
+        public event DeleteDocumentCompletedEventHandler DeleteDocumentCompleted {
+            add {
+                DeleteDocumentCompletedEventHandler h0;
+                DeleteDocumentCompletedEventHandler h2 = ebe;
+                do {
+                    h0 = h2;
+                    DeleteDocumentCompletedEventHandler h1 = h0;
+                    h1 += value;
+                    h2 = System.Threading.Interlocked.CompareExchange(ref ebe, h1, h0);
+                } while (!ReferenceEquals(h2, h0));
+            }
+            remove {
+                DeleteDocumentCompletedEventHandler h0;
+                DeleteDocumentCompletedEventHandler h2 = ebe;
+                do {
+                    h0 = h2;
+                    DeleteDocumentCompletedEventHandler h1 = h0;
+                    h1 -= value;
+                    h2 = System.Threading.Interlocked.CompareExchange(ref ebe, h1, h0);
+                } while (!ReferenceEquals(h2, h0));
+            }
+        }
+        
+        public event RenameDocumentCompletedEventHandler RenameDocumentCompleted {
+            add {
+                RenameDocumentCompletedEventHandler h0;
+                RenameDocumentCompletedEventHandler h2 = ebf;
+                do {
+                    h0 = h2;
+                    RenameDocumentCompletedEventHandler h1 = h0;
+                    h1 += value;
+                    h2 = System.Threading.Interlocked.CompareExchange(ref ebf, h1, h0);
+                } while (!ReferenceEquals(h2, h0));
+            }
+            remove {
+                RenameDocumentCompletedEventHandler h0;
+                RenameDocumentCompletedEventHandler h2 = ebf;
+                do {
+                    h0 = h2;
+                    RenameDocumentCompletedEventHandler h1 = h0;
+                    h1 -= value;
+                    h2 = System.Threading.Interlocked.CompareExchange(ref ebf, h1, h0);
+                } while (!ReferenceEquals(h2, h0));
+            }
+        }
+        
+        public event SetExamStatusInProgressForSecureClientCompletedEventHandler SetExamStatusInProgressForSecureClientCompleted {
+            add {
+                SetExamStatusInProgressForSecureClientCompletedEventHandler h0;
+                SetExamStatusInProgressForSecureClientCompletedEventHandler h2 = ebg;
+                do {
+                    h0 = h2;
+                    SetExamStatusInProgressForSecureClientCompletedEventHandler h1 = h0;
+                    h1 += value;
+                    h2 = System.Threading.Interlocked.CompareExchange(ref ebg, h1, h0);
+                } while (!ReferenceEquals(h2, h0));
+            }
+            remove {
+                SetExamStatusInProgressForSecureClientCompletedEventHandler h0;
+                SetExamStatusInProgressForSecureClientCompletedEventHandler h2 = ebg;
+                do {
+                    h0 = h2;
+                    SetExamStatusInProgressForSecureClientCompletedEventHandler h1 = h0;
+                    h1 -= value;
+                    h2 = System.Threading.Interlocked.CompareExchange(ref ebg, h1, h0);
+                } while (!ReferenceEquals(h2, h0));
+            }
+        }
+        
+        public event SetExamStatusInProgressForSecureClientHTMLCompletedEventHandler SetExamStatusInProgressForSecureClientHTMLCompleted {
+            add {
+                SetExamStatusInProgressForSecureClientHTMLCompletedEventHandler h0;
+                SetExamStatusInProgressForSecureClientHTMLCompletedEventHandler h2 = ebh;
+                do {
+                    h0 = h2;
+                    SetExamStatusInProgressForSecureClientHTMLCompletedEventHandler h1 = h0;
+                    h1 += value;
+                    h2 = System.Threading.Interlocked.CompareExchange(ref ebh, h1, h0);
+                } while (!ReferenceEquals(h2, h0));
+            }
+            remove {
+                SetExamStatusInProgressForSecureClientHTMLCompletedEventHandler h0;
+                SetExamStatusInProgressForSecureClientHTMLCompletedEventHandler h2 = ebh;
+                do {
+                    h0 = h2;
+                    SetExamStatusInProgressForSecureClientHTMLCompletedEventHandler h1 = h0;
+                    h1 -= value;
+                    h2 = System.Threading.Interlocked.CompareExchange(ref ebh, h1, h0);
+                } while (!ReferenceEquals(h2, h0));
+            }
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace SecureClientCore
+{
+    public static class CCommunicationsConstants
+    {
+        public const string SHOWADMINCONSOLE = "ShowAdminConsole";
+    }
+}

@@ -1,0 +1,5 @@
+namespace SecureClientCore.CDNResources {
+    public interface ICDNResourceController {
+        void DownloadCDNFilesWithReattempt(string relativePayloadPath);
+    }
+}

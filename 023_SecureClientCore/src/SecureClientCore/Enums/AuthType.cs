@@ -1,0 +1,8 @@
+namespace SecureClientCore.Enums
+{
+    public enum AuthType
+    {
+        Keycode,
+        PIN
+    }
+}

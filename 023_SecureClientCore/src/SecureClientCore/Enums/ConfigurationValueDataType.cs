@@ -1,0 +1,8 @@
+namespace SecureClientCore.Enums
+{
+    public enum ConfigurationValueDataType
+    {
+        Enum,
+        String
+    }
+}

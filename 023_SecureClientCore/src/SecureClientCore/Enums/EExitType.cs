@@ -1,0 +1,9 @@
+namespace SecureClientCore.Enums
+{
+    public enum EExitType
+    {
+        Quit,
+        ReStart,
+        Finish
+    }
+}

@@ -1,0 +1,18 @@
+namespace SecureClientCore.Enums
+{
+    public enum ExternalToolMediaType
+    {
+        None = -1,
+        Image,
+        Audio,
+        Video,
+        Swf,
+        Flv,
+        Pdf,
+        Group,
+        Html,
+        Url,
+        AnimationZip,
+        OfficeDocument
+    }
+}

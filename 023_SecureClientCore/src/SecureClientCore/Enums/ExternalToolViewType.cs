@@ -1,0 +1,8 @@
+namespace SecureClientCore.Enums
+{
+    public enum ExternalToolViewType
+    {
+        Popup = 1,
+        Panel = 2
+    }
+}

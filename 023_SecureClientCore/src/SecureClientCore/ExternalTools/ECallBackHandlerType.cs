@@ -1,0 +1,10 @@
+namespace SecureClientCore.ExternalTools
+{
+    public enum ECallBackHandlerType
+    {
+        ToolPopupAutoSave,
+        ToolPopupOpened,
+        ToolPopupClosed,
+        ToolPdfFileSelectionChanged
+    }
+}

@@ -1,0 +1,4 @@
+namespace SecureClientCore.ExternalTools
+{
+    public delegate void ExternalToolEventDelegate(string id, string data, ECallBackHandlerType eventType);
+}

@@ -1,0 +1,7 @@
+using SecureClientCore.Model;
+
+namespace SecureClientCore.ExternalTools {
+    public interface IModelToJsonConverter {
+        string Convert(IToolData group);
+    }
+}

@@ -1,0 +1,8 @@
+namespace SecureClientCore.ExternalTools
+{
+    public enum ToolContextMenuType {
+        BrowserDefault, 
+        Developer,
+        Disabled
+    }
+}

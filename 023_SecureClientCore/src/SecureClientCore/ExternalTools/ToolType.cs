@@ -1,0 +1,19 @@
+namespace SecureClientCore.ExternalTools
+{
+    /// <summary>
+    /// Possible external tool types
+    /// </summary>
+    public enum ToolType
+    {
+        DiagramCreator,
+
+        /// <summary>
+        /// OpenSeaDragon based multi image viewer
+        /// </summary>
+        MultipleImageViewer,
+
+        ExternalToolsViewer,
+
+        DocumentEditor
+    }
+}

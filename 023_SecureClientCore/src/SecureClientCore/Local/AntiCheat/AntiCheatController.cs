@@ -1,0 +1,48 @@
+using System.Threading;
+using SecureClientCore.Logging;
+
+namespace SecureClientCore.Local.AntiCheat
+{
+    public class AntiCheatController : IAntiCheatController
+    {
+        private readonly IAntiCheatMonitor _antiCheatMonitor;
+        private readonly IAntiCheatControllerConfigObject _configObject;
+
+        public AntiCheatController()
+        {
+        }
+
+        public AntiCheatController(IAntiCheatControllerConfigObject configObject, IAntiCheatMonitor antiCheatMonitor)
+        {
+            _configObject = configObject;
+            _antiCheatMonitor = antiCheatMonitor;
+        }
+
+        public bool Started { get; private set; }
+
+        public void Start()
+        {
+            if (Started)
+            {
+                return;
+            }
+
+            if (!_configObject.Enabled)
+            {
+                return;
+            }
+
+            Started = true;
+            while (Started)
+            {
+                _antiCheatMonitor.MonitorAllOpenedWindows();
+                Thread.Sleep(93);
+            }
+        }
+
+        public void Stop()
+        {
+            if (Started) Started = false;
+        }
+    }
+}

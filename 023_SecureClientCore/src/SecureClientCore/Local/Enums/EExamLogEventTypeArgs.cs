@@ -1,0 +1,63 @@
+namespace SecureClientCore.Local.Enums
+{
+    /// <summary>
+    /// Values are explicit and not contiguous: 12 to 98 and 144 to 163 are unused. New members need
+    /// a chosen free number, and renumbering changes the meaning of any integer already stored or
+    /// sent.
+    /// </summary>
+    public enum EExamLogEventTypeArgs
+    {
+        /// <summary>
+        /// Unknown is 0, so default(EExamLogEventTypeArgs) reads as Unknown.
+        /// </summary>
+        Unknown = 0,
+        MCQ_QuestionType = 10,
+        GapFill_QuestionType = 11,
+        Misc_QuestionType = 99,
+        ButtonClicked = 100,
+        DialogBoxOpened = 101,
+        DialogBoxClosed = 102,
+        ToolOpened = 103,
+        ToolClosed = 104,
+        SubmittedEvent = 105,
+        PUV = 106,
+        CommandLineKeyCodeEvent = 107,
+        ValidateKeyCodeEvent = 108,
+        ExamScriptDownloadedEvent = 109,
+        AllItemsAndToolsDownloaded = 110,
+        EnterPinEvent = 111,
+        DirtyDataSubmitted = 112,
+        ResilienceMode = 113,
+        StrikeThrough = 114,
+        RemoveStrikeThrough = 115,
+        SectionSelectorOpened = 116,
+        SectionSelectorClosed = 117,
+        SectionSelectorSectionWasSelected = 118,
+        SectionSelectorTimeExpired = 119,
+        ExternalTool = 120,
+        ExternalToolOpenedByUser = 121,
+        ExternalToolClosedByUser = 122,
+        ExternalToolClosedBySystem = 123,
+        SectionStart = 124,
+        SectionEnd = 125,
+        ScheduledBreakStarted = 126,
+        ScheduledBreakEnded = 127,
+        ScheduledBreakExpired = 128,
+        UnScheduledBreakStarted = 129,
+        UnScheduledBreakEnded = 130,
+        UnScheduledBreakExpired = 131,
+        ResumeCodeSuccess = 132,
+        ResumeCodeFailure = 133,
+        Security = 134,
+        Closing = 135,
+        Power = 136,
+        UnexpectedProcessStarted = 137,
+        UnexpectedProcessStopped = 138,
+        ExpectedProcessStarted = 139,
+        ExpectedProcessStopped = 140,
+        VirtualDesktopMode = 141,
+        NonVirtualDesktopMode = 142,
+        DirtyDataSubmissionFailure = 143,
+        ScreenCapturingEnabled = 164,
+    }
+}

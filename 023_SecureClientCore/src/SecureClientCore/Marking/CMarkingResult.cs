@@ -1,0 +1,11 @@
+namespace SecureClientCore.Marking
+{
+    class CMarkingResult
+    {
+        public string ItemId { get; set; }
+        public int ItemVersion { get; set; }
+        public bool UserAttempted { get; set; }
+        public decimal UserMark { get; set; }
+        public string MarkerEntry { get; set; }
+    }
+}

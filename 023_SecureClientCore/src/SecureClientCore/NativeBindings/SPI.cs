@@ -1,0 +1,26 @@
+namespace SecureClientCore.NativeBindings
+{
+    /// <summary>
+    /// Each SET value is its GET value plus one, for example SPI_GETSNAPSIZING 0x008E and
+    /// SPI_SETSNAPSIZING 0x008F; keep the pairs together when editing.
+    /// </summary>
+    public enum SPI
+    {
+        SPI_GETWINARRANGING = 0x0082,
+        SPI_SETWINARRANGING = 0x0083,
+        SPI_GETDOCKMOVING = 0x0090,
+        SPI_SETDOCKMOVING = 0x0091,
+        SPI_GETMOUSEDOCKTHRESHOLD = 0x007E,
+        SPI_SETMOUSEDOCKTHRESHOLD = 0x007F,
+        SPI_GETMOUSEDRAGOUTTHRESHOLD = 0x0084,
+        SPI_SETMOUSEDRAGOUTTHRESHOLD = 0x0085,
+        SPI_GETPENDOCKTHRESHOLD = 0x0080,
+        SPI_SETPENDOCKTHRESHOLD = 0x0081,
+        SPI_GETPENDRAGOUTTHRESHOLD = 0x0086,
+        SPI_SETPENDRAGOUTTHRESHOLD = 0x0087,
+        SPI_GETPENSIDEMOVETHRESHOLD = 0x008A,
+        SPI_SETPENSIDEMOVETHRESHOLD = 0x008B,
+        SPI_GETSNAPSIZING = 0x008E,
+        SPI_SETSNAPSIZING = 0x008F,
+    }
+}

@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace SecureClientCore.StyleProfile
+{
+    public class Shortcut
+    {
+        public List<int> Keys { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+using System;
+
+namespace SecureClientCore
+{
+    public class SwitchToAdminDriverEventArgs : EventArgs
+    {
+    }
+}

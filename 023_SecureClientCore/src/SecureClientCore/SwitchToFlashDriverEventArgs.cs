@@ -1,0 +1,15 @@
+using System;
+
+namespace SecureClientCore
+{
+    public class SwitchToFlashDriverEventArgs : EventArgs
+    {
+        public bool HtmlRequestedValidateKeyCodeResponseXDocument { get; set; }
+        public System.Xml.Linq.XDocument ValidateKeyCodeResponseXDocument { get; set; }
+        public String KeyCode { get; set; }
+        public String ColorPrefForegroundColour { get; set; }
+        public String ColorPrefBackgroundColour  { get; set; }
+        public bool EnableLogging { get; set; }
+        public string OriginalValidationResponse { get; set; }
+    }
+}

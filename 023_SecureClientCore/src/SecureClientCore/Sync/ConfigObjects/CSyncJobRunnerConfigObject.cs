@@ -1,0 +1,15 @@
+using SecureClient.Common;
+using SecureClientCore.Utility;
+using SecureClientCore.Web;
+
+namespace SecureClientCore.Sync.ConfigObjects
+{
+    public class CSyncJobRunnerConfigObject : ISyncJobRunnerConfigObject
+    {
+        public IJobConfigObject JobConfigObject { get; set; }
+        public IConstants Constants { get; set; }
+        public ILogger Logger { get; set; }
+        public IServiceFactory ServiceFactory { get; set; }
+        public int RestartInterval { get; set; }
+    }
+}

@@ -1,0 +1,22 @@
+using System.Collections.Generic;
+
+namespace Surpass.Common.DesktopManagement
+{
+    public class ProcessEqualityComparer : IEqualityComparer<IProcess>
+    {
+        public bool Equals(IProcess x, IProcess y)
+        {
+            if (x == null || y == null)
+            {
+                return false;
+            }
+
+            return x.Id == y.Id;
+        }
+
+        public int GetHashCode(IProcess obj)
+        {
+            return obj.Id.GetHashCode();
+        }
+    }
+}

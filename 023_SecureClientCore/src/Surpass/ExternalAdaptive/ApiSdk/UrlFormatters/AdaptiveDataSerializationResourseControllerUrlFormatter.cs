@@ -1,0 +1,12 @@
+using Surpass.ExternalAdaptive.ApiSdk.UrlFormatters.Interfaces;
+
+namespace Surpass.ExternalAdaptive.ApiSdk.UrlFormatters
+{
+    public class AdaptiveDataSerializationResourseControllerUrlFormatter : IAdaptiveDataSerializationResourseControllerUrlFormatter
+    {
+        public string Serialize()
+        {
+            return string.Format("api/v4/Storage/PutAdaptiveData");
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace ZALNOLIA.Surpass.SecureClient.ChromiumHandlers.Results
+{
+    public abstract class ProcessResult
+    {
+        protected ProcessResult()
+        { }
+    }
+}

@@ -1,0 +1,11 @@
+namespace ZALNOLIA.Surpass.SecureClient
+{
+    public class ExternalToolMetaData
+    {
+        public string Id;
+        public string Name;
+        public string ItemId;
+       
+
+    }
+}

@@ -1,0 +1,9 @@
+using System.Xml.Linq;
+
+namespace Surpass.Common.Model.Interfaces
+{
+    public interface IXElementParsable<out T>
+    {
+        T ParseXElement(XElement element);
+    }
+}

@@ -1,0 +1,8 @@
+namespace Surpass.Common.Model.Sections.Enums
+{
+    public enum ESectionsToCheck
+    {
+        CurrentOnly = 0,
+        AllPrevious = 1
+    }
+}
