@@ -69,9 +69,9 @@ namespace ZALNOLIA.Utilities.Encryption
                 return ConstructReturnXml("1", Ex.Message);
             }
         }
-        public string Encrypt(string stringToEncrypt, string password)
+        public string Encrypt(string stringToEncrypt, string password, bool utf8 = false)
         {
-            byte[] utf8Bytes = Encoding.Default.GetBytes(stringToEncrypt);
+            byte[] utf8Bytes = (utf8 ? Encoding.UTF8 : Encoding.Default).GetBytes(stringToEncrypt);
             utf8Bytes = m_EncryptionUtility.Encrypt(utf8Bytes, password);
             if (utf8Bytes.Length > 0)
             {
@@ -82,14 +82,14 @@ namespace ZALNOLIA.Utilities.Encryption
                 return null;
             }
         }
-        public string Decrypt(string stringToDecrypt, string password)
+        public string Decrypt(string stringToDecrypt, string password, bool utf8 = false)
         {
             byte[] utf8Bytes = Convert.FromBase64String(stringToDecrypt);
             utf8Bytes = m_EncryptionUtility.Decrypt(utf8Bytes, password);
 
             if (utf8Bytes.Length > 0)
             {
-                return Encoding.Default.GetString(utf8Bytes);
+                return (utf8 ? Encoding.UTF8 : Encoding.Default).GetString(utf8Bytes);
             }
             else
             {

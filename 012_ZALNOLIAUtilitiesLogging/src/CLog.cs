@@ -90,7 +90,25 @@ namespace ZALNOLIA.Utilities.Logging
             Error = 2,
             Warning = 3,
             Information = 4,
-            Debug = 5
+            Debug = 5,
+            // The names the core's Logger and the updater's settings use for the same levels.
+            None = 0,
+            CRITICAL = Critical,
+            ERROR = Error,
+            WARNING = Warning,
+            INFO = Information,
+            Informational = Information,
+            DEBUG = Debug,
+            Verbose = Debug
+        }
+
+        /// <summary>
+        /// Stack frames to pass to the three-argument Write: LOG_FILE is the caller of a logger that
+        /// wraps Write in a method of its own (Write, the wrapper's helper, the wrapper, its caller).
+        /// </summary>
+        public enum LoggerMethods
+        {
+            LOG_FILE = 3
         }
 
         /** <summary>
