@@ -19,8 +19,7 @@ namespace LanteZo
             {
                 if (CParameters.InitialiseParameters(args))
                 {
-                    // The exit code comes from Execute, which also sees m_result set by ParseData;
-                    // only the value Execute returns is used here.
+                    // The exit code comes from Execute; for a port check it is the code ParseData set.
                     m_result = Execute();
                 }
                 else
@@ -76,6 +75,10 @@ namespace LanteZo
                 // The file named by "file" is read first and then overwritten with the site name
                 // or error text, so the same path serves as input and output.
                 result = LogResult(ParseData());
+                if (result == 0)
+                {
+                    result = m_result;
+                }
             }
             catch (Exception ex)
             {

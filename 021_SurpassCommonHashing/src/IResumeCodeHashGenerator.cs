@@ -1,0 +1,9 @@
+using System;
+
+namespace Surpass.Common.Hashing
+{
+    public interface IResumeCodeHashGenerator
+    {
+        string GenerateHash(string pin, DateTime scheduledDate);
+    }
+}
