@@ -1,6 +1,6 @@
 using System;
 using System.Xml;
-using System.Management;
+using WindowsHost;
 using System.Globalization;
 using System.IO;
 using System.Windows.Forms;
@@ -375,7 +375,7 @@ namespace AlvoNo
             try
             {
                 DriveInfo[] allDrives = DriveInfo.GetDrives();
-                string rootPath = AppDomain.CurrentDomain.BaseDirectory.Split('\\')[0] + "\\";
+                string rootPath = Path.GetPathRoot(AppDomain.CurrentDomain.BaseDirectory);
 
                 foreach (DriveInfo d in allDrives)
                 {

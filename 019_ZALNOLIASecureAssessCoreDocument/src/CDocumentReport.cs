@@ -299,12 +299,12 @@ namespace ZALNOLIA.SecureAssess.Core.DocumentReport
 
 		private void getAliasingXml()
 		{
-			CAliasingManager aliasManager = CAliasingManager.Instance;
+			IAliasingManager aliasManager = CAliasingManager.Instance;
             aliasManager.ClientPath = m_AliasingClientFilePath;
             aliasManager.SharedPath = m_AliasingSharedFilePath;
             aliasManager.LanguageXml = m_AliasingLanguageXml;
-            string test = aliasManager.GetAliasTermsAsXmlString(m_Language);
-			m_AliasingXml = new XPathDocument(new StringReader(aliasManager.GetAliasTermsAsXmlString(m_Language)));
+            string test = aliasManager.GetAliasTermsAsXmlString(m_Language, false);
+			m_AliasingXml = new XPathDocument(new StringReader(aliasManager.GetAliasTermsAsXmlString(m_Language, false)));
 		}
 
 		private void getTransformationStyleSheet(string clientName)

@@ -3,7 +3,7 @@ namespace AlvoNo.Utility {
     using System.Collections.Generic;
     using System.Globalization;
     using System.Linq;
-    using Microsoft.Win32;
+    using WindowsHost;
 
     public static class DotNetFrameworkHelper {
         public static int? GetDotNetInstalledVersionReleaseKey4Dot5AndAbove() {
