@@ -9,6 +9,16 @@ namespace Surpass.BusinessLogic.Marking.ExamMarking
 
         Remarking,
 
-        ReScoring
+        ReScoring,
+
+        // First-time marking of the raw responses: the pass mark, grade and original values come
+        // from the structure, not from an earlier result.
+        Standard = NormalMarking,
+
+        StandardMarking = NormalMarking,
+
+        FullMark = NormalMarking,
+
+        RawScore = NormalMarking
     }
 }

@@ -21,13 +21,11 @@ using Surpass.Common.Model.Exams.Enums;
 using Surpass.Common.Model.Exams.ScaleScoring;
 using Surpass.Common.Model.Exams.Grading;
 using Surpass.Common.Model.Exams.Grading.Interfaces;
-using Surpass.Common.Model.Exams.Results.Shared.Interfaces;
 using Surpass.Common.Model.Exams.Results;
 using Surpass.Common.Model.Items;
 using Surpass.Common.Model.Items.Results;
 using Surpass.Common.Model.Sections;
 using Surpass.Common.Model.Utilities.Mathematics;
-using Surpass.Common.Model.Utilities.Comparison;
 using Surpass.Common.Model.Sections.Enums;
 
 using Surpass.BusinessLogic.Marking.ExamMarking.Grading;
@@ -830,23 +828,23 @@ namespace Surpass.BusinessLogic.Marking.ExamMarking
             closeValue = new CloseValueProvider(examTotalMark, examPercentage, mySectionsPassValue, examTheta, builder).GetCloseValue(m_reporting_CloseBoundaryType, m_reporting_CloseBoundaryValue, markingSpecification.MarkingMethodology, examPassType, examPassMark, myExamPassValue, myOriginalExamPassType, myOriginalExamPassMark, myOriginalExamPassValue);
 
             //GRADE
-            var gradeBoundaries = existingGradeBoundaryProvider.GetOriginalGradeBoundaries(true);
+            var originalGradeBoundaries = existingGradeBoundaryProvider.GetOriginalGradeBoundaries(true);
             var fieldToUseForGrade = "";
             // Grade boundaries decide the grade only when no section outcome forced a pass value.
             if (potentialExamPassValue == null)
             {
-                fieldToUseForGrade = m_gradeCalculator.CalculateGrade(gradeBoundaries, examUserMark, examPercentage, examTheta, myOriginalExamPassValue);
+                fieldToUseForGrade = m_gradeCalculator.CalculateGrade(originalGradeBoundaries, examUserMark, examPercentage, examTheta, myOriginalExamPassValue);
             }
             else
             {
                 if (potentialExamPassValue == 0)
                 {
-                    fieldToUseForGrade = gradeBoundaries.FailGradeBoundary.GradeName;
+                    fieldToUseForGrade = originalGradeBoundaries.FailGradeBoundary.GradeName;
                 }
                 else
                 {
                     // The lowest boundary's grade is used here, picked by ascending Boundary.
-                    fieldToUseForGrade = gradeBoundaries.SortedGradeBoundaries.OrderBy(g => g.Boundary).First().GradeName;
+                    fieldToUseForGrade = originalGradeBoundaries.SortedGradeBoundaries.OrderBy(g => g.Boundary).First().GradeName;
                 }
             }
 

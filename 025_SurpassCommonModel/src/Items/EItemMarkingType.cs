@@ -6,5 +6,14 @@ namespace Surpass.Common.Model.Items
         HumanMarked = 1,
         NotMarked = 2,
         SmartMarked = 3,
+
+        Objective = ComputerMarked,
+        MachineMarkable = ComputerMarked,
+        Marker = HumanMarked,
+        HumanMarkable = HumanMarked,
+        HumanMarkableWithAutoMark = SmartMarked,
+        None = NotMarked,
+        MarkerComments = 4,
+        Internal = 5,
     }
 }

@@ -77,14 +77,14 @@ namespace Surpass.BusinessLogic.Marking.ExamMarking.Providers
             {
                 decimal passScorePercentage = 0;
 
-                // A Percentage pass mark is converted to percent of the total. For example, 30 of
-                // 60 gives 50. With a zero total it stays 0, so any eligible fail counts as close.
-                // A Count pass mark is compared directly with the percentage.
-                if (passType == EExamPassType.Percentage && _totalExamMark != decimal.Zero)
+                // A Count pass mark (in marks) is converted to percent of the total. For example,
+                // 30 of 60 gives 50. With a zero total it stays 0, so any eligible fail counts as
+                // close. A Percentage pass mark is compared directly with the percentage.
+                if (passType == EExamPassType.Count && _totalExamMark != decimal.Zero)
                 {
                     passScorePercentage = 100 * (passMark / _totalExamMark);
                 }
-                else if (passType == EExamPassType.Count)
+                else if (passType == EExamPassType.Percentage)
                 {
                     passScorePercentage = passMark;
                 }

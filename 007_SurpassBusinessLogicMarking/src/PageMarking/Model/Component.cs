@@ -1,7 +1,7 @@
 using System.Linq;
 using System.Xml.Linq;
 using Surpass.BusinessLogic.Marking.PageMarking.Model.Interfaces;
-using Surpass.Common.Utility.Xml.Shared.Extensions;
+using Surpass.Common.Utility.Xml.Shared;
 
 namespace Surpass.BusinessLogic.Marking.PageMarking.Model
 {

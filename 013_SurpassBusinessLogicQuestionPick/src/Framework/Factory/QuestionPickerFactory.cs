@@ -8,7 +8,6 @@ namespace Surpass.BusinessLogic.QuestionPicker.Framework.Factory
     using Branching.Interfaces;
     using Branching.Utility;
     using Enums;
-    using Exceptions;
     using Interfaces;
     using Mappers;
     using Models;

@@ -7,7 +7,6 @@ namespace Surpass.BusinessLogic.QuestionPicker.Framework.Mappers
     using Branching.Models;
     using Common.Utility.Xml.XmlSeralisation;
     using Enums;
-    using Exceptions;
     using Interfaces;
     using Models;
 

@@ -4,6 +4,11 @@ namespace Surpass.Common.Model.Sections.Enums
     {
         Fail = 0,
         Continue = 1,
-        Pass = 2
+        Pass = 2,
+
+        Failed = Fail,
+        // No threshold decided the section, so the candidate continues.
+        NoValue = Continue,
+        Passed = Pass
     }
 }

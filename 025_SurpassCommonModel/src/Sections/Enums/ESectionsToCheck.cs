@@ -3,6 +3,8 @@ namespace Surpass.Common.Model.Sections.Enums
     public enum ESectionsToCheck
     {
         CurrentOnly = 0,
-        AllPrevious = 1
+        AllPrevious = 1,
+
+        CurrentSection = CurrentOnly
     }
 }

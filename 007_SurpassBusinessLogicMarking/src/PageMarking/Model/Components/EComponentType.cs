@@ -1,7 +1,9 @@
 namespace Surpass.BusinessLogic.Marking.PageMarking.Model.Components
 {
     /// <summary>
-    /// Numeric values are fixed codes from page XML, not ordinal positions.
+    /// Numeric values are fixed codes from page XML, not ordinal positions. The display-only types
+    /// (Sketch to CountdownTimer) are dropped by Scene, as is any code not listed, so their values
+    /// only have to differ from the marked types.
     /// </summary>
     internal enum EComponentType
     {
@@ -17,6 +19,17 @@ namespace Surpass.BusinessLogic.Marking.PageMarking.Model.Components
         Cqt = 26,
         FractionEntry = 27,
         CqtTable = 28,
-        Likert = 503
+        Likert = 503,
+        // A file attach component is a tooltip ("fun" 10) and keeps its code.
+        FileAttach = Tooltip,
+        Sketch = 1,
+        FreehandPrimitive = 2,
+        Answerarea = 3,
+        Freehand = 5,
+        Matchlist = 6,
+        Ballistics = 7,
+        MediaPlayer = 8,
+        LabelGraphic = 9,
+        CountdownTimer = 13
     }
 }

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Xml.Linq;
 using System.Xml.XPath;
 using Surpass.BusinessLogic.Marking.PageMarking.Rescoring.Internal;
-using Surpass.BusinessLogic.Marking.PageMarking.Utility;
 using Surpass.BusinessLogic.Marking.Results;
 using Surpass.BusinessLogic.Marking.Results.Model;
 using Surpass.BusinessLogic.Marking.Utility;
@@ -128,7 +127,7 @@ namespace Surpass.BusinessLogic.Marking.PageMarking.Model.Components.DragAndDrop
                 DropZones = new List<DragAndDropCorrectAnswerResultModel>()
             };
 
-            SetBaseModelSettings(page.Id, mark, this, resultModel, totalMark);
+            SetBaseModelSettings(page.Id, mark, this, resultModel, totalMark, EItemType.Question);
 
             var dropZonesIds = DropZones.Keys.ToArray();
 

@@ -24,7 +24,7 @@ namespace Surpass.BusinessLogic.Marking.PageMarking.Model.Components.FileAttach
         public override XElement Serialise()
         {
             var returnValue = new XElement("c");
-            returnValue.Add(new XAttribute("typ", (int)ComponentType.FileAttach));
+            returnValue.Add(new XAttribute("typ", (int)EComponentType.FileAttach));
             returnValue.Add(new XAttribute("id", Id));
             returnValue.Add(new XAttribute("wei", Weight));
             returnValue.Add(new XAttribute("um", Mark()));
@@ -85,7 +85,7 @@ namespace Surpass.BusinessLogic.Marking.PageMarking.Model.Components.FileAttach
         private FileAttachResultModel CreateFileAttachModel(string pageId, decimal userMark, decimal totalMark)
         {
             var model = new FileAttachResultModel();
-            SetBaseModelSettings(pageId, userMark, this, model, totalMark);
+            SetBaseModelSettings(pageId, userMark, this, model, totalMark, EItemType.Question);
             model.Files = Items;
             return model;
         }

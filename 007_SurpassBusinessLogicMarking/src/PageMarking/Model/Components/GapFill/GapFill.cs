@@ -4,7 +4,6 @@ using System.Text.RegularExpressions;
 using System.Xml.Linq;
 
 using Surpass.BusinessLogic.Marking.Exceptions;
-using Surpass.BusinessLogic.Marking.PageMarking.Parser;
 using Surpass.BusinessLogic.Marking.PageMarking.Rescoring.Internal;
 using Surpass.BusinessLogic.Marking.Results;
 using Surpass.BusinessLogic.Marking.Results.Model;

@@ -120,7 +120,7 @@ namespace Surpass.BusinessLogic.Marking.PageMarking.Model.Components.GapFill
             CommaSeparated = pageXmlDoc.GetAttributeValue("dcS", false);
             // null means the gap is marked on its own. Any value, even an empty string, puts the
             // gap into a collection.
-            CollectionId = pageXmlDoc.GetAttributeValue("colId", null);
+            CollectionId = pageXmlDoc.GetAttributeValue("colId", (string)null);
         }
 
         /// <summary>
