@@ -23,6 +23,13 @@ namespace Surpass.Common.CustomEditors.DocumentEditorForm
     
     public partial class DocumentEditorForm : CustomEditorForm
     {
+        private const string DefaultSkinName = "Office 2019 Colorful";
+
+        private readonly System.Windows.Forms.Timer _documentStatisticsTimer;
+        private readonly BehaviourContext _behaviourContext;
+        private readonly ResourceManager _resourceManager;
+        private bool _disposed;
+
         public DocumentEditorForm(IEnumerable<HunspellDictionary> dictionaries, CustomEditorFormParameters parameters) : base(parameters)
         {
             InitializeComponent();

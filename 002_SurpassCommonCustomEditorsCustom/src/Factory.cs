@@ -1,7 +1,4 @@
-using DevExpress.Spreadsheet.Demos;
-using SpellChecker.Hunspell.Dictionaries.Core;
 using Surpass.Common.CustomEditors.CustomEditorForm.Parameters;
-using Surpass.Common.CustomEditors.CustomEditorForm.Tools;
 using Surpass.Common.CustomEditors.DocumentEditorForm;
 using Surpass.Common.CustomEditors.DocumentEditorForm.Services.Dictionaries;
 using Surpass.Common.CustomEditors.SpreadsheetEditorForm;

@@ -1,14 +1,14 @@
 using DevExpress.XtraEditors;
-using Ralrevex.Common.CustomEditors.CustomEditorForm.Events;
-using Ralrevex.Common.CustomEditors.CustomEditorForm.Exceptions;
-using Ralrevex.Common.CustomEditors.CustomEditorForm.Extensions;
-using Ralrevex.Common.CustomEditors.CustomEditorForm.Parameters;
+using Surpass.Common.CustomEditors.CustomEditorForm.Events;
+using Surpass.Common.CustomEditors.CustomEditorForm.Exceptions;
+using Surpass.Common.CustomEditors.CustomEditorForm.Extensions;
+using Surpass.Common.CustomEditors.CustomEditorForm.Parameters;
 using System;
 using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
 
-namespace Ralrevex.Common.CustomEditors.CustomEditorForm
+namespace Surpass.Common.CustomEditors.CustomEditorForm
 {
     /// <summary>
     /// Base for editor windows: opens a document once the form has loaded, saves through

@@ -1,6 +1,6 @@
 using System;
 
-namespace Ralrevex.Common.CustomEditors.CustomEditorForm
+namespace Surpass.Common.CustomEditors.CustomEditorForm
 {
     /// <summary>
     /// Minimal IWin32Window that only carries an owner handle for Form.Show.

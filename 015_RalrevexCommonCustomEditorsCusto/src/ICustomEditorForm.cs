@@ -1,4 +1,4 @@
-namespace Ralrevex.Common.CustomEditors.CustomEditorForm
+namespace Surpass.Common.CustomEditors.CustomEditorForm
 {
     using Parameters;
     using Events;

@@ -1,8 +1,8 @@
-using Ralrevex.Common.CustomEditors.CustomEditorForm.Exceptions;
+using Surpass.Common.CustomEditors.CustomEditorForm.Exceptions;
 using System.Collections.Generic;
 using System;
 
-namespace Ralrevex.Common.CustomEditors.CustomEditorForm
+namespace Surpass.Common.CustomEditors.CustomEditorForm
 {
     /// <summary>
     /// Callbacks FileSaveController uses to write the file and report the result.

@@ -122,7 +122,7 @@ namespace ProcessInvigilation
             }
             catch (Exception exception)
             {
-                Logger.GetInstance().LogException(exception, "ExtendedProcess - GetParentProcess", LogType.Error.ToString(), LogType.Error);
+                Logger.GetInstance().LogException(exception, "ExtendedProcess - GetParentProcess", LogType.Error.ToString(), (int)LogType.Error);
             }
 
             return processToReturn;

@@ -34,7 +34,7 @@ namespace ProcessInvigilation
             }
             catch (Exception e)
             {
-                Logger.GetInstance().LogException(e, this.GetType().Name, LogType.Info.ToString(), LogType.Info);
+                Logger.GetInstance().LogException(e, this.GetType().Name, LogType.Info.ToString(), (int)LogType.Info);
             }
         }
 

@@ -9,9 +9,6 @@ namespace SecureClient.AdminConsole
     using SecureClientCore.Enums;
     using SecureClientCore.Local;
 
-    using Constants = SecureClientCore.Utility.Constants;
-    using Param = SecureClientCore.Data.Param;
-
     public class AdminConsoleConfigurationService : IAdminConsoleConfigurationService
     {
         #region Fields

@@ -1,7 +1,6 @@
 using DevExpress.Utils.Menu;
 using DevExpress.XtraBars;
 using DevExpress.XtraBars.Ribbon;
-using DevExpress.XtraBars.Ribbon.ViewInfo;
 using DevExpress.XtraRichEdit;
 using DevExpress.XtraRichEdit.Commands;
 using System;

@@ -138,9 +138,9 @@ namespace SecureClientInitialRun
 			{
 				_logger.LogDebugEvent(string.Format(CultureInfo.InvariantCulture, "Sub key: {0}, {1}, {2}", item2.Item1, item2.Item2, item2.Item3), nameof(SecureClientSplash), nameof(AddedRegitryKeysForSurpassMoniker), 84);
 			}
-			updateRegistry.Update("SurpassWeb", "URL:Surpass Protocol", keysWeb, subKeysWeb);
+			updateRegistry.Update("SurpassWeb", RegistryUpdate.Constants.SurpassSubKeyPath, keysWeb, subKeysWeb);
 			List<KeyValuePair<string, string>> keysFile = SurpassUrlArgumentHandler.GetKeysFile();
-			updateRegistry.Update("SurpassFile", "URL:Surpass Protocol", keysFile, subKeysWeb);
+			updateRegistry.Update("SurpassFile", RegistryUpdate.Constants.SurpassSubKeyPath, keysFile, subKeysWeb);
 		}
 
 		private bool CheckForUpdates()
@@ -159,8 +159,8 @@ namespace SecureClientInitialRun
 				process.StartInfo.FileName = text;
 				_logger.LogEvent(string.Format(CultureInfo.InvariantCulture, "Starting updater: {0}", text), nameof(SecureClientSplash), nameof(CheckForUpdates), 95);
 				string proxySettings = GetProxySettings();
-				string clientUrl = ConfigurationManager.AppSettings["clientURL"];
-				string arguments = string.Concat(new string[] { "\"", _encryptionPassword, "\" \"", proxySettings, "\" \"", clientUrl, "\"" });
+				string updaterTlsVersion = ConfigurationManager.AppSettings["UpdaterTLSVersion"];
+				string arguments = string.Concat(new string[] { "\"", _encryptionPassword, "\" \"", proxySettings, "\" \"", updaterTlsVersion, "\"" });
 				if (CustomClient())
 				{
 					_logger.LogDebugEvent(string.Format(CultureInfo.InvariantCulture, "Custom client suffix: {0}", _suffix), nameof(SecureClientSplash), nameof(CheckForUpdates), 96);
@@ -254,7 +254,7 @@ namespace SecureClientInitialRun
 
 		private bool CheckForUpdateErrors()
 		{
-			return File.Exists(AppDomain.CurrentDomain.BaseDirectory + Settings.Default.UPDATER_DIRECTORY_NAME + "Defective.txt") == false;
+			return File.Exists(AppDomain.CurrentDomain.BaseDirectory + Settings.Default.UPDATER_DIRECTORY_NAME + "Defective.txt");
 		}
 
 		private bool CheckForProxy()

@@ -1,6 +1,6 @@
 using DevExpress.XtraBars.Ribbon;
 
-namespace Ralrevex.Common.CustomEditors.CustomEditorForm.Behaviour
+namespace Surpass.Common.CustomEditors.CustomEditorForm.Behaviour
 {
     /// <summary>
     /// Lets a specific editor form change its ribbon; derived classes apply and undo the changes.

@@ -1,4 +1,4 @@
-namespace Ralrevex.Common.CustomEditors.CustomEditorForm.Events
+namespace Surpass.Common.CustomEditors.CustomEditorForm.Events
 {
     using Exceptions;
     using System;

@@ -1,4 +1,4 @@
-namespace Ralrevex.Common.CustomEditors.CustomEditorForm.Exceptions
+namespace Surpass.Common.CustomEditors.CustomEditorForm.Exceptions
 {
     using System;
 

@@ -1,6 +1,6 @@
 using System.Windows.Forms;
 
-namespace Ralrevex.Common.CustomEditors.CustomEditorForm.Extensions
+namespace Surpass.Common.CustomEditors.CustomEditorForm.Extensions
 {
     public static class ControlCollectionExtensions
     {

@@ -1,7 +1,7 @@
 using System;
 using System.Windows.Forms;
 
-namespace Ralrevex.Common.CustomEditors.CustomEditorForm.Extensions
+namespace Surpass.Common.CustomEditors.CustomEditorForm.Extensions
 {
     public static class FormExtensions
     {

@@ -1,4 +1,4 @@
-namespace Ralrevex.Common.CustomEditors.CustomEditorForm.Parameters
+namespace Surpass.Common.CustomEditors.CustomEditorForm.Parameters
 {
     public class CustomEditorFormParameters
     {

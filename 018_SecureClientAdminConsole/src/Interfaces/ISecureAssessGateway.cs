@@ -11,6 +11,6 @@ namespace SecureClient.AdminConsole.Interfaces
         Task<SecureAssessResponse<List<int>>> CheckPermissionsForDownloadExamsUrlAsync(string token,
             Uri baseUrl,
             List<int> data,
-            Uri proxyUrl);
+            Uri proxyUrl = null);
     }
 }

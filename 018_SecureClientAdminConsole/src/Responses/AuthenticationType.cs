@@ -3,6 +3,7 @@ namespace SecureClient.AdminConsole.Responses
 	public enum AuthenticationType
     {
 		Online,
-		Offline
+		Offline,
+		Username = Online
 	}
 }

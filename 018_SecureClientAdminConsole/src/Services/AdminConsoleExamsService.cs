@@ -192,13 +192,13 @@ namespace SecureClient.AdminConsole.Services
 
             _adminCommunications.ReturnData += AdminCommunicationsReturnData;
             _adminCommunications.UploadCachedExam(
-                tokenSet: tokenSet,
-                examKeycodes: rootNode,
-                uploadAllExams: false,
-                immediateResponse: true,
-                uploadUrl: invigilateService,
+                token: tokenSet,
+                examsNode: rootNode,
+                enableEncryption: false,
+                createAssessmentService: true,
+                url: invigilateService,
                 suffix: suffix,
-                invigilateUrl: invigilateServiceUrl);
+                invigilateServiceUrl: invigilateServiceUrl);
         }
 
         public void DeleteExams(IEnumerable<string> keycodes)
@@ -228,7 +228,7 @@ namespace SecureClient.AdminConsole.Services
                 var validateResponse = returnNode == null ? validateKeycodeResult : xmlDoc.ImportNode(returnNode, true).OuterXml;
 
                 _communications.AllowAsyncCalls = false;
-                _communications.DownloadExam(username, keycode, tokenNode?.InnerText, hashedData, invigilateId, xmlResult: validateResponse, retakeXml: string.Empty);
+                _communications.DownloadExam(username, keycode, tokenNode?.InnerText, hashedData, invigilateId, examDetails: validateResponse, clientInfo: string.Empty);
 
                 response.CurrentCount++;
                 response.DownloadedKecodes.Add(keycode);

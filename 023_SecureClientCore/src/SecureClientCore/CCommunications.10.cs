@@ -1,6 +1,5 @@
 using SecureClientCore.Enums;
 using SecureClientCore.Model;
-using SecureClientCore.Strings;
 using SecureClientCore.Utility;
 using System;
 using System.Collections.Generic;
@@ -54,8 +53,6 @@ namespace SecureClientCore
         public delegate void MyEventHandler(string foo);
 
         public delegate void LaunchAudioSettingsEventHandler(string request);
-
-        public delegate void RaiseQuitEventHandler(EExitType type, string currentState);
 
         public delegate void RequestSecureClientScoreReportWindowDelegate(bool isTopMost, string wrapperUrl, string reportUrl);
 

@@ -6,7 +6,6 @@ using System.Xml.Linq;
 using System.Xml.XPath;
 using SecureClientCore.CommandLineArgs;
 using SecureClientCore.Logging;
-using SecureClientCore.WebServiceReference;
 using Surpass.Common.Utility;
 using Surpass.Common.Utility.Xml;
 using Surpass.Common.Utility.Xml.XDocument;

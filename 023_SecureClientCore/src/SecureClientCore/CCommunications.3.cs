@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Xml;
 using CefSharp;
-using SecureClientCore.Errors;
 using SecureClientCore.Local;
 using SecureClientCore.Logging;
 using SecureClientCore.Utility;

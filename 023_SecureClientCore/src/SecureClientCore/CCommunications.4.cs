@@ -12,28 +12,14 @@ using SecureClientCore.Local;
 using System.Xml.Serialization;
 using SecureClientCore.CommandLineArgs;
 using SecureClientCore.Utility;
-using SecureClientCore.Model.PlayerUI;
-using SecureClientCore.Resources;
-using SecureClientCore.ContainerHelpers;
 using System.Linq.Expressions;
-using SecureClientCore.Model.Marking;
-using SecureClientCore.MarkerUIManager;
 using SecureClientCore.Logging;
 using Surpass.Common.Model;
 using SecureClientCore.Model;
 using SecureClientCore.Local.Models;
-using SecureClientCore.Utility.Event.LogEventPersistorFactory.NormalEventLoggingPersistorFactory;
 using SecureClientCore.Local.Enums;
 using Surpass.BusinessLogic.QuestionPicker.Framework;
-using SecureClientCore.Model.QuestionItem;
-using Surpass.Common.Utility.Exceptions;
-using Surpass.Common.Utility.Html;
 using Surpass.Common.Hashing;
-using Surpass.Common.Model.UserResponses.Xml;
-using SecureClientCore.Common;
-using SecureClientCore.Utility.VersionCheckers;
-using SecureClientCore.Test;
-using SecureClientCore.Model.Contracts;
 
 namespace SecureClientCore
 {

@@ -10,37 +10,23 @@ using System.Windows.Forms;
 using System.Xml;
 using System.Xml.Linq;
 using Autofac;
-using ZALNOLIAProcessMonitor;
 using MimeTypes;
 using Easy.MessageHub;
 using Surpass.Common.Encryption;
 using Surpass.Common.Utility.Xml;
 using Surpass.Common.Errors;
 using SecureClient.Common;
-using SecureClientCore.ServiceInterface;
 using SecureClientCore.Analytics;
-using SecureClientCore.Converter;
 using SecureClientCore.Local;
 using SecureClientCore.Logging;
-using SecureClientCore.Logging.Events.ErrorRecord;
-using SecureClientCore.Logging.Events.ErrorRecord.Exception;
-using SecureClientCore.Logging.Events.UHL;
-using SecureClientCore.Settings;
-using SecureClientCore.Settings.Objects;
 using SecureClientCore.Sync;
 using SecureClientCore.Sync.InfoObjects;
 using SecureClientCore.Sync.JobRunner;
-using SecureClientCore.Sync.Objects;
 using SecureClientCore.Utility;
-using SecureClientCommonLibrary.Utility;
-using SecureClientCommonLibrary.Utility.OSDetails;
 using System.Globalization;
 using Aliasing;
 using System.Windows.Forms.VisualStyles;
-using Surpass.Common.Model.SCIGWSCompleteInfo;
-using SecureClientCore.Messages.MessageTypes;
 using IxviVex;
-using SecureClientCore.CoreError;
 
 namespace SecureClientCore
 {

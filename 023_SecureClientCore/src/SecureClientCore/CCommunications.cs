@@ -9,23 +9,14 @@ namespace SecureClientCore
     using System.Security.Principal;
     using System.Threading;
     using System.Windows.Forms;
-    using SecureClientCore.Data.Reporting;
-    using SecureClientCore.Utility.OperatingSystem;
-    using SecureClient.AdminConsole.CommandEngine.CommunicationCommands.OptionalCommands;
     using SecureClientCore.Sync;
-    using SecureClientCore.Settings;
     using SecureClientCore.Utility;
     using SecureClientCore.Enums;
     using SecureClientCore.Logging;
     using SecureClientCore.CommandLineArgs;
-    using SecureClientCore.Settings.KeycodeConfiguration;
-    using SecureClientCore.ClientCoreValues;
     using SecureClientCore.Attachments;
     using SecureClientCore.Local;
     using SecureClientCore.Web;
-    using SecureClientCore.Execution.ExecutionPhase;
-    using SecureClientCore.DataContracts.Responses;
-    using Surpass.Common.CustomEditors.CustomEditorForm.Questions;
     using SecureClientCore.Local.Storages;
     using SecureClientCore.Utility.ExecutionWithRetries;
 
@@ -33,10 +24,6 @@ namespace SecureClientCore
 	using CefSharp;
 	using CefSharp.WinForms;
 	using CefSharp.WinForms.Internals;
-	using Surpass.BusinessLogic.SurpassAnalytics.Collectors;
-	using Surpass.BusinessLogic.SurpassAnalytics.DataBag;
-	using DocumentReport;
-	using DocumentReport.HTMLServices;
 	using Surpass.BusinessLogic.Marking;
 	using Surpass.Common.CustomEditors;
 	using Surpass.Common.CustomEditors.CustomEditorForm;
@@ -46,18 +33,7 @@ namespace SecureClientCore
 	using Surpass.Common.Model;
 	using Surpass.Common.Signature;
 	using Surpass.Common.Utility.Xml;
-	using SecureClient.AdminConsole.Modules.CustomCommands;
-	using SecureClientCore.Attempt;
-	using SecureClientCore.ClientCoreValues.MultiDelivery;
 	using SecureClientCore.Data;
-	using SecureClientCore.Data.CustomEditor;
-	using SecureClientCore.Data.Examinations;
-	using SecureClientCore.Data.QuestionLookUp;
-	using SecureClientCore.KeyValueLogging;
-	using SecureClientCore.Settings.KeycodeConfiguration.TextToSpeech;
-	using SecureClientCore.Utility.IO;
-	using SecureClientCore.Utility.Profiling;
-	using SecureClientCore.Utility.SecureBrowser;
 
     public partial class CCommunications : CCommunicationsCommon, ICommunications, System.IDisposable
     {
@@ -74,8 +50,6 @@ namespace SecureClientCore
             this.RaiseQuit(quitType, currentState);
         }
 
-        public delegate void LaunchAudioSettingsEventHandler();
-
         public event LaunchAudioSettingsEventHandler LaunchAudioSettingsControl;
 
         public SecureClientCore.Local.ILocalExam LocalExam
@@ -89,8 +63,6 @@ namespace SecureClientCore
                 this.m_localExam = value;
             }
         }
-
-        public delegate bool RequestSecureClientScoreReportWindowDelegate();
 
         public event RequestSecureClientScoreReportWindowDelegate RequestSecureClientScoreReportWindow;
 

@@ -7,11 +7,6 @@ namespace SecureClientCore.AssessmentService {
     
     
     /// <remarks/>
-    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Web.Services", "4.8.9221.0")]
-    [System.Diagnostics.DebuggerStepThroughAttribute()]
-    [System.ComponentModel.DesignerCategoryAttribute("code")]
-    [System.Web.Services.WebServiceBindingAttribute(Name="AssessmentServiceSoap", Namespace="http://vendor.example/secureassess/")]
-    [System.Xml.Serialization.XmlIncludeAttribute(typeof(CWebServiceReturnBase))]
     public partial class AssessmentService : System.Web.Services.Protocols.SoapHttpClientProtocol {
         
         /// <remarks/>

@@ -2,11 +2,6 @@ namespace SecureClientCore.AssessmentService
 {
     #pragma warning disable 1591
 
-    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Web.Services", "4.8.9221.0")]
-    [global::System.Diagnostics.DebuggerStepThroughAttribute()]
-    [global::System.ComponentModel.DesignerCategoryAttribute("code")]
-    [global::System.Web.Services.WebServiceBindingAttribute(Name = "AssessmentServiceSoap", Namespace = "http://assessment-vendor.example/secureassess/")]
-    [global::System.Xml.Serialization.XmlIncludeAttribute(typeof(CWebServiceReturnBase))]
     public partial class AssessmentService : global::System.Web.Services.Protocols.SoapHttpClientProtocol
     {
         /// <remarks/>

@@ -11,7 +11,6 @@ using SecureClientCore.Sync;
 using Surpass.Common.Errors;
 using SecureClientCore.Properties;
 using Surpass.Common.Hashing;
-using SecureClientCore.Sync.InfoObjects.Downloads;
 
 using ZALNOLIA.Surpass.SecureClient.ChromiumHandlers.Results;
 

@@ -1,12 +1,10 @@
 using SecureClient.Common;
 using SecureClientCore.Utility;
-using SecureClientCore.Utility.ErrorHandling;
 using Surpass.Common.Encryption.FenreLia;
 using System;
 using System.Data;
 using System.Data.SQLite;
 using System.Threading;
-using CCoreException = SecureClientCore.Utility.ErrorHandling.CCoreException;
 
 namespace SecureClientCore.Data
 {

@@ -9,11 +9,8 @@ using System.Runtime.CompilerServices;
 
 using System.Security;
 using System.Xml;
-using SecureClientCore.Decryptor;
 using SecureClientCore.Logging;
-using SecureClientCore.Messages;
 using SecureClientCore.Properties;
-using SecureClientCore.Utility.MediaMetaDataGeneration;
 
 namespace SecureClientCore.Data
 {

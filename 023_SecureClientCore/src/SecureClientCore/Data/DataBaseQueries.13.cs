@@ -4,23 +4,11 @@ using System;
 using System.Data;
 using System.Data.Common;
 using System.Data.SQLite;
-using Surpass.ExternalAdaptive.ApiSdk.DataContracts.Content;
 using Surpass.ExternalAdaptive.ApiSdk.DataContracts.Simulation;
-using Surpass.ExternalAdaptive.ApiSdk.DataContracts.SimulationInput;
 using SecureClientCore.Exceptions;
-using SecureClientCore.Data.DataSchemas;
 using SecureClientCore.Logging;
-using SecureClientCore.Data.DataMappers;
 using Surpass.BusinessLogic.QuestionPicker.Branching.Utility;
-using SecureClientCore.Media;
 using SecureClientCore.Utility;
-using Surpass.Surpass.Common.Utility.Encryption;
-using Surpass.ExternalAdaptive.ApiSdk.DataContracts.YAML;
-using Surpass.ExternalAdaptive.ApiSdk.DataContracts.UXProfile;
-using Surpass.ExternalAdaptive.ApiSdk.DataContracts.LocalizationProfile;
-using Surpass.ExternalAdaptive.ApiSdk.DataContracts.Battery;
-using Surpass.ExternalAdaptive.ApiSdk.DataContracts.AuditingEvent;
-using SecureClientCore.Properties.DataContracts;
 
 namespace SecureClientCore.Data
 {

@@ -4,7 +4,6 @@ using System;
 using System.Data.SQLite;
 using SecureClientCore.Logging;
 using SecureClientCore.Properties;
-using SecureClientContent.FileSystemHelpers;
 
 /// <summary>
 /// Class holds general methods queries for the database.

@@ -5,18 +5,11 @@ using System.Data.SQLite;
 using System.Globalization;
 using System.IO;
 using SecureClient.Common;
-using SecureClient.Common.Hashing;
-using SecureClientCore.Constants;
-using SecureClientCore.DataAccess.Converters;
-using SecureClientCore.DataAccess.Filters;
+using Surpass.Common.Hashing;
 using SecureClientCore.Enums;
-using SecureClientCore.Exam;
 using SecureClientCore.Logging;
-using SecureClientCore.Managers;
-using SecureClientCore.Models;
 using SecureClientCore.Properties;
 using SecureClientCore.Sync;
-using SecureClientCore.SyncProcessor;
 using SecureClientCore.Utility;
 
 namespace SecureClientCore.Data

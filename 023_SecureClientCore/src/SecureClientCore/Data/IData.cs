@@ -54,6 +54,12 @@ namespace SecureClientCore.Data
 
         List<string> GetSubmittedExamKeycodes();
 
+        byte[] GetItemSpaceBuffer(string path, int node, object imsPath);
+
+        SecureString GetItemSpacePath(string itemspaceid, int nodeid, string xpath);
+
+        int GetContentIdForItemSpace(string path, int node, object imsPath);
+
         void GetExams(out DataSet myResultSet);
 
         void GetFailedExamKeyCodes(out DataSet myResultSet);

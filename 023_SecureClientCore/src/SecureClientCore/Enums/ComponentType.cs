@@ -16,6 +16,8 @@ namespace SecureClientCore.Enums
         ShortAnswer = 23,
         Tool = 24,
         ChoiceTable = 501,
-        GapFillHtml = 502
+        GapFillHtml = 502,
+        RichTextTool,
+        Item
     }
 }

@@ -5,6 +5,7 @@ namespace SecureClientCore.Enums
         None = 0,
         Question = 1,
         InformationPage = 3,
-        Survey = 18
+        Survey = 18,
+        Regular
     }
 }

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Runtime.Serialization;
 using System.Xml;
 using System.Xml.Linq;
-using SecureClientCore.Extensions;
 using SecureClientCore.Logging;
 using SecureClientCore.Model;
 using SecureClientCore.Model.ExternalTool;

@@ -1,6 +1,5 @@
 using System.Windows.Forms;
 using SecureClientCore.Utility;
-using Surpass.Common.Logging;
 
 namespace SecureClientCore.ExternalTools
 {

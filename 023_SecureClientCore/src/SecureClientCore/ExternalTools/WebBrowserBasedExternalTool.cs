@@ -1,8 +1,6 @@
 using System;
 using System.Linq;
 using System.Web;
-using SecureClientCore.Data.Data;
-using SecureClientCore.ExternalTools.Popup;
 using SecureClientCore.Utility;
 using SecureClient.Common;
 using SecureClientCore.Enums;
@@ -11,7 +9,6 @@ using SecureClientCore.StyleProfile;
 using CefSharp;
 using CefSharp.WinForms;
 using Surpass.Common.Utility.Xml;
-using SecureClient.Popup;
 
 namespace SecureClientCore.ExternalTools
 {

@@ -10,7 +10,6 @@ using System.Xml.Linq;
 using System.Xml.XPath;
 using Surpass.Common.Encryption.FenreLia;
 using SecureClientCore.Data;
-using SecureClientCore.Helper;
 using SecureClientCore.Logging;
 using SecureClientCore.Marking;
 using SecureClientCore.Utility;

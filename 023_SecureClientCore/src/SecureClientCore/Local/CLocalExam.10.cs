@@ -9,60 +9,27 @@ namespace SecureClientCore.Local
     using System.Text;
     using System.Xml;
     using TelreVik;
-    using Comms.DataContracts;
     using Data;
-    using Hashing.Core;
     using HtmlAgilityPack;
     using Logging;
     using SecureClientCore.Attachments;
-    using SecureClientCore.Data.Dispatcher;
     using Utility;
     using File = System.IO.File;
-    using ssfa;
-    using SecureClientCore.Utility.FileHelper;
-    using ZALNOLIAProcessMonitor;
-    using SurpassSync.Local;
-    using Encryption;
     using SecureClient.Common.Localization;
     using System.Threading;
     using System.Globalization;
     using System.Linq;
-    using Patterns;
-    using Lesson;
-    using Localization = SecureClientCore.Localization;
     using IxviVex;
-    using KnowledgeCheck;
-    using SecureClientCore.Exam.Local;
     using Local.gradeBoundaries;
-    using SecureClientCore.Chrome;
     using SecureClientCore.Sync;
-    using SecureClient.Interfaces;
     using System.Collections;
-    using Surpass.BusinessLogic.Marking.ObjectiveItemMarking.Services;
-    using DataContracts;
     using System.Xml.Linq;
     using System.Xml.XPath;
-    using Attachments.AttachmentStrategy;
-    using Synchronization;
-    using CustomException;
-    using WebProxy;
-    using Surpass.BusinessLogic.QuestionPicker.Branching.Services.ResponseMappers.DeliveredItemResponse;
-    using Surpass.Common.QuestionPicker.Branching.Models.Branching;
     using AlvoNo;
-    using SectionInProgress = SecureClientCore.Local.SectionInProgress;
-    using Song;
-    using Surpass.BusinessLogic.QuestionPicker.Branching.Models.ItemBranchingMaker;
     using System.Windows.Forms;
     using Surpass.ExternalAdaptive.ApiSdk.DataContracts.Simulation;
     using Surpass.Common.DesktopManagement;
-    using SecureClientCore.Exam;
-    using HubLibrary;
-    using SecureClient.SecurityChecks;
-    using SecureClientCore.Local.ExecutionStatus;
-    using ExeCheckType = SecureClientCore.Local.setExamPermissions.ExeCheckType;    
-    using ExamPermissionsSetter = SecureClientCore.Local.setExamPermissions.ExamPermissionsSetter;
     using Surpass.Common.Utility;
-    using Windows.ApplicationModel.VoiceCommands;
     using SecureClientCore.Local.scoreBoundaries;
     using SecureClient.AdminConsole.Responses;
 
@@ -461,9 +428,7 @@ namespace SecureClientCore.Local
 
     namespace scoreBoundaries
     {
-        using Organisation;
         using SecureClientCore.Local.gradeBoundaries;
-        using SecureClientCore.Local.ExamServiceRegistry;
         using SecureClientCore.Utility;
 
         using System;
@@ -471,7 +436,6 @@ namespace SecureClientCore.Local
         using System.Xml;
         using Localization = Localization;
         using Logging;
-        using Patterns;
 
         internal class ScoreBoundaries
         {

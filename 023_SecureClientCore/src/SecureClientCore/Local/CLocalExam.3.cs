@@ -3,14 +3,11 @@ using System.Linq;
 using System.Text;
 using System.Xml;
 using System.Xml.Linq;
-using SurpassSecureClient.Interfaces;
-using SurpassSecureClient.Errors;
 using SecureClientCore.Data;
 using SecureClientCore.TimeExtension;
 using SecureClientCore.Local.Enums;
 using SecureClientCore.Utility;
 using Surpass.Common.Errors;
-using Surpass.Common.Errors.Interfaces;
 using Surpass.Common.Model.Exams.Results.Interfaces;
 
 namespace SecureClientCore.Local

@@ -10,20 +10,13 @@ using Surpass.Common.Model.UserResponses.Interfaces;
 
 using Surpass.Common.Model.Exams.Results.Interfaces;
 
-using SecureClientCore.Exception;
-using SecureClientCore.Local.Errors;
 using SecureClientCore.Local.Enums;
-using SecureClientCore.ProcessMonitor;
 using SecureClientCore.Sync;
 using SecureClientCore.Utility;
 
-using SecureClientCore.Sync.CommunicationManager;
-using SecureClientCore.Sync.CommunicationManager.NetworkUtility;
 using SecureClientCore.Sync.InfoObjects;
 using SecureClientCore.Sync.JobRunner;
-using SecureClientCore.Sync.ResponseObjects;
 using Surpass.BusinessLogic.QuestionPicker.Branching.Utility;
-using Surpass.Common.HelperUtility;
 using Surpass.Common.Model;
 using Surpass.Common.Model.UserResponses;
 using Surpass.ExternalAdaptive.ApiSdk.DataContracts.Simulation;

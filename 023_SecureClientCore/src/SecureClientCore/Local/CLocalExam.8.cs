@@ -2,14 +2,12 @@
 
 using System;
 using System.Xml;
-using Surpass.BusinessLogic.Storage;
 using SecureClientCore.Sync;
 using SecureClientCore.Utility;
 using SecureClientCore.Web;
 using SecureClientCore.Data;
 using System.Data;
 using System.Text;
-using SecureClientCore.Local.ExamResults;
 using Surpass.Common.Utility.Xml;
 using ZALNOLIA.Surpass.SecureClient.ChromiumHandlers.Results;
 using System.Security;

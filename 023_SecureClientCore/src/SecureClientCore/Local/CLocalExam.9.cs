@@ -8,12 +8,8 @@ using System.Xml;
 using System.Xml.Linq;
 using Surpass.Common.DesktopManagement;
 using SecureClientCore.Attachments;
-using SecureClientCore.Authentications;
-using SecureClientCore.Common;
-using SecureClientCore.Environment;
 using SecureClientCore.Logging;
 using SecureClientCore.Sync.JobRunner.Jobs;
-using SecureClientCore.UserInterface;
 using SecureClientCore.Utility;
 
 namespace SecureClientCore.Local

@@ -3,7 +3,6 @@ using System.Xml;
 using Surpass.Common.Model.UserResponses.Interfaces;
 using Surpass.BusinessLogic.QuestionPicker.Framework.Interfaces;
 using Surpass.Common.Model.Interfaces;
-using Surpass.Common.Model.ItemResponses.Interfaces;
 using SecureClientCore.Utility;
 using System.Collections.Generic;
 using SecureClientCore.Utility.Items;
@@ -11,7 +10,6 @@ using SecureClientCore.Local.Enums;
 using System.Xml.Linq;
 using SecureClientCore.Local.Models;
 using SecureClientCore.StyleProfile;
-using SecureClientCore.AttendanceApi;
 using HtmlAgilityPack;
 using Surpass.BusinessLogic.Marking.SectionMarking.Interfaces;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
 using SecureClientCore.Utility;
-using EDeliveryHorizontalAlignment = SecureClientCore.QuestionPicker.EDeliveryHorizontalAlignment;
 
 namespace SecureClientCore.StyleProfile
 {

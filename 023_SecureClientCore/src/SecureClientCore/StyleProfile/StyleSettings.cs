@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using SecureClientCore.Options;
 
 namespace SecureClientCore.StyleProfile
 {

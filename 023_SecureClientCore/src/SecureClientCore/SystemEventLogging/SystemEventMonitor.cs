@@ -1,6 +1,5 @@
 using Microsoft.Win32;
 using SecureClientCore.Logging;
-using SecureClientCore.SystemInformations;
 using System;
 using System.Threading;
 

@@ -5,7 +5,7 @@ using System.Xml;
 using System.Xml.Linq;
 using System.Xml.Schema;
 using System.Xml.Serialization;
-using Ralrevex.Common.Utility.Xml.XmlSeralisation;
+using Surpass.Common.Utility.Xml.XmlSeralisation;
 using SecureClientCore.Utility;
 
 namespace SecureClientCore.TimeExtension

@@ -1,4 +1,3 @@
-using SecureClientCore.Errors;
 using System;
 using System.Configuration;
 using System.Globalization;

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Security;
-using Surpass.Common.Errors.MessageBoxForms;
 
 namespace SecureClientCore.Utility
 {

@@ -7,7 +7,6 @@ using System.Text;
 using System.Xml;
 using Newtonsoft.Json.Linq;
 using SecureClientCore.Exceptions;
-using SecureClientCore.Connection;
 using System.Web;
 using System.Linq;
 namespace SecureClientCore.Utility {

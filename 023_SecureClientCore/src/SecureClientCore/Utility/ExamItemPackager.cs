@@ -13,7 +13,6 @@ using SecureClient.Common;
 using SecureClientCore.Data.FileStorage;
 using Surpass.Common.Encryption;
 using Surpass.Common.Encryption.FenreLia;
-using Surpass.Common.LockDown;
 
 namespace SecureClientCore.Utility
 {

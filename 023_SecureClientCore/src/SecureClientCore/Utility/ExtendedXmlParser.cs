@@ -1,7 +1,6 @@
 using System.Linq;
 using System.Xml.Linq;
 using Surpass.BusinessLogic.QuestionPicker.Branching;
-using Surpass.BusinessLogic.QuestionPicker.Branching.Enums;
 using Surpass.BusinessLogic.QuestionPicker.Framework.Interfaces;
 using Surpass.BusinessLogic.QuestionPicker.Framework.Models;
 

@@ -11,15 +11,8 @@ using System.Windows.Forms;
 using System.Xml;
 using System.Xml.Linq;
 using ICSharpCode.SharpZipLib.Zip;
-using SecureClientCore.Constants;
 using SecureClientCore.Logging;
-using SecureClientCore.Model.Responses;
-using SecureClientCore.Startup;
 using SecureClientCore.Sync.InfoObjects;
-using SecureClientCore.Utility.FormConfiguration;
-using SecureClientCore.Utility.Invigilator;
-using SecureClientCore.Utility.Win32;
-using SecureSurpassClient.Utility;
 
 namespace SecureClientCore.Utility
 {

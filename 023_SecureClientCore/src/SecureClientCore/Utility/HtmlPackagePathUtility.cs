@@ -5,8 +5,6 @@ using System.IO.Compression;
 using System.Linq;
 using System.Xml;
 using Ionic.Zlib;
-using Surpass.Common.Model.Packaging;
-using SecureClientCore.Core;
 using SecureClientCore.Data;
 
 namespace SecureClientCore.Utility

@@ -210,5 +210,63 @@ namespace SecureClientCore.Utility
 
         string CQT_CDN_URL { get; }
         string CQT_CDN_DOMAIN { get; }
+
+        int SERVICE_RETRIES { get; }
+        /// <summary>
+        /// Milliseconds; the wait before retry i is this times i.
+        /// </summary>
+        int EXPONENTIAL_BACKOFF_GROWTH { get; }
+
+        bool GOOGLE_ANALYTICS_USE_SSL { get; }
+
+        string DefaultWordSimulationExecutablePath { get; }
+        string DefaultExcelSimulationExecutablePath { get; }
+
+        string Sync_Local_Data_StartNode { get; }
+        string Sync_Local_Data_EndNode { get; }
+        string Sync_Local_Data_EncryptionKey { get; }
+        /// <summary>
+        /// Format string with {0} total, {1} current and {2} attempts.
+        /// </summary>
+        string CopyFile_ProgressMessageTemplate { get; }
+
+        string CCXFOLDER_EXT { get; }
+        string DIRECTORY_SEPARATOR { get; }
+
+        string XML_FILE_EXTENSION { get; }
+        string HTML_FILE_EXTENSION { get; }
+        string IMAGE_SUBFOLDER { get; }
+        string IMAGE_PREFIX_LOCALHOST { get; }
+        string ITEM_HTML_SOURCE_MATERIAL { get; }
+
+        /// <summary>
+        /// Literals and XPaths read from the server's validate-keycode, exam script and structure XML.
+        /// </summary>
+        string SERVER_RETURN_SUCCESS_LITERAL { get; }
+        string SERVER_RETURN_PROCESSES_TAG_DIFFERENT { get; }
+        string SERVER_FORENAME_LITERAL { get; }
+        string VALDIATE_KEYCODE_PROCESS_TAG_XPATH { get; }
+        string VALDIATE_KEYCODE_LANGUAGE_TAG_XPATH { get; }
+        string VALDIATE_KEYCODE_LANGUAGE_ATTRIBUTE_TAG_XPATH { get; }
+        string ENCRYPTED_FOLDER_CONTENT_XPATH { get; }
+        string SERVER_KEY_CAN_TAKE_HML5_EXAM_XPATH { get; }
+        string CAN_TAKE_HML5_EXAM_XPATH_VALUE_TRUE { get; }
+        string SERVER_KEY_EXAM_INSTANCE_ID_XPATH { get; }
+        string SERVER_KEY_EXAM_STATE_XPATH { get; }
+        string SERVER_KEY_LOGGING_TO_SERVER_XPATH { get; }
+        string SERVER_KEY_STYLE_PROFILE_METHOD_NICK_NAME_PATH { get; }
+        string DATABASE_PROCESSES_NOT_FOUND { get; }
+        string DATABASE_CLOSING_PROCESSES_NOT_FOUND { get; }
+
+        /// <summary>
+        /// Column names of the exam details row the local database returns.
+        /// </summary>
+        string EXAM_DETAILS_COLUMN_EXAM_STATE { get; }
+        string EXAM_DETAILS_COLUMNS_STRUCTURE_XML { get; }
+        string EXAM_DETAILS_COLUMNS_PROCESSES_XML { get; }
+        string EXAM_DETAILS_COLUMNS_FOLDERS_CONTENT_XML { get; }
+        string EXAM_DETAILS_COLUMN_STRUCTURE_DOWNLOADED { get; }
+        string EXAM_DETAILS_COLUMN_NO_DUPE_CHECK { get; }
+        string EXAM_DETAILS_COLUMN_EXAM_CACHE_MODE { get; }
     }
 }

@@ -1,6 +1,7 @@
 #region
 
 using SecureClientCore.CommandLineArgs;
+using SecureClientCore.Enums;
 using SecureClientCore.Model.ExamStructure;
 using SecureClientCore.Utility.Items;
 using System.Collections.Generic;
@@ -62,7 +63,7 @@ namespace SecureClientCore.Utility
                         {
                             section = sec;
                             item = it;
-                            groupCount = sec.Groups.Where(a => a.Items.Values.Any(groupItem => groupItem.Type != ComponentType.Item)).ToList().IndexOf(group) + 1;
+                            groupCount = sec.Groups.Where(a => a.Items.Values.Any(groupItem => groupItem.ComponentType != ComponentType.Item)).ToList().IndexOf(group) + 1;
                         }
                     }
 

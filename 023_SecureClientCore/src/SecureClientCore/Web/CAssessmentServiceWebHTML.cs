@@ -4,7 +4,6 @@ using SecureClient.Common;
 using SecureClientCore.Logging;
 using SecureClientCore.Handshake;
 using SecureClientCore.Data;
-using AssessmentServiceHTML;
 using System.Web.Services;
 using SecureClientCore.Utility;
 

@@ -1,12 +1,12 @@
-using Acme.Updater.Configuration;
-using Acme.Utilities.Logging;
+using ZALNOLIA.Updater.Configuration;
+using ZALNOLIA.Utilities.Logging;
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Globalization;
 using System.IO;
 
-namespace Acme.Updater.Utility
+namespace ZALNOLIA.Updater.Utility
 {
     internal class CCopy
     {
@@ -26,7 +26,11 @@ namespace Acme.Updater.Utility
                 throw new CUpdateException("System to be updated directory does not exist");
 
             if (filesToIgnore != null)
-                _filesToIgnore.AddRange(filesToIgnore);
+            {
+                // File names are compared lower-cased, so the names to ignore are lower-cased too.
+                foreach (string fileToIgnore in filesToIgnore)
+                    _filesToIgnore.Add(fileToIgnore.ToLower(CultureInfo.InvariantCulture));
+            }
             if (directoriesToIgnore != null)
             {
                 _directoriesToIgnore.AddRange(directoriesToIgnore);

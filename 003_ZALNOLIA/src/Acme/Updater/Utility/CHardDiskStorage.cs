@@ -1,9 +1,9 @@
-using Acme.Utilities.Logging;
+using ZALNOLIA.Utilities.Logging;
 using System;
 using System.Globalization;
 using System.IO;
 
-namespace Acme.Updater.Utility
+namespace ZALNOLIA.Updater.Utility
 {
     public class CHardDiskStorage : IStorage
     {

@@ -39,6 +39,42 @@ namespace ZALNOLIA.Updater.Configuration
 
         public static readonly int REMOTE_CALL_TIMEOUT_MILLISECONDS = GetIntFromAppConfig("remoteCallTimeoutMilliseconds");
 
+        public static readonly string WEB_SERVICE_UPDATE_TOKEN = SilentlyGetStringFromAppConfig("webServiceUpdateToken") ?? string.Empty;
+
+        // Config update script (parentConfigUpdatesFilename): the operations it lists
+        public static readonly string OPERATION_ADD = "/configUpdates/add";
+        public static readonly string OPERATION_REMOVE = "/configUpdates/remove";
+        public static readonly string OPERATION_MODIFY = "/configUpdates/modify";
+        public static readonly string OPERATION_MODIFY_KEY_VALUE = "/configUpdates/modifyKeyValue";
+
+        // Nodes added: {0} value, {1} key, {2} name of the value attribute; with a name: {1} name attribute, {2} its value, {3} key, {4} name of the value attribute
+        public static readonly string OPERATION_ADD_NODE = "<add key=\"{1}\" {2}=\"{0}\" />";
+        public static readonly string OPERATION_ADD_NODE_WITH_NAME = "<add {1}=\"{2}\" key=\"{3}\" {4}=\"{0}\" />";
+
+        // XPath of the node an operation works on: {0} path, {1} tag name, {2} key attribute name, {3} key value
+        public static readonly string OPERATION_REMOVE_BY_KEY = "{0}/{1}[@{2}='{3}']";
+        public static readonly string OPERATION_REMOVE_WITHOUT_KEY = "{0}/{1}";
+        public static readonly string OPERATION_MODIFY_NODE = "{0}/{1}[@{2}='{3}']";
+        public static readonly string OPERATION_MODIFY_NODE_WITHOUT_KEY = "{0}/{1}";
+        public static readonly string OPERATION_MODIFY_KEY_VALUE_NODE = "{0}/{1}[@{2}='{3}']";
+
+        // Attributes of the operations in the config update script
+        public static readonly string PATH_ATTRIBUTE = "path";
+        public static readonly string NAME_ATTRIBUTE = "name";
+        public static readonly string NAME_VALUE_ATTRIBUTE = "nameValue";
+        public static readonly string VALUE_ATTRIBUTE = "value";
+        public static readonly string KEY_ATTRIBUTE = "key";
+        public static readonly string VALUE_NAME_ATTRIBUTE = "valueName";
+        public static readonly string TAG_NAME_ATTRIBUTE = "tagName";
+        public static readonly string KEY_NAME_ATTRIBUTE = "keyName";
+        public static readonly string KEY_VALUE_ATTRIBUTE = "keyValue";
+        public static readonly string VALUE_DEFAULT_ATTRIBUTE = "defaultValue";
+        public static readonly string VALUE_NEW_ATTRIBUTE = "newValue";
+        public static readonly string VALUE_FORCE_CHANGE_ATTRIBUTE = "forceChange";
+        public static readonly string OLD_KEY_NAME_VALUE_ATTRIBUTE = "oldKeyNameValue";
+        public static readonly string NEW_KEY_NAME_VALUE_ATTRIBUTE = "newKeyNameValue";
+        public static readonly string TRUE = "true";
+
         private CConstants()
         {
         }

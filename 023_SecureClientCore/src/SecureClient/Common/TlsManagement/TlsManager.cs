@@ -4,8 +4,6 @@ using System;
 using System.Globalization;
 using System.Net;
 using System.Text;
-using Core;
-using Core.Interfaces.IO;
 
 public class TlsManager
 {

@@ -6,7 +6,6 @@ using CefSharp.WinForms;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using SecureClientCore.Enums;
-using SecureClientCore.Extensions;
 using SecureClientCore.Local;
 using SecureClientCore.StyleProfile;
 

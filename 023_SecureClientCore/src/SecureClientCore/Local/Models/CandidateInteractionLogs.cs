@@ -1,7 +1,6 @@
 using System;
 using System.Text.RegularExpressions;
 using System.Xml;
-using SecureClientCore.Local.Consts;
 using SecureClientCore.Local.Enums;
 using SecureClientCore.Logging;
 using System.Collections.Concurrent;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using SecureClientCore.Local.Logging;
 
 namespace SecureClientCore.Local.Models
 {

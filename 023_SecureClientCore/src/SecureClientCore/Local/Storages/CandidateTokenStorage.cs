@@ -1,4 +1,3 @@
-using SecureClientCore.Interface.Storages;
 
 namespace SecureClientCore.Local.Storages {
     public class CandidateTokenStorage : ICandidateTokenStorage {

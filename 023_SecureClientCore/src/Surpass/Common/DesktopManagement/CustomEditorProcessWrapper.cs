@@ -9,6 +9,7 @@ using SecureClient.Common.Localization;
 using Surpass.Common.CustomEditors;
 using Surpass.Common.CustomEditors.CustomEditorForm.Exceptions;
 using Surpass.Common.CustomEditors.CustomEditorForm.Events;
+using ProcessAttachmentTypeEnum = Surpass.Common.DesktopManagement.LockDownTypeEnum.AttachmentTypeEnum;
 
 namespace Surpass.Common.DesktopManagement
 {

@@ -36,7 +36,7 @@ namespace Surpass.Common.DesktopManagement
             IProcessStarterBase processStarter,
             IProcessHelper processHelper,
             RunnerTypeDetector runnerTypeWrapper,
-            int processMonitorIntervalSeconds)
+            int byodMonitoringIntervalSeconds)
         {
             this._processStarter = processStarter;
             this._processHelper = processHelper;
@@ -44,7 +44,7 @@ namespace Surpass.Common.DesktopManagement
             this._monitoredExpectedProcesses = new List<IProcess>();
             this._launchedProcesses = new List<IProcess>();
             this._processMonitorRunning = false;
-            this._processMonitorIntervalSeconds = processMonitorIntervalSeconds;
+            this._processMonitorIntervalSeconds = byodMonitoringIntervalSeconds;
             _runnerTypeWrapper = runnerTypeWrapper;
             this._processMonitorThread = new Thread(this.RunProcessMonitor);
         }
@@ -54,7 +54,7 @@ namespace Surpass.Common.DesktopManagement
             IIndex<RunnerType, IProcessStarterBase> processStarters,
             IProcessHelper processHelper,
             RunnerTypeDetector runnerTypeWrapper,
-            int processMonitorIntervalSeconds)
+            int byodMonitoringIntervalSeconds)
         {
             this._processStarters = processStarters;
             this._processHelper = processHelper;
@@ -62,7 +62,7 @@ namespace Surpass.Common.DesktopManagement
             this._monitoredExpectedProcesses = new List<IProcess>();
             this._launchedProcesses = new List<IProcess>();
             this._processMonitorRunning = false;
-            this._processMonitorIntervalSeconds = processMonitorIntervalSeconds;
+            this._processMonitorIntervalSeconds = byodMonitoringIntervalSeconds;
             _runnerTypeWrapper = runnerTypeWrapper;
             this._processMonitorThread = new Thread(this.RunProcessMonitor);
         }
@@ -189,7 +189,7 @@ namespace Surpass.Common.DesktopManagement
             }
 
             // --mock-main-app-output-directory parameter passed to the SecureClient from command line.
-            var fileName = Path.GetExtension(args.Replace("--mock-main-app-output-directory ", string.Empty)).Replace(@"""", string.Empty);
+            var fileName = Path.GetExtension(args.Replace("--mock-main-app-output-directory ", string.Empty)).Replace(@"""", string.Empty).TrimStart('.');
 
             var fileNameWithoutExt = Path.GetFileNameWithoutExtension(path);
             var runnerType = _runnerTypeWrapper.GetRunner(fileNameWithoutExt, fileName);

@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using ProcessAttachmentTypeEnum = Surpass.Common.DesktopManagement.LockDownTypeEnum.AttachmentTypeEnum;
 
 namespace Surpass.Common.DesktopManagement
 {
@@ -92,9 +93,9 @@ namespace Surpass.Common.DesktopManagement
 
             try
             {
-                _process.Close();
-                _process.WaitForExit();
                 _process.Kill();
+                _process.WaitForExit();
+                _process.Close();
             }
             catch (Exception)
             {

@@ -5,7 +5,6 @@ namespace Surpass.Common.Encryption
     using System.IO;
     using System.Security.Cryptography;
     using System.Text;
-    using SecureClientCore.Encryption;
 
     /// <summary>
     /// Class is responsible for encrypting/ decrypting users passwords

@@ -2,10 +2,8 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using ZALNOLIA.SecureAssess.Core.DocumentReport;
-using ZALNOLIA.SecureAssess.Core.FilePaths;
 using SecureClientCore;
 using SecureClientCore.Logging;
-using SecureClientCore.Sync.Constants;
 
 namespace ZALNOLIA.SecureAssess.Core
 {

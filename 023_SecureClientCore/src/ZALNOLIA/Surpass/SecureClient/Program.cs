@@ -239,7 +239,7 @@ namespace ZALNOLIA.Surpass.SecureClient
                     {
                         CNativeHelper.AllowPCToSleep(Convert.ToBoolean(System.Convert.ToInt32(0)));
 
-                        if (new ClipboardSyncDevicesDetecter().aje())
+                        if (new ClipboardSyncDevicesDetecter().IsEnabled())
                         {
                             Logger.LogDebugEvent(System.Convert.ToString(50), System.Convert.ToString(31), System.Convert.ToString(45), 230);
                             System.Windows.Forms.MessageBox.Show(global::SecureClient.Common.Localization.Localization.ClipboardSyncDevicesError_Message, global::SecureClient.Common.Localization.Localization.ClipboardSyncDevicesError_Title, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);

@@ -13,7 +13,7 @@ using SecureClient.Common.Localization;
 using SecureClientCore;
 using SecureClientCore.Logging;
 using SecureClientCore.Utility;
-using SurpassSecureBrowser;
+using ZALNOLIA.Surpass.SecureClient.Extensions;
 using System.Web;
 using SecureClientCore.ExternalTools;
 using SecureClientCore.Web;

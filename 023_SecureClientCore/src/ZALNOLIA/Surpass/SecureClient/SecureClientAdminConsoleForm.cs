@@ -17,7 +17,6 @@ using SecureClientCore.Utility;
 using ZALNOLIA.Surpass.SecureClient.AdminConsoleForm.ChromeJsWrappers;
 using ZALNOLIA.Surpass.SecureClient.Extensions;
 using ZALNOLIA.Surpass.SecureClient.ExternalTools;
-using ZALNOLIA.Surpass.SecureClient.Interface;
 using CefSharp;
 
 namespace ZALNOLIA.Surpass.SecureClient

@@ -5,16 +5,8 @@ using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.Windows.Forms;
-using ZALNOLIA.Surpass.SecureClient.ComponentInformer;
-using ZALNOLIA.Surpass.SecureClient.ControlKeysLockDownLibrary;
-using ZALNOLIA.Surpass.SecureClient.CoreInfo;
 using TelreVik;
-using TelreVik.KeyboardHook;
 using TelreVik.Models;
-using SecureClient.Common.Authentication;
-using SecureClient.Common.Loader;
-using SecureClient.Common.Loader.Communication;
-using SecureClient.Common.Loader.Helpers;
 using SecureClient.Common.Localization;
 using SecureClientCore;
 using SecureClientCore.CommandLineArgs;
@@ -23,8 +15,6 @@ using SecureClientCore.ExternalTools;
 using SecureClientCore.Logging;
 using SecureClientCore.Utility;
 using SecureClientCore.Web;
-using SecureClientCore.Web.LocalWebServices;
-using Constants = SecureClientCore.Utility.Constants;
 
 
 namespace ZALNOLIA.Surpass.SecureClient

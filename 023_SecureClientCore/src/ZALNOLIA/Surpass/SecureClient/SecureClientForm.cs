@@ -1,9 +1,9 @@
 using ZALNOLIA.Surpass.SecureClient.ExternalTools.Extensions;
 using ZALNOLIA.Surpass.SecureClient.ExternalTools.WebBrowserControl;
-using ZALNOLIA.Surpass.SecureClient.Interface;
+using ZALNOLIA.Surpass.SecureClient.ExternalTools;
 using ZALNOLIA.Surpass.SecureClient.LocalHttpServer;
-using ZALNOLIA.Surpass.SecureClient.ProcessInvigilation;
 using ZALNOLIA.Surpass.SecureClient.Utility;
+using ProcessInvigilation;
 using TelreVik;
 using TelreVik.Models;
 using Easy.MessageHub;
@@ -592,7 +592,7 @@ namespace ZALNOLIA.Surpass.SecureClient
         /// Override the wndproc method to detect the Windows Shutdown comming in.
         /// </summary>
         /// <param name="m"></param>
-        protected override void WndProc(ref Message m)
+        protected override void WndProc(ref System.Windows.Forms.Message m)
         {
             if (m.Msg == WM_QUERYENDSESSION)
             {

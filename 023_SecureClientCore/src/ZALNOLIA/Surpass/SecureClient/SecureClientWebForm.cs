@@ -1,6 +1,5 @@
 using ZALNOLIA.Surpass.SecureClient.Utility;
 using SecureClient.Common.Localization;
-using SecureClientBase;
 using SecureClientCore.CommandLineArgs;
 using SecureClientCore.ExternalTools;
 using System;

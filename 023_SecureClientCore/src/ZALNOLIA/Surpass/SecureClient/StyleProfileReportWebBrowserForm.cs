@@ -2,8 +2,6 @@ using SecureClientCore.Logging;
 using SecureClientCore.Sync.InfoObjects;
 using SecureClientCore.Utility;
 using SecureClientCore.Web;
-using SecureClientCore.Web.ApiModels;
-using SecureClientCore.Web.Exceptions;
 using System;
 using System.Security;
 using System.Threading;

@@ -6,7 +6,7 @@ namespace Surpass.Common.DesktopManagement.ProcessStarter
     using Common;
     using SecureClientCore.Utility.ExecutionWithRetries;
     using Surpass.Common.Windows.UnmanagedDlls;
-    using Surpass.SecureClient.Common;
+    using global::SecureClient.Common;
     
     public class MsOfficeApplicationStarter : ProcessStarterBase
     {

@@ -8,7 +8,7 @@ namespace Surpass.Common.DesktopManagement.ProcessStarter
     using System.Threading;
     using SecureClientCore.Utility.ExecutionWithRetries;
     using Surpass.Common.Windows.UnmanagedDlls;
-    using Surpass.SecureClient.Common;
+    using global::SecureClient.Common;
     
     /// <summary>
     /// Basa class of process starter.

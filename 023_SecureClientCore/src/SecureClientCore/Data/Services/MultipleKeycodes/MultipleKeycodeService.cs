@@ -1,11 +1,7 @@
-using SecureClientCore.Data.Queries;
-using SecureClientCore.Data.Queries.Account;
-using SecureClientCore.Data.Queries.Confidence;
 using System.Data.SQLite;
 using System.Reflection.Emit;
 
 namespace SecureClientCore.Data.Services.MultipleKeycodes {
-    using SecureClientCore.Data.Model;
 
     public class MultipleKeycodeService : IMultipleKeycodeService {
 

@@ -6,7 +6,6 @@ using MimeTypes;
 using SecureClientCore.Data.Services.Documents;
 using SecureClientCore.Local;
 using SecureClientCore.Logging;
-using SecureClientCore.Sync.FileSystem;
 using SecureClientCore.Utility;
 using System;
 using System.Text;
@@ -54,7 +53,7 @@ namespace ZALNOLIA.Surpass.SecureClient.ChromiumHandlers
             {
                 byte[] fileData = null;
 
-                string header = DocumentsService.GetUploadedDocument(contentInfo.ItemId, int.Parse(contentInfo.ExamSessionId), int.Parse(contentInfo.DocumentId), out fileData);
+                string header = DocumentsService.GetUploadedDocument(contentInfo.ItemId, int.Parse(contentInfo.ExamSessionId), int.Parse(contentInfo.DocumentId), ref fileData);
                 var xmlMessage = new XmlDocument();
                 xmlMessage.LoadXml(header);
                 var retCode = int.Parse(xmlMessage.SelectSingleNode("payload/source/@code").Value);

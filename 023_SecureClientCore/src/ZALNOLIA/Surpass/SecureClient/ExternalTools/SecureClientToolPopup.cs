@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 
 using SecureClientCore.ExternalTools;
-using SecureClientBase;
 using ZALNOLIA.Surpass.SecureClient.ExternalTools.WebBrowserControl;
 
 namespace ZALNOLIA.Surpass.SecureClient.ExternalTools

@@ -157,7 +157,7 @@ namespace ZALNOLIA.Surpass.SecureClient.IoC
 			_builder.RegisterType<PhotoViewerRunner>().As<IPhotoViewerRunner>().SingleInstance();
 			_builder.RegisterInstance(Logger.GetInstance()).As<ILogger>();
 			_builder.RegisterType<SystemInformation>().As<ISystemInformation>().SingleInstance();
-			_builder.RegisterType<SystemEventMonitor>().As<ISystemEventMonitor>().SingleInstance().WithParameter("maximumTimesWarned", 3);
+			_builder.RegisterType<SystemEventMonitor>().As<ISystemEventMonitor>().SingleInstance().WithParameter("seconds", 3);
 			_builder.RegisterType<SecureAssessSettingsStorage>().As<ISecureAssessSettingsStorage>().SingleInstance();
 			_builder.RegisterType<CLocalAdmin>().As<ICLocalAdmin>().SingleInstance();
 			_builder.RegisterType<EncryptionConstants>().As<IEncryptionConstants>();
@@ -230,9 +230,9 @@ namespace ZALNOLIA.Surpass.SecureClient.IoC
 		{
 			List<Parameter> processStarterSharedParameters = new List<Parameter>
 			{
-				new NamedParameter(nameof(UnmanagedDllFactory.GetUnmanagedDll) + "." + nameof(IKernel32), new UnmanagedDllFactory().GetUnmanagedDll<IKernel32>()),
-				new NamedParameter(nameof(UnmanagedDllFactory.GetUnmanagedDll) + "." + nameof(IUser32), new UnmanagedDllFactory().GetUnmanagedDll<IUser32>()),
-				new NamedParameter(nameof(ICommandLineArgs.DesktopName), _commandLineArgs.DesktopName),
+				new NamedParameter("kernel32", new UnmanagedDllFactory().GetUnmanagedDll<IKernel32>()),
+				new NamedParameter("user32", new UnmanagedDllFactory().GetUnmanagedDll<IUser32>()),
+				new NamedParameter("desktopName", _commandLineArgs.DesktopName),
 				new NamedParameter("byodMonitoringIntervalSeconds", constants.BYOD_PROCESS_MONITORING_INTERVAL_SECONDS),
 			};
 			return processStarterSharedParameters;
@@ -297,7 +297,7 @@ namespace ZALNOLIA.Surpass.SecureClient.IoC
 						"adminConsoleExamsService",
 						CConnectionType.AdminConsoleExamsServiceHtml),
 					ResolvedParameterFactory.Create<ISecureClientFormDependencies>(
-						"formDependencies",
+						"dependencies",
 						CConnectionType.SecureClientFormDependenciesHtml)
 				})
 				.SingleInstance();
@@ -523,7 +523,7 @@ namespace ZALNOLIA.Surpass.SecureClient.IoC
 						"adminConsoleExamsService",
 						CConnectionType.AdminConsoleExamsService),
 					ResolvedParameterFactory.Create<ISecureClientFormDependencies>(
-						"formDependencies", 
+						"dependencies", 
 						CConnectionType.SecureClientFormDependencies)
 				})
 				.SingleInstance();
@@ -633,7 +633,7 @@ namespace ZALNOLIA.Surpass.SecureClient.IoC
 				.WithParameters(
 					new Parameter[]
 						{
-							ResolvedParameterFactory.Create<ISecureClientFormDependencies>("formDependencies", CConnectionType.SecureClientFormDependencies),
+							ResolvedParameterFactory.Create<ISecureClientFormDependencies>("dependencies", CConnectionType.SecureClientFormDependencies),
 							ResolvedParameterFactory.Create<IDocumentsService>("documentsService", CConnectionType.DocumentService),
 							ResolvedParameterFactory.Create<IAdminConsoleFormCreator>("adminConsoleFormCreator", nameof(AdminConsoleFormCreator)),
 							new NamedParameter("withOfflineMode", false),
@@ -649,7 +649,7 @@ namespace ZALNOLIA.Surpass.SecureClient.IoC
 			_builder
 				.RegisterType<SecureClientWebForm>()
 				.As<SecureClientWebForm>()
-				.WithParameter(new NamedParameter(nameof(ICommandLineArgs.ByodEnabled), _commandLineArgs.ByodEnabled))
+				.WithParameter(new NamedParameter("byodEnabled", _commandLineArgs.ByodEnabled))
 				.OnActivated(e => e.Context.Resolve<MainFormInfo>().SetForm(e.Instance)
 					);
 		}
@@ -658,7 +658,7 @@ namespace ZALNOLIA.Surpass.SecureClient.IoC
 		{
 			var surpassViewerParameters = new
 			{
-				surpassViewerUrl = new NamedParameter("surpassViewerUrl", _commandLineArgs.SurpassViewerURL)
+				surpassViewerUrl = new NamedParameter("url", _commandLineArgs.SurpassViewerURL)
 			};
 
 			_builder

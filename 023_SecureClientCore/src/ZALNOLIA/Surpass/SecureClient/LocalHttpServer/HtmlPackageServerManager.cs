@@ -1,5 +1,4 @@
 using SecureClientCore.Logging;
-using SecureClientCore.Service;
 using SecureClientCore.Sync;
 using System;
 

@@ -1,6 +1,5 @@
 using System.Configuration;
 using SecureClient.Common;
-using SecureClient.UILibrary.Common.Models;
 using SecureClientCore.Utility;
 
 namespace ZALNOLIA.Surpass.SecureClient.VirtualMachineDetection

@@ -43,7 +43,7 @@ namespace ZALNOLIA.Surpass.SecureClient.ExternalTools.WebBrowserControl
 
             if (settings.IsHtmlResilience && settings.MediaType != ExternalToolMediaType.StandAlone)
             {
-                SurpassWebBrowserHelper.CreationHelper(browser, communications, helperMethods, documentsService);
+                SurpassWebBrowserHelper.Initialize(browser, communications, helperMethods, documentsService);
             }
 
             return new ChromiumBrowserWrapperControl(browser, logger, settings)

@@ -1,0 +1,54 @@
+using System;
+using System.IO;
+using ZALNOLIA.Updater;
+using ZALNOLIA.Updater.Configuration;
+using ZALNOLIA.Updater.Utility;
+using ZALNOLIA.Utilities.Logging;
+
+namespace Updater
+{
+    /// <summary>
+    /// Entry point the launcher's splash finds by reflection in Updater.dll: updates the updater
+    /// (UpdaterProgramme) from the updates the application update left for it. When the updater was
+    /// updated it leaves the flag file "Updater.tmp" where the splash looks for it, so the splash runs
+    /// the new updater again.
+    /// </summary>
+    public class UpdaterRunner
+    {
+        private const string UpdatedFlagFileName = "Updater.tmp";
+
+        private static UpdaterRunner _instance;
+
+        private UpdaterRunner()
+        {
+        }
+
+        public static UpdaterRunner GetInstance()
+        {
+            if (_instance == null)
+            {
+                _instance = new UpdaterRunner();
+            }
+
+            return _instance;
+        }
+
+        public void Run()
+        {
+            CUpdaterUpdater updater = CUpdaterUpdater.Construct();
+            Status status = updater.Update();
+
+            if (status.Failed)
+            {
+                CLog.WriteError("The updater could not be updated: " + status.FailureReason);
+                return;
+            }
+
+            if (status.Version != null)
+            {
+                CLog.WriteDebug("The updater has been updated to version " + status.Version);
+                File.Create(AppDomain.CurrentDomain.BaseDirectory + CConstants.UPDATER_DIRECTORY_NAME + UpdatedFlagFileName).Dispose();
+            }
+        }
+    }
+}

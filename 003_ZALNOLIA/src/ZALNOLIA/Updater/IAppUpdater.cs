@@ -1,0 +1,9 @@
+using ZALNOLIA.Updater.Utility;
+
+namespace ZALNOLIA.Updater
+{
+    public interface IAppUpdater
+    {
+        Status Update();
+    }
+}

@@ -1,0 +1,8 @@
+namespace Surpass.Common.DesktopManagement
+{
+    public interface ITaskbarManager
+    {
+        void Hide();
+        void Show();
+    }
+}

@@ -1,0 +1,10 @@
+namespace Surpass.Common.DesktopManagement
+{
+    public enum MonitoredProcessType
+    {
+        Monitored,
+        UnExpected,
+        LaunchedPlayer,
+        StandardCalculator
+    }
+}

@@ -1,0 +1,7 @@
+namespace Surpass.Common.Windows.UnmanagedDlls.Enums
+{
+    public enum SystemInformationClass
+    {
+        SystemHandleInformation = 16
+    }
+}

@@ -1,0 +1,7 @@
+namespace ZALNOLIA.Surpass.SecureClient
+{
+    public interface IAdminConsoleFormCreator
+    {
+        void LaunchAdminConsole(SecureClientForm scForm);
+    }
+}

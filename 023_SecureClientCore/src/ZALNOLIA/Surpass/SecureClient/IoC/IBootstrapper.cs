@@ -1,0 +1,7 @@
+namespace ZALNOLIA.Surpass.SecureClient.IoC
+{
+    public interface IBootstrapper
+    {
+        T Resolve<T>();
+    }
+}
