@@ -34,7 +34,7 @@ namespace CustomEditors.Tests
             {
                 var form = Factory.GetDocumentEditorForm(new CustomEditorFormParameters { Mode = mode, AutoSaveEnabled = autoSave, IsRecordingEnabled = false });
                 form.Open(path, "Answer");
-                form.BringToFront(IntPtr.Zero);
+                form.BringToFront(ui.HostHandle);
                 return form;
             });
         }
@@ -73,7 +73,7 @@ namespace CustomEditors.Tests
                     var form = Factory.GetDocumentEditorForm(new CustomEditorFormParameters { Mode = CustomEditorFormModes.Regular, AutoSaveEnabled = true });
                     form.Saved += (sender, e) => saved = e;
                     form.Open(path, "Answer");
-                    form.BringToFront(IntPtr.Zero);
+                    form.BringToFront(ui.HostHandle);
                     TextBoxOf(form).AppendText(" Typed before the auto-save.");
                 });
 
@@ -98,6 +98,7 @@ namespace CustomEditors.Tests
                     var richEdit = RichEditOf(form);
                     var restricted = mode != CustomEditorFormModes.Regular;
 
+                    Assert.Equal("Text.", TextBoxOf(form).Text);
                     Assert.Equal(visiblePages, string.Join(" ", ribbon.VisiblePageNames));
                     Assert.False(ribbon.GetGroupByName("infoRibbonPageGroup1").Visible);
                     Assert.Equal(!restricted, ribbon.GetGroupByName("linksRibbonPageGroup1").Visible);
@@ -178,7 +179,7 @@ namespace CustomEditors.Tests
                     // As CustomEditorProcessWrapper does: save when the editor closes.
                     editor.Closed += (sender, e) => { closedSender = sender; editor.Save(); };
                     editor.Open("\"" + path + "\"", "Essay");
-                    editor.BringToFront(IntPtr.Zero);
+                    editor.BringToFront(ui.HostHandle);
                     var form = Application.OpenForms.OfType<Surpass.Common.CustomEditors.DocumentEditorForm.DocumentEditorForm>().Single();
                     TextBoxOf(form).AppendText(" Finished.");
                     editor.Close();
@@ -204,7 +205,7 @@ namespace CustomEditors.Tests
                     var editor = new DocumentEditor(new CustomEditorParameters { Mode = CustomEditorModes.NoSourceMaterial });
                     editor.UnhandledException += (s, e) => { sender = s; reported = e; };
                     editor.Open(path, "Notes");
-                    editor.BringToFront(IntPtr.Zero);
+                    editor.BringToFront(ui.HostHandle);
                     Assert.Same(editor, sender);
                 });
 

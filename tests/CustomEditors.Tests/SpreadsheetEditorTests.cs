@@ -20,7 +20,7 @@ namespace CustomEditors.Tests
             {
                 var editor = new SpreadsheetEditor(new CustomEditorParameters { Mode = mode, IsRecordingEnabled = false });
                 editor.Open("\"" + path + "\"", "Budget");
-                editor.BringToFront(IntPtr.Zero);
+                editor.BringToFront(ui.HostHandle);
                 return (Form)Application.OpenForms.OfType<Surpass.Common.CustomEditors.SpreadsheetEditorForm.SpreadsheetEditorForm>().Single();
             });
         }

@@ -1,42 +1,48 @@
 using System;
+using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 
 namespace CustomEditors.Tests
 {
     /// <summary>
-    /// An STA thread running a message loop, as the program's UI thread does; the test hands it
-    /// work with Invoke and waits for messages to be handled with Pump.
+    /// An STA thread running a message loop with a shown host window, as the program's UI thread
+    /// does (editors are shown owned by the host's handle); the test hands it work with Invoke.
     /// </summary>
     internal sealed class UiThread : IDisposable
     {
         private readonly Thread _thread;
         private readonly ManualResetEventSlim _ready = new ManualResetEventSlim();
-        private Control _invoker;
+        private Form _host;
 
         public UiThread()
         {
             _thread = new Thread(() =>
             {
-                _invoker = new Control();
-                _invoker.CreateControl();
+                _host = new Form { Text = "Host", ShowInTaskbar = false };
+                _host.Show();
                 _ready.Set();
                 Application.Run();
+                foreach (var form in Application.OpenForms.Cast<Form>().ToList())
+                    form.Dispose();
             });
             _thread.SetApartmentState(ApartmentState.STA);
             _thread.IsBackground = true;
             _thread.Start();
             _ready.Wait();
+            HostHandle = Invoke(() => _host.Handle);
         }
+
+        public IntPtr HostHandle { get; private set; }
 
         public void Invoke(Action action)
         {
-            _invoker.Invoke(action);
+            _host.Invoke(action);
         }
 
         public T Invoke<T>(Func<T> function)
         {
-            return (T)_invoker.Invoke(function);
+            return (T)_host.Invoke(function);
         }
 
         /// <summary>Waits (up to the timeout) until the condition, checked on the UI thread, holds.</summary>
@@ -54,13 +60,7 @@ namespace CustomEditors.Tests
 
         public void Dispose()
         {
-            Invoke(() =>
-            {
-                foreach (var form in new System.Collections.Generic.List<Form>(System.Linq.Enumerable.Cast<Form>(Application.OpenForms)))
-                    form.Dispose();
-                _invoker.Dispose();
-                Application.ExitThread();
-            });
+            Invoke(() => Application.ExitThread());
             _thread.Join(TimeSpan.FromSeconds(10));
         }
     }

@@ -28,9 +28,10 @@ static class Launcher {
 }";
 
         [Theory]
-        [InlineData(true)]
-        [InlineData(false)]
-        public void UpdaterTakesItsFilesFromACompletedUpdateOnly(bool applicationUpdateCompleted)
+        [InlineData("completed")]
+        [InlineData("not completed")]
+        [InlineData("none")]
+        public void UpdaterTakesItsFilesFromACompletedUpdateOnly(string applicationUpdate)
         {
             var layout = new Layout();
             string launcher = Path.Combine(layout.AppDir, "Launcher.exe");
@@ -45,9 +46,14 @@ static class Launcher {
                 "<Application><CurrentVersion>1.0</CurrentVersion><UpdateWebServiceURL>" + layout.ServiceUrl +
                 "UpdateService.asmx</UpdateWebServiceURL><WebServiceTimeout>10000</WebServiceTimeout></Application>");
             string update = Path.Combine(layout.UpdaterDir, "Updates", "1.1");
-            Directory.CreateDirectory(Path.Combine(update, "UpdaterUpdates"));
-            File.WriteAllText(Path.Combine(update, "UpdaterUpdates", "updater-part.txt"), "1.1");
-            if (applicationUpdateCompleted)
+            Directory.CreateDirectory(Path.Combine(layout.UpdaterDir, "Updates"));
+            if (applicationUpdate != "none")
+            {
+                Directory.CreateDirectory(Path.Combine(update, "UpdaterUpdates"));
+                File.WriteAllText(Path.Combine(update, "UpdaterUpdates", "updater-part.txt"), "1.1");
+            }
+
+            if (applicationUpdate == "completed")
             {
                 File.WriteAllText(Path.Combine(update, "updateCompleted.txt"), string.Empty);
             }
@@ -58,7 +64,7 @@ static class Launcher {
             data.Load(Path.Combine(layout.UpdaterDir, "data.txt"));
             string version = data.SelectSingleNode("/Application/CurrentVersion").InnerText;
             bool flagForSplash = File.Exists(Path.Combine(layout.AppDir, "UpdaterProgrammeUpdater.tmp"));
-            if (applicationUpdateCompleted)
+            if (applicationUpdate == "completed")
             {
                 Assert.Equal("1.1", File.ReadAllText(Path.Combine(layout.UpdaterDir, "updater-part.txt")));
                 Assert.False(Directory.Exists(update));
@@ -68,7 +74,7 @@ static class Launcher {
             else
             {
                 Assert.False(File.Exists(Path.Combine(layout.UpdaterDir, "updater-part.txt")));
-                Assert.True(Directory.Exists(update));
+                Assert.Equal(applicationUpdate != "none", Directory.Exists(update));
                 Assert.Equal("1.0", version);
                 Assert.False(flagForSplash);
             }

@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Windows.Forms;
+using System.Xml;
 using ZALNOLIA.Updater;
 using ZALNOLIA.Updater.Configuration;
 using ZALNOLIA.Updater.Utility;
@@ -36,6 +38,7 @@ namespace Updater
         public void Run()
         {
             CUpdaterUpdater updater = CUpdaterUpdater.Construct();
+            decimal versionBefore = ReadUpdaterVersion();
             Status status = updater.Update();
 
             if (status.Failed)
@@ -44,11 +47,23 @@ namespace Updater
                 return;
             }
 
-            if (status.Version != null)
+            // With no update to take, Update reports the version the updater already has.
+            if (status.Version != null && status.Version.Value != versionBefore)
             {
                 CLog.WriteDebug("The updater has been updated to version " + status.Version);
                 File.Create(AppDomain.CurrentDomain.BaseDirectory + CConstants.UPDATER_DIRECTORY_NAME + UpdatedFlagFileName).Dispose();
             }
+        }
+
+        /// <summary>
+        /// The updater's version as its information file (UpdaterProgramme\data.txt) gives it.
+        /// </summary>
+        private static decimal ReadUpdaterVersion()
+        {
+            string updaterDirectory = CHardDiskStorage.AddSlashToDirectoryPath(CHardDiskStorage.AddSlashToDirectoryPath(Application.StartupPath) + CConstants.UPDATER_DIRECTORY_NAME);
+            var applicationInfo = new XmlDocument();
+            applicationInfo.Load(updaterDirectory + CConstants.APPLICATION_INFO_FILENAME);
+            return decimal.Parse(applicationInfo.SelectSingleNode("/Application/CurrentVersion").InnerText);
         }
     }
 }

@@ -20,7 +20,16 @@ namespace Surpass.Common.CustomEditors.CustomEditorForm.Extensions
         {
             if (form == null || form.IsDisposed)
                 return;
-            SetWindowDisplayAffinity(form.Handle, DisplayAffinityMonitor);
+            try
+            {
+                SetWindowDisplayAffinity(form.Handle, DisplayAffinityMonitor);
+            }
+            catch (Exception exception) when ((exception is EntryPointNotFoundException || exception is DllNotFoundException)
+                                              && Environment.OSVersion.Platform != PlatformID.Win32NT)
+            {
+                // Display affinity is Windows' own: off Windows (Mono on X11) user32 has no such
+                // entry and there is no capture to block, so the form goes on loading.
+            }
         }
     }
 }

@@ -295,5 +295,10 @@ namespace SecureClientCore.Data
             }
             return allKeycodes;
         }
+
+        public List<string> GetSubmittedExamKeycodes()
+        {
+            return GetAllExamKeycodes().FindAll( keycode => GetExamState( keycode ) == (int)SecureClientCore.Utility.EExamStates.Exam_Submitted );
+        }
     }
 }

@@ -86,6 +86,52 @@ namespace SecureClientCore.Local
         }
 
         /// <summary>
+        /// Gets a result listing the exams held locally: one exam element per exam row, each column (but the
+        /// binary ones) as a child element.
+        /// </summary>
+        /// <returns>Returns the result XML.</returns>
+        public string GetExams()
+        {
+            StringBuilder examsBuilder = new StringBuilder("<exams>");
+
+            try
+            {
+                DataSet ds = null;
+                this.m_Data.GetExams(out ds);
+
+                using (DataTableReader reader = ds.CreateDataReader())
+                {
+                    while (reader.Read() == true)
+                    {
+                        examsBuilder.Append("<exam>");
+                        for (int i = 0; i < reader.FieldCount; i++)
+                        {
+                            if (reader.GetFieldType(i) == typeof(byte[]))
+                            {
+                                continue;
+                            }
+
+                            string name = reader.GetName(i);
+                            examsBuilder.Append("<" + name + ">" + System.Security.SecurityElement.Escape(Convert.ToString(reader.GetValue(i), CultureInfo.InvariantCulture)) + "</" + name + ">");
+                        }
+
+                        examsBuilder.Append("</exam>");
+                    }
+                }
+
+                ds.Dispose();
+            }
+            catch (Exception ex)
+            {
+                Logger.GetInstance().LogCriticalError(ex.Message, "CLocalAdmin-GetExams", "GetExams", 4);
+                throw new CCoreException(EErrorCodes.UnderlyingServiceError);
+            }
+
+            examsBuilder.Append("</exams>");
+            return this.m_helperMethods.BuildSuccessfulResult(examsBuilder.ToString());
+        }
+
+        /// <summary>
         /// Gets a result containing the failed exam keycodes.
         /// </summary>
         /// <returns>Returns the result XML.</returns>

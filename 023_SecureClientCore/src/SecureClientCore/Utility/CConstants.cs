@@ -159,6 +159,50 @@ namespace SecureClientCore.Utility
         public string SECUREASSESS_APP_PATH { get; private set; }
 
         public virtual string SDP { get; private set; }
+
+        public virtual int SERVICE_RETRIES { get; private set; }
+        public virtual int EXPONENTIAL_BACKOFF_GROWTH { get; private set; }
+        public virtual bool GOOGLE_ANALYTICS_USE_SSL { get; private set; }
+        public virtual string DefaultWordSimulationExecutablePath { get; private set; }
+        public virtual string DefaultExcelSimulationExecutablePath { get; private set; }
+
+        public string Sync_Local_Data_StartNode => "<LocalData>";
+        public string Sync_Local_Data_EndNode => "</LocalData>";
+        public string Sync_Local_Data_EncryptionKey => "CTPSecureClient";
+        public string CopyFile_ProgressMessageTemplate => "Copying file {1} of {0} (attempt {2})";
+
+        public string CCXFOLDER_EXT => ".ccx";
+        public string DIRECTORY_SEPARATOR => Path.DirectorySeparatorChar.ToString();
+
+        public string XML_FILE_EXTENSION => ".xml";
+        public string HTML_FILE_EXTENSION => ".html";
+        public string IMAGE_SUBFOLDER => "images";
+        public string IMAGE_PREFIX_LOCALHOST => "http://localhost";
+        public string ITEM_HTML_SOURCE_MATERIAL => "{0}.html";
+
+        public string SERVER_RETURN_SUCCESS_LITERAL => "<result errorCode=\"0\">";
+        public string SERVER_RETURN_PROCESSES_TAG_DIFFERENT => "<processes different=\"true\"";
+        public string SERVER_FORENAME_LITERAL => "Forename";
+        public string VALDIATE_KEYCODE_PROCESS_TAG_XPATH => "//processes";
+        public string VALDIATE_KEYCODE_LANGUAGE_TAG_XPATH => "//language";
+        public string VALDIATE_KEYCODE_LANGUAGE_ATTRIBUTE_TAG_XPATH => "code";
+        public string ENCRYPTED_FOLDER_CONTENT_XPATH => "/ExamScript/EncryptedData/FolderContent";
+        public string SERVER_KEY_CAN_TAKE_HML5_EXAM_XPATH => "//CanTakeHtml5Exam";
+        public string CAN_TAKE_HML5_EXAM_XPATH_VALUE_TRUE => "1";
+        public string SERVER_KEY_EXAM_INSTANCE_ID_XPATH => "//ExamInstanceId";
+        public string SERVER_KEY_EXAM_STATE_XPATH => "//ExamState";
+        public string SERVER_KEY_LOGGING_TO_SERVER_XPATH => "//LoggingToServer";
+        public string SERVER_KEY_STYLE_PROFILE_METHOD_NICK_NAME_PATH => "//StyleProfileDeliveryMethodNickName";
+        public string DATABASE_PROCESSES_NOT_FOUND => "<result errorCode=\"0\"><return><processes/>" + Sync_Local_Data_StartNode;
+        public string DATABASE_CLOSING_PROCESSES_NOT_FOUND => Sync_Local_Data_EndNode + "</return></result>";
+
+        public string EXAM_DETAILS_COLUMN_EXAM_STATE => "ExamState";
+        public string EXAM_DETAILS_COLUMNS_STRUCTURE_XML => "StructureXml";
+        public string EXAM_DETAILS_COLUMNS_PROCESSES_XML => "ProcessesXml";
+        public string EXAM_DETAILS_COLUMNS_FOLDERS_CONTENT_XML => "FoldersContentXml";
+        public string EXAM_DETAILS_COLUMN_STRUCTURE_DOWNLOADED => "StructureDownloaded";
+        public string EXAM_DETAILS_COLUMN_NO_DUPE_CHECK => "NoDupeCheck";
+        public string EXAM_DETAILS_COLUMN_EXAM_CACHE_MODE => "ExamCacheMode";
         #endregion
 
         #endregion
@@ -327,6 +371,12 @@ namespace SecureClientCore.Utility
             CHROMIUM_DOWNLOAD_PATH = PathSettingValidation("CHROMIUM_DOWNLOAD_PATH");
 
             MP3_BIT_RATE_HTML = GetIntFromAppConfig("MP3_BIT_RATE_HTML");
+
+            SERVICE_RETRIES = GetIntFromAppConfig("SERVICE_RETRIES", 3);
+            EXPONENTIAL_BACKOFF_GROWTH = GetIntFromAppConfig("EXPONENTIAL_BACKOFF_GROWTH", 500);
+            GOOGLE_ANALYTICS_USE_SSL = GetIntFromAppConfig("GOOGLE_ANALYTICS_USE_SSL", 1) == 1;
+            DefaultWordSimulationExecutablePath = GetStringFromAppConfig("DEFAULT_WORD_SIMULATION_EXECUTABLE_PATH", true);
+            DefaultExcelSimulationExecutablePath = GetStringFromAppConfig("DEFAULT_EXCEL_SIMULATION_EXECUTABLE_PATH", true);
             OFFICE_SIMULATION_ENABLED = GetIntFromAppConfig("OFFICE_SIMULATION_ENABLED", 1) == 1;
 
             SDP = "<SDP_SECRET>";

@@ -1,4 +1,5 @@
 using System.Web;
+using ClientUtility.Utility.Xml;
 using SecureClientCore.Utility;
 using System;
 using System.Linq;

@@ -30,7 +30,7 @@ namespace ZALNOLIA.Surpass.SecureClient
 			}
 			catch (System.Exception exception)
 			{
-				SecureClientCore.Logging.Logger.GetInstance().LogException(exception, "ShowPdf", "Error displaying PDF using web brower control", SecureClientCore.EErrorCodes.ERROR_PDF_WEB_BROWSER);
+				SecureClientCore.Logging.Logger.GetInstance().LogException(exception, "ShowPdf", "Error displaying PDF using web brower control", (int)SecureClientCore.EErrorCodes.ERROR_PDF_WEB_BROWSER);
 				throw new SecureClientCore.CCoreException(exception.Message, SecureClientCore.EErrorCodes.ERROR_PDF_WEB_BROWSER);
 			}
 		}

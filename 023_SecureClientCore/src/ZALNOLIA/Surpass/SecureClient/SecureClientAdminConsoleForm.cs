@@ -390,7 +390,7 @@ namespace ZALNOLIA.Surpass.SecureClient
                 if (components != null)
                     components.Dispose();
 
-                _credCache?.Dispose();
+                _credCache.Dispose();
             }
 
             base.Dispose(disposing);

@@ -118,7 +118,7 @@ namespace ZALNOLIA.Surpass.SecureClient.ChromiumHandlers
             }
             else if (requestBody.ValidateKeycodeForHtml != null)
             {
-                string vKeyCodeResult = Communications.ValidateKeycodeSync(requestBody.ValidateKeycodeForHtml.KeyCode, requestBody.ValidateKeycodeForHtml.Hash, bool.Parse(requestBody.ValidateKeycodeForHtml.IsPrecacheMode));
+                string vKeyCodeResult = Communications.ValidateKeycodeSync(requestBody.ValidateKeycodeForHtml.KeyCode, requestBody.ValidateKeycodeForHtml.Hash, bool.Parse(requestBody.ValidateKeycodeForHtml.IsPrecacheMode), null);
               
                 result = vKeyCodeResult;
 
@@ -179,7 +179,7 @@ namespace ZALNOLIA.Surpass.SecureClient.ChromiumHandlers
             }
             else if (requestBody.GetExamScript != null)
             {
-                result = WrapTextToAsmxResponse("GetExamScript", Communications.GetExamScriptSync());
+                result = WrapTextToAsmxResponse("GetExamScript", Communications.GetExamScriptSync(null));
             }
             else if (requestBody.GetExamInstanceStatus != null)
             {

@@ -40,7 +40,7 @@ namespace ZALNOLIA.Surpass.SecureClient.ChromiumHandlers
             urlArguments = urlArguments.Skip(1)
                 .Take(urlArguments.Count() - 2);
 
-            string extractedFullName = uri.Segments.Reverse().FirstOrDefault();
+            string extractedFullName = Enumerable.Reverse(uri.Segments).FirstOrDefault();
 
             StringBuilder answerAssetsAccumulator = new StringBuilder();
 

@@ -1,6 +1,6 @@
 namespace ZALNOLIA.Surpass.SecureClient.LocalHttpServer
 {
-    public interface ISimpleHttpServer
+    public interface ISimpleHttpServer : System.IDisposable
     {
         int Port { get; }
 

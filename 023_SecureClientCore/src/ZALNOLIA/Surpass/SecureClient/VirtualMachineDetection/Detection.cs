@@ -305,7 +305,7 @@ namespace ZALNOLIA.Surpass.SecureClient.VirtualMachineDetection
             // swallowed to protect the application from crashing.
             catch (System.Exception ex)
             {
-                SecureClientCore.Logging.Logger logger = SecureClientCore.Logging.Logger.GetInstance();
+                ILogger logger = SecureClientCore.Logging.Logger.GetInstance();
                 logger.LogException(ex, VirtualMachineDetectionAppResources.DetectionErrorMessage, "GenericConfigurationDataMapper.cs");
 
                 return null;

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Net;
 using System.Xml.Linq;
 using SecureClientCore.Logging;
 using SecureClientCore.Utility;
@@ -32,7 +31,7 @@ namespace ZALNOLIA.Surpass.SecureClient.WebViewerWhiteList
             {
                 if (!string.IsNullOrEmpty(path) && !File.Exists(path) && !string.IsNullOrEmpty(_constants.VIEWER_WHITELIST_FILE_URL))
                 {
-                    using (var client = new WebClient())
+                    using (var client = new System.Net.WebClient())
                     {
                         string content = client.DownloadString(_constants.VIEWER_WHITELIST_FILE_URL);
                         Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(path)));
