@@ -1,7 +1,8 @@
 // A stand-in for the DevExpress spreadsheet (DevExpress.Spreadsheet, DevExpress.XtraSpreadsheet,
 // its commands and command factory service), written from the callers in 027 and the
 // SpreadsheetEditorForm written for it: the workbook is a ClosedXML workbook (which loads and saves
-// .xlsx), shown one worksheet at a time in a DataGridView, with an undo list of cell edits.
+// .xlsx), shown one worksheet at a time in a DataGridView whose edits go to the workbook's cells,
+// with an undo list of cell edits.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -176,13 +177,13 @@ namespace DevExpress.XtraSpreadsheet
         private Workbook _workbook;
         private string _documentPath;
         private bool _showingSheet;
+        private bool _filling;
 
         public SpreadsheetControl()
         {
             _grid = new DataGridView
             {
                 Dock = DockStyle.Fill,
-                VirtualMode = true,
                 AllowUserToAddRows = false,
                 AllowUserToDeleteRows = false,
                 RowHeadersWidth = 56,
@@ -196,9 +197,9 @@ namespace DevExpress.XtraSpreadsheet
             Options.Behavior.Worksheet.Changed = () => OptionsChanged?.Invoke();
             _services[typeof(ISpreadsheetCommandFactoryService)] = new SpreadsheetCommandFactoryService(this);
 
-            _grid.CellValueNeeded += (s, e) => e.Value = GetDisplayText(Cell(e.RowIndex, e.ColumnIndex));
-            _grid.CellValuePushed += (s, e) => SetCellValue(Cell(e.RowIndex, e.ColumnIndex), e.Value as string);
-            _grid.EditingControlShowing += OnEditingControlShowing;
+            _grid.CellValueChanged += OnCellValueChanged;
+            _grid.CellBeginEdit += OnCellBeginEdit;
+            _grid.CellEndEdit += (s, e) => ShowValues();
             _grid.CellClick += OnCellClick;
             _grid.KeyDown += OnKeyDown;
             _grid.MouseUp += (s, e) => { if (e.Button == MouseButtons.Right) ShowPopupMenu(_grid, e.Location, false); };
@@ -282,7 +283,7 @@ namespace DevExpress.XtraSpreadsheet
                 _undo.Push(() => WriteCell(cell, before));
             WriteCell(cell, text);
             Modified = true;
-            _grid.Invalidate();
+            ShowValues();
             ContentChanged?.Invoke(this, EventArgs.Empty);
         }
 
@@ -295,7 +296,7 @@ namespace DevExpress.XtraSpreadsheet
                 return;
             _undo.Pop()();
             Modified = true;
-            _grid.Invalidate();
+            ShowValues();
         }
 
         internal void InsertWorksheet()
@@ -393,13 +394,47 @@ namespace DevExpress.XtraSpreadsheet
             _grid.RowCount = rows;
             for (var row = 0; row < rows; row++)
                 _grid.Rows[row].HeaderCell.Value = (row + 1).ToString(CultureInfo.InvariantCulture);
+            ShowValues();
         }
 
-        private void OnEditingControlShowing(object sender, DataGridViewEditingControlShowingEventArgs e)
+        /// <summary>Shows each cell's value (a formula's result) in the grid.</summary>
+        private void ShowValues()
         {
-            var cell = Cell(_grid.CurrentCell.RowIndex, _grid.CurrentCell.ColumnIndex);
-            if (cell.HasFormula)
-                e.Control.Text = "=" + cell.FormulaA1;
+            _filling = true;
+            try
+            {
+                foreach (DataGridViewRow row in _grid.Rows)
+                {
+                    foreach (DataGridViewCell gridCell in row.Cells)
+                    {
+                        if (!gridCell.IsInEditMode)
+                            gridCell.Value = GetDisplayText(Cell(gridCell.RowIndex, gridCell.ColumnIndex));
+                    }
+                }
+            }
+            finally
+            {
+                _filling = false;
+            }
+        }
+
+        /// <summary>An edit made in the grid goes to the workbook cell.</summary>
+        private void OnCellValueChanged(object sender, DataGridViewCellEventArgs e)
+        {
+            if (_filling || e.RowIndex < 0 || e.ColumnIndex < 0)
+                return;
+            SetCellValue(Cell(e.RowIndex, e.ColumnIndex), _grid[e.ColumnIndex, e.RowIndex].Value as string);
+        }
+
+        /// <summary>A formula cell is edited as its formula, not its result.</summary>
+        private void OnCellBeginEdit(object sender, DataGridViewCellCancelEventArgs e)
+        {
+            var cell = Cell(e.RowIndex, e.ColumnIndex);
+            if (!cell.HasFormula)
+                return;
+            _filling = true;
+            _grid[e.ColumnIndex, e.RowIndex].Value = "=" + cell.FormulaA1;
+            _filling = false;
         }
 
         private void OnCellClick(object sender, DataGridViewCellEventArgs e)

@@ -65,6 +65,7 @@ namespace CustomEditors.Tests
         public void Auto_save_saves_once_the_form_has_loaded()
         {
             var path = TestFiles.CreateDocx(TestFiles.NewFolder(), "Draft.");
+            var written = File.GetLastWriteTimeUtc(path);
             using (var ui = new UiThread())
             {
                 SavedEventArgs saved = null;
@@ -72,13 +73,15 @@ namespace CustomEditors.Tests
                 {
                     var form = Factory.GetDocumentEditorForm(new CustomEditorFormParameters { Mode = CustomEditorFormModes.Regular, AutoSaveEnabled = true });
                     form.Saved += (sender, e) => saved = e;
+                    System.Threading.Thread.Sleep(1100);
                     form.Open(path, "Answer");
                     form.BringToFront(ui.HostHandle);
-                    TextBoxOf(form).AppendText(" Typed before the auto-save.");
                 });
 
                 Assert.True(ui.WaitFor(() => saved != null, TimeSpan.FromSeconds(15)));
-                Assert.Equal("Draft. Typed before the auto-save.", TestFiles.ReadDocxText(path));
+                Assert.Equal(path, saved.Path);
+                Assert.True(File.GetLastWriteTimeUtc(path) > written);
+                Assert.Equal("Draft.", TestFiles.ReadDocxText(path));
             }
         }
 

@@ -182,7 +182,7 @@ namespace SecureClientCore.Data
                 CommandText = SyncDataScripts.wipeSyncTableSyncs
             };
 
-            CallSqlCommand(cmd, Surpass.Common.Errors.EErrorCodes.NULL_VALUE);            
+            CallSqlCommand(cmd, EErrorCodes.NULL_VALUE);            
         }
 
         /// <summary>
@@ -195,7 +195,7 @@ namespace SecureClientCore.Data
                 CommandText = SyncDataScripts.wipeSyncTableUsers
             };
 
-            CallSqlCommand(cmd, Surpass.Common.Errors.EErrorCodes.NULL_VALUE);
+            CallSqlCommand(cmd, EErrorCodes.NULL_VALUE);
         }
 
         /// <summary>
@@ -208,7 +208,7 @@ namespace SecureClientCore.Data
                 CommandText = SyncDataScripts.wipeSyncTableSuffixes
             };
 
-            CallSqlCommand(cmd, Surpass.Common.Errors.EErrorCodes.NULL_VALUE);
+            CallSqlCommand(cmd, EErrorCodes.NULL_VALUE);
         }
 
         /// <summary>
@@ -233,7 +233,7 @@ namespace SecureClientCore.Data
             cmd.Parameters.Add(idParameter);
 
             //execut query
-            return CallSqlCommandDataTable(cmd, Surpass.Common.Errors.EErrorCodes.NULL_VALUE);
+            return CallSqlCommandDataTable(cmd, EErrorCodes.NULL_VALUE);
         }
 
         public DataTable GetSyncIdsFromSuffixId(int suffixId)
@@ -254,7 +254,7 @@ namespace SecureClientCore.Data
             cmd.Parameters.Add(suffixIdParameter);
 
             //execut query
-            return CallSqlCommandDataTable(cmd, Surpass.Common.Errors.EErrorCodes.NULL_VALUE);
+            return CallSqlCommandDataTable(cmd, EErrorCodes.NULL_VALUE);
         }
 
         public int InsertSync(int centreId, int enabled, int suffixId, int userId)
@@ -295,7 +295,7 @@ namespace SecureClientCore.Data
             cmd.Parameters.Add(suffixIdParameter);
 
             //execut query
-            return CallSqlCommand(cmd, Surpass.Common.Errors.EErrorCodes.NULL_VALUE);
+            return CallSqlCommand(cmd, EErrorCodes.NULL_VALUE);
         }
 
         public int UpdateSync(int syncId, int centreId, int enabled, int suffixId, int userId)
@@ -347,7 +347,7 @@ namespace SecureClientCore.Data
             //execut query
             try
             {
-                CallSqlCommand(cmd, Surpass.Common.Errors.EErrorCodes.NULL_VALUE);
+                CallSqlCommand(cmd, EErrorCodes.NULL_VALUE);
             }
             catch (SQLiteException e)
             {
@@ -384,7 +384,7 @@ namespace SecureClientCore.Data
             cmd.Parameters.Add(suffixparam);
 
             //execut query
-            return CallSqlCommandInt(cmd, Surpass.Common.Errors.EErrorCodes.NULL_VALUE);
+            return CallSqlCommandInt(cmd, EErrorCodes.NULL_VALUE);
         }
 
         /// <summary>
@@ -401,7 +401,7 @@ namespace SecureClientCore.Data
 
             try
             {
-                table = CallSqlCommandDataTable(cmd, Surpass.Common.Errors.EErrorCodes.NULL_VALUE);
+                table = CallSqlCommandDataTable(cmd, EErrorCodes.NULL_VALUE);
 
                 foreach (DataRow row in table.Rows)
                 {
@@ -449,7 +449,7 @@ namespace SecureClientCore.Data
                 cmd.Parameters.Add(suffixparam);
 
                 //execut query
-                return CallSqlCommand(cmd, Surpass.Common.Errors.EErrorCodes.NULL_VALUE);
+                return CallSqlCommand(cmd, EErrorCodes.NULL_VALUE);
             }
         }
 
@@ -475,7 +475,7 @@ namespace SecureClientCore.Data
             cmd.Parameters.Add(userIdparam);
 
             //execut query
-            var users = CallSqlCommandDataTable(cmd, Surpass.Common.Errors.EErrorCodes.NULL_VALUE);
+            var users = CallSqlCommandDataTable(cmd, EErrorCodes.NULL_VALUE);
 
             for (int i = 0; i < users.Rows.Count; i++)
             {
@@ -516,7 +516,7 @@ namespace SecureClientCore.Data
             cmd.Parameters.Add(suffixIdParameter);
 
             //execut query
-            return CallSqlCommandInt(cmd, Surpass.Common.Errors.EErrorCodes.NULL_VALUE);
+            return CallSqlCommandInt(cmd, EErrorCodes.NULL_VALUE);
         }
 
         /// <summary>
@@ -548,7 +548,7 @@ namespace SecureClientCore.Data
             cmd.Parameters.Add(passwordParameter);
 
             //execut query
-            CallSqlCommand(cmd, Surpass.Common.Errors.EErrorCodes.NULL_VALUE);
+            CallSqlCommand(cmd, EErrorCodes.NULL_VALUE);
 
             return;
         }
@@ -590,7 +590,7 @@ namespace SecureClientCore.Data
             cmd.Parameters.Add(suffixIdParameter);
 
             //execut query
-            return CallSqlCommand(cmd, Surpass.Common.Errors.EErrorCodes.NULL_VALUE);
+            return CallSqlCommand(cmd, EErrorCodes.NULL_VALUE);
         }
 
         private string GetSyncPassword()

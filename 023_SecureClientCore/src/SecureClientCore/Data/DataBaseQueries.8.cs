@@ -47,7 +47,7 @@ namespace SecureClientCore.Data
                         exceptionMessage += ex.InnerException.Message;
                     }
 
-                    Logger.GetInstance().LogCriticalError($"Deleting uploaded document failed with: {exceptionMessage}", this.GetType().ToString(), "DeleteDocument", EErrorCodes.DELETE_UPLOADED_DOCUMENT_FAILED);
+                    Logger.GetInstance().LogCriticalError($"Deleting uploaded document failed with: {exceptionMessage}", this.GetType().ToString(), "DeleteDocument", (int)EErrorCodes.DELETE_UPLOADED_DOCUMENT_FAILED);
                     throw new CCoreException(EErrorCodes.CONTENT_INITIALIZATION_FAILED);
                 }
                 finally
@@ -105,7 +105,7 @@ namespace SecureClientCore.Data
                         exceptionMessage += ex.InnerException.Message;
                     }
 
-                    Logger.GetInstance().LogCriticalError(exceptionMessage, this.GetType().ToString(), "GetNumberofUploadedDocuments", EErrorCodes.COMMAND_INITIALIZATION_FAILED);
+                    Logger.GetInstance().LogCriticalError(exceptionMessage, this.GetType().ToString(), "GetNumberofUploadedDocuments", (int)EErrorCodes.COMMAND_INITIALIZATION_FAILED);
                     throw new CCoreException(EErrorCodes.QUERY_INITIALIZATION_FAILED);
                 }
                 finally
@@ -163,7 +163,7 @@ namespace SecureClientCore.Data
                         exceptionMessage += ex.InnerException.Message;
                     }
 
-                    Logger.GetInstance().LogCriticalError(exceptionMessage, this.GetType().ToString(), "GetUploadedDocument", EErrorCodes.CONTENT_INITIALIZATION_FAILED);
+                    Logger.GetInstance().LogCriticalError(exceptionMessage, this.GetType().ToString(), "GetUploadedDocument", (int)EErrorCodes.CONTENT_INITIALIZATION_FAILED);
                     throw new CCoreException(EErrorCodes.UNKNOWN_ERROR);
                 }
                 finally
@@ -206,7 +206,7 @@ namespace SecureClientCore.Data
                         exceptionMessage += ex.InnerException.Message;
                     }
 
-                    Logger.GetInstance().LogCriticalError(exceptionMessage, this.GetType().ToString(), "GetAllUploadedDocuments", EErrorCodes.CONTENT_INITIALIZATION_FAILED);
+                    Logger.GetInstance().LogCriticalError(exceptionMessage, this.GetType().ToString(), "GetAllUploadedDocuments", (int)EErrorCodes.CONTENT_INITIALIZATION_FAILED);
                     throw new CCoreException(EErrorCodes.UNKNOWN_ERROR);
                 }
                 finally
@@ -245,7 +245,7 @@ namespace SecureClientCore.Data
                             exceptionMessage += ex.InnerException.Message;
                         }
 
-                        Logger.GetInstance().LogCriticalError(exceptionMessage, this.GetType().ToString(), "GetAllDataChunksForUploadingByExamSessionId", EErrorCodes.CONTENT_INITIALIZATION_FAILED);
+                        Logger.GetInstance().LogCriticalError(exceptionMessage, this.GetType().ToString(), "GetAllDataChunksForUploadingByExamSessionId", (int)EErrorCodes.CONTENT_INITIALIZATION_FAILED);
                         throw new CCoreException(EErrorCodes.UNKNOWN_ERROR);
                     }
                 }
@@ -281,7 +281,7 @@ namespace SecureClientCore.Data
                             exceptionMessage += ex.InnerException.Message;
                         }
 
-                        Logger.GetInstance().LogCriticalError(exceptionMessage, this.GetType().ToString(), "GetAllDataChunksForUploading", EErrorCodes.CONTENT_INITIALIZATION_FAILED);
+                        Logger.GetInstance().LogCriticalError(exceptionMessage, this.GetType().ToString(), "GetAllDataChunksForUploading", (int)EErrorCodes.CONTENT_INITIALIZATION_FAILED);
                         throw new CCoreException(EErrorCodes.UNKNOWN_ERROR);
                     }
                 }
@@ -349,7 +349,7 @@ namespace SecureClientCore.Data
                         sQLiteTransaction.Rollback();
                     }
 
-                    Logger.GetInstance().LogCriticalError($"Failed to get documents: {ex.Message}", this.GetType().ToString(), "GetAllDocumentsForUploadingAndSetSyncingState", EErrorCodes.COMMAND_INITIALIZATION_FAILED);
+                    Logger.GetInstance().LogCriticalError($"Failed to get documents: {ex.Message}", this.GetType().ToString(), "GetAllDocumentsForUploadingAndSetSyncingState", (int)EErrorCodes.COMMAND_INITIALIZATION_FAILED);
 
                     throw;
                 }

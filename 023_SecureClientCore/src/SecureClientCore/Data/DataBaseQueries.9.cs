@@ -56,7 +56,7 @@ public partial class DataBaseQueries : DataBase, IData, IDisposable
                 }
 
                 Logger.GetInstance().LogCriticalError("strMessage: " + strMessage, "SetUploadedDocumentState", "DataBaseQueries", (int)CoreErrorCodes.SVR_NON_SPECIFIC_ERROR);
-                throw new Common.Errors.CCoreException(Common.Errors.EErrorCodes.DatabaseExceptionError);
+                throw new CCoreException(EErrorCodes.DatabaseExceptionError);
             }
             finally
             {
@@ -103,7 +103,7 @@ public partial class DataBaseQueries : DataBase, IData, IDisposable
                     }
 
                     Logger.GetInstance().LogCriticalError("strMessage: " + strMessage, "SetUploadedAudioChunkState", "DataBaseQueries", (int)CoreErrorCodes.SVR_NON_SPECIFIC_ERROR);
-                    throw new Common.Errors.CCoreException(Common.Errors.EErrorCodes.DatabaseExceptionError);
+                    throw new CCoreException(EErrorCodes.DatabaseExceptionError);
                 }
             }
         }
@@ -159,7 +159,7 @@ public partial class DataBaseQueries : DataBase, IData, IDisposable
                 }
 
                 Logger.GetInstance().LogCriticalError(strMessage, nameof(CheckDocumentContentUploadDate), nameof(DataBaseQueries), (int)CoreErrorCodes.SVR_THIS_SECTION_IS_UNAVAILABLE);
-                throw new Common.Errors.CCoreException(Common.Errors.EErrorCodes.CatastrophicError);
+                throw new CCoreException(EErrorCodes.CatastrophicError);
             }
             finally
             {
@@ -221,7 +221,7 @@ public partial class DataBaseQueries : DataBase, IData, IDisposable
                 }
 
                 Logger.GetInstance().LogCriticalError(strMessage, nameof(CheckDocumentContentUploadDate), nameof(DataBaseQueries), (int)CoreErrorCodes.SVR_NOT_AUTHORIZED);
-                throw new Common.Errors.CCoreException(Common.Errors.EErrorCodes.FallbackToDefaultBrowser);
+                throw new CCoreException(EErrorCodes.FallbackToDefaultBrowser);
             }
             finally
             {
@@ -286,7 +286,7 @@ public partial class DataBaseQueries : DataBase, IData, IDisposable
                 }
 
                 Logger.GetInstance().LogCriticalError(strMessage, nameof(CheckDocumentContentUploadDate), nameof(DataBaseQueries), (int)CoreErrorCodes.SVR_THIS_SECTION_IS_UNAVAILABLE);
-                throw new Common.Errors.CCoreException(Common.Errors.EErrorCodes.CatastrophicError);
+                throw new CCoreException(EErrorCodes.CatastrophicError);
             }
             finally
             {

@@ -39,7 +39,7 @@ namespace SecureClientCore.Local
     /// return XML strings, and a reply counts as an error whenever it starts with
     /// Error.ERROR_MARKER_STRING.
     /// </summary>
-    public class CLocalExamBase
+    public partial class CLocalExamBase
     {
         public delegate void ReportErrorHandler(string returnData, int errorCode);
 
@@ -733,7 +733,7 @@ namespace SecureClientCore.Local
                     // ...">Bad keycode</full>... gives "Bad keycode". If either marker is missing,
                     // Substring throws ArgumentOutOfRangeException, which this method does not
                     // catch.
-                    throw new CCoreException(response.Substring(response.IndexOf("\">") + 2, response.IndexOf("</full>") - response.IndexOf("\">") - 2), Error.CLIENT_ERROR_WHEN_ATTEMPTING_ADVANCED_DOWNLOAD);
+                    throw new CCoreException(response.Substring(response.IndexOf("\">") + 2, response.IndexOf("</full>") - response.IndexOf("\">") - 2), (EErrorCodes)Error.CLIENT_ERROR_WHEN_ATTEMPTING_ADVANCED_DOWNLOAD);
                 }
 
                 // A null clientInformation skips the sync. An error reply from the sync aborts the
@@ -803,7 +803,7 @@ namespace SecureClientCore.Local
                         "SetUpExamForAdvDownload",
                         Error.CLIENT_INTERNAL_ERROR);
 
-                    throw new CCoreException(Error.CLIENT_COULD_NOT_DOWNLOAD_STRUCTURE, Error.CLIENT_INTERNAL_ERROR);
+                    throw new CCoreException(Error.CLIENT_COULD_NOT_DOWNLOAD_STRUCTURE, (EErrorCodes)Error.CLIENT_INTERNAL_ERROR);
                 }
 
                 xNodeStructure = structureNode.OuterXml;
@@ -1478,7 +1478,7 @@ namespace SecureClientCore.Local
                     "DownloadExamItemsAndCandidateDocuments",
                     Error.CLIENT_INTERNAL_ERROR);
 
-                throw new CCoreException(ex.Message, Error.CLIENT_COULD_NOT_DOWNLOAD_ADVANCED);
+                throw new CCoreException(ex.Message, (EErrorCodes)Error.CLIENT_COULD_NOT_DOWNLOAD_ADVANCED);
             }
             finally
             {
@@ -1701,7 +1701,7 @@ namespace SecureClientCore.Local
                     GetType().ToString(),
                     "DownloadAndUnpackageItems",
                     Error.CLIENT_COULD_NOT_DOWNLOAD_ADVANCED);
-                throw new CCoreException(ex.Message, Error.CLIENT_INTERNAL_ERROR);
+                throw new CCoreException(ex.Message, (EErrorCodes)Error.CLIENT_INTERNAL_ERROR);
             }
             finally
             {
@@ -1895,7 +1895,7 @@ namespace SecureClientCore.Local
                     "DownloadAndUnpackageDocuments",
                     Error.CLIENT_INTERNAL_ERROR);
 
-                throw new CCoreException(ex.Message, Error.CLIENT_COULD_NOT_DOWNLOAD_COMPLETE_DOCUMENT);
+                throw new CCoreException(ex.Message, (EErrorCodes)Error.CLIENT_COULD_NOT_DOWNLOAD_COMPLETE_DOCUMENT);
             }
             finally
             {
@@ -2171,7 +2171,7 @@ namespace SecureClientCore.Local
                     "GetItemsAvailableForDownload",
                     Error.CLIENT_COULD_NOT_READ_EXAM_STRUCTURE_XML);
 
-                throw new CCoreException(ex.InnerException, Error.CLIENT_COULD_NOT_CONNECT_TO_SERVER);
+                throw new CCoreException(ex.InnerException, (EErrorCodes)Error.CLIENT_COULD_NOT_CONNECT_TO_SERVER);
             }
             catch (XmlException ex)
             {
@@ -2180,7 +2180,7 @@ namespace SecureClientCore.Local
                     "GetItemsAvailableForDownload",
                     Error.CLIENT_COULD_NOT_READ_EXAM_STRUCTURE_XML);
 
-                throw new CCoreException(ex.InnerException, Error.CLIENT_COULD_NOT_CONNECT_TO_SERVER);
+                throw new CCoreException(ex.InnerException, (EErrorCodes)Error.CLIENT_COULD_NOT_CONNECT_TO_SERVER);
             }
             catch (IOException ex)
             {

@@ -230,9 +230,9 @@ namespace SecureClientCore.Data.FileStorage
                     "[UnpackItemZipStream]ItemId: " + itemId + " exceptionString:" + exceptionString,
                     "Item",
                     "UnpackItemZipStream",
-                    (int)Marking.EErrorCodes.LocalErrorCacheAdaptiveItemFailure
+                    (int)EErrorCodes.LocalErrorCacheAdaptiveItemFailure
                 );
-                throw new CCoreException(Marking.EErrorCodes.LocalErrorCacheAdaptiveItemFailure);
+                throw new CCoreException(EErrorCodes.LocalErrorCacheAdaptiveItemFailure);
             }
         }
 
@@ -269,9 +269,9 @@ namespace SecureClientCore.Data.FileStorage
                      + " [ExceptionString]"
                      + exceptionString, "Storage",
                      "PackItem",
-                     (int)Marking.EErrorCodes.LocalErrorPackageItemFile
+                     (int)EErrorCodes.LocalErrorPackageItemFile
                  );
-                throw new CCoreException(Marking.EErrorCodes.LocalErrorPackageItemFile);
+                throw new CCoreException(EErrorCodes.LocalErrorPackageItemFile);
             }
         }
 

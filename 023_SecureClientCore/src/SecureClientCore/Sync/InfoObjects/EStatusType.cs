@@ -1,13 +1,13 @@
 namespace SecureClientCore.Sync.InfoObjects
 {
     /// <summary>
-    /// NoSync is 0, so an unset status reads as NoSync rather than Idle.
+    /// The sync controller's status. NotRunning is 0, so an unset status reads as NotRunning rather than Running.
     /// </summary>
-    public enum EStatusType
+    public enum EClientSyncControllerStatusCode
     {
-        NoSync = 0,
-        Idle = 1,
-        Busy = 2,
-        Warning = 3
+        NotRunning = 0,
+        Running = 1,
+        Syncing = 2,
+        Error = 3
     }
 }

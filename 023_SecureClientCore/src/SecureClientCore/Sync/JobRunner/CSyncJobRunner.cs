@@ -368,7 +368,7 @@ namespace SecureClientCore.Sync.JobRunner
             job.JobConfigObject = m_config.JobConfigObject;
 
             m_threadJob = new CThreadJobRunner(job, m_config.ServiceFactory, m_dataRef);
-            m_threadJobD = new CThreadJobRunnerDelegate(m_threadJob.DoWork);
+            m_threadJobD = new CThreadJobRunnerDelegate(m_threadJob.Run);
             m_threadJobD.BeginInvoke(DoNextJobOurFaceCallback, null);
         }
 

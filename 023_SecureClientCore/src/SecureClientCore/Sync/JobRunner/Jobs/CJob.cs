@@ -39,6 +39,12 @@ namespace SecureClientCore.Sync.JobRunner.Jobs
         }
 
         public bool ByodEnabled { get; set; }
+
+        // Where the jobs' log lines say they come from.
+        protected string SOURCE => GetType().Name;
+        protected const string FUNCTION = nameof(Run);
+        protected const int LOG_LEVEL = 0;
+
         protected EJobPriorities m_priority;
         protected bool m_runnable = true;
         private readonly int m_id;
