@@ -156,10 +156,25 @@ namespace DevExpress.XtraRichEdit
             }
         }
 
-        internal int LineCount => TextBox.GetLineFromCharIndex(TextBox.TextLength) + 1;
-        internal int CaretLine => TextBox.GetLineFromCharIndex(TextBox.SelectionStart);
-        internal int FirstVisibleLine => TextBox.GetLineFromCharIndex(TextBox.GetCharIndexFromPosition(new Point(1, 1)));
-        internal int LastVisibleLine => TextBox.GetLineFromCharIndex(TextBox.GetCharIndexFromPosition(new Point(1, Math.Max(1, TextBox.ClientSize.Height - 1))));
+        // Lines are counted as text lines, not as the text box wraps them, so pages do not change
+        // with the window's width.
+        internal int LineCount => LineOf(TextBox.TextLength) + 1;
+        internal int CaretLine => LineOf(TextBox.SelectionStart);
+        internal int FirstVisibleLine => LineOf(TextBox.GetCharIndexFromPosition(new Point(1, 1)));
+        internal int LastVisibleLine => LineOf(TextBox.GetCharIndexFromPosition(new Point(1, Math.Max(1, TextBox.ClientSize.Height - 1))));
+
+        private int LineOf(int charIndex)
+        {
+            var text = TextBox.Text;
+            var end = Math.Min(Math.Max(charIndex, 0), text.Length);
+            var line = 0;
+            for (var i = 0; i < end; i++)
+            {
+                if (text[i] == '\n')
+                    line++;
+            }
+            return line;
+        }
 
         internal void ToggleFontStyle(FontStyle style)
         {

@@ -70,11 +70,20 @@ namespace DevExpress.Spreadsheet
         WorkbookHistory History { get; }
     }
 
-    internal class Workbook : IWorkbook
+    internal class Workbook : IWorkbook, IDisposable
     {
-        public Workbook(XLWorkbook book)
+        private readonly Stream _source;
+
+        public Workbook(XLWorkbook book, Stream source)
         {
             Book = book;
+            _source = source;
+        }
+
+        public void Dispose()
+        {
+            Book.Dispose();
+            _source?.Dispose();
         }
 
         public XLWorkbook Book { get; }
@@ -245,8 +254,10 @@ namespace DevExpress.XtraSpreadsheet
         public void LoadDocument(string path)
         {
             GetFormat(Path.GetExtension(path));
-            using (var stream = new MemoryStream(File.ReadAllBytes(path)))
-                SetWorkbook(new XLWorkbook(stream));
+            // ClosedXML reads the loaded package again when it saves, so the stream stays open
+            // as long as the workbook.
+            var stream = new MemoryStream(File.ReadAllBytes(path), false);
+            SetWorkbook(new XLWorkbook(stream), stream);
             _documentPath = path;
             Modified = false;
             DocumentLoaded?.Invoke(this, EventArgs.Empty);
@@ -319,6 +330,13 @@ namespace DevExpress.XtraSpreadsheet
             ShowSheets(0);
         }
 
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+                _workbook?.Dispose();
+            base.Dispose(disposing);
+        }
+
         private static DocumentFormat GetFormat(string extension)
         {
             switch ((extension ?? string.Empty).ToLowerInvariant())
@@ -362,11 +380,12 @@ namespace DevExpress.XtraSpreadsheet
             return ActiveWorksheet.Cell(rowIndex + 1, columnIndex + 1);
         }
 
-        private void SetWorkbook(XLWorkbook book)
+        private void SetWorkbook(XLWorkbook book, Stream source = null)
         {
             if (book.Worksheets.Count == 0)
                 book.Worksheets.Add("Sheet1");
-            _workbook = new Workbook(book);
+            _workbook?.Dispose();
+            _workbook = new Workbook(book, source);
             _undo.Clear();
             ShowSheets(0);
         }

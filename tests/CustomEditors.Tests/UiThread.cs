@@ -6,34 +6,17 @@ using System.Windows.Forms;
 namespace CustomEditors.Tests
 {
     /// <summary>
-    /// An STA thread running a message loop with a shown host window, as the program's UI thread
-    /// does (editors are shown owned by the host's handle); the test hands it work with Invoke.
+    /// The UI thread the tests share, as the program has one: an STA thread running a message loop
+    /// with a shown host window (editors are shown owned by its handle). A test hands it work with
+    /// Invoke; disposing the instance closes the editor forms the test left open.
     /// </summary>
     internal sealed class UiThread : IDisposable
     {
-        private readonly Thread _thread;
-        private readonly ManualResetEventSlim _ready = new ManualResetEventSlim();
-        private Form _host;
+        private static readonly Lazy<Form> SharedHost = new Lazy<Form>(StartThread);
 
-        public UiThread()
-        {
-            _thread = new Thread(() =>
-            {
-                _host = new Form { Text = "Host", ShowInTaskbar = false };
-                _host.Show();
-                _ready.Set();
-                Application.Run();
-                foreach (var form in Application.OpenForms.Cast<Form>().ToList())
-                    form.Dispose();
-            });
-            _thread.SetApartmentState(ApartmentState.STA);
-            _thread.IsBackground = true;
-            _thread.Start();
-            _ready.Wait();
-            HostHandle = Invoke(() => _host.Handle);
-        }
+        private readonly Form _host = SharedHost.Value;
 
-        public IntPtr HostHandle { get; private set; }
+        public IntPtr HostHandle => Invoke(() => _host.Handle);
 
         public void Invoke(Action action)
         {
@@ -60,8 +43,31 @@ namespace CustomEditors.Tests
 
         public void Dispose()
         {
-            Invoke(() => Application.ExitThread());
-            _thread.Join(TimeSpan.FromSeconds(10));
+            Invoke(() =>
+            {
+                foreach (var form in Application.OpenForms.Cast<Form>().Where(f => f != _host).ToList())
+                    form.Dispose();
+            });
+        }
+
+        private static Form StartThread()
+        {
+            Form host = null;
+            using (var ready = new ManualResetEventSlim())
+            {
+                var thread = new Thread(() =>
+                {
+                    host = new Form { Text = "Host", ShowInTaskbar = false };
+                    host.Show();
+                    ready.Set();
+                    Application.Run();
+                });
+                thread.SetApartmentState(ApartmentState.STA);
+                thread.IsBackground = true;
+                thread.Start();
+                ready.Wait();
+            }
+            return host;
         }
     }
 }

@@ -34,7 +34,7 @@ namespace SecureClientCore
         {
             try
             {
-                DownloadStyleProfileManifestXMLSafe(keycode, hash, styleProfileId);
+                UpdateExamResponseLocalFile(keycode, hash, styleProfileId);
             }
             catch (System.Xml.XmlException xmlException)
             {
@@ -76,7 +76,7 @@ namespace SecureClientCore
 
         public void ValidateKeycode(string keycode, string hash, bool isPrecacheMode, BatteryKeycode currentKeycodeParams)
         {
-            var strValidateXML = ValidateKeycodeCore(keycode, hash, isPrecacheMode, currentKeycodeParams);
+            var strValidateXML = AttemptToValidateKeycode(keycode, hash, isPrecacheMode, currentKeycodeParams);
 
             if (isPrecacheMode)
                 return;

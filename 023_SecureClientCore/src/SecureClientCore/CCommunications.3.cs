@@ -103,7 +103,7 @@ namespace SecureClientCore
                 {
                     if (isKnownKeycode(keycode))
                     {
-                        result = validateKeycodeWithService(keycode, hash, isPreCacheMode, currentKeycodeParams);
+                        result = AcceptKeycode(keycode, hash, isPreCacheMode, currentKeycodeParams);
                     }
                     else
                     {
@@ -114,7 +114,7 @@ namespace SecureClientCore
                 }
                 else
                 {
-                    result = validateKeycodeWithService(keycode, hash, isPreCacheMode, currentKeycodeParams);
+                    result = AcceptKeycode(keycode, hash, isPreCacheMode, currentKeycodeParams);
                 }
             }
             catch (System.Xml.XmlException ex)
@@ -178,7 +178,7 @@ namespace SecureClientCore
                 {
                     if (keycode != "")
                     {
-                        candidateConfirmResult = m_assessmentServiceResolver.GetDefault().ConfirmCandidateDetailsForSecureClient(keycode, examInstanceId, m_currentClientInformation.DeliveryPlatform, m_currentClientInformation, false);
+                        candidateConfirmResult = m_assessmentServiceResolver.GetDefault().ConfirmCandidateDetailsForSecureClient(token, examInstanceId, keycode, hash, m_currentClientInformation.ClientInformation, false);
 
                         //if online connection down
                         if (candidateConfirmResult.StartsWith(Res.TheServerWasNotAbleToConfirmTheCandidateOnlineDueToConnectionError))
@@ -186,7 +186,7 @@ namespace SecureClientCore
                             return candidateConfirmResult;
                         }
 
-                        m_localExam.SetDeliveryPlatform(m_currentClientInformation.DeliveryPlatform);
+                        m_localExam.SetDeliveryPlatform(keycode);
 
                         m_localExam.UpdateExamState(candidateConfirmResult);
                     }
@@ -400,7 +400,7 @@ namespace SecureClientCore
                 string result = "";
                 if (m_connection.IsConnected)
                 {
-                    if(m_localExam.CheckExamIsAdvOrHasLocalDataWhenOnline(keycode))
+                    if(m_localExam.CheckExamIsAdvOrHasLocalDataWhenOnline(keycode) != EExamLocalDataState.NoLocalData)
                     {
                         result = m_localExam.GetExamInstanceStatusFromLocal(keycode);
                     }

@@ -313,7 +313,7 @@ namespace SecureClientCore
                                 if (item.ExamLogEventType == Convert.ToInt32(EExamLogEventTypeArgs.ExamComplete))
                                 {
                                     m_isServerCommunicationThreadRunning = true;
-                                    SendAllLogsToTheServer();
+                                    AsynchronousResponseUpload();
                                     break;
                                 }
                             }
@@ -369,7 +369,7 @@ namespace SecureClientCore
 
         public void ShowAdminConsole() {
             try {
-                ShowAdminConsoleWindow();
+                SwitchToAdminDriver();
                 buildReturnData("Admin console shown", "ShowAdminConsole");
             }
             // An error has occurred so we return it with an error code
@@ -430,7 +430,7 @@ namespace SecureClientCore
             }
 
             // pass the sync call through to access the client UI layer.
-            dtn(false, uri.ToString(), url);
+            RequestSecureClientScoreReportWindow(false, uri.ToString(), url);
         }
 
         /// <summary>

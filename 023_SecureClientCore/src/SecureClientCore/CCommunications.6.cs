@@ -37,7 +37,7 @@ namespace SecureClientCore
             }
             catch (CCoreException exc)
             {
-                SecureClientCore.Logging.Logger.GetInstance().LogException(exc, null, methodName: MethodInfo.GetCurrentMethod().Name, codeLine: nameof(SecureClientCore.CodeLines.ExceptionCsCode99));
+                SecureClientCore.Logging.Logger.GetInstance().LogException(exc, null, MethodInfo.GetCurrentMethod().Name);
                 return m_helper.BuildFullReturn(exc.Message, exc.ErrorCode);
             }
             return strReturnData;
@@ -56,21 +56,21 @@ namespace SecureClientCore
                 returndata = buildReturnData(error, null);
 
                 var executiontime = DateTime.Now.Subtract(startExecutionTime);
-                SecureClientCore.Logging.Logger.GetInstance().LogDebugEvent("Execution time for GetSecureExamResults: " + executiontime.Milliseconds + "ms", "csharp", MethodInfo.GetCurrentMethod().Name, nameof(SecureClientCore.CodeLines.CsCode132));
+                SecureClientCore.Logging.Logger.GetInstance().LogDebugEvent("Execution time for GetSecureExamResults: " + executiontime.Milliseconds + "ms", "csharp", MethodInfo.GetCurrentMethod().Name);
             }
             catch (System.Xml.XmlException exc)
             {
-                SecureClientCore.Logging.Logger.GetInstance().LogCriticalError(exc.Message, "CCommunications", "GetSecureExamResults", nameof(SecureClientCore.CodeLines.ExceptionCsCode100));
+                SecureClientCore.Logging.Logger.GetInstance().LogCriticalError(exc.Message, "CCommunications", "GetSecureExamResults");
                 throw new CCoreException(exc.InnerException, EErrorCodes.SecureExamFileWasCorrupted);
             }
             catch (CCoreException exc)
             {
-                SecureClientCore.Logging.Logger.GetInstance().LogException(exc, "CCommunications", "GetSecureExamResults::", nameof(SecureClientCore.CodeLines.ExceptionCsCode101));
+                SecureClientCore.Logging.Logger.GetInstance().LogException(exc, "CCommunications", "GetSecureExamResults::");
                 returndata = BuildReturnDataOnError(m_helper.BuildFullReturn(exc.Message, exc.ErrorCode));
             }
             catch (Exception exc)
             {
-                SecureClientCore.Logging.Logger.GetInstance().LogCriticalError(exc.Message, "CCommunications", "GetSecureExamResults::", nameof(SecureClientCore.CodeLines.ExceptionCsCode102));
+                SecureClientCore.Logging.Logger.GetInstance().LogCriticalError(exc.Message, "CCommunications", "GetSecureExamResults::");
                 throw new CCoreException(exc.InnerException, EErrorCodes.SecureExamFileWasCorrupted);
             }
             return returndata;
@@ -189,7 +189,7 @@ namespace SecureClientCore
 
                     if (m_fileDialog.ShowDialog() == DialogResult.OK)
                     {
-                        WriteDataToFileNoPermissionFound(filedata);
+                        WriteByteArrayToFile(filedata);
 
                         if (IsLockedMode)
                         {
@@ -260,11 +260,11 @@ namespace SecureClientCore
                 buildReturnData(m_helper.BuildSuccessfulResult(m_savedReturnStringSaveAttachment), "csharp");
                 try
                 {
-                    CHelperMethods.RunFunctionInAMoment(DevInfo);
+                    CHelperMethods.RunFunctionInAMoment(GetSaveAttachment);
                 }
                 catch (Exception exc)
                 {
-                    SecureClientCore.Logging.Logger.GetInstance().LogException(exc, null, nameof(DevInfo));
+                    SecureClientCore.Logging.Logger.GetInstance().LogException(exc, null, nameof(GetSaveAttachment));
                 }
 
                 var executiontime = DateTime.Now.Subtract(startExecutionTime);

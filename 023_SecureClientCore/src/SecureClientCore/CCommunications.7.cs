@@ -42,7 +42,7 @@ namespace SecureClientCore
                         if (AllowAsyncCalls)
                         {
                             method.BeginInvoke(username, examDetails, keycode, examInstanceId, currentState, null, null);
-                            duo(examDetails);
+                            SetScheduleDateTimes(examDetails);
                         }
                         else
                         {
@@ -350,7 +350,7 @@ namespace SecureClientCore
 
         public void ShowAudioSettings()
         {
-            dtm("");
+            LaunchAudioSettingsControl("");
         }
 
         public void SetLanguageInUi()

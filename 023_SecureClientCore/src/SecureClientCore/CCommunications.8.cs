@@ -20,6 +20,7 @@ using System.Xml.Linq;
 using System.Security.Cryptography;
 using Aliasing;
 using Surpass.Common.Hashing;
+using Resource = SecureClientCore.Properties.Resources;
 
 namespace SecureClientCore
 {
@@ -232,7 +233,7 @@ namespace SecureClientCore
             {
                 while (m_isServerCommunicationThreadRunning)
                 {
-                    CacheSubmittedExamsAndUpload();
+                    UploadCandidateResponsesAndSyncLogsToCentral();
 
                     Thread.Sleep(GetJitteredTimebetweenServerCalls(m_localExam.UploadDirtyResponses));
                 }
@@ -248,7 +249,7 @@ namespace SecureClientCore
             catch (Exception Ex)
             {
                 Logger.GetInstance().LogError("General Error : " + Ex.Message, "UploadAllCachedSubmittedExams", "Attempt to periodically upload exam responses has failed...", Convert.ToInt32(EErrorCodes.TCPSERVERFAILED));
-                RestartServerCommsThread();
+                UploadAllCachedSubmittedExamsThread();
             }
         }
         private int GetJitteredTimebetweenServerCalls(int baseTimeSeconds)
@@ -268,7 +269,7 @@ namespace SecureClientCore
                 lock (m_flexThreadLocker)
                 {
                     action();
-                    return buildReturnData(m_helper.BuildSuccessfulResult(), "submitExamResult");
+                    return buildReturnData(m_helper.BuildSuccessfulResult(string.Empty), "submitExamResult");
                 }
             }
             catch (XmlException EX)

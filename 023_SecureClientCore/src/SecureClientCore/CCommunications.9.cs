@@ -451,7 +451,7 @@ namespace SecureClientCore
 				return;
 			}
 
-			m_uploadAllCachedSubmittedExamsThread = new Thread(DoUploadAllCachedSubmittedExams);
+			m_uploadAllCachedSubmittedExamsThread = new Thread(UploadAllCachedSubmittedExams);
 			m_uploadAllCachedSubmittedExamsThread.Start();
 		}
 

@@ -127,7 +127,7 @@ namespace SecureClientCore
             set
             {
                 m_syncController = value;
-                m_syncController.Changed += OnExamSyncControllerChanged;
+                m_syncController.Changed += EventHandlerGetSecureClientInformation;
             }
         }
 
@@ -259,7 +259,7 @@ namespace SecureClientCore
 
             if (m_syncController != null) 
             {
-                m_syncController.Changed -= OnExamSyncControllerChanged;
+                m_syncController.Changed -= EventHandlerGetSecureClientInformation;
             }
 
             try

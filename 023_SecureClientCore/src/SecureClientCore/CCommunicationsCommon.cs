@@ -46,7 +46,7 @@ namespace SecureClientCore
         protected readonly IExecutionWithRetriesService m_executionWithRetriesService;
         protected readonly IAdvancedEncryptionKeyProvider m_advancedEncryptionKeyProvider;
         protected readonly IEncryptionConstants m_encryptionConstants;
-        protected readonly ICLocalAdmin m_localAdmin;
+        protected readonly CLocalAdmin m_localAdmin;
         protected readonly CSecureClientAliasingController m_aliasingController = new CSecureClientAliasingController();
         protected readonly object m_flexThreadLocker = new object();
         protected CClientInformation m_currentClientInformation = new CClientInformation();

@@ -35,7 +35,7 @@ namespace SecureClientCore
                 switch (request.Name)
                 {
                     case "VerifyIsAlive":
-                        Logger.GetInstance().LogInfo(EMessageOrigin.FlashAS, "VerifyIsAlive", "Is alive");
+                        Logger.GetInstance().LogEvent("Is alive", "VerifyIsAlive");
                         break;
                     case "UserClosedWindow":
                         m_communications.DestroyToken(request.Arguments.GetStringArg("invigilateToken"));

@@ -13,6 +13,14 @@ namespace SecureClientCore
         private bool m_initialised;
         private string m_clientName;
 
+        /// <summary>
+        /// The folder (under the delivery's SRC folder, beside Shared) holding each client's aliasing files.
+        /// </summary>
+        private static class Constants
+        {
+            public const string clientFolder = @"\Clients";
+        }
+
         public string ClientName
         {
             get { return m_clientName; }
@@ -96,7 +104,7 @@ namespace SecureClientCore
                 throw new CCoreException(EErrorCodes.AliasingDefinitionFileLoadFailed);
             }
 
-            var clientPath = deliveryModelPath + srcFloder + SecureClientCore.Constants.clientFolder + "\\" + m_clientName + "\\";
+            var clientPath = deliveryModelPath + srcFloder + Constants.clientFolder + "\\" + m_clientName + "\\";
             var shredPath = deliveryModelPath + srcFloder + @"\Shared\";
 
             m_aliasingManager.LanguageXml = languageXml;

@@ -23,6 +23,21 @@ namespace SecureClientCore
         /// There is local cached data..
         /// </summary>
         CachedData,
+
+        /// <summary>
+        /// No local data: the exam is delivered as new.
+        /// </summary>
+        New_Delivery = NoLocalData,
+
+        /// <summary>
+        /// The exam was downloaded in advance and is primed.
+        /// </summary>
+        Exam_Is_Primed = AdvancedData,
+
+        /// <summary>
+        /// Data left from an earlier delivery.
+        /// </summary>
+        Residual_Data = CachedData,
     }
 
     #endregion

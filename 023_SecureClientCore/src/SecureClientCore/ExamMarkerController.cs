@@ -85,7 +85,7 @@ namespace SecureClientCore
                 }
 
                 var responseHelper = new ResponseHelper();
-                var itemResponse = responseHelper.ExtractResponse(xml);
+                var itemResponse = responseHelper.GetItemCorrectResponses(xml);
                 if (itemResponse != null)
                 {
                     if (!string.IsNullOrEmpty(itemResponse.DragAndDropAns))
@@ -123,7 +123,7 @@ namespace SecureClientCore
             var elapsed = stp.Elapsed;
             stp.Stop();
             var id = string.Format("Marked Exam Section {0} in {1}", sectionId, elapsed);
-            Logger.GetInstance().LogDebugEventInCallingMethod(id, "SecureClientCore.Exams.ItemMarker", "MarkSection", DiagnosticsMessages.SectionMarkedWithDuration( sectionId, elapsed));
+            Logger.GetInstance().LogDebugEventInCallingMethod(id, "SecureClientCore.Exams.ItemMarker", "MarkSection");
             return structureXml.Descendants("Section").FirstOrDefault(a => (int)a.Attribute("ID") == sectionId);
         }
 
@@ -220,7 +220,7 @@ namespace SecureClientCore
 
             var userXml = XDocument.Parse(userResponse).Root;
             XElement expectedXml = XDocument.Parse(xml).Root;
-            return marker.MarkPage(userXml, expectedXml, false, null);
+            return marker.MarkPage(expectedXml, userXml, false, null);
         }
 
         private List<string> GetSelDescendants(Model.Item item)

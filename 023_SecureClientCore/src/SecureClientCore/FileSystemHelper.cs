@@ -22,7 +22,7 @@ namespace SecureClientCore
                 }
                 catch (Exception e)
                 {
-                    Logger.GetInstance().LogException(e, "FileSystemHelper::GetBytesFromFileUsingFileStream()", "Exception", "FileSystemHelper");
+                    Logger.GetInstance().LogException(e, "FileSystemHelper::GetBytesFromFileUsingFileStream()", "Exception");
                     throw;
                 }
                 finally

@@ -18,7 +18,7 @@ namespace SecureClientCore
         void GetExamsForConsole();
         void ShowDownloadExamsWindow(string userName, string token);
         void PackageToUsb();
-        void UploadCachedExam(UploadExamsTokenSet token, XmlNode examsNode, bool enableEncryption, bool createAssessmentService, string url, string suffix, string invigilateServiceUrl);
+        void UploadCachedExam(UploadExamsTokenSet token, XmlNode examsNode, bool enableEncryption, bool createAssessmentService, string url = null, string suffix = null, string invigilateServiceUrl = null);
         void SubmitExamsFromAdminConsole(XmlNode examsXML);
         void UpdateExamDuration(string keycode, string duration, string reason);
         void DeleteExams(string examsXmlString);

@@ -158,6 +158,10 @@ namespace SecureClientCore
 
         void ShowAdminConsole();
 
+        void ShowMinimizeClientWindow();
+
+        void ShowMainScreen();
+
         SwitchToHtmlDriverEventArgs _switchToHtmlDriverEventArgs { get; set; }
 
         SwitchToFlashDriverEventArgs _switchToFlashDriverEventArgs { get; set; }

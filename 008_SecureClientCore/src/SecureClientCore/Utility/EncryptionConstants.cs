@@ -1,4 +1,5 @@
 using SecureClientCore.Data;
+using SecureClientCore.Enums;
 using Surpass.Common.Encryption;
 using System.Security;
 
@@ -9,6 +10,18 @@ namespace SecureClientCore.Utility
     /// </summary>
     public class EncryptionConstants : CConfigReader, IEncryptionConstants
     {
+        /// <summary>
+        /// The app.config keys the keys are kept under, and the defaults.
+        /// </summary>
+        private static class Constants
+        {
+            public const string StandardEncryptionKeyVariable = "StandardEncryptionKey";
+            public const string AdvancedEncryptionKeyVariable = "AdvancedEncryptionKey";
+            public const string PasswordToProtectOfficeDocumentKeyVariable = "PasswordToProtectOfficeDocument";
+            public const string StandardEncryptionKey = "<STANDARD_ENCRYPTION_KEY>";
+            public const string DefaultPasswordToProtectOfficeDocumentKey = "<OFFICE_DOCUMENT_PASSWORD>";
+        }
+
         private readonly DpApiEncryption _dpApiEncryption;
         private readonly IData _data;
 
@@ -78,7 +91,7 @@ namespace SecureClientCore.Utility
             if (KeyExists(Constants.AdvancedEncryptionKeyVariable))
             {
                 var advancedEncryptionKey = _dpApiEncryption.DecryptString(
-                    GetStringFromAppConfig(Constants.AdvancedEncryptionKeyVariable, isProtected: true),
+                    GetStringFromAppConfig(Constants.AdvancedEncryptionKeyVariable),
                     ESecurityLevel.LocalMachine,
                     null);
 
@@ -96,7 +109,7 @@ namespace SecureClientCore.Utility
             {
                 var passwordToProtectOfficeDocument = _dpApiEncryption.DecryptString(
                     GetStringFromAppConfig(
-                        Constants.PasswordToProtectOfficeDocumentKeyVariable, isProtected: true),
+                        Constants.PasswordToProtectOfficeDocumentKeyVariable),
                     ESecurityLevel.LocalMachine,
                     null);
 

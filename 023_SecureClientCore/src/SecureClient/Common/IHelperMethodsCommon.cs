@@ -7,7 +7,7 @@ namespace SecureClient.Common
     /// </summary>
     public interface IHelperMethodsCommon
     {
-        bool BringToFront(IntPtr handle, IntPtr ownerHandle, bool applyZOrderTop);
+        bool BringToFront(IntPtr handle, IntPtr ownerHandle, bool applyZOrderTop = false);
 
         void SendItBack(IntPtr handle);
 

@@ -15,7 +15,7 @@ namespace SecureClient.Common
 
         bool LogCriticalError(string errorMessage, [CallerMemberName] string memberName = "",
                 [CallerFilePath] string sourceFilePath = "",
-                [CallerLineNumber] int sourceLineNumber = 0);
+                [CallerLineNumber] int ErrorID = 0);
 
         bool LogError(string errorMessage, [CallerMemberName] string memberName = "",
                 [CallerFilePath] string sourceFilePath = "",
@@ -31,7 +31,7 @@ namespace SecureClient.Common
 
         bool LogDebugEvent(string eventMessage, [CallerMemberName] string memberName = "",
                 [CallerFilePath] string sourceFilePath = "",
-                [CallerLineNumber] int sourceLineNumber = 0);
+                [CallerLineNumber] int ErrorID = 0);
 
         bool LogCriticalErrorInCallingMethod(string errorMessage, [CallerMemberName] string memberName = "",
                 [CallerFilePath] string sourceFilePath = "",
@@ -52,5 +52,16 @@ namespace SecureClient.Common
         bool LogDebugEventInCallingMethod(string eventMessage, [CallerMemberName] string memberName = "",
                 [CallerFilePath] string sourceFilePath = "",
                 [CallerLineNumber] int sourceLineNumber = 0);
+
+        // Callers that pass the last source detail as text (a line number or a message written as a string).
+        bool LogException(Exception ex, string memberName, string sourceFilePath, object sourceLineNumber);
+
+        bool LogCriticalError(string errorMessage, string memberName, string sourceFilePath, object sourceLineNumber);
+
+        bool LogEvent(string eventMessage, string memberName, string sourceFilePath, object sourceLineNumber);
+
+        bool LogDebugEvent(string eventMessage, string memberName, string sourceFilePath, object sourceLineNumber);
+
+        bool LogInfo(SecureClientCore.Logging.EMessageOrigin origin, string memberName, string eventMessage);
     }
 }

@@ -16,7 +16,7 @@ using Surpass.Common.DesktopManagement;
 
 namespace SecureClientCore.Attachments
 {
-    public class AttachmentController : IAttachmentController
+    public partial class AttachmentController : IAttachmentController
     {
         #region Fields
 

@@ -10,6 +10,15 @@ namespace SecureClientCore.CDNResources
 {
     public class CDNResourceController : ICDNResourceController
     {
+        /// <summary>
+        /// The error ids the download failures are logged with.
+        /// </summary>
+        private static class Constants
+        {
+            public const int ERROR_CODE_VIDEO_DOWNLOAD_FAIL = (int)EErrorCodes.CCORE_CDN_VIDEODOWNLOAD_ERROR;
+            public const int ERROR_CODE_FILE_DOWNLOAD_FAIL = (int)EErrorCodes.CDNFileDownloadFailure;
+        }
+
         readonly IStorage _fileStorage;
         readonly IConstants _constants;
         readonly ILogger _logger;

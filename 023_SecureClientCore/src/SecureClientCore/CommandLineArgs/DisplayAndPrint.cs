@@ -6,6 +6,7 @@ namespace SecureClientCore.CommandLineArgs
         /// Value not specified
         /// </summary>
         NotSet,
+        None = NotSet,
         /// <summary>
         /// display only
         /// </summary>
@@ -17,6 +18,8 @@ namespace SecureClientCore.CommandLineArgs
         /// <summary>
         /// display and print after exam submit - to the default printer
         /// </summary>
-        DisplayAndPrintToDefaultPrinter
+        DisplayAndPrintToDefaultPrinter,
+        ReportOnly,
+        PrintOnly
     }
 }

@@ -62,6 +62,26 @@ namespace SecureClientCore.Data
             get { return hhs; }
         }
 
+        internal static string AssessmentQueryName
+        {
+            get { return hcan; }
+        }
+
+        internal static int EngineID
+        {
+            get { return hhci; }
+        }
+
+        internal static string PackageId
+        {
+            get { return hhk; }
+        }
+
+        internal static string ClientSecretKey
+        {
+            get { return hhs; }
+        }
+
         public static string ENABLE_SCREEN_CAPTURING_SECURE_STRING
         {
             get { return scss; }

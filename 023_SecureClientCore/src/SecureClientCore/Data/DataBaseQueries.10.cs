@@ -10,6 +10,7 @@ using SecureClientCore.Properties;
 using SecureClientCore.Utility;
 using System.Data.SQLite;
 using System.Linq;
+using ECoreExceptionCodes = SecureClientCore.EErrorCodes;
 
 namespace SecureClientCore.Data
 {

@@ -20,7 +20,7 @@ namespace SecureClientCore.Data
         {
             int threshold = 0;
 
-            if (GetExamState(keycode) == (int)EExamState.ExamSubmitted)
+            if (GetExamState(keycode) == (int)EExamStates.Exam_Submitted)
             {
                 DataSet strDataSet;
 
@@ -194,7 +194,7 @@ namespace SecureClientCore.Data
                         if (ex.InnerException != null)
                             msg += ex.InnerException.Message;
                         Logger.GetInstance().LogCriticalError($"{DataBaseError.QueryFailed + msg}", nameof(DataBaseQueries),
-                                                        nameof(IData.InsertExamStateChange),
+                                                        nameof(IData.GetItemSpaceBuffer),
                                                         Utility.MethodBase.GetCurrentMethod().TryGetLineNumber());
                         throw new CCoreException(EErrorCodes.ItemSpaceInfoQueryError);
                     }
@@ -218,7 +218,7 @@ namespace SecureClientCore.Data
                     {
                         command.CommandText = DataScripts.getItemSpaceBuffer;
                         SQLiteParameter _path =
-                        new SQLiteParameter("itemspaceid", DbType.Int32);
+                        new SQLiteParameter("itemspaceid", DbType.String);
                         command.Parameters.Add(_path);
 
                         _path.Value = itemspaceid;
@@ -259,7 +259,7 @@ namespace SecureClientCore.Data
                         if (ex.InnerException != null)
                             msg += ex.InnerException.Message;
                         Logger.GetInstance().LogCriticalError($"{DataBaseError.QueryFailed + msg}", nameof(DataBaseQueries),
-                                                        nameof(IData.InsertExamStateChange),
+                                                        nameof(IData.GetItemSpacePath),
                                                         Utility.MethodBase.GetCurrentMethod().TryGetLineNumber());
                         throw new CCoreException(EErrorCodes.ItemSpaceInfoQueryError);
                     }

@@ -36,7 +36,7 @@ namespace SecureClientCore.Data
                 {
                     try
                     {
-                        cmd.CommandText = Properties.DataScripts.updateExamStateValue;
+                        cmd.CommandText = Properties.DataScripts.updateExamXml;
 
                         var param = new SQLiteParameter("@keycode", System.Data.DbType.String);
                         param.Value = keyCode;

@@ -156,7 +156,7 @@ namespace SecureClientCore.Data
                     if (exp.InnerException != null)
                         msg += exp.InnerException.Message;
                     Logger.GetInstance()
-                       .LogCriticalError("DataBaseCommands::GetStudentXml Exception: " + msg, nameof(DataBaseCommands),
+                       .LogCriticalError("DataBaseCommands::GetStudentXml Exception: " + msg, nameof(DataBaseQueries),
                             "GetStudentXml", 213);
                     throw new CCoreException(EErrorCodes.SQLStatementFailed);
                 }
@@ -201,11 +201,11 @@ namespace SecureClientCore.Data
             catch (CCoreException exp)
             {
                 var msg = exp.Message;
-                Logger.GetInstance().LogCriticalError("DataBaseQueries::GetStudentXml Exception: " + msg, nameof(DataBaseCommands), "GetStudentXml", 1212);
+                Logger.GetInstance().LogCriticalError("DataBaseQueries::GetStudentXml Exception: " + msg, nameof(DataBaseQueries), "GetStudentXml", 1212);
             }
             catch (Exception exp)
             {
-                Logger.GetInstance().LogCriticalError("DataBaseQueries::GetStudentXml Exception: " + exp.Message, nameof(DataBaseCommands), "GetStudentXml", 214);
+                Logger.GetInstance().LogCriticalError("DataBaseQueries::GetStudentXml Exception: " + exp.Message, nameof(DataBaseQueries), "GetStudentXml", 214);
             }
         }
 
@@ -242,7 +242,7 @@ namespace SecureClientCore.Data
                     if (exp.InnerException != null)
                         msg += exp.InnerException.Message;
                     Logger.GetInstance()
-                       .LogCriticalError("DataBaseCommands::GetCentreXml Exception: " + msg, nameof(DataBaseCommands),
+                       .LogCriticalError("DataBaseCommands::GetCentreXml Exception: " + msg, nameof(DataBaseQueries),
                             "GetCentreXml", 1213);
                     throw new CCoreException(EErrorCodes.SQLStatementFailed);
                 }

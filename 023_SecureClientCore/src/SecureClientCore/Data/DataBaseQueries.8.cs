@@ -20,7 +20,7 @@ namespace SecureClientCore.Data
                 try
                 {
                     sQLiteCommand.CommandText = DataScripts.deleteUploadedDocument;
-                    var itemIdparameter = new SQLiteParameter("@ItemId", DbType.Int32);
+                    var itemIdparameter = new SQLiteParameter("@ItemId", DbType.String);
                     var examSessionIdparameter = new SQLiteParameter("@ExamSessionId", DbType.Int32);
                     var docIdparameter = new SQLiteParameter("@DocId", DbType.Int32);
 
@@ -72,7 +72,7 @@ namespace SecureClientCore.Data
 
 
                     sQLiteCommand.CommandText = DataScripts.getNumofUploadedDocuments;
-                    var itemIdparameter = new SQLiteParameter("@ItemId", DbType.Int32);
+                    var itemIdparameter = new SQLiteParameter("@ItemId", DbType.String);
                     var examSessionIdparameter = new SQLiteParameter("@ExamSessionId", DbType.Int32);
                     var docIdparameter = new SQLiteParameter("@DocId", DbType.Int32);
                     sQLiteCommand.Parameters.Add(itemIdparameter);
@@ -129,7 +129,7 @@ namespace SecureClientCore.Data
                 try
                 {
                     sQLiteCommand.CommandText = DataScripts.getUploadedDocumentContents;
-                    var itemIdparameter = new SQLiteParameter("@ItemId", DbType.Int32);
+                    var itemIdparameter = new SQLiteParameter("@ItemId", DbType.String);
                     var examSessionIdparameter = new SQLiteParameter("@ExamSessionId", DbType.Int32);
                     var docIdparameter = new SQLiteParameter("@DocId", DbType.Int32);
 

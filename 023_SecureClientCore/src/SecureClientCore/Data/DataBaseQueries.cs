@@ -241,8 +241,8 @@ namespace SecureClientCore.Data
 
             var statesThatCanBeDeleteByThirtyDayCheck = new List<int>
             {
-                (int)ExamState.Submitted,
-                (int)ExamState.Aborted
+                (int)EExamStates.Exam_Submitted,
+                (int)EExamStates.Exam_Voided
             };
 
             if (dataResult.Rows.Count >= 1)

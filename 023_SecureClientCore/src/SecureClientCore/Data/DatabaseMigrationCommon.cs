@@ -186,6 +186,18 @@ namespace SecureClientCore.Data
             }
         }
 
+        private static void DeleteCurrentDatabase(string databaseFullPath)
+        {
+            try
+            {
+                File.Delete(databaseFullPath);
+            }
+            catch (IOException)
+            {
+                LogLockingProcesses(databaseFullPath);
+            }
+        }
+
         private static void LogLockingProcesses(string file)
         {
             foreach (var current in FileLockInfo.GetLockingProcesses(file))

@@ -18,8 +18,6 @@ namespace SecureClientCore.Data
 
             AppDomain.CurrentDomain.SetData(string.Format(CultureInfo.CurrentCulture, "DataDirectory-{0}", Process.GetCurrentProcess().Id), "abc123");
 
-            SQLiteCommand.Execute("PRAGMA encoding = \"UTF-16\"", SQLiteExecuteType.NonQuery, "PRAGMA encoding;");
-
             return new SQLiteConnectionStringBuilder(string.Format(CultureInfo.CurrentCulture, "Data Source={0};Version=3;Compress=True;Page Size=4096", dbPath))
             {
                 Password = ConstantsFactory.GetConstants().SDP

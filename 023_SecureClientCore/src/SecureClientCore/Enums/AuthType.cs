@@ -3,6 +3,6 @@ namespace SecureClientCore.Enums
     public enum AuthType
     {
         Keycode,
-        PIN
+        Pin
     }
 }

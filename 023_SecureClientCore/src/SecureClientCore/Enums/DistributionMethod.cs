@@ -3,7 +3,11 @@ namespace SecureClientCore.Enums
     public enum DistributionMethod
     {
         Undefined,
+        None = Undefined,
+        UNKNOWN = Undefined,
         Online,
-        Offline
+        Offline,
+        CLOUD = Online,
+        IncludedContentAppendedToLocalPayload = Offline
     }
 }

@@ -4,6 +4,7 @@ namespace SecureClientCore.Enums
     {
         Quit,
         ReStart,
-        Finish
+        Finish,
+        Cancelled
     }
 }

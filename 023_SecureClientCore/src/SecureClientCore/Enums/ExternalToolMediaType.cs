@@ -13,6 +13,15 @@ namespace SecureClientCore.Enums
         Html,
         Url,
         AnimationZip,
-        OfficeDocument
+        OfficeDocument,
+        Note,
+        Source,
+        Accommodations,
+        CourseContent,
+        Web,
+        WebSite = Web,
+        QText,
+        StandAlone,
+        Csv
     }
 }

@@ -3,6 +3,7 @@ namespace SecureClientCore.Enums
     public enum ExternalToolViewType
     {
         Popup = 1,
-        Panel = 2
+        Panel = 2,
+        Docked = 3
     }
 }

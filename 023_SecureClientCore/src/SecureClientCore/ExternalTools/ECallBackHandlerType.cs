@@ -5,6 +5,12 @@ namespace SecureClientCore.ExternalTools
         ToolPopupAutoSave,
         ToolPopupOpened,
         ToolPopupClosed,
-        ToolPdfFileSelectionChanged
+        ToolPdfFileSelectionChanged,
+        Loaded,
+        Unloaded,
+        Processed,
+        DataSubmission,
+        AutoSave,
+        ToolFileOrderSelectionChanged
     }
 }

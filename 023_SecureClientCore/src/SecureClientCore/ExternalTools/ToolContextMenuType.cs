@@ -3,6 +3,8 @@ namespace SecureClientCore.ExternalTools
     public enum ToolContextMenuType {
         BrowserDefault, 
         Developer,
-        Disabled
+        Disabled,
+        AllCapabilities = BrowserDefault,
+        Extended = Developer
     }
 }

@@ -14,6 +14,12 @@ namespace SecureClientCore.ExternalTools
 
         ExternalToolsViewer,
 
-        DocumentEditor
+        DocumentEditor,
+        Application,
+        ApplicationTool = Application,
+        DisplayMedia,
+        ExternalItemTool,
+        WritingTool,
+        QuestionsAssetTool
     }
 }

@@ -242,8 +242,8 @@ namespace SecureClientCore.Local
 
                 switch (examState)
                 {
-                    case (int)EExamState.Live:
-                    case (int)EExamState.Upgradable:
+                    case ExamState.ENGINEERING_MODE:
+                    case ExamState.FIXED_MODE:
                         this.m_Data.SetPinForExam(keycode, pin);
                         resultOuter = "<markings>complete</markings>";
                         break;

@@ -16,6 +16,7 @@ namespace SecureClientCore.Local
     using Utility;
     using File = System.IO.File;
     using SecureClient.Common.Localization;
+    using static SecureClientCore.Local.LocalizedStrings;
     using System.Threading;
     using System.Globalization;
     using System.Linq;
@@ -61,11 +62,11 @@ namespace SecureClientCore.Local
                 if (disposing)
                 {                    
                     // Release any managed resources
-                    m_attachmentController.ReportOpenAttachmentFailure -= this.ReportOpenAttachmentFailure;
-                    m_attachmentController.ProcessListChanged -= this.CAttachmentController_ProcessListChanged;
-                    m_desktopProcessManager.ProcessStarted -= this.ExamDesktopProcessManager_ProcessStarted;
+                    m_attachmentController.ReportOpenAttachmentFailure -= this.m_attachmentController_ReportOpenAttachmentFailure;
+                    m_attachmentController.ProcessListChanged -= this.m_attachmentController_ProcessListChanged;
+                    m_desktopProcessManager.ProcessStarted -= this.DesktopProcess_Started;
                     m_attachmentController.ProcessExited -= m_attachmentController_ProcessExited;
-                    m_desktopProcessManager.ProcessStopped -= this.ExamDesktopProcessManager_ProcessStopped;
+                    m_desktopProcessManager.ProcessStopped -= this.DesktopProcess_Stopped;
                 }
 
                 _isDisposed = true;
@@ -261,7 +262,7 @@ namespace SecureClientCore.Local
                 throw new CCoreException(EErrorCodes.ErrorItemsNotFound);
             }
 
-            var dpApiEncryption = new DpApiEncryption();
+            var dpApiEncryption = new Surpass.Common.Encryption.DpApiEncryption();
             SecureString encryptionKey = null;
 
             var encryptedContent = m_data.GetItemContentAdvancedEncryption(itemId, itemVersion, Keycode.GetLastTwoChars());
@@ -312,8 +313,8 @@ namespace SecureClientCore.Local
         protected SecureString GetItemEncryptionKey(string itemId, int itemVersion)
         {
             SecureString encryptionKey;
-            byte[] encryptedKey = null;
-            var dpApiEncryption = new DpApiEncryption();
+            SecureString encryptedKey = null;
+            var dpApiEncryption = new Surpass.Common.Encryption.DpApiEncryption();
 
             encryptionKey = null;
             encryptedKey = m_data.GetEncryptedItemEncryptionKey(itemId, itemVersion, Keycode.GetLastTwoChars());
@@ -347,7 +348,7 @@ namespace SecureClientCore.Local
         /// <param name="languageCode">iso3 code</param>
         private void ChangeCulture(string languageCode)
         {
-            CultureInfo culture = LocalizationHelper.GetCulture(languageCode);
+            CultureInfo culture = global::SecureClient.Common.Localization.LocalizationHelper.GetCulture(languageCode);
 
             Thread.CurrentThread.CurrentCulture = culture;
             Thread.CurrentThread.CurrentUICulture = culture;
@@ -384,7 +385,7 @@ namespace SecureClientCore.Local
         /// <returns>the numeric value</returns>
         private double GetElementValueAsDouble(XElement element)
         {
-            return ParseDouble(element.Value);
+            return GetSignatureD(element.Value);
         }
 
         /// <summary>
@@ -452,7 +453,7 @@ namespace SecureClientCore.Local
                 {
                     scoreBoundary = new CScoreBoundary(scoreBoundaryNode);
 
-                    switch (scoreBoundary.Modifier == Localization.Data.TranslateString("1789"))
+                    switch (scoreBoundary.Modifier == TranslateString("1789"))
                     {
                         case false:
                             _scoreBoundaries.Add(scoreBoundary);
@@ -481,20 +482,20 @@ namespace SecureClientCore.Local
             {
                 try
                 {
-                    _showScoreBoundaries = (scoreBoundaries.Attributes[Localization.Data.TranslateString("1788")].Value == Localization.Data.TranslateString("1787"));
+                    _showScoreBoundaries = (scoreBoundaries.Attributes[TranslateString("1788")].Value == TranslateString("1787"));
 
-                    XmlNodeList scoreBoundariesHigher = scoreBoundaries.SelectNodes(Localization.Data.TranslateString("1786"));
+                    XmlNodeList scoreBoundariesHigher = scoreBoundaries.SelectNodes(TranslateString("1786"));
 
                     this._scoreBoundariesHigher = new ScoreBoundaries(scoreBoundariesHigher);
 
-                    XmlNodeList scoreBoundariesLower = scoreBoundaries.SelectNodes(Localization.Data.TranslateString("1785"));
+                    XmlNodeList scoreBoundariesLower = scoreBoundaries.SelectNodes(TranslateString("1785"));
 
                     this._scoreBoundariesLower = new ScoreBoundaries(scoreBoundariesLower);
 
                 }
                 catch (Exception ex)
                 {
-                    Logger.GetInstance().LogException(ex: ex, message:  Localization.Data.TranslateString("1782"), action: Localization.Data.TranslateString("1732"), errorCode: (int) CCodes.SCBCCS001);
+                    Logger.GetInstance().LogException(ex, TranslateString("1782"), TranslateString("1732"), (int) CCodes.SCBCCS001);
 
                 }//end catch
 
@@ -522,7 +523,7 @@ namespace SecureClientCore.Local
                     }
                     catch (Exception ex)
                     {
-                        Logger.GetInstance().LogException(ex, Localization.Data.TranslateString("1107"), "Unable to get item boundry", 168);
+                        Logger.GetInstance().LogException(ex, TranslateString("1107"), "Unable to get item boundry", 168);
                         return boundaryName;
                     }
 
@@ -547,7 +548,7 @@ namespace SecureClientCore.Local
                 }
                 catch (Exception ex)
                 {
-                    Logger.GetInstance().LogException(ex, Localization.Data.TranslateString("1107"), "Unable to get item boundry", 357);
+                    Logger.GetInstance().LogException(ex, TranslateString("1107"), "Unable to get item boundry", 357);
                 }
 
                 return boundaryName;
@@ -561,7 +562,7 @@ namespace SecureClientCore.Local
 
             public CScoreBoundary(XmlNode scoreBoundary) : base(scoreBoundary)
             {
-                m_higherBoundarySet = (scoreBoundary.Attributes[Localization.Data.TranslateString("1781")].Value == Localization.Data.TranslateString("1780"));
+                m_higherBoundarySet = (scoreBoundary.Attributes[TranslateString("1781")].Value == TranslateString("1780"));
             }
 
             public bool HigherBoundarySet => m_higherBoundarySet;

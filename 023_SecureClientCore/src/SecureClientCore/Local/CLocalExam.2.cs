@@ -35,9 +35,9 @@ namespace SecureClientCore.Local
         #region Events
         private void BrowserWindowOpenedEvent()
         {
-            if (evu != null)
+            if (AttachmentOpen != null)
             {
-                evu(this, new EventArgs());
+                AttachmentOpen(this, new EventArgs());
             }
         }
 
@@ -92,9 +92,9 @@ namespace SecureClientCore.Local
 
         private void OnBrowserLoadingNotification(string a)
         {
-            if (evw != null)
+            if (m_htmlResilenceEventHandler != null)
             {
-                evw(this, a);
+                m_htmlResilenceEventHandler(this, a);
             }
         }
 
@@ -106,7 +106,7 @@ namespace SecureClientCore.Local
             }
             if (LoadingGroupedItems)
             {
-                return m_groupedItemReferences.Find(x => fileId.Equals(x.FileId)).FilePath + fileId;
+                return m_groupedItemReferences.Find(x => fileId.Equals(x.ItemId)).FilePath + fileId;
 
             }
             else
@@ -390,9 +390,9 @@ namespace SecureClientCore.Local
 
         void m_attachmentController_ReportOpenAttachmentFailure(EErrorCodes errorCode, string errorMessage, string errorStackTrace)
         {
-            if (evt != null)
+            if (ReportOpenAttachmentFailure != null)
             {
-                evt(errorCode, errorMessage);
+                ReportOpenAttachmentFailure(errorCode, errorMessage);
             }
         }
 

@@ -480,7 +480,7 @@ namespace SecureClientCore.Local
             string tag = "";
 
             try {
-                m_data.SetCompletionDate(keycode: m_keycode, date: DateTime.Now);
+                m_data.SetCompletionDate(keycode: m_keycode, completionDate: DateTime.Now);
             }
             catch (Exception exception) {
                 tag = "3003a - " + exception.Message;

@@ -457,7 +457,7 @@ namespace SecureClientCore.Local
 
             if (currentKeycodeParams != null)
             {
-                SetExamConfigurationAttributesInExamScript(currentKeycodeParams, ref examScriptXml);
+                AmendIntroandOutroInPlaylist(currentKeycodeParams, ref examScriptXml);
             }
 
             this.m_SecureClientStructureXMl = examScriptXml;

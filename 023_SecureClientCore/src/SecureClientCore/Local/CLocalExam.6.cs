@@ -82,7 +82,7 @@ namespace SecureClientCore.Local
 
         public void SetDeliveryPlatform(string keycode)
         {
-            m_data.SetExamDeliveryPlatform(m_keycode, GetDeliveryPlatform());
+            m_data.SetExamDeliveryPlatform(m_keycode, GetDeliveryMode());
         }
 
         public string ValidatePin(string pinNumber, out bool pinValid)
@@ -152,7 +152,7 @@ namespace SecureClientCore.Local
                 return;
             }
             m_isSetInBackAfterPaused = true;
-            CHelperMethods.RunFunctionInAMoment(ResumeCandidateClientInSameState, 50);
+            CHelperMethods.RunFunctionInAMoment(HideAttachments, 50);
         }
 
         /// <summary>
@@ -166,7 +166,7 @@ namespace SecureClientCore.Local
                 return;
             }
             m_isSetInBackAfterPaused = false;
-            CHelperMethods.RunFunctionInAMoment(ResumeAttachmentWindowInSameState, 50);
+            CHelperMethods.RunFunctionInAMoment(ShowAttachments, 50);
         }
 
         public string ValidateResumeCode(string resumeCode, out bool resumeCodeValid)

@@ -33,7 +33,7 @@ namespace SecureClientCore.Local
                 m_examCacheMode = 0;
 
                 m_examAlreadyDownloaded = (int)EExamAlreadyDownloaded.No;
-                return EExamLocalDataState.New_Delivery;
+                return EExamLocalDataState.NoLocalData;
             }
 
             DataRow row = dtLocalDataState.Rows[0];
@@ -54,7 +54,7 @@ namespace SecureClientCore.Local
                 m_examCacheMode = 0;
 
                 m_examAlreadyDownloaded = (int)EExamAlreadyDownloaded.No;
-                return EExamLocalDataState.New_Delivery;
+                return EExamLocalDataState.NoLocalData;
             }
 
 
@@ -64,7 +64,7 @@ namespace SecureClientCore.Local
                 m_examCacheMode = 0;
 
                 m_examAlreadyDownloaded = (int)EExamAlreadyDownloaded.Yes;
-                return EExamLocalDataState.Exam_Is_Primed;
+                return EExamLocalDataState.AdvancedData;
             }
 
             // otherwise, the local data is residual
@@ -75,7 +75,7 @@ namespace SecureClientCore.Local
 
             m_examAlreadyDownloaded = (int)EExamAlreadyDownloaded.Yes;
 
-            return EExamLocalDataState.Residual_Data;
+            return EExamLocalDataState.CachedData;
         }
 
         public virtual void MarkHtmlExam(string keyCode)

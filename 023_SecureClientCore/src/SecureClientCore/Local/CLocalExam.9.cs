@@ -211,7 +211,7 @@ namespace SecureClientCore.Local
                 if (fa != null)
                     fa.UploadedId = saveResult.Item1;
 
-                if (makeReport && evs != null)
+                if (makeReport && ReportSecureFileAttachResponse != null)
                 {
                     var doc = saveResult.Item2;
 
@@ -219,7 +219,7 @@ namespace SecureClientCore.Local
                     xmlElement.SetAttribute("Path", baseFileId);
                     xmlElement.SetAttribute("UploadedId", fileId);
 
-                    evs(doc.OuterXml);
+                    ReportSecureFileAttachResponse(doc.OuterXml);
                 }
 
                 RegainSecureFileAccess(fullFilePath);

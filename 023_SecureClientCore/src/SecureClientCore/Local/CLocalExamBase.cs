@@ -504,7 +504,7 @@ namespace SecureClientCore.Local
                     GetType().ToString(),
                     "DownloadExam",
                     Error.CLIENT_ADVANCED_DOWNLOAD_ERROR);
-                throw new CCoreException(ex.InnerException, ex.ErrorCode);
+                throw new CCoreException(ex.InnerException, (EErrorCodes)ex.ErrorCode);
             }
         }
 
@@ -1101,7 +1101,7 @@ namespace SecureClientCore.Local
                 // Reached only for a reply that starts with the marker, the numeric KAS code and a
                 // quote. The closing quote stops a longer code that begins with the same digits
                 // from matching. Enum GetHashCode returns the underlying value.
-                m_data.SetExamState(Keycode, (int)EExamStates.Submitted);
+                m_data.SetExamState(Keycode, (int)EExamStates.Exam_Submitted);
             }
             else
             {
@@ -1345,7 +1345,7 @@ namespace SecureClientCore.Local
         {
             try
             {
-                var fileInfo = new FileInfo(key);
+                var fileInfo = new System.IO.FileInfo(key);
 
                 if (fileInfo.Exists && fileInfo.IsReadOnly)
                 {
@@ -1470,7 +1470,7 @@ namespace SecureClientCore.Local
                 m_logger.LogException(ex, GetType().ToString(),
                     "DownloadExamItemsAndCandidateDocuments",
                     Error.CLIENT_ADVANCED_DOWNLOAD_ERROR);
-                throw new CCoreException(ex.InnerException, ex.ErrorCode);
+                throw new CCoreException(ex.InnerException, (EErrorCodes)ex.ErrorCode);
             }
             catch (Exception ex)
             {
@@ -1569,7 +1569,7 @@ namespace SecureClientCore.Local
                                         myItemVersion,
                                         Extensions.GetLastTwoChars(m_keycode));
                         },
-                        Error.CLIENT_COULD_NOT_CONNECT_TO_SERVER,
+                        (EErrorCodes)Error.CLIENT_COULD_NOT_CONNECT_TO_SERVER,
                             4);
 
                         var stdEncryption = new DpApiEncryption();
@@ -1619,8 +1619,8 @@ namespace SecureClientCore.Local
                             myItemId, myItemVersion,
                             m_ItemsRoot,
                             rndPath,
-                            useNewEncryption: true,
-                            newPassword: advancedEncryptionKey);
+                            RestartExamKeyRequired: true,
+                            insecurepassword: advancedEncryptionKey);
 
                         // The items folder is emptied as soon as the package is rebuilt, so each
                         // item starts from an empty folder.
@@ -1691,7 +1691,7 @@ namespace SecureClientCore.Local
                     GetType().ToString(),
                     "DownloadAndUnpackageItems",
                     Error.CLIENT_ADVANCED_DOWNLOAD_ERROR);
-                throw new CCoreException(ex.Message, ex.ErrorCode);
+                throw new CCoreException(ex.Message, (EErrorCodes)ex.ErrorCode);
             }
             catch (Exception ex)
             {
@@ -1796,7 +1796,7 @@ namespace SecureClientCore.Local
 
                         if (contentId > 0)
                         {
-                            testBytes = _executionWithRetriesService.ExecuteIfConnected<byte[]>(() => { return m_assessmentServiceResolver.GetByKeycode(Keycode).DownloadDocument(_candidateTokenStorage.Token, myItemId, examSessionId, myDocId); }, Error.CLIENT_COULD_NOT_CONNECT_TO_SERVER, 4);
+                            testBytes = _executionWithRetriesService.ExecuteIfConnected<byte[]>(() => { return m_assessmentServiceResolver.GetByKeycode(Keycode).DownloadDocument(_candidateTokenStorage.Token, myItemId, examSessionId, myDocId); }, (EErrorCodes)Error.CLIENT_COULD_NOT_CONNECT_TO_SERVER, 4);
 
                             if (testBytes == null)
                             {
@@ -1820,7 +1820,7 @@ namespace SecureClientCore.Local
                         // the content id exists.
                         if (documentType != (int)EExamDocumentTypes.ChunkedAudioDocument)
                         {
-                            documentBytes = _executionWithRetriesService.ExecuteIfConnected<byte[]>(() => { return m_assessmentServiceResolver.GetByKeycode(Keycode).DownloadDocument(_candidateTokenStorage.Token, myItemId, examSessionId, myDocId); }, Error.CLIENT_COULD_NOT_CONNECT_TO_SERVER, 4);
+                            documentBytes = _executionWithRetriesService.ExecuteIfConnected<byte[]>(() => { return m_assessmentServiceResolver.GetByKeycode(Keycode).DownloadDocument(_candidateTokenStorage.Token, myItemId, examSessionId, myDocId); }, (EErrorCodes)Error.CLIENT_COULD_NOT_CONNECT_TO_SERVER, 4);
                             if (documentBytes == null)
                             {
                                 throw new CCoreException(EErrorCodes.DRDP);
@@ -1885,7 +1885,7 @@ namespace SecureClientCore.Local
                     "DownloadAndUnpackageDocuments",
                     Error.CLIENT_COULD_NOT_DOWNLOAD_COMPLETE_DOCUMENT);
 
-                throw new CCoreException(ex.InnerException, ex.ErrorCode);
+                throw new CCoreException(ex.InnerException, (EErrorCodes)ex.ErrorCode);
             }
             catch (Exception ex)
             {
@@ -2502,7 +2502,7 @@ namespace SecureClientCore.Local
                     return DownloadAudioChunkSet(
                             documentId, itemId);
                 },
-                Error.CLIENT_COULD_NOT_CONNECT_TO_SERVER,
+                (EErrorCodes)Error.CLIENT_COULD_NOT_CONNECT_TO_SERVER,
                     4);
             }
             catch (WebException ex)

@@ -838,7 +838,7 @@ namespace SecureClientCore.Local
             var examItemPackager = new ExamItemPackager(m_storage, m_logger, m_standardEncryption,
                                           m_Encryptor, m_constants, m_encryptionConstants, m_commandLineArgs.ByodEnabled);
 
-            return examItemPackager.DecryptItemHtml(itemPath, index);
+            return examItemPackager.DecryptDataFileForMarking(itemPath, index);
         }
 
         public override byte[] GetDecryptedItemContentFromFileSystem(string itemId, string versionNumber, string itemPath)

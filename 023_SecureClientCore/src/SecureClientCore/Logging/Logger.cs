@@ -15,6 +15,9 @@ namespace SecureClientCore.Logging
         public static IConstantsFactory ConstantsFactory = new CConstantsFactory();
 
         private const int StackFrameOfCallingMethod = 2;
+
+        /// <summary>The source a sync job's total failure is logged under.</summary>
+        public const string EX_SYNC_TOTAL_FAILURE = "EX_SYNC_TOTAL_FAILURE";
         private static Logger _instance = null;
         private static bool _clientCodeSet;
 
@@ -272,6 +275,44 @@ namespace SecureClientCore.Logging
                 return false;
             }
         }
+        public bool LogException(Exception ex, string memberName, string sourceFilePath, object sourceLineNumber)
+        {
+            return LogWithTextSource(ex.Message, memberName, sourceFilePath, sourceLineNumber, CLog.LoggingLevels.ERROR);
+        }
+
+        public bool LogCriticalError(string errorMessage, string memberName, string sourceFilePath, object sourceLineNumber)
+        {
+            return LogWithTextSource(errorMessage, memberName, sourceFilePath, sourceLineNumber, CLog.LoggingLevels.CRITICAL);
+        }
+
+        public bool LogEvent(string eventMessage, string memberName, string sourceFilePath, object sourceLineNumber)
+        {
+            return LogWithTextSource(eventMessage, memberName, sourceFilePath, sourceLineNumber, CLog.LoggingLevels.INFO);
+        }
+
+        public bool LogDebugEvent(string eventMessage, string memberName, string sourceFilePath, object sourceLineNumber)
+        {
+            return LogWithTextSource(eventMessage, memberName, sourceFilePath, sourceLineNumber, CLog.LoggingLevels.DEBUG);
+        }
+
+        public bool LogInfo(EMessageOrigin origin, string memberName, string eventMessage)
+        {
+            return LogWithTextSource(eventMessage, memberName, origin.ToString(), 0, CLog.LoggingLevels.INFO);
+        }
+
+        private bool LogWithTextSource(string message, string memberName, string sourceFilePath, object sourceLineNumber,
+            CLog.LoggingLevels loggingLevel)
+        {
+            try
+            {
+                WriteLog(message, memberName, sourceFilePath ?? string.Empty, sourceLineNumber, loggingLevel);
+                return true;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
         #endregion "ILogger Interface Implementation"
 
         private static CLog.LoggingLevels GetLoggingLevel(string loggingLevel)
@@ -290,7 +331,7 @@ namespace SecureClientCore.Logging
                 throw new CCoreException(EErrorCodes.EC_INVALID_CONFIGURATION);
         }
 
-        private void WriteLog(string message, string memberName, string sourceFilePath, int sourceLineNumber,
+        private void WriteLog(string message, string memberName, string sourceFilePath, object sourceLineNumber,
             CLog.LoggingLevels loggingLevel)
         {
             var sourceFileInfoList =sourceFilePath.Split('\\').ToList();

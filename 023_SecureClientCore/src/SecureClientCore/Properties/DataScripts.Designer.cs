@@ -646,5 +646,23 @@ namespace SecureClientCore.Properties {
                 return ResourceManager.GetString(qb.fiw(190964), resourceCulture);
             }
         }
+        
+        internal static string DATE_TO_DELETE_SUBMITTED_EXAM {
+            get {
+                return ResourceManager.GetString("DATE_TO_DELETE_SUBMITTED_EXAM", resourceCulture);
+            }
+        }
+        
+        internal static string KEY_CODE {
+            get {
+                return ResourceManager.GetString("KEY_CODE", resourceCulture);
+            }
+        }
+        
+        internal static string TID {
+            get {
+                return ResourceManager.GetString("TID", resourceCulture);
+            }
+        }
     }
 }

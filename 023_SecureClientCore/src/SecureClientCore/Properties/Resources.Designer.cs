@@ -39,6 +39,18 @@ namespace SecureClientCore.Properties {
             }
         }
         
+        internal static string ClientKeycodeFileChanged {
+            get {
+                return ResourceManager.GetString("ClientKeycodeFileChanged", resourceCulture);
+            }
+        }
+        
+        internal static string ClientNoDeferredService {
+            get {
+                return ResourceManager.GetString("ClientNoDeferredService", resourceCulture);
+            }
+        }
+        
         internal static string DefaultErrorsXml {
             get {
                 return ResourceManager.GetString("DefaultErrorsXml", resourceCulture);
@@ -72,6 +84,12 @@ namespace SecureClientCore.Properties {
         internal static string TheServerWasNotAbleToConfirmTheCandidateOnlineDueToConnectionError {
             get {
                 return ResourceManager.GetString("TheServerWasNotAbleToConfirmTheCandidateOnlineDueToConnectionError", resourceCulture);
+            }
+        }
+        
+        internal static string TotalNumberOfAttemptsUploaded {
+            get {
+                return ResourceManager.GetString("TotalNumberOfAttemptsUploaded", resourceCulture);
             }
         }
     }

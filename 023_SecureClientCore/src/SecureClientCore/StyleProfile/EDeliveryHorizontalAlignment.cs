@@ -7,6 +7,7 @@ namespace SecureClientCore.StyleProfile
     {
         Left = 0,
         Centre = 1,
+        Center = Centre,
         Right = 2
     }
 }

@@ -10,6 +10,7 @@ namespace SecureClientCore.TimeExtension
         /// </summary>
         Untimed = 0,
         TimedExam = 1,
-        TimedSection = 2
+        TimedSection = 2,
+        ScheduledDurationMinutesPerSection = TimedSection
     }
 }

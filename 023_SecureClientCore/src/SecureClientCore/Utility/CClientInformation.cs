@@ -47,5 +47,19 @@ namespace SecureClientCore.Utility
         #endregion
 
         public static string m_WebMode = "true";
+
+        /// <summary>
+        /// The platform the exam is delivered on.
+        /// </summary>
+        public string DeliveryPlatform
+        {
+            get { return Constants.DELIVERY_PLATFORM; }
+        }
+
+        private static class Constants
+        {
+            public const string CLASS_UTILITY = "SecureClientCore.Utility";
+            public const string DELIVERY_PLATFORM = "SecureClient";
+        }
     }
 }

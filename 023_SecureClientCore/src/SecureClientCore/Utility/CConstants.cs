@@ -11,6 +11,16 @@ namespace SecureClientCore.Utility
         private readonly string m_ENCRYPTEDITEMEXTENSION = ".enc";
         private readonly string m_FINBOX_CONTEXTKEY = "<FINBOX_CONTEXT_KEY>";
 
+        // Fixed values read through the class (not through IConstants).
+        public const string ERROR_CATEGORY = "SecureClientCore";
+        public const int ASSESSMENTSERVICE_NUMBER_OF_RETRIES_SETUP_CONNECTION = 3;
+        public const int ASSESSMENTSERVICE_INTERVAL_BETWEEN_RETRIES = 1000;
+        public const string PRECHECK_SOAP_QUERY = "HMAC-SHA256";
+        public const string PRECHECK_HTML_QUERY = "HMAC-SHA512";
+        public const string STRUCTURE_SECTIONS_XPATH = "//assessment/section";
+        public const string STRUCTURE_ITEM_NODE = "item";
+        public const int LOCALHOST_WEB_EXAM_PORT = 8765;
+
         #region IConstants Members
 
         #region Properties

@@ -7,7 +7,7 @@ using Surpass.Common.Encryption;
 
 namespace SecureClientCore.Utility;
 
-public class CFlashArguments : IFlashArguments
+public partial class CFlashArguments : IFlashArguments
 {
     public static IConstantsFactory ConstantsFactory = new CConstantsFactory();
 

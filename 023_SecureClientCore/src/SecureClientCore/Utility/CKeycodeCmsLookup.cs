@@ -10,7 +10,7 @@ using SecureClientCore.Exceptions;
 using System.Web;
 using System.Linq;
 namespace SecureClientCore.Utility {
-	public class CKeycodeCmsLookup :IKeycodeCmsLookup{
+	public partial class CKeycodeCmsLookup :IKeycodeCmsLookup{
 		public static IConstantsFactory ConstantsFactory = new CConstantsFactory();
 		private static readonly string _deliveryURL = ConstantsFactory.GetConstants().ROOT_URL + "/delivery/getdeliveryurl?testKeyCode=";
 

@@ -8,7 +8,7 @@ using System.Xml;
 
 namespace SecureClientCore.Utility
 {
-    public class CLocalXMLCacheHelper
+    public partial class CLocalXMLCacheHelper
     {
         private readonly LocalXMLCacheModel m_cacheModel;
         private readonly XmlNode m_clientLocationNode;

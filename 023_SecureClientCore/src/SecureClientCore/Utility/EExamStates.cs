@@ -34,6 +34,8 @@ namespace SecureClientCore.Utility
         Exam_Awaiting_Upload = 18,
         Awaiting_Paper_Response_Upload = 19,
         LocalScan_Requested = 20,
-        RequiresCheckIn = 22
+        RequiresCheckIn = 22,
+        Submitted = Exam_Submitted,
+        AwaitingReceiptOfResponses = Exam_Awaiting_Upload
     }
 }

@@ -19,6 +19,31 @@ namespace SecureClientCore.Utility
     public static class Extensions
     {
         /// <summary>
+        /// Boolean texts: as .NET writes them and as XML writes them.
+        /// </summary>
+        private static class UtilityMethods
+        {
+            public const string TRUE = "True";
+            public const string FALSE = "False";
+            public const string TRUE_XML = "true";
+            public const string FALSE_XML = "false";
+        }
+
+        /// <summary>
+        /// The exception's message followed by the messages of its inner exceptions.
+        /// </summary>
+        public static string GetErrorMessage(this Exception exception)
+        {
+            var message = new StringBuilder(exception.Message);
+            for (var inner = exception.InnerException; inner != null; inner = inner.InnerException)
+            {
+                message.Append(" -> ").Append(inner.Message);
+            }
+
+            return message.ToString();
+        }
+
+        /// <summary>
         /// Retrieves a specific XML attribute value from the given XML element, and converts it to the specified type.
         /// </summary>
         /// <typeparam name="T">Type into which the value will be converted</typeparam>

@@ -6,6 +6,7 @@ using SecureClientCore.Handshake;
 using SecureClientCore.Data;
 using System.Web.Services;
 using SecureClientCore.Utility;
+using ExecutionWithRetries = SecureClientCore.Utility.ExecutionWithRetries;
 
 namespace SecureClientCore.Web
 {

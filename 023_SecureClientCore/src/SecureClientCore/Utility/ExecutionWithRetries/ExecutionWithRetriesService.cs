@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Threading;
 using SecureClientCore.Logging;
 using static SecureClientCore.Utility.ExecutionWithRetries.ExecutionWithRetriesConstants;
@@ -35,6 +36,11 @@ namespace SecureClientCore.Utility.ExecutionWithRetries
                 {
                     try
                     {
+                        if (executionLogDetails?.LoggingTemplate != null)
+                        {
+                            var args = new object[] { attempt }.Concat(executionLogDetails.LoggingArgs ?? new object[0]).ToArray();
+                            Logger.GetInstance().LogDebugEvent(string.Format(executionLogDetails.LoggingTemplate, args), nameof(ExecutionWithRetriesService), methodName);
+                        }
                         return method(attempt, ref docIdXml);
                     }
                     catch (Exception ex) when (attempt < retryCount)

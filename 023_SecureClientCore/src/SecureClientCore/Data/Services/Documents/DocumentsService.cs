@@ -253,7 +253,7 @@ namespace SecureClientCore.Data.Services.Documents
             try
             {
                 string backendResult = _data.RenameDocuments(itemId, examSessionId, documentId, newDocName);
-                if (backendResult == "OK")
+                if (backendResult == "1")
                 {
                     result = _documentsStrategy.BuildSuccessfulResultForDocument();
                 }
@@ -278,7 +278,7 @@ namespace SecureClientCore.Data.Services.Documents
             try
             {
                 string backendResult = _data.DeleteDocument(itemId, examSessionId, documentId);
-                if (backendResult == "OK")
+                if (backendResult == "1")
                 {
                     result = _documentsStrategy.BuildSuccessfulResultForDocument();
                 }

@@ -39,7 +39,7 @@ namespace SecureClientCore.Data.Services.Documents
 
         public string BuildSuccessfulResultForDocument()
         {
-            return _helperMethods.BuildFullResult(DataProcessor.EdgeXml, string.Empty, stringValue: false);
+            return _helperMethods.BuildFullResult(DataProcessor.EdgeXml, 0, false);
         }
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using SecureClientCore.Data;
+using SecureClientCore.Local;
 using SecureClientCore.StyleProfile;
 using SecureClientCore.Sync.ConfigObjects;
 using SecureClientCore.Sync.InfoObjects;

@@ -91,7 +91,7 @@ namespace SecureClientCore.Sync.JobRunner.Jobs
             m_dataAccess = myData;
             m_dataAccess.ChangeToPointAtSuffix(KeyCode.Substring(6));
             m_serviceFactory = myServiceFactory;
-            if (myData.GetExamDeliveryPlatform(KeyCode) == "HTML")
+            if (myData.GetExamDeliveryPlatform(KeyCode) == SecureClientCore.Local.DeliveryModes.HtmlResilience)
             {
                 m_assessmentService = m_serviceFactory.GetAssessmentServiceHTML(KeyCode);
             }
@@ -691,7 +691,7 @@ namespace SecureClientCore.Sync.JobRunner.Jobs
             }
             if (resetExamState)
             {
-                m_dataAccess.SetExamState(KeyCode, (int)SecureClient.Exam.Services.State.ExamWorflowState.Ready);
+                m_dataAccess.SetExamState(KeyCode, (int)SecureClientCore.Utility.EExamStates.Exam_Ready);
             }
         }
 

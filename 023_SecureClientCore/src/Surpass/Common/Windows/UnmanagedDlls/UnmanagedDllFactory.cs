@@ -9,7 +9,8 @@ namespace Surpass.Common.Windows.UnmanagedDlls
         {
             { typeof(IUser32), () => new User32.User32() },
             { typeof(IKernel32), () => new Kernel32.Kernel32() },
-            { typeof(INtdll), () => new Ntdll.Ntdll() }
+            { typeof(INtdll), () => new Ntdll.Ntdll() },
+            { typeof(IWinINet), () => new WinINet.WinINet() }
         };
 
         public T GetUnmanagedDll<T>() where T : class

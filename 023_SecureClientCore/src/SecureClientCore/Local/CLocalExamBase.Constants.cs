@@ -85,5 +85,18 @@ namespace SecureClientCore.Local
 
             private static ErrorEntry E(EErrorCodes code, string text) => new ErrorEntry(code, text);
         }
+
+        protected static class Constants
+        {
+            /// <summary>
+            /// Timestamps of the candidate interaction logs sent to the server.
+            /// </summary>
+            public const string LOGGING_DATE_FORMAT = "yyyy-MM-dd HH:mm:ss.fff";
+
+            /// <summary>
+            /// The style profile's manifest in its folder (GetStyleProfilePath).
+            /// </summary>
+            public const string STYLEPROFILE_XML_FILE_NAME = "Manifest_StyleProfile.xml";
+        }
     }
 }

@@ -1,0 +1,7 @@
+namespace Surpass.Common.Windows.UnmanagedDlls
+{
+    public interface IWinINet
+    {
+        bool InternetGetConnectedState(out int flags, int reserved);
+    }
+}
