@@ -4,8 +4,9 @@ namespace Surpass.Common.CustomEditors.DocumentEditorForm
 
     /// <summary>
     /// Counts words, characters and paragraphs of the text it visits. A word is a run of
-    /// characters other than white space. Text in text boxes counts only when includeTextboxes is
-    /// set.
+    /// characters other than white space. includeTextboxes (the editor's IsTextboxesIncluded) asks
+    /// for text boxes to count too; the document iterator here visits body text only, so it
+    /// changes no count yet.
     /// </summary>
     public class StatisticsVisitor : DocumentVisitorBase
     {

@@ -132,11 +132,11 @@ namespace DevExpress.XtraRichEdit
                 size = halfPoints / 2f;
             var family = properties?.RunFonts?.Ascii?.Value ?? control.DefaultFont.FontFamily.Name;
 
-            box.SelectionStart = box.TextLength;
-            box.SelectionLength = 0;
+            var start = box.TextLength;
+            box.AppendText(text);
+            box.Select(start, text.Length);
             box.SelectionFont = new Font(family, size, style);
             box.SelectionColor = ParseColor(properties?.Color?.Val?.Value) ?? box.ForeColor;
-            box.SelectedText = text;
         }
 
         private static IEnumerable<W.Paragraph> BuildParagraphs(RichEditControl control)

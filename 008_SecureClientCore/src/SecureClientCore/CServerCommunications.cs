@@ -190,7 +190,7 @@ namespace SecureClientCore
         }
         string responseLastSaved = "";
         string publicationToken = _tokenSet != null && !string.IsNullOrEmpty(_tokenSet.SecureClientToken) ? _tokenSet.SecureClientToken : m_localExam.Token;
-        xml = m_assessmentServiceResolver.GetByKeycode(m_localExam.Keycode).SetExamUserNavigationAndItemResponsesForSecureClientAdmin(publicationToken, m_localExam.CandidateToken, m_localExam.ExamInstanceId, encryptedData, hash, clientInfo, m_localExam.AttachedDocumentStructureXml, m_localExam.AttachedDocuments, m_localExam.AttachedDocumentsFilter, out responseLastSaved);
+        xml = m_assessmentServiceResolver.GetByKeycode(m_localExam.Keycode).SetExamUserNavigationAndItemResponsesForSecureClientAdmin(publicationToken, m_localExam.CandidateToken, m_localExam.ExamInstanceId, encryptedData, hash, clientInfo, m_localExam.AttachedDocumentStructureXml, m_localExam.AttachedDocuments, m_localExam.AttachedDocumentsFilter, ref responseLastSaved);
         if (responseLastSaved.StartsWith(SUCCESSFUL_RETURN))
         {
           try
@@ -373,7 +373,7 @@ namespace SecureClientCore
             m_localExam.SetupServerMessageLogsEvent(((Exception) ex).Message, Local.Enums.EExamLogEventTypeArgs.Warning);
             return (string) null;
           }
-          result = m_assessmentServiceResolver.GetDefault().SetExamUserNavigationAndItemResponses(m_localExam.CandidateToken, m_localExam.ExamInstanceId, xmlString, stringUtF8, AssessmentService.EResponseType.Final);
+          result = m_assessmentServiceResolver.GetDefault().SetExamUserNavigationAndItemResponses(m_localExam.CandidateToken, m_localExam.ExamInstanceId, xmlString, stringUtF8, AssessmentService.EResponseType.Submit);
           if (result.Contains(SUCCESSFUL_RETURN))
           {
             result = SetUploadedDocument(m_localExam.ExamInstanceId, m_localExam.Keycode);
@@ -560,7 +560,7 @@ namespace SecureClientCore
       catch (CCoreException ex)
       {
         Logging.Logger.GetInstance().LogException((Exception) ex, nameof (CServerCommunications), "SetExamInstanceStatusOnServer", 1208);
-        throw new CCoreException(ex.ErrorCode);
+        throw new CCoreException((EErrorCodes) ex.ErrorCode);
       }
       return result;
     }

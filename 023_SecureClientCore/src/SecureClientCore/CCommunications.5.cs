@@ -30,17 +30,17 @@ namespace SecureClientCore
             }
             catch (System.Xml.XmlException exception)
             {
-                Logger.GetInstance().LogCriticalError(exception.Message, "uif", "due", 1425);
+                Logger.GetInstance().LogCriticalError(exception.Message, "uif", "due", "1425");
                 throw new CCoreException(exception.InnerException, EErrorCodes.AssessmentServiceException);
             }
             catch (CCoreException cce)
             {
-                Logger.GetInstance().LogException(cce, "uif", "due", 1426);
+                Logger.GetInstance().LogException(cce, "uif", "due", "1426");
                 return BuildReturnDataOnError(m_helper.BuildFullReturn(cce.Message, cce.ErrorCode));
             }
             catch (Exception exception)
             {
-                Logger.GetInstance().LogCriticalError(exception.Message, "uif", "due", 1427);
+                Logger.GetInstance().LogCriticalError(exception.Message, "uif", "due", "1427");
                 throw new CCoreException(exception.InnerException, EErrorCodes.AssessmentServiceException);
             }
         }
@@ -73,7 +73,7 @@ namespace SecureClientCore
             }
             catch (CCoreException cce)
             {
-                Logger.GetInstance().LogException(cce, "uiw", "ful", 1428);
+                Logger.GetInstance().LogException(cce, "uiw", "ful", "1428");
                 return m_helper.BuildFullReturn(cce.Message, cce.ErrorCode);
             }
         }
@@ -90,17 +90,17 @@ namespace SecureClientCore
 
             catch (System.Xml.XmlException exception)
             {
-                Logger.GetInstance().LogCriticalError(exception.Message, "tff", "fur", 1429);
+                Logger.GetInstance().LogCriticalError(exception.Message, "tff", "fur", "1429");
                 throw new CCoreException(exception.InnerException, EErrorCodes.AssessmentServiceException);
             }
             catch (CCoreException cce)
             {
-                Logger.GetInstance().LogException(cce, "tff", "fur", 1430);
+                Logger.GetInstance().LogException(cce, "tff", "fur", "1430");
                 rd = BuildReturnDataOnError(m_helper.BuildFullReturn(cce.Message, cce.ErrorCode));
             }
             catch (Exception exception)
             {
-                Logger.GetInstance().LogCriticalError(exception.Message, "tff", "fur", 1431);
+                Logger.GetInstance().LogCriticalError(exception.Message, "tff", "fur", "1431");
                 throw new CCoreException(exception.InnerException, EErrorCodes.AssessmentServiceException);
             }
             return rd;
@@ -146,17 +146,17 @@ namespace SecureClientCore
             }
             catch (System.Xml.XmlException exception)
             {
-                Logger.GetInstance().LogCriticalError(exception.Message, "dvt", "duf", 1432);
+                Logger.GetInstance().LogCriticalError(exception.Message, "dvt", "duf", "1432");
                 throw new CCoreException(exception.InnerException, EErrorCodes.AssessmentServiceException);
             }
             catch (CCoreException cce)
             {
-                Logger.GetInstance().LogException(cce, "dvt", "duf", 1433);
+                Logger.GetInstance().LogException(cce, "dvt", "duf", "1433");
                 return BuildReturnDataOnError(m_helper.BuildFullReturn(cce.Message, cce.ErrorCode));
             }
             catch (Exception exception)
             {
-                Logger.GetInstance().LogCriticalError(exception.Message, "dvt", "duf", 1434);
+                Logger.GetInstance().LogCriticalError(exception.Message, "dvt", "duf", "1434");
                 throw new CCoreException(exception.InnerException, EErrorCodes.AssessmentServiceException);
             }
         }
@@ -173,17 +173,17 @@ namespace SecureClientCore
             }
             catch (System.Xml.XmlException exception)
             {
-                Logger.GetInstance().LogCriticalError(exception.Message, "ubp", "ubj", 1435);
+                Logger.GetInstance().LogCriticalError(exception.Message, "ubp", "ubj", "1435");
                 throw new CCoreException(exception.InnerException, EErrorCodes.AssessmentServiceException);
             }
             catch (CCoreException cce)
             {
-                Logger.GetInstance().LogException(cce, "ubp", "ubj", 1436);
+                Logger.GetInstance().LogException(cce, "ubp", "ubj", "1436");
                 BuildReturnDataOnError(m_helper.BuildFullReturn(cce.Message, cce.ErrorCode));
             }
             catch (Exception exception)
             {
-                Logger.GetInstance().LogCriticalError(exception.Message, "ubp", "ubj", 1437);
+                Logger.GetInstance().LogCriticalError(exception.Message, "ubp", "ubj", "1437");
                 throw new CCoreException(exception.InnerException, EErrorCodes.AssessmentServiceException);
             }
         }
@@ -201,7 +201,7 @@ namespace SecureClientCore
             }
             catch (CCoreException cce)
             {
-                Logger.GetInstance().LogException(cce, "ude", "bsu", 1438);
+                Logger.GetInstance().LogException(cce, "ude", "bsu", "1438");
                 return m_helper.BuildFullReturn(cce.Message, cce.ErrorCode);
             }
         }
@@ -216,23 +216,23 @@ namespace SecureClientCore
                 Stopwatch watch = new Stopwatch();
                 watch.Start();
                 rw = m_localExam.GetResultForExam(true);
-                Logger.GetInstance().LogDebugEvent(string.Format("Time {0}", watch.ElapsedMilliseconds), "ude", "bsu", 1439);
+                Logger.GetInstance().LogDebugEvent(string.Format("Time {0}", watch.ElapsedMilliseconds), "ude", "bsu", "1439");
                 watch.Stop();
                 rd = buildReturnData(rw, "dug");
             }
             catch (System.Xml.XmlException exception)
             {
-                Logger.GetInstance().LogCriticalError(exception.Message, "ude", "bsu", 1440);
+                Logger.GetInstance().LogCriticalError(exception.Message, "ude", "bsu", "1440");
                 throw new CCoreException(exception.InnerException, EErrorCodes.AssessmentServiceException);
             }
             catch (CCoreException cce)
             {
-                Logger.GetInstance().LogException(cce, "ude", "bsu", 1441);
+                Logger.GetInstance().LogException(cce, "ude", "bsu", "1441");
                 rd = BuildReturnDataOnError(m_helper.BuildFullReturn(cce.Message, cce.ErrorCode));
             }
             catch (Exception exception)
             {
-                Logger.GetInstance().LogCriticalError(exception.Message, "ude", "bsu", 1442);
+                Logger.GetInstance().LogCriticalError(exception.Message, "ude", "bsu", "1442");
                 throw new CCoreException(exception.InnerException, EErrorCodes.AssessmentServiceException);
             }
 
@@ -253,17 +253,17 @@ namespace SecureClientCore
             }
             catch (System.Xml.XmlException exception)
             {
-                Logger.GetInstance().LogCriticalError(exception.Message, "fua", "buh", 1443);
+                Logger.GetInstance().LogCriticalError(exception.Message, "fua", "buh", "1443");
                 throw new CCoreException(exception.InnerException, EErrorCodes.AssessmentServiceException);
             }
             catch (CCoreException cce)
             {
-                Logger.GetInstance().LogException(cce, "fua", "buh", 1444);
+                Logger.GetInstance().LogException(cce, "fua", "buh", "1444");
                 return BuildReturnDataOnError(m_helper.BuildFullReturn(cce.Message, cce.ErrorCode));
             }
             catch (Exception exception)
             {
-                Logger.GetInstance().LogCriticalError(exception.Message, "fua", "buh", 1445);
+                Logger.GetInstance().LogCriticalError(exception.Message, "fua", "buh", "1445");
                 throw new CCoreException(exception.InnerException, EErrorCodes.AssessmentServiceException);
             }
         }
@@ -277,17 +277,17 @@ namespace SecureClientCore
             }
             catch (System.Xml.XmlException exception)
             {
-                Logger.GetInstance().LogCriticalError(exception.Message, "tfg", "tix", 1446);
+                Logger.GetInstance().LogCriticalError(exception.Message, "tfg", "tix", "1446");
                 throw new CCoreException(exception.InnerException, EErrorCodes.AssessmentServiceException);
             }
             catch (CCoreException cce)
             {
-                Logger.GetInstance().LogException(cce, "tfg", "tix", 1447);
+                Logger.GetInstance().LogException(cce, "tfg", "tix", "1447");
                 return BuildReturnDataOnError(m_helper.BuildFullReturn(cce.Message, cce.ErrorCode));
             }
             catch (Exception exception)
             {
-                Logger.GetInstance().LogCriticalError(exception.Message, "tfg", "tix", 1448);
+                Logger.GetInstance().LogCriticalError(exception.Message, "tfg", "tix", "1448");
                 throw new CCoreException(exception.InnerException, EErrorCodes.AssessmentServiceException);
             }
         }
@@ -302,7 +302,7 @@ namespace SecureClientCore
             {
                 if (m_connection.IsConnected == false)
                 {
-                    Logger.GetInstance().LogCriticalError("Server System time not configured!", "vux", "vud", 1449);
+                    Logger.GetInstance().LogCriticalError("Server System time not configured!", "vux", "vud", "1449");
                     throw new CCoreException(EErrorCodes.ServerSystemTimeNotConfiguredForTimer);
                 }
                 else
@@ -312,17 +312,17 @@ namespace SecureClientCore
             }
             catch (System.Xml.XmlException exception)
             {
-                Logger.GetInstance().LogCriticalError(exception.Message, "vux", "vud", 1450);
+                Logger.GetInstance().LogCriticalError(exception.Message, "vux", "vud", "1450");
                 throw new CCoreException(exception.InnerException, EErrorCodes.AssessmentServiceException);
             }
             catch (CCoreException cce)
             {
-                Logger.GetInstance().LogException(cce, "vux", "vud", 1451);
+                Logger.GetInstance().LogException(cce, "vux", "vud", "1451");
                 BuildReturnDataOnError(m_helper.BuildFullReturn(cce.Message, cce.ErrorCode));
             }
             catch (Exception exception)
             {
-                Logger.GetInstance().LogCriticalError(exception.Message, "vux", "vud", 1452);
+                Logger.GetInstance().LogCriticalError(exception.Message, "vux", "vud", "1452");
                 throw new CCoreException(exception.InnerException, EErrorCodes.AssessmentServiceException);
             }
         }
@@ -346,22 +346,22 @@ namespace SecureClientCore
                 }
                 catch (Exception exception)
                 {
-                    Logger.GetInstance().LogException(exception, "vky", "vkh", 1453);
+                    Logger.GetInstance().LogException(exception, "vky", "vkh", "1453");
                 }
             }
             catch (System.Xml.XmlException exception)
             {
-                Logger.GetInstance().LogCriticalError(exception.Message, "vky", "vkh", 1454);
+                Logger.GetInstance().LogCriticalError(exception.Message, "vky", "vkh", "1454");
                 throw new CCoreException(exception.InnerException, EErrorCodes.AssessmentServiceException);
             }
             catch (CCoreException cce)
             {
-                Logger.GetInstance().LogException(cce, "vky", "vkh", 1455);
+                Logger.GetInstance().LogException(cce, "vky", "vkh", "1455");
                 BuildReturnDataOnError(m_helper.BuildFullReturn(cce.Message, cce.ErrorCode));
             }
             catch (Exception exception)
             {
-                Logger.GetInstance().LogCriticalError(exception.Message, "vky", "vkh", 1456);
+                Logger.GetInstance().LogCriticalError(exception.Message, "vky", "vkh", "1456");
                 throw new CCoreException(exception.InnerException, EErrorCodes.AssessmentServiceException);
             }
         }
@@ -413,21 +413,21 @@ namespace SecureClientCore
                 DateTime dtEnd = System.DateTime.Now;
 
                 TimeSpan totalTimeSpan = dtEnd.Subtract(dtStart);
-                logger.LogDebugEvent("Save Asset Time." + totalTimeSpan.Milliseconds + "(ms)", "ses", "sem", 1457);
+                logger.LogDebugEvent("Save Asset Time." + totalTimeSpan.Milliseconds + "(ms)", "ses", "sem", "1457");
             }
             catch (System.Xml.XmlException exception)
             {
-                logger.LogCriticalError(exception.Message, "ses", "sem", 1458);
+                logger.LogCriticalError(exception.Message, "ses", "sem", "1458");
                 throw new CCoreException(exception.InnerException, EErrorCodes.AssessmentServiceException);
             }
             catch (CCoreException cce)
             {
-                logger.LogException(cce, "ses", "sem", 1459);
+                logger.LogException(cce, "ses", "sem", "1459");
                 BuildReturnDataOnError(m_helper.BuildFullReturn(cce.Message, cce.ErrorCode));
             }
             catch (Exception exception)
             {
-                logger.LogCriticalError(exception.Message, "ses", "sem", 1460);
+                logger.LogCriticalError(exception.Message, "ses", "sem", "1460");
                 throw new CCoreException(exception.InnerException, EErrorCodes.AssessmentServiceException);
             }
         }
@@ -454,27 +454,27 @@ namespace SecureClientCore
                 }
                 catch (Exception exception)
                 {
-                    logger.LogException(exception, "set", "sev", 1461);
+                    logger.LogException(exception, "set", "sev", "1461");
                 }
 
                 DateTime dtEnd = System.DateTime.Now;
                 TimeSpan totalTimeSpan = dtEnd.Subtract(dtStart);
-                logger.LogDebugEvent("Save file Time." + totalTimeSpan.Milliseconds + "(ms)", "set", "sev", 1462);
+                logger.LogDebugEvent("Save file Time." + totalTimeSpan.Milliseconds + "(ms)", "set", "sev", "1462");
             }
             catch (System.Xml.XmlException exception)
             {
-                Logger.GetInstance().LogCriticalError(exception.Message, "set", "sev", 1463);
+                Logger.GetInstance().LogCriticalError(exception.Message, "set", "sev", "1463");
                 throw new CCoreException(exception.InnerException, EErrorCodes.AssessmentServiceException);
             }
             catch (CCoreException cce)
             {
-                Logger.GetInstance().LogException(cce, "set", "sev", 1464);
+                Logger.GetInstance().LogException(cce, "set", "sev", "1464");
                 BuildReturnDataOnError(m_helper.BuildFullReturn(cce.Message, cce.ErrorCode));
                 return;
             }
             catch (Exception exception)
             {
-                Logger.GetInstance().LogCriticalError(exception.Message, "set", "sev", 1465);
+                Logger.GetInstance().LogCriticalError(exception.Message, "set", "sev", "1465");
                 throw new CCoreException(exception.InnerException, EErrorCodes.AssessmentServiceException);
             }
             finally

@@ -35,7 +35,7 @@ namespace SecureClientCore
                 switch (request.Name)
                 {
                     case "VerifyIsAlive":
-                        Logger.GetInstance().LogEvent("Is alive", "VerifyIsAlive");
+                        Logger.GetInstance().LogInfo(EMessageOrigin.FlashAS, "VerifyIsAlive", "Is alive");
                         break;
                     case "UserClosedWindow":
                         m_communications.DestroyToken(request.Arguments.GetStringArg("invigilateToken"));

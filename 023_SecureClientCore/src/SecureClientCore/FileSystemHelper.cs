@@ -22,7 +22,7 @@ namespace SecureClientCore
                 }
                 catch (Exception e)
                 {
-                    Logger.GetInstance().LogException(e, "FileSystemHelper::GetBytesFromFileUsingFileStream()", "Exception");
+                    Logger.GetInstance().LogException(e, "FileSystemHelper::GetBytesFromFileUsingFileStream()", "Exception", "FileSystemHelper");
                     throw;
                 }
                 finally

@@ -11,6 +11,12 @@ namespace SecureClientCore.AssessmentService
     public enum EDeliveryEngine
     {
         /// <remarks/>
+        UNKNOWN,
+
+        /// <remarks/>
+        HTML,
+
+        /// <remarks/>
         Web,
 
         /// <remarks/>

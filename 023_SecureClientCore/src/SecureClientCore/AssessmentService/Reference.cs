@@ -26,6 +26,9 @@ namespace SecureClientCore.AssessmentService {
         
         /// <remarks/>
         Debug,
+        
+        /// <remarks/>
+        MarkerExamSession,
     }
     
     /// <remarks/>

@@ -5,6 +5,22 @@ namespace SecureClientCore.Attachments
     public partial class AttachmentController
     {
         /// <summary>
+        /// Opens a file a candidate attached through a file input, read only (review).
+        /// </summary>
+        public void OpenAttachmentForFileInputReadonly(string filePath)
+        {
+            OpenAttachmentReadonly(filePath);
+        }
+
+        /// <summary>
+        /// Opens a file a candidate attached through a file input, for editing.
+        /// </summary>
+        public void OpenAttachmentForFileInputReadWrite(string filePath)
+        {
+            OpenAttachment(filePath, null);
+        }
+
+        /// <summary>
         /// The controller's texts, under the keys it looks them up by.
         /// </summary>
         private static class Constants

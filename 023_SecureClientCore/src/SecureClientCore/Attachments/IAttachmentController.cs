@@ -24,6 +24,10 @@ namespace SecureClientCore.Attachments {
 
         void OpenAttachmentReadonly(string filename);
 
+        void OpenAttachmentForFileInputReadonly(string filePath);
+
+        void OpenAttachmentForFileInputReadWrite(string filePath);
+
         void OpenAttachment(string filename, Action<string, bool, bool> watchingAction);
 
         void ShowAllNotMinimizedAttachments();

@@ -22,9 +22,9 @@ namespace SecureClientCore.CommandLineArgs
 
             var argumentsParser = new OptionSet
                                       {
-                                          { "l|keycode".ToLower(), x =>
+                                          { "l|keycode=".ToLower(), x =>
                                               commandLineArgs.KeyCode = KeycodeSanitizeHelper.SanitizeKeycode(x) },
-                                          { "k|multiplekeycodes".ToLower(), a =>
+                                          { "k|multiplekeycodes=".ToLower(), a =>
                                                 {
                                                     commandLineArgs.MultipleKeyCodes = new MultipleKeycodes(ParseMultipleKeycodes(a));
                                                     commandLineArgs.FirstKeycodeParams = commandLineArgs.MultipleKeyCodes.KeyCodes[0];
@@ -42,22 +42,22 @@ namespace SecureClientCore.CommandLineArgs
                                  { "m|masterconnection".ToLower(), m => commandLineArgs.MasterConnection = m != null },
                                  { "f|fromrestart".ToLower(), f => commandLineArgs.IsFromRestart = f != null },
                                  { "v|langFixed".ToLower(), l => commandLineArgs.LangFixed = l != null },
-                                 { "s|language".ToLower(), s => commandLineArgs.Language = s },
-                                 { "forecolor".ToLower(), r => commandLineArgs.TextColor = r },
-                                 { "backcolor".ToLower(), b => commandLineArgs.BackgroundColor = b },
-                                 { "u|url".ToLower(), u => commandLineArgs.LocalURL = u },
+                                 { "s|language=".ToLower(), s => commandLineArgs.Language = s },
+                                 { "forecolor=".ToLower(), r => commandLineArgs.TextColor = r },
+                                 { "backcolor=".ToLower(), b => commandLineArgs.BackgroundColor = b },
+                                 { "u|url=".ToLower(), u => commandLineArgs.LocalURL = u },
                                  { "z|byodenabled".ToLower(), z => commandLineArgs.ByodEnabled = z != null },
-                                 { "d|forcedesktop".ToLower(), d => commandLineArgs.DesktopName = d },
+                                 { "d|forcedesktop=".ToLower(), d => commandLineArgs.DesktopName = d },
                                  { "o|launchdefaultbrowser".ToLower(), o => commandLineArgs.LaunchDefaultBrowser = o != null },
                                  { "w|forcetimewarnings".ToLower(), w => commandLineArgs.ForceTimeWarnings = w != null },
-                                 { "r|filepath".ToLower(), r => commandLineArgs.Filepath = r },
+                                 { "r|filepath=".ToLower(), r => commandLineArgs.Filepath = r },
                                  { "p|preloadfiles".ToLower(), p => commandLineArgs.PreloadFilesEnabled = p != null },
-                                 { "n|surpassviewerurl".ToLower(), n => commandLineArgs.SurpassViewerURL = n },
+                                 { "n|surpassviewerurl=".ToLower(), n => commandLineArgs.SurpassViewerURL = n },
                                  { "a|maxpooltimeforsection".ToLower(), a => commandLineArgs.MaxPoolTimeForSection = a != null },
                                  { "h|hideadminconsole".ToLower(), h => commandLineArgs.HideAdminConsole = h != null },
                                  { "j|officesimulationenabled".ToLower(), j => commandLineArgs.OfficeSimulationEnabled = j != null },
                                  { "x|restartonexit".ToLower(), x => commandLineArgs.RestartOnExit = x != null },
-                                 { "q|externalvideoplayer".ToLower(), q => commandLineArgs.ExternalVideoPlayer = q }
+                                 { "q|externalvideoplayer=".ToLower(), q => commandLineArgs.ExternalVideoPlayer = q }
                              };
 
             optionsSet.Parse(updatedArgs);
@@ -66,13 +66,13 @@ namespace SecureClientCore.CommandLineArgs
             {
                 // Parameters for the Browser
                 argumentsParser.Add("b|flashmode".ToLower(), b => commandLineArgs.IsFlashMode = b != null);
-                argumentsParser.Add("c|keycodesuffix".ToLower(), c => commandLineArgs.KeycodeSuffix = c);
+                argumentsParser.Add("c|keycodesuffix=".ToLower(), c => commandLineArgs.KeycodeSuffix = c);
             }
             else
             {
                 // Parameters for the Native
                 argumentsParser.Add("x|restartonexit".ToLower(), x => commandLineArgs.RestartOnExit = x != null);
-                argumentsParser.Add("y|displayandprint".ToLower(), y => commandLineArgs.DisplayAndPrint = ParseDisplayAndPrint(y));
+                argumentsParser.Add("y|displayandprint=".ToLower(), y => commandLineArgs.DisplayAndPrint = ParseDisplayAndPrint(y));
             }
 
             argumentsParser.Parse(updatedArgs);

@@ -63,7 +63,7 @@ namespace SecureClientCore.Data
                 Logger.GetInstance().LogDebugEvent("SQLiteConnection Is Going To be Build",
                                                     nameof(DataBaseQueries),
                                                     nameof(InitialiseDb),
-                                                    Utility.MethodBase.GetCurrentMethod().TryGetLineNumber());
+                                                    System.Reflection.MethodBase.GetCurrentMethod().TryGetLineNumber());
 
                 _connectionString =
                 SqliteManager.BuildConnectionString(startupPath + constants.LOCAL_DATABASE_PATH);
@@ -71,7 +71,7 @@ namespace SecureClientCore.Data
                 Logger.GetInstance().LogDebugEvent("SQLiteConnection Running",
                                                     nameof(DataBaseQueries),
                                                     nameof(InitialiseDb),
-                                                    Utility.MethodBase.GetCurrentMethod().TryGetLineNumber());
+                                                    System.Reflection.MethodBase.GetCurrentMethod().TryGetLineNumber());
 
                 _conn = new SQLiteConnection(_connectionString);
 
@@ -84,7 +84,7 @@ namespace SecureClientCore.Data
                 Logger.GetInstance().LogCriticalError(e.Message,
                                                        nameof(DataBaseQueries),
                                                         nameof(InitialiseDb),
-                                                        Utility.MethodBase.GetCurrentMethod().TryGetLineNumber());
+                                                        System.Reflection.MethodBase.GetCurrentMethod().TryGetLineNumber());
             }
 
         }
@@ -123,7 +123,7 @@ namespace SecureClientCore.Data
             {
                 Logger.GetInstance().LogCriticalError($"Directory.CreateDirectory failed: {ex.Message}", nameof(DataBaseQueries),
                                                          nameof(InitFileLoggerDirectory) + suffix,
-                                                            Utility.MethodBase.GetCurrentMethod().TryGetLineNumber());
+                                                            System.Reflection.MethodBase.GetCurrentMethod().TryGetLineNumber());
             }
 
         }
@@ -195,7 +195,7 @@ namespace SecureClientCore.Data
                             msg += ex.InnerException.Message;
                         Logger.GetInstance().LogCriticalError($"{DataBaseError.QueryFailed + msg}", nameof(DataBaseQueries),
                                                         nameof(IData.GetItemSpaceBuffer),
-                                                        Utility.MethodBase.GetCurrentMethod().TryGetLineNumber());
+                                                        System.Reflection.MethodBase.GetCurrentMethod().TryGetLineNumber());
                         throw new CCoreException(EErrorCodes.ItemSpaceInfoQueryError);
                     }
                 }
@@ -260,7 +260,7 @@ namespace SecureClientCore.Data
                             msg += ex.InnerException.Message;
                         Logger.GetInstance().LogCriticalError($"{DataBaseError.QueryFailed + msg}", nameof(DataBaseQueries),
                                                         nameof(IData.GetItemSpacePath),
-                                                        Utility.MethodBase.GetCurrentMethod().TryGetLineNumber());
+                                                        System.Reflection.MethodBase.GetCurrentMethod().TryGetLineNumber());
                         throw new CCoreException(EErrorCodes.ItemSpaceInfoQueryError);
                     }
                 }
@@ -314,7 +314,7 @@ namespace SecureClientCore.Data
                         Logger.GetInstance().LogCriticalError($"{DataBaseError.QueryFailed + msg}",
                             nameof(DataBaseQueries),
                             nameof(IData.GetContentIdForItemSpace),
-                            Utility.MethodBase.GetCurrentMethod().TryGetLineNumber());
+                            System.Reflection.MethodBase.GetCurrentMethod().TryGetLineNumber());
                         throw new CCoreException(EErrorCodes.SQLiteQueryFailure);
                     }
                     finally

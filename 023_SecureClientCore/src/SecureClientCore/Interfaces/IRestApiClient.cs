@@ -7,6 +7,6 @@ namespace SecureClientCore.Interfaces
     public interface IRestApiClient
     {
         Task<T> PostAsJsonAsync<T>(object data, Uri uri);
-        void Configure(string token, Uri baseUrl, WebProxy proxy);
+        void Configure(string token, Uri baseUrl, WebProxy proxy = null);
     }
 }

@@ -21,8 +21,8 @@ namespace SecureClientCore.Local
         /// </summary>
         private enum EServiceErrorMap
         {
-            USBMemoryStickFullError = EErrorCodes.USBMemoryStickFullError,
-            FileNotFound = EErrorCodes.FileNotFound
+            USBMemoryStickFullError = (int)EErrorCodes.USBMemoryStickFullError,
+            FileNotFound = (int)EErrorCodes.FileNotFound
         }
 
         /// <summary>

@@ -21,7 +21,7 @@ namespace SecureClientCore.Local
             if (m_data is null) return;
 
             var state = m_data.GetExamState(m_keycode);
-            if ((state == CommonCode.ExamState.Downloaded) || (state == CommonCode.ExamState.Completed))
+            if ((state == ExamState.FIXED_MODE) || (state == ExamState.INVIGILATION_ARCHIVED))
                 return;
 
             if (!m_commandLineArgs.ByodEnabled)

@@ -68,7 +68,7 @@ namespace SecureClientCore.Local
         /// </summary>
         public virtual int GetAwaitingUploadExamCount()
         {
-            return m_data.GetExamsOfState((int)EExamStates.Exam_Awaiting_Upload).Rows.Count;
+            return m_data.GetExamsOfState(ExamState.INVIGILATION_ARCHIVED).Rows.Count;
         }
 
         /// <summary>

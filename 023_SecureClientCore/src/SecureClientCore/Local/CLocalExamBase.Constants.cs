@@ -86,6 +86,14 @@ namespace SecureClientCore.Local
             private static ErrorEntry E(EErrorCodes code, string text) => new ErrorEntry(code, text);
         }
 
+        /// <summary>
+        /// How an exam's content is held; None until the stored mode is read.
+        /// </summary>
+        protected enum EExamCacheModes
+        {
+            None = 0
+        }
+
         protected static class Constants
         {
             /// <summary>

@@ -73,7 +73,10 @@ namespace SecureClientCore.Local
         /// </summary>
         private static readonly string defaultExternalToolLogEventsXMl = "<externalToolEvent eventType=\"{0}\">{1}</externalToolEvent>";
 
-        protected readonly string m_EncryptionPasswordForLocalData = "LOCAL_DATA_PASSWORD_PLACEHOLDER";
+        /// <summary>
+        /// The local data password: the configured one the local store (DataBaseQueries) and CLocalAdmin use.
+        /// </summary>
+        protected readonly string m_EncryptionPasswordForLocalData = new CConstantsFactory().GetConstants().Sync_Local_Data_EncryptionKey;
 
         protected string m_keycode = "";
 

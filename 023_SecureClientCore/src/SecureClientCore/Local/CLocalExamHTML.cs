@@ -88,7 +88,7 @@ namespace SecureClientCore.Local
         public override void MarkHtmlExam(string keyCode)
         {
             CHelperMethods.ClientCode = keyCode.Substring(11);
-            m_keycodeRoot = LocalExamHelper.GetLocalStoragePath()+keyCode;
+            m_keycodeRoot = m_helperMethods.GetLocalStoragePath()+keyCode;
             m_ItemsRoot = m_keycodeRoot + @"\" + m_constants.LOCAL_FILESTORAGE_PATH_FOR_ITEMS;
             var examStructure = m_data.GetDecryptedStructureXml(keyCode);
             var examStructureXml = XDocument.Parse(examStructure);
@@ -905,7 +905,7 @@ namespace SecureClientCore.Local
                             _candidateTokenStorage.Token,
                             fileAttachItem.Id, fileAttachItem.Version, keycode.GetLastTwoChars());
 
-                    var filePath = LocalExamHelper.GetLocalStoragePath() + keycode + @"\" + m_constants.LOCAL_FILESTORAGE_PATH_FOR_ITEMS +
+                    var filePath = m_helperMethods.GetLocalStoragePath() + keycode + @"\" + m_constants.LOCAL_FILESTORAGE_PATH_FOR_ITEMS +
                         GenerateRandomPath();
 
                     m_storage.CreateDirectoryWithLogging(filePath);
@@ -954,14 +954,14 @@ namespace SecureClientCore.Local
                 dataXDocument.Elements("Response").Elements("Section").Where(a => a.Attribute("ID") == sectionId).SingleOrDefault().ReplaceWith(markedOutome);
             }
 
-            return LocalExamHelper.BuildFullReturn(dataXDocument.ToString(), (int) EExamResultsTypes.XL);
+            return m_helperMethods.BuildFullReturn(dataXDocument.ToString(), (int) EExamResultsTypes.XL);
         }
 
         public override string GetResultForSection(int sectionId)
         {
             var navDocument = XDocument.Load(m_StructureXml.CreateNavigator().ReadSubtree());
             var result = m_examMarkerController.MarkSection(navDocument, sectionId, this);
-            return LocalExamHelper.BuildFullReturn(result.ToString(), (int)EExamResultsTypes.XL);
+            return m_helperMethods.BuildFullReturn(result.ToString(), (int)EExamResultsTypes.XL);
         }
 
         public override string GetSectionPercentage(string sectionId)
@@ -972,7 +972,7 @@ namespace SecureClientCore.Local
                 new XElement(
                     "Marking",
                     new XAttribute("PercentageMark", result.UserPercentage ?? 0)));
-            return LocalExamHelper.BuildFullReturn(doc.ToString(), (int)EExamResultsTypes.XL);
+            return m_helperMethods.BuildFullReturn(doc.ToString(), (int)EExamResultsTypes.XL);
         }
 
 
@@ -1066,7 +1066,7 @@ namespace SecureClientCore.Local
             {
                 {
                     m_data.ChangeToPointAtSuffix(aSuffix);
-                    var allExams = m_data.GetExamsOfState((int) EExamStates.AwaitingReceiptOfResponses);
+                    var allExams = m_data.GetExamsOfState(ExamState.INVIGILATION_ARCHIVED);
 
                     for (var i=0; i< allExams.Rows.Count; i++)
                     {

@@ -30,4 +30,23 @@ namespace SecureClientCore.Local
         public const int Foundation = 0;
         public const int HtmlResilience = 1;
     }
+
+    /// <summary>
+    /// Result codes of the local result replies: XL is a result XML (success).
+    /// </summary>
+    internal enum EExamResultsTypes
+    {
+        XL = 0
+    }
+
+    /// <summary>
+    /// Values the local exam rows hold.
+    /// </summary>
+    internal static class CDataInterface
+    {
+        /// <summary>
+        /// The exam instance id of an exam the server never confirmed.
+        /// </summary>
+        public const string ERRONEOUS_ASSESSMENT_INSTANCE_ID = "-1";
+    }
 }

@@ -66,7 +66,9 @@ namespace SecureClientCore.Logging
                 _instance = new Logger();
             else if (_instance == null  || _clientCodeSet == false)
             {
-                _instance = new Logger(System.AppDomain.CurrentDomain.BaseDirectory + @"logs\" + CHelperMethods.ClientCode + @"\log.txt");
+                var clientLogDirectory = System.AppDomain.CurrentDomain.BaseDirectory + @"logs\" + CHelperMethods.ClientCode;
+                Directory.CreateDirectory(clientLogDirectory);
+                _instance = new Logger(clientLogDirectory + @"\log.txt");
                 _clientCodeSet = true;
             }
 

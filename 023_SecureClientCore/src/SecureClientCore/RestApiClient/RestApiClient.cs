@@ -10,7 +10,7 @@ using SecureClientCore.Interfaces;
 
 namespace SecureClientCore.RestApiClient
 {
-    public sealed class RestApiClient : IRestApiClient
+    public sealed class RestApiClient : IRestApiClient, IDisposable
     {
         private readonly ILogger _logger;
 
@@ -25,7 +25,7 @@ namespace SecureClientCore.RestApiClient
         private string Token { get; set; }
         private WebProxy Proxy { get; set; }
 
-        public void Configure(string token, Uri baseUrl, WebProxy proxy)
+        public void Configure(string token, Uri baseUrl, WebProxy proxy = null)
         {
             if (proxy !=null)
             {

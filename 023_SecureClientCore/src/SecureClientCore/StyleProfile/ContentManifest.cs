@@ -56,6 +56,31 @@ namespace SecureClientCore.StyleProfile
 
         public bool PersistVolumeSlider => persistVolumeSlider;
 
+        /// <summary>
+        /// A content manifest delivered as settings (HTML delivery) rather than as a manifest file.
+        /// </summary>
+        public ContentManifest(ContentManifestDto contentManifest)
+        {
+            if (contentManifest == null)
+            {
+                return;
+            }
+
+            if (contentManifest.Shortcuts != null)
+            {
+                ProfileShortcuts = new ProfileShortcuts(contentManifest.Shortcuts);
+            }
+
+            alwaysOpenSourceMaterialInPopup = contentManifest.AlwaysOpenSourceMaterialInPopup;
+            isDriverConfigurationEnabled = contentManifest.IsDriverConfigurationEnabled;
+            textFontSize = contentManifest.TextFontSize;
+            digitFontSize = contentManifest.DigitFontSize;
+            enableAutoNavigation = contentManifest.EnableAutoNavigation;
+            hideNextButton = contentManifest.HideNextButton;
+            enableContextMenu = contentManifest.EnableContextMenu;
+            persistVolumeSlider = contentManifest.PersistVolumeSlider;
+        }
+
         public ContentManifest(XElement contentManifestNode, string manifestPath)
         {           
             if (contentManifestNode != null)
@@ -157,7 +182,7 @@ namespace SecureClientCore.StyleProfile
             var shortcutsNode = document.Descendants(ShortcutsNodeName).FirstOrDefault();
             if (shortcutsNode == null) return;
 
-            var encryptedData = AdvancedEncryption.Encrypt(shortcutsNode.ToString(), EncryptionConstants.GetAdvancedEncryptionKey());
+            var encryptedData = AdvancedEncryption.Encrypt(shortcutsNode.ToString(), EncryptionConstants.GetAdvancedEncryptionKey(), string.Empty);
             shortcutsNode.Remove();
             document.Root.Add(Environment.NewLine);
             document.Root.Add(new XCData(encryptedData));

@@ -9,6 +9,14 @@ namespace SecureClientCore.StyleProfile
     public class StyleProfileAttributes
     {
         private const EDeliveryHorizontalAlignment DefaultAlignment = EDeliveryHorizontalAlignment.Centre;
+
+        /// <summary>
+        /// The names of the style profile's attributes (&lt;attributes&gt;&lt;attribute name="..." value="..."/&gt;&lt;/attributes&gt;).
+        /// </summary>
+        private static class StyleAttribute
+        {
+            public const string DeliveryHorizontalAlignment = "DeliveryWindowPosition";
+        }
         private readonly IEnumerable<XElement> m_attributeNode;
         private EDeliveryHorizontalAlignment m_deliveryHorizontalAlignment = DefaultAlignment;
 

@@ -95,7 +95,7 @@ namespace SecureClientCore.Utility
                 {
                     try
                     {
-                        CAssessmentServiceWeb assessmentServiceWeb = CAssessmentServiceWeb.GetInstance();
+                        IAssessmentService assessmentServiceWeb = CAssessmentServiceWeb.GetInstance();
 
                         assessmentServiceWeb.Ping();
 
@@ -140,7 +140,7 @@ namespace SecureClientCore.Utility
         {
 
 
-            CAssessmentServiceWeb assessmentServiceWeb = CAssessmentServiceWeb.GetInstance();
+            IAssessmentService assessmentServiceWeb = CAssessmentServiceWeb.GetInstance();
 
             assessmentServiceWeb.Ping();
 
@@ -207,6 +207,24 @@ namespace SecureClientCore.Utility
             }
         }
 
+
+        /// <summary>
+        /// The sender of queued data to the server and the listener for the server, where one runs; they are
+        /// stopped with the connection.
+        /// </summary>
+        public IDataQueueSender DataQueueSender { get; set; }
+
+        public ICommonServerCommunicator CommonServerCommunicator { get; set; }
+
+        public IDataQueueSender GetDataQueueSender()
+        {
+            return DataQueueSender;
+        }
+
+        public ICommonServerCommunicator GetCommonServerCommunicator()
+        {
+            return CommonServerCommunicator;
+        }
 
         public void Dispose()
         {

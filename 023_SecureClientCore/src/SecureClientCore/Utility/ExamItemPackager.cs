@@ -127,7 +127,7 @@ namespace SecureClientCore.Utility
                     var itemXml = this.GetItemXml( strippedItemIdentifier, itemSessionId, itemDirPath, RestartExamKeyRequired, insecurepassword );
                     var decryptedxml = Encoding.Unicode.GetBytes( itemXml );
                     var encryptedBytes = AdvancedEncryption.Encrypt(
-                        decryptedxml, _encryptionConstants.GetAdvancedEncryptionKey() );
+                        decryptedxml, _encryptionConstants.GetAdvancedEncryptionKey(), string.Empty );
                     this.ExecuteAction( () => this.Storage.WriteAllBytes( xmlPath, encryptedBytes ), 100, "Not able to save file:" + xmlPath );
                     return;
                 }
@@ -227,6 +227,26 @@ namespace SecureClientCore.Utility
             return true;
         }
 
+        /// <summary>
+        /// The item's pages (P1.xml ...) in one XML: after ValidateItemForRequiredContent they are plain when the
+        /// restart key is required, else encrypted with the advanced key.
+        /// </summary>
+        private string GetItemXml( string strippedItemIdentifier, int itemSessionId, string itemDirPath, bool RestartExamKeyRequired, System.Security.SecureString insecurepassword )
+        {
+            var itemXml = new StringBuilder();
+            itemXml.AppendFormat( CultureInfo.InvariantCulture, "<items id=\"{0}\" sessionId=\"{1}\">", strippedItemIdentifier, itemSessionId );
+            foreach( var file in this.Storage.GetFiles( itemDirPath ).Where( f => f.Extension == DorneVia.Constants.Item.GetCcxResourceMapExtension() && f.IsPage() ).OrderBy( f => f.FullName ) )
+            {
+                var bytes = this.Storage.ReadAllBytes( file.FullName );
+                if( !RestartExamKeyRequired )
+                    bytes = AdvancedEncryption.Decrypt( bytes, _encryptionConstants.GetAdvancedEncryptionKey() );
+
+                itemXml.Append( XDocument.Parse( Encoding.UTF8.GetString( bytes ).Trim( '\uFEFF' ) ).Root );
+            }
+
+            return itemXml.Append( "</items>" ).ToString();
+        }
+
         internal void DecryptFileContent(ref byte[] encBytes, bool exportFlow, System.Security.SecureString secStrPassword)
         {
             var decryptionKey = new DpApiEncryption().ToInsecureString( secStrPassword );
@@ -236,11 +256,11 @@ namespace SecureClientCore.Utility
         internal void EncryptFileContent( ref byte[] fileBytes, System.Security.SecureString securePassword )
         {
             var keyInsecure = new DpApiEncryption().ToInsecureString( securePassword );
-            fileBytes = AdvancedEncryption.Encrypt( fileBytes, keyInsecure );
+            fileBytes = AdvancedEncryption.Encrypt( fileBytes, keyInsecure, string.Empty );
         }
         internal void AdvanceEncryptFileContent( ref byte[] fileBytes )
         {
-            fileBytes = AdvancedEncryption.Encrypt( fileBytes, _encryptionConstants.GetAdvancedEncryptionKey() );
+            fileBytes = AdvancedEncryption.Encrypt( fileBytes, _encryptionConstants.GetAdvancedEncryptionKey(), string.Empty );
         }
 
         protected void AppendSuppPackageIdToFile( string xmlstr, string xmlFileName )
@@ -284,7 +304,7 @@ namespace SecureClientCore.Utility
                             this.DecryptFileContent( ref myBytes, RestartExamKeyRequired, securePassword );
                             if(file.Extension == DorneVia.Constants.Item.GetZalnoliaQuestionItemExtension())
                                 myBytes = this.Encryption.Encrypt( myBytes, this._encryptionConstants.GetStandardEncryptionKey());
-                            myBytes = AdvancedEncryption.Encrypt( myBytes, this._encryptionConstants.GetAdvancedEncryptionKey() );
+                            myBytes = AdvancedEncryption.Encrypt( myBytes, this._encryptionConstants.GetAdvancedEncryptionKey(), string.Empty );
                         }
                         else if( file.Extension == DorneVia.Constants.Item.GetZalnoliaQuestionItemExtension() )
                         {

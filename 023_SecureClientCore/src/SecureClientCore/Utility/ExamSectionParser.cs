@@ -14,14 +14,14 @@ namespace SecureClientCore.Utility
 
       if (null == assessmentData)
       {
-        throw new CCoreException(Surpass.ExternalAdaptive.ApiSdk.Properties.Resources.AssessmentDetailsMissingInExamSectionResponse, SecureClient.Common.EErrorCodes.PriorToItemDelivery);
+        throw new CCoreException(Surpass.ExternalAdaptive.ApiSdk.Properties.Resources.AssessmentDetailsMissingInExamSectionResponse, EErrorCodes.PriorToItemDelivery);
       }
 
       var section = assessmentData.Descendants(ExamStructureXmlNames.Elements.Section).FirstOrDefault(s => s.GetAttributeValue<int>(ExamStructureXmlNames.Attributes.Id, 0) == sectionId);
 
       if (section == null)
       {
-        throw new CCoreException(string.Format(System.Globalization.CultureInfo.CurrentUICulture,Surpass.ExternalAdaptive.ApiSdk.Properties.Resources.MustFetchSectionBeforeRequestingElements, sectionId), SecureClient.Common.EErrorCodes.PriorToItemDelivery);
+        throw new CCoreException(string.Format(System.Globalization.CultureInfo.CurrentUICulture,Surpass.ExternalAdaptive.ApiSdk.Properties.Resources.MustFetchSectionBeforeRequestingElements, sectionId), EErrorCodes.PriorToItemDelivery);
       }
 
       return new ExamSection

@@ -8,7 +8,10 @@ namespace SecureClientCore.Utility
 {
     internal partial class ExtendedXmlParser
     {
-        public static IExtendedExamSessionData GetExamSessionDataFromExtendedXml(XElement extendedXmlElement)
+        /// <summary>The element holding the branching cut scores.</summary>
+        private const string RootNodeName = "DynamicCutScores";
+
+        public static IExtendedExamSessionData Parse(XElement extendedXmlElement)
         {
             var branchingXmlData = GetBranchingXmlData(extendedXmlElement);
             return new ExtendedExamSessionData

@@ -30,6 +30,16 @@ namespace SecureClientCore.Utility
         }
 
         /// <summary>
+        /// The line the method is running at (its nearest frame on the calling thread's stack), or 0 when the
+        /// stack carries no line information.
+        /// </summary>
+        public static int TryGetLineNumber(this System.Reflection.MethodBase method)
+        {
+            var frame = new System.Diagnostics.StackTrace(1, true).GetFrames()?.FirstOrDefault(f => f.GetMethod() == method);
+            return frame?.GetFileLineNumber() ?? 0;
+        }
+
+        /// <summary>
         /// The exception's message followed by the messages of its inner exceptions.
         /// </summary>
         public static string GetErrorMessage(this Exception exception)

@@ -6,6 +6,15 @@ namespace SecureClientCore.Utility
 {
     public class PhotoViewerRunner : IPhotoViewerRunner
     {
+        /// <summary>
+        /// The photo viewer library Windows installs.
+        /// </summary>
+        private static class PhotoViewerDLL
+        {
+            public static readonly string Path = System.IO.Path.Combine(
+                Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles), "Windows Photo Viewer", "PhotoViewer.dll");
+        }
+
         private readonly IDesktopProcessManager _desktopProcessManager;
 
         public PhotoViewerRunner(IDesktopProcessManager desktopProcessManager)

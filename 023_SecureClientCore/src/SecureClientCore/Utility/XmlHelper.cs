@@ -92,7 +92,7 @@ namespace SecureClientCore.Utility
 
             document.Descendants().Where(a => a.Name == "delivered" && !a.HasElements).Remove();
 
-            var items = document.Descendants("items").Where(a => a.Attribute("section_id").Value == sectionId).Elements("items").Where(a => a.Attribute("type").Value != "-2"); 
+            var items = document.Descendants("section").Where(a => a.Attribute("id").Value == sectionId).Elements("item").Where(a => a.Attribute("type").Value != "-2"); 
 
             return items.Select(a => DeserializeXml<Item>(a.ToString())).ToList();
         }

@@ -18,6 +18,27 @@ namespace SecureClientCore.ExternalTools.HtmlViewer
 
         private readonly IHtmlViewerToolProxy HtmlViewerToolProxy;
 
+        public HtmlViewerTool(ILocalExam localExam, IWebBrowserControl webBrowserControl, ToolSettings settings,
+                              IHtmlViewerToolProxy htmlViewerToolProxy)
+            : base(webBrowserControl, settings)
+        {
+            _localExam = localExam;
+            HtmlViewerToolProxy = htmlViewerToolProxy;
+            // The media types shown in the HTML source material viewer, which takes the exam's styles.
+            _htmlSmMediaTypes = new ExternalToolMediaType?[]
+            {
+                ExternalToolMediaType.Source, ExternalToolMediaType.Accommodations, ExternalToolMediaType.CourseContent
+            };
+
+            WebBrowserControl.RegisterJsObject("htmlViewerToolProxy", htmlViewerToolProxy);
+            HtmlViewerToolProxy.PdfFileSelectionChangedEvent += OnPdfFileSelectionChanged;
+            WebBrowserControl.AddressChanged += ChromiumWebBrowserOnLoadingStateChanged;
+            if (_localExam != null)
+            {
+                _localExam.StyleSettingChanged += OnToolCallback;
+            }
+        }
+
         public override void RefreshData(ToolSettings settings, bool mediaTypeChanged)
         {
             if (settings.MediaType == null)

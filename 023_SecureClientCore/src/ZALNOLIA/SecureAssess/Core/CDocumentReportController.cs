@@ -37,8 +37,8 @@ namespace ZALNOLIA.SecureAssess.Core
 
                 m_DocumentReportManager.DocumentStoreFolder = documentStoreFolder;
                 m_DocumentReportManager.AliasingXml = AliasingXml;
-                m_PdfInstance = m_DocumentReportManager.GenerateDocumentReport(reportName, DocumentTypeConstants.Report, languageCode, dataXml, controllerXml, clientName);
                 m_DocumentReportManager.DocumentStoreUrl = m_DocumentReportManager.DocumentStoreFolder;
+                m_PdfInstance = m_DocumentReportManager.GenerateDocumentReport(reportName, DocumentTypeConstants.Report, languageCode, dataXml, controllerXml, clientName);
                 return m_PdfInstance;
             }
 

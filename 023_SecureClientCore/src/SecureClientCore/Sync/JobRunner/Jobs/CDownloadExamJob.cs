@@ -35,6 +35,7 @@ namespace SecureClientCore.Sync.JobRunner.Jobs
         {
             m_styleProfile = styleProfile;
             m_priority = EJobPriorities.DOWNLOAD_EXAM;
+            m_helperMethods = new CHelperMethods(new Surpass.Common.Windows.UnmanagedDlls.UnmanagedDllFactory());
         }
 
         public override void Run(IData dataRef, IServiceFactory serviceFactoryRef)

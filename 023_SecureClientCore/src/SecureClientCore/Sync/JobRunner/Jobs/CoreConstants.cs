@@ -1,3 +1,5 @@
+using SecureClientCore.Utility;
+
 namespace SecureClientCore.Sync.JobRunner.Jobs
 {
     /// <summary>
@@ -17,9 +19,9 @@ namespace SecureClientCore.Sync.JobRunner.Jobs
         public const int IN_MILLISECONDS = 1000;
 
         /// <summary>
-        /// The jobs read and write the exam rows the local exam stores, so they use its local-data password.
+        /// The jobs read and write the exam rows the local exam stores, so they use the configured local data password.
         /// </summary>
-        public const string EncryptionPasswordToUseWhenHashingJobIds = "LOCAL_DATA_PASSWORD_PLACEHOLDER";
+        public static readonly string EncryptionPasswordToUseWhenHashingJobIds = new CConstantsFactory().GetConstants().Sync_Local_Data_EncryptionKey;
 
         public const string EncryptionSaltToUseWhenHashingExamInstanceIds = "SALT_PLACEHOLDER";
 

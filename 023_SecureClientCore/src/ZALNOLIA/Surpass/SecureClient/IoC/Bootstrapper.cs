@@ -384,7 +384,10 @@ namespace ZALNOLIA.Surpass.SecureClient.IoC
 						CConnectionType.DocumentServiceHtml),
 					ResolvedParameterFactory.Create<IAssessmentServiceResolver>(
 						"serviceResolver",
-						CConnectionType.CAssessmentServiceResolverWebHtml)
+						CConnectionType.CAssessmentServiceResolverWebHtml),
+					ResolvedParameterFactory.Create<ICommunications>(
+						"communications",
+						CConnectionType.ICommunicationServiceHTML)
 				})
 				.SingleInstance();
 
@@ -573,7 +576,10 @@ namespace ZALNOLIA.Surpass.SecureClient.IoC
 						CConnectionType.CAssessmentServiceResolverWeb),
 					ResolvedParameterFactory.Create<IDocumentsService>(
 						"documentsService",
-						CConnectionType.DocumentService)
+						CConnectionType.DocumentService),
+					ResolvedParameterFactory.Create<ICommunications>(
+						"communications",
+						CConnectionType.ICommunicationService)
 				})
 				.SingleInstance();
 

@@ -1,0 +1,151 @@
+using System;
+using System.Data;
+using System.Linq;
+using System.Xml;
+using SecureClientCore.Attachments;
+using SecureClientCore.Data;
+using SecureClientCore.Local;
+using SecureClientCore.Local.Storages;
+using SecureClientCore.Sync.JobRunner.Jobs;
+using SecureClientCore.Utility;
+using SecureClientCore.Utility.ExecutionWithRetries;
+using Surpass.Common.DesktopManagement;
+using Surpass.Common.DesktopManagement.ProcessStarter;
+using Surpass.Common.Encryption.FenreLia;
+using Surpass.Common.Windows.UnmanagedDlls;
+using Xunit;
+
+namespace SecureClientCore.Tests
+{
+    /// <summary>
+    /// The local exam store as the local exam classes use it: an exam downloaded into the local database (its structure
+    /// encrypted with the local data password) is listed by the admin, takes the candidate's responses, and once the
+    /// candidate finishes it is held for the upload job. Uses the configured local database.
+    /// </summary>
+    [Collection(LocalStoreCollection.Name)]
+    public class LocalExamTests
+    {
+        private const string Structure =
+            "<Exam><Itemsxml>" +
+            "<Section ID=\"1\" />" +
+            "<Item ID=\"3001P1\" Version=\"2\" Section=\"1\" ItemAttempted=\"0\" UserMark=\"0\" />" +
+            "<Item ID=\"3001P2\" Version=\"1\" Section=\"1\" ItemAttempted=\"0\" UserMark=\"0\" />" +
+            "</Itemsxml></Exam>";
+
+        private static IData Store()
+        {
+            var data = DataBaseQueries.GetInstance();
+            data.ChangeToPointAtSuffix(string.Empty);
+            return data;
+        }
+
+        private static string NewKeycode() => "LE" + Guid.NewGuid().ToString("N").Substring(0, 6).ToUpperInvariant();
+
+        /// <summary>
+        /// An exam as the download leaves it: its row and its structure, encrypted with the local data password.
+        /// </summary>
+        private static string StoreDownloadedExam(IData data, int examInstanceId)
+        {
+            string keycode = NewKeycode();
+            string password = new CConstantsFactory().GetConstants().Sync_Local_Data_EncryptionKey;
+            data.InsertExam(keycode, "<STUDENT><Candidates_Forenames>Ann</Candidates_Forenames><Candidates_Surname>Lee</Candidates_Surname></STUDENT>", 0, "<Exam/>", "<Centre/>");
+            data.InsertStructureXml(keycode, new Encryption().Encrypt(Structure, password, true), string.Empty, examInstanceId, DateTime.Today.AddDays(10));
+            return keycode;
+        }
+
+        /// <summary>
+        /// The HTML delivery's local exam, joined as the client joins it, with no server: the candidate's token and
+        /// exam instance are the ones the keycode validation left.
+        /// </summary>
+        private static CLocalExamHTML LocalExam(IData data, string keycode, int examInstanceId)
+        {
+            IConstants constants = new CConstantsFactory().GetConstants();
+            var helperMethods = new CHelperMethods(new UnmanagedDllFactory());
+            var commandLineArgs = new CommandLineArgs.CommandLineArgs();
+            var desktopProcessManager = new DesktopProcessManager((IProcessStarterBase)null, new ProcessHelper(), new RunnerTypeDetector(), 5);
+            var attachments = new AttachmentController(constants, helperMethods, desktopProcessManager, commandLineArgs, null, null, null);
+
+            var exam = new CLocalExamHTML(constants, null, null, data, null, null, new ExamMarkerController(), helperMethods, null,
+                desktopProcessManager, commandLineArgs, null, null, null, attachments, null, null,
+                new CandidateTokenStorage { Token = "candidate-token" }, ExecutionWithRetriesService.Instance, null, null);
+            exam.Keycode = keycode;
+            exam.ExamInstanceId = examInstanceId;
+            return exam;
+        }
+
+        [Fact]
+        public void DownloadedExamIsListedAndOnceTheCandidateFinishesItIsHeldForTheUploadJob()
+        {
+            IData data = Store();
+            int examInstanceId = new Random().Next(1000, int.MaxValue);
+            string keycode = StoreDownloadedExam(data, examInstanceId);
+            try
+            {
+                var admin = new CLocalAdmin(new ExamMarkerController(), new CHelperMethods(new UnmanagedDllFactory()), data);
+                var listed = new XmlDocument();
+                listed.LoadXml(admin.GetExams());
+                Assert.NotNull(listed.SelectSingleNode("//exam[Keycode='" + keycode + "']"));
+
+                var exam = LocalExam(data, keycode, examInstanceId);
+                Assert.DoesNotContain(new CJobsCalculator(null, data, null).GetUploadJobs(), job => job.KeyCode == keycode);
+
+                var submitted = new XmlDocument();
+                submitted.LoadXml(exam.SubmitExam());
+
+                // finished locally: 41, with the day it was finished, and reported so to the page
+                Assert.Equal("41", submitted.SelectSingleNode("//ExamState").InnerText);
+                Assert.Equal(ExamState.INVIGILATION_ARCHIVED, data.GetExamState(keycode));
+                Assert.Equal(DateTime.Today, data.GetCompletionDate(keycode).Date);
+                Assert.Contains(new CJobsCalculator(null, data, null).GetUploadJobs(), job => job.KeyCode == keycode);
+            }
+            finally
+            {
+                data.DeleteExam(keycode);
+            }
+        }
+
+        [Fact]
+        public void ResponsesThePageSavesAreKeptInTheStoredStructure()
+        {
+            IData data = Store();
+            int examInstanceId = new Random().Next(1000, int.MaxValue);
+            string keycode = StoreDownloadedExam(data, examInstanceId);
+            try
+            {
+                var exam = LocalExam(data, keycode, examInstanceId);
+                const string saved =
+                    "<Exam><Response>" +
+                    "<Section ID=\"1\" currentTimer=\"95\">" +
+                    "<Item ID=\"3001P1\"><Responses><Response><Option id=\"2\" selected=\"1\" /></Response></Responses></Item>" +
+                    "</Section>" +
+                    "<ExamFeedBack />" +
+                    "<Exam><ResponseXml><Response>" +
+                    "<Item ID=\"3001P1\" Version=\"2\" ItemAttempted=\"1\" ViewingTime=\"40\" UserMark=\"1\" Flagged=\"0\" Complete=\"1\" />" +
+                    "</Response></ResponseXml></Exam>" +
+                    "</Response></Exam>";
+
+                exam.SetExamUserNavigationAndItemResponses(saved, string.Empty);
+                exam.SetExamUserNavigationAndItemResponses(saved, string.Empty);
+
+                var structure = new XmlDocument();
+                structure.LoadXml(data.GetDecryptedStructureXml(keycode));
+                var answered = (XmlElement)structure.SelectSingleNode("/Exam/Itemsxml/Item[@ID='3001P1']");
+                Assert.Equal("1", answered.GetAttribute("ItemViewed"));
+                Assert.Equal("1", answered.GetAttribute("Complete"));
+                Assert.Equal("40", answered.GetAttribute("TimeSpent"));
+                Assert.Equal("1", answered.GetAttribute("ItemRevision"));
+                Assert.Equal("2", answered.SelectSingleNode("SavedResponses/Responses/Response/Option/@id").Value);
+                Assert.Equal("95", ((XmlElement)structure.SelectSingleNode("/Exam/Itemsxml/Section[@ID='1']")).GetAttribute("currentTimer"));
+
+                // the item the page did not send is left as it was
+                var other = (XmlElement)structure.SelectSingleNode("/Exam/Itemsxml/Item[@ID='3001P2']");
+                Assert.False(other.HasAttribute("ItemViewed"));
+                Assert.Null(other.SelectSingleNode("SavedResponses"));
+            }
+            finally
+            {
+                data.DeleteExam(keycode);
+            }
+        }
+    }
+}
