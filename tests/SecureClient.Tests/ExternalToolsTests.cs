@@ -51,11 +51,12 @@ namespace SecureClient.Tests
 
                 using (var ui = new UiThread())
                 {
+                    Form window = null;
                     var control = ui.Invoke(() =>
                     {
                         var browserControl = (ChromiumBrowserWrapperControl)WebBrowserControlFactory.Instance.CreateBrowserControl(
                             settings, Logger.GetInstance(), null, null, null);
-                        var window = new Form { Text = "Source material" };
+                        window = new Form { Text = "Source material" };
                         window.Controls.Add(browserControl);
                         window.Show();
                         return browserControl;
@@ -70,6 +71,7 @@ namespace SecureClient.Tests
                     Assert.True(done.Wait(TimeSpan.FromSeconds(20)));
                     Assert.Equal(opens, served.Contains(new Uri(address).AbsolutePath));
                     Assert.Equal(opens ? address : home, ui.Invoke(() => control.Address));
+                    ui.Invoke(() => window.Dispose());
                 }
 
                 listener.Stop();

@@ -24,6 +24,7 @@ namespace SecureClient.Tests
 
         public ProgramForms(string commandLine)
         {
+            TestHostConfiguration.KeepAppConfig();
             string[] args = Arguments.SplitCommandLine(commandLine);
             CommandLineArgs = CCommandLineArgsFactory.DecodeCommandLineParameters(args);
             MainForm = _ui.Invoke(() =>

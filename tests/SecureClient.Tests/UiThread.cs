@@ -18,6 +18,7 @@ namespace SecureClient.Tests
         {
             _thread = new Thread(() =>
             {
+                Application.ThreadException += (sender, e) => Errors.Add(e.Exception);
                 _host = new Form { Text = "Host", ShowInTaskbar = false };
                 _host.Show();
                 _ready.Set();
@@ -29,6 +30,9 @@ namespace SecureClient.Tests
             _thread.Start();
             _ready.Wait();
         }
+
+        /// <summary>Exceptions the windows' event handlers let out on the UI thread (the program would show them).</summary>
+        public System.Collections.Concurrent.ConcurrentBag<Exception> Errors { get; } = new System.Collections.Concurrent.ConcurrentBag<Exception>();
 
         public void Invoke(Action action)
         {
@@ -55,6 +59,11 @@ namespace SecureClient.Tests
 
         public void Dispose()
         {
+            if (!_host.IsHandleCreated)
+            {
+                throw new InvalidOperationException("The UI thread's message loop ended early: " + string.Join(" | ", Errors));
+            }
+
             Invoke(() => Application.ExitThread());
             _thread.Join(TimeSpan.FromSeconds(10));
         }

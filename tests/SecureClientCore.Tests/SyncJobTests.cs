@@ -14,6 +14,7 @@ using System.Xml;
 using SecureClientCore.Data;
 using SecureClientCore.Logging;
 using SecureClientCore.Sync.ConfigObjects;
+using SecureClientCore.Sync.InfoObjects;
 using SecureClientCore.Sync.JobRunner;
 using SecureClientCore.Sync.JobRunner.Jobs;
 using SecureClientCore.Utility;
@@ -164,15 +165,7 @@ namespace SecureClientCore.Tests
                        : "<result value=\"1\">not served here</result>"))
             {
                 var services = new ServicesAt(server.Url);
-                var config = new CSyncJobRunnerConfigObject
-                {
-                    JobConfigObject = new CJobConfigObject { JobDelayInSecondsMin = 0, JobDelayInSecondsMax = 0 },
-                    Constants = new CConstantsFactory().GetConstants(),
-                    Logger = Logger.GetInstance(),
-                    ServiceFactory = services,
-                    RestartInterval = Timeout.Infinite
-                };
-                var runner = new CSyncJobRunner(config, new CJobsCalculator(services, data, null), data);
+                var runner = new CSyncJobRunner(RunnerConfig(services), new CJobsCalculator(services, data, null), data);
                 try
                 {
                     runner.SetJobsConfig(new CSyncJobsConfigObject { Enabled = true, CleanupEnabled = false });
@@ -193,6 +186,90 @@ namespace SecureClientCore.Tests
 
             data.DeleteExam(gone);
             data.DeleteExam(kept);
+        }
+
+        [Fact]
+        public void RunnerRunsTheUploadJobForAFinishedExamAndPutsItBackToReadyWhenTheUploadIsRefused()
+        {
+            IData data = Store();
+            string keycode = "UP" + Guid.NewGuid().ToString("N").Substring(0, 6).ToUpperInvariant();
+            data.InsertExam(keycode, "<STUDENT/>", 0, "<Exam/>", "<Centre/>");
+            data.SetExamState(keycode, ExamStateFinished);
+
+            using (var server = new SoapServer((operation, request) => "<result value=\"10\">The exam session is closed</result>"))
+            {
+                var services = new ServicesAt(server.Url);
+                var runner = new CSyncJobRunner(RunnerConfig(services), new CJobsCalculator(services, data, null), data);
+                try
+                {
+                    runner.SetJobsConfig(new CSyncJobsConfigObject { Enabled = true, CleanupEnabled = false });
+
+                    // a refusal is not a network failure: the exam goes back to Ready instead of waiting for the next
+                    // upload, and the runner reports the job's error for the keycode
+                    Assert.True(SpinWait.SpinUntil(
+                        () => data.GetExamState(keycode) == (int)EExamStates.Exam_Ready &&
+                              runner.GetJobRunnerInfoObject().Errors.Any(error => error.KeyCode == keycode),
+                        TimeSpan.FromSeconds(60)));
+                }
+                finally
+                {
+                    runner.Dispose();
+                }
+            }
+
+            Assert.DoesNotContain(new CJobsCalculator(null, data, null).GetUploadJobs(), job => job.KeyCode == keycode);
+            data.DeleteExam(keycode);
+        }
+
+        [Theory]
+        [InlineData("<result value=\"3\">Unknown user</result>")]
+        [InlineData("not the service's answer")]
+        public void DownloadJobSignsInWithTheSyncAccountAndStopsWhenTheServerRefusesIt(string answer)
+        {
+            IData data = Store();
+            string keycode = "DL" + Guid.NewGuid().ToString("N").Substring(0, 6).ToUpperInvariant();
+            var details = new XmlDocument();
+            details.LoadXml("<exam><ItemFilterPass1/><ItemFilterPass2/><EnvironmentDetails/></exam>");
+            var items = new XmlDocument();
+            items.LoadXml("<items><itm ic=\"3001P1\" vn=\"1\"/></items>");
+            var job = new CDownloadExamJob(null)
+            {
+                KeyCode = keycode,
+                ExamInstanceId = 4711,
+                PreCachedExamDetails = details,
+                DownloadInfo = items,
+                ConfigObject = new CSyncJobRunnerConfigSync { UserName = "sync-admin", Password = "sync-secret" },
+                JobConfigObject = new CJobConfigObject()
+            };
+
+            using (var server = new SoapServer((operation, request) => answer))
+            {
+                job.Run(data, new ServicesAt(server.Url));
+
+                KeyValuePair<string, XmlElement> signIn = Assert.Single(server.Requests);
+                Assert.Equal("ValidateUser", signIn.Key);
+                Assert.Equal("sync-admin", signIn.Value["username", signIn.Value.NamespaceURI].InnerText);
+                Assert.Equal("sync-secret", signIn.Value["password", signIn.Value.NamespaceURI].InnerText);
+            }
+
+            CSyncError error = Assert.Single(job.Errors);
+            Assert.Equal(keycode, error.KeyCode);
+            Assert.Equal((int)EErrorCodes.UserNotAuthorized, error.ErrorCode);
+            Assert.Equal(0, data.ValidateKeyCode(keycode).Rows.Count);
+        }
+
+        private const int ExamStateFinished = 41;
+
+        private static CSyncJobRunnerConfigObject RunnerConfig(IServiceFactory services)
+        {
+            return new CSyncJobRunnerConfigObject
+            {
+                JobConfigObject = new CJobConfigObject { JobDelayInSecondsMin = 0, JobDelayInSecondsMax = 0 },
+                Constants = new CConstantsFactory().GetConstants(),
+                Logger = Logger.GetInstance(),
+                ServiceFactory = services,
+                RestartInterval = Timeout.Infinite
+            };
         }
 
         private static List<string> ForDeletion(IData data)

@@ -200,7 +200,7 @@ namespace SecureClientCore
                     ItemId = itemId,
                     ItemVersion = Convert.ToInt32(version),
                     UserAttempted = page.Attempted,
-                    UserMark = Math.Round(page.Mark, 29),
+                    UserMark = Math.Round(page.Mark, 28),
                     MarkerEntry = string.Empty
                 };
 

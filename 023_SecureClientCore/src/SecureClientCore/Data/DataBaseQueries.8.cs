@@ -72,8 +72,8 @@ namespace SecureClientCore.Data
 
 
                     sQLiteCommand.CommandText = DataScripts.getNumofUploadedDocuments;
-                    var itemIdparameter = new SQLiteParameter("@ItemId", DbType.String);
-                    var examSessionIdparameter = new SQLiteParameter("@ExamSessionId", DbType.Int32);
+                    var itemIdparameter = new SQLiteParameter("@itemid", DbType.String);
+                    var examSessionIdparameter = new SQLiteParameter("@examsessionid", DbType.Int32);
                     var docIdparameter = new SQLiteParameter("@DocId", DbType.Int32);
                     sQLiteCommand.Parameters.Add(itemIdparameter);
                     sQLiteCommand.Parameters.Add(examSessionIdparameter);
