@@ -24,7 +24,7 @@ namespace SecureClient.Tests
     /// made by WebBrowserControlFactory) are answered by the client's own handlers (SecureClientResourceHandlerFactory,
     /// AshxGetContentRequestHandler) from the local exam's item folders and the style profile folder, not by the network.
     /// </summary>
-    public class ChromiumHandlersTests
+    public class ChromiumHandlersTests : IClassFixture<SharedUiThread>
     {
         // nothing listens there: only the client's handlers can answer
         private const string DeliveryServer = "http://127.0.0.1:1/delivery/getcontent.ashx?";
@@ -33,6 +33,13 @@ namespace SecureClient.Tests
 
         private static readonly string BaseDirectory = AppDomain.CurrentDomain.BaseDirectory;
         private static readonly string ItemFolder = Path.Combine(BaseDirectory, "ItemContent", ItemId + "_" + ItemVersion);
+
+        private readonly SharedUiThread _ui;
+
+        public ChromiumHandlersTests(SharedUiThread ui)
+        {
+            _ui = ui;
+        }
 
         static ChromiumHandlersTests()
         {
@@ -72,7 +79,7 @@ namespace SecureClient.Tests
         /// resource handlers), with a local exam whose item folder is <see cref="ItemFolder"/>; waits for the page's
         /// end (loaded or failed) and returns what the browser shows.
         /// </summary>
-        private static (int Status, CefErrorCode Error, string Text) OpenInToolBrowser(string address)
+        private (int Status, CefErrorCode Error, string Text) OpenInToolBrowser(string address)
         {
             var localExam = new Fake<ILocalExam>().On("GetItemContentPath", args => ItemFolder).Object;
             var communications = new Fake<ICommunications>().On("get_LocalExam", args => localExam).Object;
@@ -87,26 +94,21 @@ namespace SecureClient.Tests
             var done = new ManualResetEventSlim();
             int status = 0;
             CefErrorCode error = CefErrorCode.None;
-            using (var ui = new UiThread())
+            var control = _ui.Thread.Invoke(() =>
             {
-                Form window = null;
-                var control = ui.Invoke(() =>
-                {
-                    var browserControl = (ChromiumBrowserWrapperControl)WebBrowserControlFactory.Instance.CreateBrowserControl(settings,
-                        Logger.GetInstance(), communications, new Fake<IHelperMethods>().Object, new Fake<IDocumentsService>().Object);
-                    browserControl.Browser.FrameLoadEnd += (sender, e) => { if (e.Url == address) { status = e.HttpStatusCode; done.Set(); } };
-                    browserControl.Browser.LoadError += (sender, e) => { if (e.FailedUrl == address) { error = e.ErrorCode; done.Set(); } };
-                    window = new Form { Text = "Source material" };
-                    window.Controls.Add(browserControl);
-                    window.Show();
-                    return browserControl;
-                });
+                var browserControl = (ChromiumBrowserWrapperControl)WebBrowserControlFactory.Instance.CreateBrowserControl(settings,
+                    Logger.GetInstance(), communications, new Fake<IHelperMethods>().Object, new Fake<IDocumentsService>().Object);
+                browserControl.Browser.FrameLoadEnd += (sender, e) => { if (e.Url == address) { status = e.HttpStatusCode; done.Set(); } };
+                browserControl.Browser.LoadError += (sender, e) => { if (e.FailedUrl == address) { error = e.ErrorCode; done.Set(); } };
+                var window = new Form { Text = "Source material" };
+                window.Controls.Add(browserControl);
+                window.Show();
+                return browserControl;
+            });
 
-                Assert.True(done.Wait(TimeSpan.FromSeconds(20)), "no answer for " + address);
-                string text = ui.Invoke(() => string.Join(Environment.NewLine, control.Browser.Controls.OfType<TextBox>().Select(t => t.Text)));
-                ui.Invoke(() => window.Dispose());
-                return (status, error, text);
-            }
+            Assert.True(done.Wait(TimeSpan.FromSeconds(20)), "no answer for " + address);
+            string text = _ui.Thread.Invoke(() => string.Join(Environment.NewLine, control.Browser.Controls.OfType<TextBox>().Select(t => t.Text)));
+            return (status, error, text);
         }
 
         /// <summary>One of the core's large interfaces answering only the members a test names (getters as "get_Name").</summary>
@@ -136,6 +138,17 @@ namespace SecureClient.Tests
 
                 return new ReturnMessage(answer(call.Args), null, 0, call.LogicalCallContext, call);
             }
+        }
+    }
+
+    /// <summary>One UI thread for all the cases of a test class (xunit class fixture).</summary>
+    public sealed class SharedUiThread : IDisposable
+    {
+        internal UiThread Thread { get; } = new UiThread();
+
+        public void Dispose()
+        {
+            Thread.Dispose();
         }
     }
 }

@@ -21,8 +21,15 @@ namespace SecureClient.Tests
     /// ChromiumBrowserWrapperControl, RestrictedBrowserRequestHandler): its own pages and the listed sites open,
     /// anything else is refused before a request is sent.
     /// </summary>
-    public class ExternalToolsTests
+    public class ExternalToolsTests : IClassFixture<SharedUiThread>
     {
+        private readonly SharedUiThread _ui;
+
+        public ExternalToolsTests(SharedUiThread ui)
+        {
+            _ui = ui;
+        }
+
         [Theory]
         [InlineData("http://127.0.0.1:{0}/material/page2.html", true)]
         [InlineData("http://localhost:{0}/linked.html", true)]
@@ -49,30 +56,26 @@ namespace SecureClient.Tests
                     DockStyle = DockStyle.Fill
                 };
 
-                using (var ui = new UiThread())
+                UiThread ui = _ui.Thread;
+                var control = ui.Invoke(() =>
                 {
-                    Form window = null;
-                    var control = ui.Invoke(() =>
-                    {
-                        var browserControl = (ChromiumBrowserWrapperControl)WebBrowserControlFactory.Instance.CreateBrowserControl(
-                            settings, Logger.GetInstance(), null, null, null);
-                        window = new Form { Text = "Source material" };
-                        window.Controls.Add(browserControl);
-                        window.Show();
-                        return browserControl;
-                    });
-                    Assert.True(ui.WaitFor(() => control.Address == home && !control.Browser.IsLoading && served.Contains("/material/"), TimeSpan.FromSeconds(20)));
+                    var browserControl = (ChromiumBrowserWrapperControl)WebBrowserControlFactory.Instance.CreateBrowserControl(
+                        settings, Logger.GetInstance(), null, null, null);
+                    var window = new Form { Text = "Source material" };
+                    window.Controls.Add(browserControl);
+                    window.Show();
+                    return browserControl;
+                });
+                Assert.True(ui.WaitFor(() => control.Address == home && !control.Browser.IsLoading && served.Contains("/material/"), TimeSpan.FromSeconds(20)));
 
-                    var done = new ManualResetEventSlim();
-                    control.Browser.FrameLoadEnd += (sender, e) => { if (e.Url == address) done.Set(); };
-                    control.Browser.LoadError += (sender, e) => { if (e.FailedUrl == address) done.Set(); };
-                    control.Navigate(new ToolAddress(address, "Source material"));
+                var done = new ManualResetEventSlim();
+                control.Browser.FrameLoadEnd += (sender, e) => { if (e.Url == address) done.Set(); };
+                control.Browser.LoadError += (sender, e) => { if (e.FailedUrl == address) done.Set(); };
+                control.Navigate(new ToolAddress(address, "Source material"));
 
-                    Assert.True(done.Wait(TimeSpan.FromSeconds(20)));
-                    Assert.Equal(opens, served.Contains(new Uri(address).AbsolutePath));
-                    Assert.Equal(opens ? address : home, ui.Invoke(() => control.Address));
-                    ui.Invoke(() => window.Dispose());
-                }
+                Assert.True(done.Wait(TimeSpan.FromSeconds(20)));
+                Assert.Equal(opens, served.Contains(new Uri(address).AbsolutePath));
+                Assert.Equal(opens ? address : home, ui.Invoke(() => control.Address));
 
                 listener.Stop();
             }

@@ -1,38 +1,58 @@
 using System;
+using System.Collections.Concurrent;
 using System.Threading;
 using System.Windows.Forms;
 
 namespace SecureClient.Tests
 {
     /// <summary>
-    /// An STA thread running a message loop, as the program's UI thread does; the test hands it work
-    /// with Invoke and waits for the screen to settle with WaitFor.
+    /// The program's UI thread: one STA thread running a message loop for the whole test run, as the program
+    /// has one (Mono's WinForms crashes when windows live on several threads one after another). A test hands
+    /// it work with Invoke and waits for the screen to settle with WaitFor; disposing a UiThread reports the
+    /// exceptions the windows' event handlers let out while it was in use.
     /// </summary>
     internal sealed class UiThread : IDisposable
     {
-        private readonly Thread _thread;
-        private readonly ManualResetEventSlim _ready = new ManualResetEventSlim();
-        private Form _host;
+        private static readonly object Lock = new object();
+        private static Form _host;
+        private static UiThread _current;
 
         public UiThread()
         {
-            _thread = new Thread(() =>
+            TestHostConfiguration.KeepAppConfig();
+            lock (Lock)
             {
-                Application.ThreadException += (sender, e) => Errors.Add(e.Exception);
-                _host = new Form { Text = "Host", ShowInTaskbar = false };
-                _host.Show();
-                _ready.Set();
-                Application.Run();
-                _host.Dispose();
-            });
-            _thread.SetApartmentState(ApartmentState.STA);
-            _thread.IsBackground = true;
-            _thread.Start();
-            _ready.Wait();
+                if (_host == null)
+                {
+                    var ready = new ManualResetEventSlim();
+                    var thread = new Thread(() =>
+                    {
+                        Application.ThreadException += (sender, e) =>
+                        {
+                            // Windows' own libraries (user32, ntdll) are not there under Mono: those calls fail at the
+                            // host, not in the program's logic, and are left out; any other failure fails the test.
+                            if (!(e.Exception is EntryPointNotFoundException) && !(e.Exception is DllNotFoundException))
+                            {
+                                _current?.Errors.Add(e.Exception);
+                            }
+                        };
+                        _host = new Form { Text = "Host", ShowInTaskbar = false };
+                        _host.Show();
+                        ready.Set();
+                        Application.Run();
+                    });
+                    thread.SetApartmentState(ApartmentState.STA);
+                    thread.IsBackground = true;
+                    thread.Start();
+                    ready.Wait();
+                }
+
+                _current = this;
+            }
         }
 
         /// <summary>Exceptions the windows' event handlers let out on the UI thread (the program would show them).</summary>
-        public System.Collections.Concurrent.ConcurrentBag<Exception> Errors { get; } = new System.Collections.Concurrent.ConcurrentBag<Exception>();
+        public ConcurrentBag<Exception> Errors { get; } = new ConcurrentBag<Exception>();
 
         public void Invoke(Action action)
         {
@@ -59,13 +79,11 @@ namespace SecureClient.Tests
 
         public void Dispose()
         {
-            if (!_host.IsHandleCreated)
+            Invoke(() => Application.DoEvents());
+            if (!Errors.IsEmpty)
             {
-                throw new InvalidOperationException("The UI thread's message loop ended early: " + string.Join(" | ", Errors));
+                throw new AggregateException("The windows' event handlers failed on the UI thread.", Errors);
             }
-
-            Invoke(() => Application.ExitThread());
-            _thread.Join(TimeSpan.FromSeconds(10));
         }
     }
 }

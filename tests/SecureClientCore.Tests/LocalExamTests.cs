@@ -57,7 +57,7 @@ namespace SecureClientCore.Tests
         /// The HTML delivery's local exam, joined as the client joins it, with no server: the candidate's token and
         /// exam instance are the ones the keycode validation left.
         /// </summary>
-        private static CLocalExamHTML LocalExam(IData data, string keycode, int examInstanceId)
+        private static CLocalExamHTML LocalExam(IData data, string keycode, int examInstanceId, IEncryptionConstants encryptionConstants = null)
         {
             IConstants constants = new CConstantsFactory().GetConstants();
             var helperMethods = new CHelperMethods(new UnmanagedDllFactory());
@@ -67,7 +67,7 @@ namespace SecureClientCore.Tests
 
             var exam = new CLocalExamHTML(constants, null, null, data, null, null, new ExamMarkerController(), helperMethods, null,
                 desktopProcessManager, commandLineArgs, null, null, null, attachments, null, null,
-                new CandidateTokenStorage { Token = "candidate-token" }, ExecutionWithRetriesService.Instance, null, null);
+                new CandidateTokenStorage { Token = "candidate-token" }, ExecutionWithRetriesService.Instance, null, encryptionConstants);
             exam.Keycode = keycode;
             exam.ExamInstanceId = examInstanceId;
             return exam;
@@ -97,6 +97,94 @@ namespace SecureClientCore.Tests
                 Assert.Equal(ExamState.INVIGILATION_ARCHIVED, data.GetExamState(keycode));
                 Assert.Equal(DateTime.Today, data.GetCompletionDate(keycode).Date);
                 Assert.Contains(new CJobsCalculator(null, data, null).GetUploadJobs(), job => job.KeyCode == keycode);
+            }
+            finally
+            {
+                data.DeleteExam(keycode);
+            }
+        }
+
+        // a multiple choice page: A is the answer
+        private const string McqPage = "<P ID=\"{0}\" ver=\"1\"><S ID=\"1\"><C ID=\"1\" typ=\"10\" wei=\"1\"><I ID=\"1\" ac=\"A\" cor=\"1\"/><I ID=\"2\" ac=\"B\" cor=\"0\"/></C></S></P>";
+
+        /// <summary>
+        /// An item as the download stores it: a zip of its page, encrypted with the standard key.
+        /// </summary>
+        private static void StoreItemPackage(IData data, IEncryptionConstants encryptionConstants, string keycode, string itemId)
+        {
+            byte[] encryptedPage = new Encryption().Encrypt(System.Text.Encoding.UTF8.GetBytes(string.Format(McqPage, itemId)), encryptionConstants.GetStandardEncryptionKey());
+            var package = new System.IO.MemoryStream();
+            using (var zip = new ICSharpCode.SharpZipLib.Zip.ZipOutputStream(package) { IsStreamOwner = false })
+            {
+                zip.PutNextEntry(new ICSharpCode.SharpZipLib.Zip.ZipEntry("P1.xml"));
+                zip.Write(encryptedPage, 0, encryptedPage.Length);
+            }
+
+            data.StoreItem(itemId, 1, keycode.GetLastTwoChars(), package.ToArray(), false, null);
+        }
+
+        [Fact]
+        public void StoredItemPackageIsUnpackedIntoTheExamsFolderAndItsPageReadBack()
+        {
+            IData data = Store();
+            IConstants constants = new CConstantsFactory().GetConstants();
+            var encryptionConstants = new EncryptionConstants(data);
+            // the HTML delivery's keycodes are longer than 11 characters (the client code follows them)
+            string keycode = "LE" + Guid.NewGuid().ToString("N").Substring(0, 12).ToUpperInvariant();
+            string itemId = "3P" + new Random().Next(100000, 999999);
+            StoreItemPackage(data, encryptionConstants, keycode, itemId);
+            string structure = "<Exam><Itemsxml><Item ID=\"" + itemId + "\" Version=\"1\" ItemAttempted=\"1\" UserMark=\"0\">" +
+                               "<ResponseXml><Response id=\"" + itemId + "\" /></ResponseXml></Item></Itemsxml></Exam>";
+            data.InsertExam(keycode, "<STUDENT/>", 0, "<Exam/>", "<Centre/>");
+            data.InsertStructureXml(keycode, new Encryption().Encrypt(structure, constants.Sync_Local_Data_EncryptionKey, true), string.Empty, 4711, DateTime.Today.AddDays(1));
+            try
+            {
+                CLocalExamHTML exam = LocalExam(data, keycode, 4711, encryptionConstants);
+
+                // marking reads every attempted item's page from the exam's item folder
+                exam.MarkHtmlExam(keycode);
+                var read = System.Xml.Linq.XElement.Parse(exam.GetDecryptedPageXML(itemId, "1"));
+
+                // the page itself, as 007's PageMarker takes it
+                Assert.Equal("P", read.Name.LocalName);
+                Assert.Equal(itemId, (string)read.Attribute("ID"));
+                Assert.Equal(new[] { "A", "B" }, read.Descendants("I").Select(option => (string)option.Attribute("ac")));
+                Assert.StartsWith(new CHelperMethods(new UnmanagedDllFactory()).GetLocalStoragePath() + keycode, exam.GetItemContentPath(itemId, "1"));
+            }
+            finally
+            {
+                data.DeleteExam(keycode);
+            }
+        }
+
+        [Fact]
+        public void MarkingAStoredExamThrough007ScoresTheRightAnswerAndNotTheWrongOne()
+        {
+            IData data = Store();
+            IConstants constants = new CConstantsFactory().GetConstants();
+            var encryptionConstants = new EncryptionConstants(data);
+            string keycode = "LE" + Guid.NewGuid().ToString("N").Substring(0, 12).ToUpperInvariant();
+            int project = new Random().Next(100000, 999999);
+            string right = project + "P1", wrong = project + "P2";
+            StoreItemPackage(data, encryptionConstants, keycode, right);
+            StoreItemPackage(data, encryptionConstants, keycode, wrong);
+
+            // the candidate's responses as the page sends them: A (right) on the first item, B (wrong) on the second
+            Func<string, int, string> answered = (itemId, option) =>
+                "<Item ID=\"" + itemId + "\" Version=\"1\" ItemAttempted=\"1\" UserMark=\"0\"><ResponseXml>" +
+                "<Response id=\"" + itemId + "\"><s id=\"1\"><c id=\"1\"><i id=\"1\" sl=\"" + (option == 1 ? 1 : 0) + "\"/><i id=\"2\" sl=\"" + (option == 2 ? 1 : 0) + "\"/></c></s></Response>" +
+                "</ResponseXml></Item>";
+            string structure = "<Exam><Itemsxml>" + answered(right, 1) + answered(wrong, 2) + "</Itemsxml></Exam>";
+            data.InsertExam(keycode, "<STUDENT/>", 0, "<Exam/>", "<Centre/>");
+            data.InsertStructureXml(keycode, new Encryption().Encrypt(structure, constants.Sync_Local_Data_EncryptionKey, true), string.Empty, 4712, DateTime.Today.AddDays(1));
+            try
+            {
+                LocalExam(data, keycode, 4712, encryptionConstants).MarkHtmlExam(keycode);
+
+                var marked = new XmlDocument();
+                marked.LoadXml(data.GetDecryptedStructureXml(keycode));
+                Assert.Equal(1m, decimal.Parse(((XmlElement)marked.SelectSingleNode("/Exam/Itemsxml/Item[@ID='" + right + "']")).GetAttribute("UserMark"), System.Globalization.CultureInfo.InvariantCulture));
+                Assert.Equal(0m, decimal.Parse(((XmlElement)marked.SelectSingleNode("/Exam/Itemsxml/Item[@ID='" + wrong + "']")).GetAttribute("UserMark"), System.Globalization.CultureInfo.InvariantCulture));
             }
             finally
             {

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
@@ -12,8 +13,9 @@ namespace Updater.Tests
     /// <summary>
     /// An install in a temporary folder: the launcher folder (the application the wrapper updates) with
     /// UpdaterProgramme\ holding the update wrapper as built, its config and application.information.
+    /// Disposing it deletes the folder.
     /// </summary>
-    internal sealed class Layout
+    internal sealed class Layout : IDisposable
     {
         public Layout()
         {
@@ -37,6 +39,8 @@ namespace Updater.Tests
         }
 
         public const string WrapperExe = "Application Update Wrapper.exe";
+
+        public const string LauncherExe = "SecureClientInitialRun.exe";
 
         public string Root { get; }
 
@@ -90,20 +94,101 @@ namespace Updater.Tests
             return RunMono(builder.ToString(), AppDir);
         }
 
+        /// <summary>
+        /// Puts the launcher as built beside the application (its exe and config, the secure client and the
+        /// dlls, Updater.dll among them), its connection check pointed at the update service stand-in.
+        /// </summary>
+        public void InstallLauncher()
+        {
+            string bin = AppDomain.CurrentDomain.BaseDirectory;
+            foreach (string file in Directory.GetFiles(bin))
+            {
+                string name = Path.GetFileName(file);
+                if (name.EndsWith(".dll") || name.EndsWith(".dll.config") || name.StartsWith("SecureClient"))
+                {
+                    File.Copy(file, Path.Combine(AppDir, name));
+                }
+            }
+
+            Directory.CreateDirectory(Path.Combine(AppDir, "Images"));
+            File.Copy(Path.Combine(bin, "Images", "progress.gif"), Path.Combine(AppDir, "Images", "progress.gif"));
+            string config = Path.Combine(AppDir, LauncherExe + ".config");
+            File.WriteAllText(config, File.ReadAllText(config).Replace("http://127.0.0.1:8731/", ServiceUrl));
+        }
+
+        /// <summary>
+        /// Starts the launcher as a user does (from its folder) and waits for it.
+        /// </summary>
+        public int RunLauncher()
+        {
+            return RunMono("\"" + Path.Combine(AppDir, LauncherExe) + "\"", AppDir);
+        }
+
+        /// <summary>
+        /// The command lines of the secure clients started from this install (mono's /proc entries), which
+        /// are then stopped.
+        /// </summary>
+        public List<string> StopClients()
+        {
+            string client = Path.Combine(AppDir, "SecureClient.exe");
+            var commandLines = new List<string>();
+            foreach (Process process in Process.GetProcesses())
+            {
+                string commandLine;
+                try
+                {
+                    commandLine = File.ReadAllText("/proc/" + process.Id + "/cmdline").TrimEnd('\0').Replace('\0', ' ');
+                }
+                catch (IOException)
+                {
+                    continue;
+                }
+                catch (UnauthorizedAccessException)
+                {
+                    continue;
+                }
+
+                if (commandLine.Contains(client))
+                {
+                    commandLines.Add(commandLine.Substring(commandLine.IndexOf(client)));
+                    try
+                    {
+                        process.Kill();
+                        process.WaitForExit(10000);
+                    }
+                    catch (InvalidOperationException)
+                    {
+                        // It ended by itself meanwhile.
+                    }
+                }
+            }
+
+            return commandLines;
+        }
+
+        public void Dispose()
+        {
+            StopClients();
+            try
+            {
+                Directory.Delete(Root, true);
+            }
+            catch (IOException)
+            {
+            }
+        }
+
         public static int RunMono(string arguments, string workingDirectory)
         {
+            // Output not redirected: a program the launcher starts would hold a redirected pipe open.
             var startInfo = new ProcessStartInfo("mono", arguments)
             {
                 UseShellExecute = false,
-                WorkingDirectory = workingDirectory,
-                RedirectStandardOutput = true,
-                RedirectStandardError = true
+                WorkingDirectory = workingDirectory
             };
             startInfo.EnvironmentVariables["MONO_IOMAP"] = "all";
             using (Process process = Process.Start(startInfo))
             {
-                process.StandardOutput.ReadToEnd();
-                process.StandardError.ReadToEnd();
                 if (!process.WaitForExit(120000))
                 {
                     process.Kill();

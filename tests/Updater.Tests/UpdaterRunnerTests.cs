@@ -1,47 +1,29 @@
-using System;
-using System.CodeDom.Compiler;
 using System.IO;
+using System.Text.RegularExpressions;
 using System.Xml;
-using Microsoft.CSharp;
+using UpdateService;
 using Xunit;
 
 namespace Updater.Tests
 {
     /// <summary>
-    /// The updater updating itself: Updater.dll's Updater.UpdaterRunner, loaded and run the way the
-    /// launcher's splash does it (RunUpdaterViaReflection), from a program in the launcher's folder that
-    /// has the launcher's configuration.
+    /// The updater updating itself: the launcher as built, started from an install whose client is at
+    /// 1.1, runs the update wrapper (which first applies a downloaded update it has not completed), then
+    /// Updater.dll's Updater.UpdaterRunner (RunUpdaterViaReflection), which takes the updater's part of a
+    /// completed update; when the updater has updated itself both run again; then the secure client starts
+    /// with the command line CommandLineGenerator builds.
     /// </summary>
     public class UpdaterRunnerTests
     {
-        private const string SplashCall = @"
-using System; using System.Reflection; using System.Windows.Forms;
-static class Launcher {
-    static void Main() {
-        var setup = new AppDomainSetup(); setup.ApplicationBase = Application.StartupPath;
-        AppDomain domain = AppDomain.CreateDomain(""UpdaterDomain"", null, setup);
-        Type type = domain.Load(AssemblyName.GetAssemblyName(AppDomain.CurrentDomain.BaseDirectory + ""Updater.dll"")).GetType(""Updater.UpdaterRunner"");
-        object runner = type.GetMethod(""GetInstance"").Invoke(null, null);
-        type.GetMethod(""Run"").Invoke(runner, null);
-        AppDomain.Unload(domain);
-    }
-}";
-
         [Theory]
         [InlineData("completed")]
         [InlineData("not completed")]
         [InlineData("none")]
-        public void UpdaterTakesItsFilesFromACompletedUpdateOnly(string applicationUpdate)
+        public void LauncherUpdatesTheUpdaterFromTheUpdateTheWrapperCompleted(string applicationUpdate)
         {
-            var layout = new Layout();
-            string launcher = Path.Combine(layout.AppDir, "Launcher.exe");
-            CompileLauncher(launcher);
-            File.Copy(Path.Combine(Layout.RepoRoot(), "008_SecureClientCore", "src", "SecureClientInitialRun", "App.config"), launcher + ".config");
-            foreach (string dll in Directory.GetFiles(layout.UpdaterDir, "*.dll"))
-            {
-                File.Copy(dll, Path.Combine(layout.AppDir, Path.GetFileName(dll)));
-            }
-
+            using var layout = new Layout();
+            layout.InstallLauncher();
+            layout.WriteApplicationInformation("1.1");
             File.WriteAllText(Path.Combine(layout.UpdaterDir, "data.txt"),
                 "<Application><CurrentVersion>1.0</CurrentVersion><UpdateWebServiceURL>" + layout.ServiceUrl +
                 "UpdateService.asmx</UpdateWebServiceURL><WebServiceTimeout>10000</WebServiceTimeout></Application>");
@@ -58,33 +40,31 @@ static class Launcher {
                 File.WriteAllText(Path.Combine(update, "updateCompleted.txt"), string.Empty);
             }
 
-            Assert.Equal(0, Layout.RunMono("\"" + launcher + "\"", layout.AppDir));
+            using (var service = new UpdateServiceHost(layout.ServiceUrl, layout.Packages, "update-token"))
+            {
+                service.Start();
+                Assert.Equal(0, layout.RunLauncher());
+            }
 
             var data = new XmlDocument();
             data.Load(Path.Combine(layout.UpdaterDir, "data.txt"));
             string version = data.SelectSingleNode("/Application/CurrentVersion").InnerText;
-            bool flagForSplash = File.Exists(Path.Combine(layout.AppDir, "UpdaterProgrammeUpdater.tmp"));
-            if (applicationUpdate == "completed")
+            int wrapperRuns = Regex.Matches(Layout.ReadLog(Path.Combine(layout.UpdaterDir, "SoftwareUpdate.log")), "BeginUpdate").Count;
+            Assert.Equal(new[] { Path.Combine(layout.AppDir, "SecureClient.exe") + " IsUpdaterLaunch html masterConnection" }, layout.StopClients());
+            Assert.False(File.Exists(Path.Combine(layout.AppDir, "UpdaterProgrammeUpdater.tmp")));
+            if (applicationUpdate != "none")
             {
                 Assert.Equal("1.1", File.ReadAllText(Path.Combine(layout.UpdaterDir, "updater-part.txt")));
                 Assert.False(Directory.Exists(update));
                 Assert.Equal("1.1", version);
-                Assert.True(flagForSplash);
+                Assert.Equal(2, wrapperRuns);
             }
             else
             {
                 Assert.False(File.Exists(Path.Combine(layout.UpdaterDir, "updater-part.txt")));
-                Assert.Equal(applicationUpdate != "none", Directory.Exists(update));
                 Assert.Equal("1.0", version);
-                Assert.False(flagForSplash);
+                Assert.Equal(1, wrapperRuns);
             }
-        }
-
-        private static void CompileLauncher(string path)
-        {
-            var parameters = new CompilerParameters(new[] { "System.dll", "System.Windows.Forms.dll" }, path) { GenerateExecutable = true };
-            CompilerResults results = new CSharpCodeProvider().CompileAssemblyFromSource(parameters, SplashCall);
-            Assert.Empty(results.Errors);
         }
     }
 }

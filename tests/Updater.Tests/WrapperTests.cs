@@ -17,7 +17,7 @@ namespace Updater.Tests
         [Fact]
         public void NewerVersionIsDownloadedCopiedCleanedAndConfigPatched()
         {
-            var layout = new Layout();
+            using var layout = new Layout();
             layout.WriteApplicationInformation("1.0");
             File.WriteAllText(Path.Combine(layout.AppDir, "readme.txt"), "1.0");
             File.WriteAllText(Path.Combine(layout.AppDir, "obsolete.txt"), "old");
@@ -57,7 +57,7 @@ namespace Updater.Tests
         [Fact]
         public void NoNewerVersionLeavesTheApplicationAsItIs()
         {
-            var layout = new Layout();
+            using var layout = new Layout();
             layout.WriteApplicationInformation("1.1");
             File.WriteAllText(Path.Combine(layout.AppDir, "readme.txt"), "1.1");
             layout.AddPackageFile("1.1", "readme.txt", "other");
@@ -80,7 +80,7 @@ namespace Updater.Tests
         [InlineData("another-token", true)]
         public void UnreachableOrRefusingServiceEndsInTheErrorFlag(string serviceToken, bool serviceRunning)
         {
-            var layout = new Layout();
+            using var layout = new Layout();
             layout.WriteApplicationInformation("1.0");
             layout.AddPackageFile("1.1", "readme.txt", "1.1");
 
@@ -104,7 +104,7 @@ namespace Updater.Tests
         [Fact]
         public void WithoutArgumentsTheWrapperLogsItsErrorAndDoesNothing()
         {
-            var layout = new Layout();
+            using var layout = new Layout();
             layout.WriteApplicationInformation("1.0");
 
             layout.RunWrapper();

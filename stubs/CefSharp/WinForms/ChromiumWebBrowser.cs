@@ -50,6 +50,8 @@ namespace CefSharp.WinForms
             _view.KeyDown += (sender, e) => e.Handled = SendKey(KeyType.RawKeyDown, e);
             _view.KeyUp += (sender, e) => e.Handled = SendKey(KeyType.KeyUp, e);
             Controls.Add(_view);
+            // Mono's TextBox sets itself back to one line's height when its window is made: dock it again
+            _view.SizeChanged += (sender, e) => { if (_view.Height < Height) PerformLayout(); };
         }
 
         public event EventHandler IsBrowserInitializedChanged;

@@ -89,9 +89,17 @@ namespace SecureClientCore.Local
                 return;
             }
 
-            if (File.Exists(GetStyleProfilePath(Keycode, SecureAssessStyeProfileId) + "Manifest_StyleProfile.xml"))
+            try
             {
-                GetStyleProfileManifestXML(Keycode, SecureAssessStyeProfileId);
+                if (File.Exists(GetStyleProfilePath(Keycode, SecureAssessStyeProfileId) + "Manifest_StyleProfile.xml"))
+                {
+                    GetStyleProfileManifestXML(Keycode, SecureAssessStyeProfileId);
+                }
+            }
+            catch (Exception e)
+            {
+                // as GetContentManifestXmlPath: the exam goes on with the settings it has
+                m_logger.LogError($"Error when applying the style profile - {e.Message}", GetType().Name, nameof(SetTheme), 1103);
             }
         }
 
@@ -161,7 +169,7 @@ namespace SecureClientCore.Local
             int newest = 0;
             foreach (DataRow row in table.Rows)
             {
-                int.TryParse(Convert.ToString(row["DocId"]), out int id);
+                int.TryParse(Convert.ToString(row["Id"]), out int id);
                 newest = Math.Max(newest, id);
             }
 

@@ -228,23 +228,22 @@ namespace SecureClientCore.Utility
         }
 
         /// <summary>
-        /// The item's pages (P1.xml ...) in one XML: after ValidateItemForRequiredContent they are plain when the
-        /// restart key is required, else encrypted with the advanced key.
+        /// The item's page (its P1.xml) as its readers take it: the page element itself, the page 007's PageMarker
+        /// marks (CLocalExamHTML.MarkHtmlExam, ExamMarkerController) - an item is one page. After
+        /// ValidateItemForRequiredContent it is plain when the restart key is required, else encrypted with the advanced key.
         /// </summary>
         private string GetItemXml( string strippedItemIdentifier, int itemSessionId, string itemDirPath, bool RestartExamKeyRequired, System.Security.SecureString insecurepassword )
         {
-            var itemXml = new StringBuilder();
-            itemXml.AppendFormat( CultureInfo.InvariantCulture, "<items id=\"{0}\" sessionId=\"{1}\">", strippedItemIdentifier, itemSessionId );
             foreach( var file in this.Storage.GetFiles( itemDirPath ).Where( f => f.Extension == DorneVia.Constants.Item.GetCcxResourceMapExtension() && f.IsPage() ).OrderBy( f => f.FullName ) )
             {
                 var bytes = this.Storage.ReadAllBytes( file.FullName );
                 if( !RestartExamKeyRequired )
                     bytes = AdvancedEncryption.Decrypt( bytes, _encryptionConstants.GetAdvancedEncryptionKey() );
 
-                itemXml.Append( XDocument.Parse( Encoding.UTF8.GetString( bytes ).Trim( '\uFEFF' ) ).Root );
+                return XDocument.Parse( Encoding.UTF8.GetString( bytes ).Trim( '\uFEFF' ) ).Root.ToString( SaveOptions.DisableFormatting );
             }
 
-            return itemXml.Append( "</items>" ).ToString();
+            return string.Empty;
         }
 
         internal void DecryptFileContent(ref byte[] encBytes, bool exportFlow, System.Security.SecureString secStrPassword)
