@@ -4,9 +4,11 @@
 // page as text (title, address and the page's visible text). Loading is done by StandInBrowser
 // (Browser.cs) through the client's own handlers. Key presses go to the KeyboardHandler.
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Net;
 using System.Text.RegularExpressions;
+using System.Threading;
 using System.Windows.Forms;
 
 namespace CefSharp.WinForms
@@ -20,6 +22,8 @@ namespace CefSharp.WinForms
 
         private readonly TextBox _view;
         private readonly Font _baseFont;
+        private readonly Thread _uiThread = Thread.CurrentThread;
+        private readonly List<Action> _pendingUiActions = new List<Action>();
         private StandInBrowser _browser;
         private string _pendingUrl;
         private string _pendingHtml;
@@ -112,6 +116,7 @@ namespace CefSharp.WinForms
         protected override void OnHandleCreated(EventArgs e)
         {
             base.OnHandleCreated(e);
+            RunPendingUiActions();
 
             if (_browser != null)
             {
@@ -210,14 +215,35 @@ namespace CefSharp.WinForms
                 return;
             }
 
-            if (InvokeRequired)
+            // The control is made on the UI thread; the page loads on others. Without a window handle (not made
+            // yet, or being made again) there is nothing to invoke on: the action waits for the handle.
+            if (Thread.CurrentThread == _uiThread)
             {
-                if (IsHandleCreated)
-                {
-                    BeginInvoke(action);
-                }
+                action();
+            }
+            else if (IsHandleCreated)
+            {
+                BeginInvoke(action);
             }
             else
+            {
+                lock (_pendingUiActions)
+                {
+                    _pendingUiActions.Add(action);
+                }
+            }
+        }
+
+        private void RunPendingUiActions()
+        {
+            Action[] actions;
+            lock (_pendingUiActions)
+            {
+                actions = _pendingUiActions.ToArray();
+                _pendingUiActions.Clear();
+            }
+
+            foreach (Action action in actions)
             {
                 action();
             }

@@ -35,11 +35,13 @@ namespace SecureClientCore.CommandLineArgs
             var optionsSet = new OptionSet
                              {
                                  {
-                                     "e|executedfromupdater".ToLower(),
+                                     ("e|executedfromupdater|" + CommandLineArgsNames.IsUpdaterLaunchParam).ToLower(),
                                      e => commandLineArgs.ExecutedFromUpdater = e != null
                                  },
-                                 { "t|loadinbrowser".ToLower(), t => commandLineArgs.LoadInBrowser = t != null },
+                                 { ("t|loadinbrowser|" + CommandLineArgsNames.WebParam).ToLower(), t => commandLineArgs.LoadInBrowser = t != null },
+                                 { CommandLineArgsNames.HtmlParam, h => commandLineArgs.LoadInBrowser = false },
                                  { "m|masterconnection".ToLower(), m => commandLineArgs.MasterConnection = m != null },
+                                 { "nomasterconnection", m => commandLineArgs.MasterConnection = false },
                                  { "f|fromrestart".ToLower(), f => commandLineArgs.IsFromRestart = f != null },
                                  { "v|langFixed".ToLower(), l => commandLineArgs.LangFixed = l != null },
                                  { "s|language=".ToLower(), s => commandLineArgs.Language = s },
@@ -47,7 +49,7 @@ namespace SecureClientCore.CommandLineArgs
                                  { "backcolor=".ToLower(), b => commandLineArgs.BackgroundColor = b },
                                  { "u|url=".ToLower(), u => commandLineArgs.LocalURL = u },
                                  { "z|byodenabled".ToLower(), z => commandLineArgs.ByodEnabled = z != null },
-                                 { "d|forcedesktop=".ToLower(), d => commandLineArgs.DesktopName = d },
+                                 { ("d|forcedesktop|" + CommandLineArgsNames.DesktopNameParam).ToLower(), d => commandLineArgs.DesktopName = d },
                                  { "o|launchdefaultbrowser".ToLower(), o => commandLineArgs.LaunchDefaultBrowser = o != null },
                                  { "w|forcetimewarnings".ToLower(), w => commandLineArgs.ForceTimeWarnings = w != null },
                                  { "r|filepath=".ToLower(), r => commandLineArgs.Filepath = r },
