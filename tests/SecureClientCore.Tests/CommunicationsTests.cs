@@ -24,7 +24,7 @@ namespace SecureClientCore.Tests
         /// <summary>
         /// A connection that is never up (the client's connection checks are not started).
         /// </summary>
-        private sealed class OfflineConnection : IConnection
+        internal sealed class OfflineConnection : IConnection
         {
             public bool IsConnected => false;
             public bool IsConnectedWithoutMasterConnection => false;

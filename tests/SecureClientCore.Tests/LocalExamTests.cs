@@ -32,7 +32,7 @@ namespace SecureClientCore.Tests
             "<Item ID=\"3001P2\" Version=\"1\" Section=\"1\" ItemAttempted=\"0\" UserMark=\"0\" />" +
             "</Itemsxml></Exam>";
 
-        private static IData Store()
+        internal static IData Store()
         {
             var data = DataBaseQueries.GetInstance();
             data.ChangeToPointAtSuffix(string.Empty);
@@ -44,12 +44,12 @@ namespace SecureClientCore.Tests
         /// <summary>
         /// An exam as the download leaves it: its row and its structure, encrypted with the local data password.
         /// </summary>
-        private static string StoreDownloadedExam(IData data, int examInstanceId)
+        internal static string StoreDownloadedExam(IData data, int examInstanceId, string structure = Structure)
         {
             string keycode = NewKeycode();
             string password = new CConstantsFactory().GetConstants().Sync_Local_Data_EncryptionKey;
             data.InsertExam(keycode, "<STUDENT><Candidates_Forenames>Ann</Candidates_Forenames><Candidates_Surname>Lee</Candidates_Surname></STUDENT>", 0, "<Exam/>", "<Centre/>");
-            data.InsertStructureXml(keycode, new Encryption().Encrypt(Structure, password, true), string.Empty, examInstanceId, DateTime.Today.AddDays(10));
+            data.InsertStructureXml(keycode, new Encryption().Encrypt(structure, password, true), string.Empty, examInstanceId, DateTime.Today.AddDays(10));
             return keycode;
         }
 
@@ -57,7 +57,7 @@ namespace SecureClientCore.Tests
         /// The HTML delivery's local exam, joined as the client joins it, with no server: the candidate's token and
         /// exam instance are the ones the keycode validation left.
         /// </summary>
-        private static CLocalExamHTML LocalExam(IData data, string keycode, int examInstanceId, IEncryptionConstants encryptionConstants = null)
+        internal static CLocalExamHTML LocalExam(IData data, string keycode, int examInstanceId, IEncryptionConstants encryptionConstants = null)
         {
             IConstants constants = new CConstantsFactory().GetConstants();
             var helperMethods = new CHelperMethods(new UnmanagedDllFactory());

@@ -3,23 +3,23 @@ using System.Windows.Forms;
 namespace SecureClientCore.SystemEventLogging
 {
     /// <summary>
-    /// The machine's power state, as Windows reports it.
+    /// The machine's power state, as Windows reports it (through the host: WindowsHost.Power).
     /// </summary>
     public class PowerStatus : IPowerStatus
     {
         public PowerLineStatus PowerLineStatus
         {
-            get { return System.Windows.Forms.SystemInformation.PowerStatus.PowerLineStatus; }
+            get { return WindowsHost.Power.PowerLineStatus; }
         }
 
         public BatteryChargeStatus BatteryChargeStatus
         {
-            get { return System.Windows.Forms.SystemInformation.PowerStatus.BatteryChargeStatus; }
+            get { return WindowsHost.Power.BatteryChargeStatus; }
         }
 
         public float BatteryLifePercent
         {
-            get { return System.Windows.Forms.SystemInformation.PowerStatus.BatteryLifePercent; }
+            get { return WindowsHost.Power.BatteryLifePercent; }
         }
     }
 }

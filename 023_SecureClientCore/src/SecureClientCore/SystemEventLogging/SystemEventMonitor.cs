@@ -49,7 +49,7 @@ namespace SecureClientCore.SystemEventLogging
                         m_lastPowerEventArgs = pwea;
                         powerEvent(this, pwea);
                     }
-                    System.Threading.Thread.Sleep(1 * m_seconds);
+                    System.Threading.Thread.Sleep(1000 * m_seconds);
                 } while (IsRunning == true);
             }
             catch (System.Threading.ThreadAbortException tae)

@@ -8,8 +8,8 @@ namespace SecureClientCore.Utility
 {
     internal partial class ExtendedXmlParser
     {
-        /// <summary>The element holding the branching cut scores.</summary>
-        private const string RootNodeName = "DynamicCutScores";
+        /// <summary>The root of the branching XML that 013's BranchingSection reads.</summary>
+        private const string RootNodeName = "xxl";
 
         public static IExtendedExamSessionData Parse(XElement extendedXmlElement)
         {

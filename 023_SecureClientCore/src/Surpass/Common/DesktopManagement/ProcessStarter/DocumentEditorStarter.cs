@@ -22,7 +22,7 @@ namespace Surpass.Common.DesktopManagement.ProcessStarter
 
         public IProcess CreateProcess(string path, string args, string windowTitle)
         {
-            var docId = args.Replace("/ei", string.Empty);
+            var docId = args.Replace("/ei", string.Empty).Trim().Trim('"');
             return new CustomEditorProcessWrapper(_customEditor, _logger, docId, windowTitle);
         }
     }
