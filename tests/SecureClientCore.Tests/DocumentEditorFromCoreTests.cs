@@ -1,10 +1,7 @@
 using System;
-using System.IO;
 using System.Linq;
-using System.Threading;
 using System.Windows.Forms;
 using Autofac;
-using DocumentFormat.OpenXml.Packaging;
 using SecureClientCore.Logging;
 using Surpass.Common.CustomEditors;
 using Surpass.Common.CustomEditors.DocumentEditorForm;
@@ -12,7 +9,7 @@ using Surpass.Common.CustomEditors.Parameters;
 using Surpass.Common.DesktopManagement;
 using Surpass.Common.DesktopManagement.ProcessStarter;
 using Xunit;
-using W = DocumentFormat.OpenXml.Wordprocessing;
+using CustomEditors.Tests;
 
 namespace SecureClientCore.Tests
 {
@@ -29,20 +26,20 @@ namespace SecureClientCore.Tests
         [Fact]
         public void TheCoreOpensADocxInTheDocumentEditorAndItIsSavedWhenTheEditorCloses()
         {
-            string path = CreateDocx("Essay.");
+            string path = TestFiles.CreateDocx(TestFiles.NewFolder(), "Essay.");
             IDesktopProcessManager manager = BuildManager();
-            var ui = UiThread.Host;
+            using var ui = new UiThread();
             string watched = null;
             object exitedSender = null;
 
             // As AttachmentController opens an attachment: the document path in quotes, on the UI thread.
-            IProcess process = Invoke(ui, () =>
+            IProcess process = ui.Invoke(() =>
             {
                 IProcess created = manager.CreateProcess(SimulationExecutable, "\"" + path + "\"", "Essay");
                 created.DocId = path;
                 created.Exited += (sender, e) => exitedSender = sender;
                 created.Watch(created.DocId, (file, changed, deleted) => watched = file, 1000);
-                created.BringToFront(created.MainWindowHandle, ui.Handle, (window, owner, top) => true);
+                created.BringToFront(created.MainWindowHandle, ui.HostHandle, (window, owner, top) => true);
                 return created;
             });
 
@@ -50,7 +47,7 @@ namespace SecureClientCore.Tests
             Assert.Same(process, manager.GetLaunchedProcesses().Single());
 
             // The candidate types and closes the editor window: the wrapper saves the file on close.
-            Invoke(ui, () =>
+            ui.Invoke(() =>
             {
                 var form = Application.OpenForms.OfType<DocumentEditorForm>().Single();
                 form.Controls.OfType<DevExpress.XtraRichEdit.RichEditControl>().Single()
@@ -59,7 +56,7 @@ namespace SecureClientCore.Tests
                 return 0;
             });
 
-            Assert.Equal("Essay. Finished.", ReadDocxText(path));
+            Assert.Equal("Essay. Finished.", TestFiles.ReadDocxText(path));
             Assert.Equal(path, watched);
             Assert.Same(process, exitedSender);
             Assert.True(process.HasExited);
@@ -82,57 +79,6 @@ namespace SecureClientCore.Tests
             builder.Register(_ => new DocumentEditorStarter(_.ResolveNamed<ICustomEditor>(nameof(DocumentEditor)), _.Resolve<SecureClient.Common.ILogger>()))
                 .Keyed<IProcessStarterBase>(RunnerType.WordDocumentEditor);
             return builder.Build().Resolve<IDesktopProcessManager>();
-        }
-
-        private static T Invoke<T>(Form ui, Func<T> function)
-        {
-            return (T)ui.Invoke(function);
-        }
-
-        private static string CreateDocx(string text)
-        {
-            string folder = Path.Combine(Path.GetTempPath(), "hedcore-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
-            string path = Path.Combine(folder, "answer.docx");
-            using (var document = WordprocessingDocument.Create(path, DocumentFormat.OpenXml.WordprocessingDocumentType.Document))
-            {
-                document.AddMainDocumentPart().Document = new W.Document(new W.Body(new W.Paragraph(new W.Run(new W.Text(text)))));
-            }
-            return path;
-        }
-
-        private static string ReadDocxText(string path)
-        {
-            using (var document = WordprocessingDocument.Open(path, false))
-            {
-                return string.Join("\n", document.MainDocumentPart.Document.Body.Elements<W.Paragraph>().Select(p => p.InnerText));
-            }
-        }
-
-        /// <summary>The program's UI thread: an STA thread running a message loop with a shown main window.</summary>
-        private static class UiThread
-        {
-            private static readonly Lazy<Form> SharedHost = new Lazy<Form>(() =>
-            {
-                Form host = null;
-                using (var ready = new ManualResetEventSlim())
-                {
-                    var thread = new Thread(() =>
-                    {
-                        host = new Form { Text = "Host", ShowInTaskbar = false };
-                        host.Show();
-                        ready.Set();
-                        Application.Run();
-                    });
-                    thread.SetApartmentState(ApartmentState.STA);
-                    thread.IsBackground = true;
-                    thread.Start();
-                    ready.Wait();
-                }
-                return host;
-            });
-
-            public static Form Host => SharedHost.Value;
         }
     }
 }
