@@ -127,7 +127,7 @@ namespace SecureClientCore
                 {
                     foreach (XmlElement childNode in node.ChildNodes)
                     {
-                        if (childNode[TestPassedNode].InnerText == "NA")
+                        if (childNode[TestPassedNode].InnerText == CSecureClientConsts.TEST_FAILED)
                         {
                             DataRow dataRow = dataTable.NewRow();
 
