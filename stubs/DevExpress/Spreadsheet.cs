@@ -268,7 +268,11 @@ namespace DevExpress.XtraSpreadsheet
             if (format != DocumentFormat.Xlsx)
                 throw new NotSupportedException($"The stand-in spreadsheet cannot write {format} workbooks.");
             _grid.EndEdit();
-            _workbook.Book.SaveAs(stream);
+            // ClosedXML reads the stream it last saved to again at its next save, so it saves to one
+            // the caller can't close.
+            var saved = new MemoryStream();
+            _workbook.Book.SaveAs(saved);
+            saved.WriteTo(stream);
         }
 
         /// <summary>Saves to the file the workbook was loaded from.</summary>

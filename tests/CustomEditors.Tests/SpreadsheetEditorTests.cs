@@ -26,27 +26,30 @@ namespace CustomEditors.Tests
         }
 
         [Fact]
-        public void An_edited_xlsx_is_saved_with_the_change()
+        public void Each_save_of_an_edited_xlsx_writes_the_current_cells()
         {
             var path = TestFiles.CreateXlsx(TestFiles.NewFolder());
             using (var ui = new UiThread())
             {
                 var form = OpenEditor(ui, path, CustomEditorModes.NoSourceMaterial);
-                ui.Invoke(() =>
+                foreach (var (item, cost) in new[] { ("Pens", 7.25), ("Ink", 3.5) })
                 {
-                    var grid = form.Controls.Find("spreadsheetControl", true).Single().Controls.OfType<DataGridView>().Single();
-                    grid[0, 2].Value = "Pens";
-                    grid[1, 2].Value = "7.25";
-                    ((Surpass.Common.CustomEditors.CustomEditorForm.ICustomEditorForm)form).Save();
-                });
-            }
+                    ui.Invoke(() =>
+                    {
+                        var grid = form.Controls.Find("spreadsheetControl", true).Single().Controls.OfType<DataGridView>().Single();
+                        grid[0, 2].Value = item;
+                        grid[1, 2].Value = cost.ToString();
+                        ((Surpass.Common.CustomEditors.CustomEditorForm.ICustomEditorForm)form).Save();
+                    });
 
-            using (var book = new XLWorkbook(path))
-            {
-                var sheet = book.Worksheet("Data");
-                Assert.Equal("Pens", sheet.Cell(3, 1).GetString());
-                Assert.Equal(7.25, sheet.Cell(3, 2).GetDouble());
-                Assert.Equal(4.5, sheet.Cell(2, 2).GetDouble());
+                    using (var book = new XLWorkbook(path))
+                    {
+                        var sheet = book.Worksheet("Data");
+                        Assert.Equal(item, sheet.Cell(3, 1).GetString());
+                        Assert.Equal(cost, sheet.Cell(3, 2).GetDouble());
+                        Assert.Equal(4.5, sheet.Cell(2, 2).GetDouble());
+                    }
+                }
             }
         }
 
