@@ -133,8 +133,8 @@ namespace SecureClientCore.Tests
             string keycode = "LE" + Guid.NewGuid().ToString("N").Substring(0, 12).ToUpperInvariant();
             string itemId = "3P" + new Random().Next(100000, 999999);
             StoreItemPackage(data, encryptionConstants, keycode, itemId);
-            string structure = "<Exam><Itemsxml><Item ID=\"" + itemId + "\" Version=\"1\" ItemAttempted=\"1\" UserMark=\"0\">" +
-                               "<ResponseXml><Response id=\"" + itemId + "\" /></ResponseXml></Item></Itemsxml></Exam>";
+            string structure = "<Exam><Itemsxml><Item ID=\"" + itemId + "\" Version=\"1\" ItemViewed=\"1\" UserMark=\"0\">" +
+                               "<SavedResponses><ResponseXml><Response id=\"" + itemId + "\" /></ResponseXml></SavedResponses></Item></Itemsxml></Exam>";
             data.InsertExam(keycode, "<STUDENT/>", 0, "<Exam/>", "<Centre/>");
             data.InsertStructureXml(keycode, new Encryption().Encrypt(structure, constants.Sync_Local_Data_EncryptionKey, true), string.Empty, 4711, DateTime.Today.AddDays(1));
             try
@@ -169,11 +169,11 @@ namespace SecureClientCore.Tests
             StoreItemPackage(data, encryptionConstants, keycode, right);
             StoreItemPackage(data, encryptionConstants, keycode, wrong);
 
-            // the candidate's responses as the page sends them: A (right) on the first item, B (wrong) on the second
+            // the candidate's responses as the page's save stores them: A (right) on the first item, B (wrong) on the second
             Func<string, int, string> answered = (itemId, option) =>
-                "<Item ID=\"" + itemId + "\" Version=\"1\" ItemAttempted=\"1\" UserMark=\"0\"><ResponseXml>" +
+                "<Item ID=\"" + itemId + "\" Version=\"1\" ItemViewed=\"1\" UserMark=\"0\"><SavedResponses><ResponseXml>" +
                 "<Response id=\"" + itemId + "\"><s id=\"1\"><c id=\"1\"><i id=\"1\" sl=\"" + (option == 1 ? 1 : 0) + "\"/><i id=\"2\" sl=\"" + (option == 2 ? 1 : 0) + "\"/></c></s></Response>" +
-                "</ResponseXml></Item>";
+                "</ResponseXml></SavedResponses></Item>";
             string structure = "<Exam><Itemsxml>" + answered(right, 1) + answered(wrong, 2) + "</Itemsxml></Exam>";
             data.InsertExam(keycode, "<STUDENT/>", 0, "<Exam/>", "<Centre/>");
             data.InsertStructureXml(keycode, new Encryption().Encrypt(structure, constants.Sync_Local_Data_EncryptionKey, true), string.Empty, 4712, DateTime.Today.AddDays(1));

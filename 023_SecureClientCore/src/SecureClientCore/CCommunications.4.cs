@@ -456,7 +456,7 @@ namespace SecureClientCore
             try {
                 var result = XDocument.Parse(GetNextQuestionBase(sectionId, currentQuestion));
                 var cq = new CQuestionItem();
-                var empty = result.Descendants("NextQuestionPath").FirstOrDefault();
+                var empty = result.Descendants("NextItem").FirstOrDefault(item => !item.HasElements && item.Value.Length > 0);
                 if (empty != null) {
                     cq.addQuestionItem(empty.Value, 0, null, 0, null);
                 }

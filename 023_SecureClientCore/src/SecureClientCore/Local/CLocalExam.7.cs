@@ -158,7 +158,7 @@ namespace SecureClientCore.Local
                 var styleProfilePathNode = _styleProfileManifestDoc.CreateElement("stylProflePth");
                 if (_styleProfileNode != null)
                 {
-                    styleProfilePathNode.InnerText = string.Format(@"{0}/{1}_{2}/", m_constants.Style_Profiles_Path, GetKeycodeSuffix(keyCode), styleProfileId);
+                    styleProfilePathNode.InnerText = string.Format(@"{0}/{1}/{2}/", m_constants.Style_Profiles_Path, GetKeycodeSuffix(keyCode), styleProfileId);
                     _styleProfileNode.AppendChild(styleProfilePathNode);
                 }
 
@@ -185,12 +185,12 @@ namespace SecureClientCore.Local
             var keycodeSuffix = GetKeycodeSuffix(keyCode);
             string _profileManifestRootPath = AppDomain.CurrentDomain.BaseDirectory + $"{_basePath}/{keycodeSuffix}";
 
-            return $"{_profileManifestRootPath}_{styleProfileId}/";
+            return $"{_profileManifestRootPath}/{styleProfileId}/";
         }
 
         protected string GetKeycodeSuffix(string keyCode)
         {
-            return keyCode.Substring(11);
+            return keyCode.Substring(6);
         }
 
         public void SetStyleProfileSetting(StyleProfileSettings styleProfileSettings)

@@ -108,7 +108,7 @@ namespace SecureClientCore.Local
                 {
                     var itemId = itemXml.Attribute("ID").Value;
                     var itemVersion = itemXml.Attribute("Version").Value;
-                    var itemAttempted = int.Parse(itemXml.Attribute("ItemAttempted").Value);
+                    var itemAttempted = (int?)itemXml.Attribute("ItemViewed") ?? 0;
 
                     if (itemAttempted == 0)
                     {
@@ -117,7 +117,7 @@ namespace SecureClientCore.Local
 
                     var itemResponseXml = XElement.Parse(GetDecryptedPageXML(itemId, itemVersion));
 
-                    var responseXml = itemXml.Element("ResponseXml").Element("Response");
+                    var responseXml = itemXml.Element("SavedResponses").Element("ResponseXml").Element("Response");
                     IMarkedPage markedPage = new PageMarker().MarkPage(itemResponseXml, responseXml);
 
                     var attr = itemXml.Attribute("UserMark");
@@ -978,7 +978,7 @@ namespace SecureClientCore.Local
 
         public override SectionMarkResult GetMarkedSectionOutcome(int sectionId)
         {
-            var navDocument = XDocument.Load(m_StructureXml.CreateNavigator().ReadSubtree());
+            var navDocument = XDocument.Parse(m_data.GetDecryptedStructureXml(Keycode));
 
             var result = m_examMarkerController.GetSectionOutcome(navDocument, sectionId.ToString(), this);
 
