@@ -110,7 +110,7 @@ namespace SecureClientCore.Tests
         /// <summary>
         /// An item as the download stores it: a zip of its page, encrypted with the standard key.
         /// </summary>
-        private static void StoreItemPackage(IData data, IEncryptionConstants encryptionConstants, string keycode, string itemId)
+        internal static void StoreItemPackage(IData data, IEncryptionConstants encryptionConstants, string keycode, string itemId)
         {
             byte[] encryptedPage = new Encryption().Encrypt(System.Text.Encoding.UTF8.GetBytes(string.Format(McqPage, itemId)), encryptionConstants.GetStandardEncryptionKey());
             var package = new System.IO.MemoryStream();
