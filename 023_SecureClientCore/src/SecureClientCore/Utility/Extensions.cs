@@ -164,9 +164,9 @@ namespace SecureClientCore.Utility
 
         public static string GetLastTwoChars(this string keycode)
         {
-            if (!string.IsNullOrWhiteSpace(keycode) && keycode.Length > 4)
+            if (!string.IsNullOrWhiteSpace(keycode) && keycode.Length > 2)
             {
-                return keycode.Substring(keycode.Length - 4, 4);
+                return keycode.Substring(keycode.Length - 2, 2);
             }
             else return keycode;
         }
