@@ -33,7 +33,7 @@ namespace SecureClientCore.Utility {
 		public string ClientName { get; private set; }
 
 		private string ClientNodeXPath {
-			get { return "Client[@keycodeprefix='" + m_keyCodeSuffix + "']"; }
+			get { return "//Client[@keycodeprefix='" + m_keyCodeSuffix + "']"; }
 		}
 
 		public string GetSecureAssessUrl(string keycode) {
