@@ -1218,7 +1218,7 @@ namespace SecureClientCore
         HostNotFound = 9131,
         ICD = 9132,
         ICOI = 9133,
-        INCORRECT_LOGIN_DETAILS = 9134,
+        INCORRECT_LOGIN_DETAILS = ERROR_VALIDATION_INVALID_USERNAME_PASSWORD,
         InsertExamError = 9135,
         INTERNAL_SECURE_CLIENT_ERROR = 9136,
         InternalClientError = 9137,
