@@ -84,7 +84,7 @@ namespace SecureClientCore.Tests
                 var admin = new CLocalAdmin(new ExamMarkerController(), new CHelperMethods(new UnmanagedDllFactory()), data);
                 var listed = new XmlDocument();
                 listed.LoadXml(admin.GetExams());
-                Assert.NotNull(listed.SelectSingleNode("//exam[Keycode='" + keycode + "']"));
+                Assert.NotNull(listed.SelectSingleNode("//Exam[Keycode='" + keycode + "']"));
 
                 var exam = LocalExam(data, keycode, examInstanceId);
                 Assert.DoesNotContain(new CJobsCalculator(null, data, null).GetUploadJobs(), job => job.KeyCode == keycode);

@@ -41,9 +41,10 @@ namespace SecureClientCore
         public static IConstantsFactory ConstantsFactory = new CConstantsFactory();
 
         /// <summary>
-        /// The language the PDF reports are written in.
+        /// The language the PDF reports are written in: a language of the delivery's aliasing definition, named as
+        /// 016 takes it (two to four letters).
         /// </summary>
-        private const string REPORT_LANGUAGE = "en-GB";
+        private const string REPORT_LANGUAGE = "en";
 
         private readonly IAssessmentService m_webService;
         private readonly IAssessmentServiceResolver m_serviceResolver;
@@ -121,8 +122,12 @@ namespace SecureClientCore
             {
                 var reportData = m_localAdmin.GetReports(ReadKeycodes(examKeycodes));
 
+                // the aliasing controller takes the delivery path's folder part up to its last '\': the program folder,
+                // whose own separators are '\' only on Windows
+                var programFolder = AppDomain.CurrentDomain.BaseDirectory;
+                var deliveryPath = AssessmentDeliveryPath.Replace(programFolder, programFolder.Replace(Path.DirectorySeparatorChar, '\\'));
                 var aliasingController = new CSecureClientAliasingController();
-                var aliasingXml = aliasingController.UpdateAliasingFile(AssessmentDeliveryPath, REPORT_LANGUAGE, string.Empty, false);
+                var aliasingXml = aliasingController.UpdateAliasingFile(deliveryPath, REPORT_LANGUAGE, string.Empty, false);
 
                 var reportController = new CDocumentReportController();
                 var reports = new[]

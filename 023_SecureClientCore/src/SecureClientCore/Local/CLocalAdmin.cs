@@ -86,13 +86,13 @@ namespace SecureClientCore.Local
         }
 
         /// <summary>
-        /// Gets a result listing the exams held locally: one exam element per exam row, each column (but the
-        /// binary ones) as a child element.
+        /// Gets a result listing the exams held locally: one Exam element per exam row, each column (but the
+        /// binary ones) as a child element, its values in the current culture as the admin console parses them.
         /// </summary>
         /// <returns>Returns the result XML.</returns>
         public string GetExams()
         {
-            StringBuilder examsBuilder = new StringBuilder("<exams>");
+            StringBuilder examsBuilder = new StringBuilder("<result><return><Exams>");
 
             try
             {
@@ -103,7 +103,7 @@ namespace SecureClientCore.Local
                 {
                     while (reader.Read() == true)
                     {
-                        examsBuilder.Append("<exam>");
+                        examsBuilder.Append("<Exam>");
                         for (int i = 0; i < reader.FieldCount; i++)
                         {
                             if (reader.GetFieldType(i) == typeof(byte[]))
@@ -112,10 +112,10 @@ namespace SecureClientCore.Local
                             }
 
                             string name = reader.GetName(i);
-                            examsBuilder.Append("<" + name + ">" + System.Security.SecurityElement.Escape(Convert.ToString(reader.GetValue(i), CultureInfo.InvariantCulture)) + "</" + name + ">");
+                            examsBuilder.Append("<" + name + ">" + System.Security.SecurityElement.Escape(Convert.ToString(reader.GetValue(i))) + "</" + name + ">");
                         }
 
-                        examsBuilder.Append("</exam>");
+                        examsBuilder.Append("</Exam>");
                     }
                 }
 
@@ -127,8 +127,8 @@ namespace SecureClientCore.Local
                 throw new CCoreException(EErrorCodes.UnderlyingServiceError);
             }
 
-            examsBuilder.Append("</exams>");
-            return this.m_helperMethods.BuildSuccessfulResult(examsBuilder.ToString());
+            examsBuilder.Append("</Exams></return></result>");
+            return examsBuilder.ToString();
         }
 
         /// <summary>
@@ -284,11 +284,11 @@ namespace SecureClientCore.Local
                     innerBuilder.Append("<report>");
 
                     structureXml = this.m_Data.GetDecryptedStructureXml(keycode);
-                    structureXml = this.ProcessExamStructure(structureXml);
 
                     XmlDocument doc = new XmlDocument();
                     doc.LoadXml(structureXml);
-                    assessmentNode = doc.SelectSingleNode("assessment");
+                    assessmentNode = doc.SelectSingleNode("Exam");
+                    innerBuilder.Append("<keycode>" + System.Security.SecurityElement.Escape(keycode) + "</keycode>");
                     innerBuilder.Append(assessmentNode.InnerXml);
 
                     this.m_Data.GetStudentXml(keycode, out studentXml);
@@ -340,7 +340,6 @@ namespace SecureClientCore.Local
                 XmlDocument report = new XmlDocument();
                 report.LoadXml(reportNode.OuterXml);
 
-                XDocument reportXDocument = XDocument.Parse(report.OuterXml);
                 XmlElement candidate = outputDocument.CreateElement("candidate");
                 outputDocument.FirstChild.AppendChild(candidate);
                 this.AppendTextElement(candidate, "candidateref", report.SelectSingleNode("report/candidate/reference").InnerText);
@@ -348,68 +347,28 @@ namespace SecureClientCore.Local
                 this.AppendTextElement(candidate, "lastname", report.SelectSingleNode("report/candidate/lastname").InnerText);
                 this.AppendTextElement(candidate, "dateofbirth", report.SelectSingleNode("report/candidate/dateofbirth").InnerText);
                 this.AppendTextElement(candidate, "gender", report.SelectSingleNode("report/candidate/gender").InnerText);
-                XElement assessment = reportXDocument.XPathSelectElement("report");
-
-                MarkingSpecification markingSpecification = this.m_ExamReader.GetMarkingSpecification(new XDocument(assessment));
-                string markText = this.m_marker.MarkExam(assessment, null, null, markingSpecification).ResultData.ToString();
-
-                XmlDocument result = new XmlDocument();
-                result.LoadXml(markText);
-                this.AppendTextElement(candidate, "score", result.SelectSingleNode("assessmentresult/@score").Value);
-                this.AppendTextElement(candidate, "outof", result.SelectSingleNode("assessmentresult/@outof").Value);
-                this.AppendTextElement(candidate, "percentage", result.SelectSingleNode("assessmentresult/@percentage").Value);
-                this.AppendTextElement(candidate, "grade", result.SelectSingleNode("assessmentresult/@grade").Value);
-                this.AppendTextElement(candidate, "passmark", result.SelectSingleNode("assessmentresult/@passmark").Value);
-                this.AppendTextElement(candidate, "passed", result.SelectSingleNode("assessmentresult/@passed").Value);
-                this.AppendTextElement(candidate, "markedat", result.SelectSingleNode("assessmentresult/@markedat").Value);
-                this.AppendTextElement(candidate, "markerversion", result.SelectSingleNode("assessmentresult/@markerversion").Value);
-
-                XmlNode boundaryNode = result.SelectSingleNode("assessmentresult/@boundary");
-                if (boundaryNode == null)
+                // the marks MarkHtmlExam stored on the exam's items, each page marked out of one
+                XmlNodeList itemNodes = reportNode.SelectNodes("Itemsxml//Item");
+                decimal score = 0;
+                foreach (XmlNode itemNode in itemNodes)
                 {
-                    this.AppendTextElement(candidate, "boundary", "");
-                }
-                else
-                {
-                    this.AppendTextElement(candidate, "boundary", boundaryNode.Value);
+                    score += decimal.Parse(itemNode.Attributes["UserMark"]?.Value ?? "0", CultureInfo.InvariantCulture);
                 }
 
-                XmlNodeList itemNodes = result.SelectNodes("//item");
-                if (itemNodes.Count > 0)
-                {
-                    foreach (XmlNode itemNode in itemNodes)
-                    {
-                        string itemId = itemNode.Attributes["id"].Value;
-                        string itemVersion = itemNode.Attributes["version"].Value;
-                        XmlNode structureItem = reportNode.SelectSingleNode(".//item[@id='" + itemId + "' and @version='" + itemVersion + "']");
+                this.AppendTextElement(candidate, "score", score.ToString(CultureInfo.InvariantCulture));
+                this.AppendTextElement(candidate, "outof", itemNodes.Count.ToString(CultureInfo.InvariantCulture));
+                this.AppendTextElement(candidate, "percentage", (itemNodes.Count == 0 ? 0 : Math.Round(score * 100 / itemNodes.Count, MidpointRounding.AwayFromZero)).ToString(CultureInfo.InvariantCulture));
 
-                        if (structureItem != null)
-                        {
-                            XmlAttribute markedAttribute = structureItem.OwnerDocument.CreateAttribute("marked");
-                            markedAttribute.Value = "true";
-
-                            try
-                            {
-                                structureItem.Attributes.Append(markedAttribute);
-                            }
-                            catch (Exception ex)
-                            {
-                                Logger.GetInstance().LogException(ex, "CLocalAdmin: BuildReportXml", "BuildReportXml", 301);
-                            }
-                        }
-                    }
-                }
-
-                this.AppendTextElement(candidate, "assessmentname", report.SelectSingleNode("report/name").InnerText);
+                this.AppendTextElement(candidate, "assessmentname", report.SelectSingleNode("report/name")?.InnerText);
                 this.AppendTextElement(candidate, "keycode", reportNode.SelectSingleNode("keycode").InnerText);
-                this.AppendTextElement(candidate, "assessmentref", report.SelectSingleNode("report/reference").InnerText);
-                this.AppendTextElement(candidate, "qualificationname", report.SelectSingleNode("report/qualificationname").InnerText);
-                this.AppendTextElement(candidate, "qualificationref", report.SelectSingleNode("report/qualificationref").InnerText);
-                this.AppendTextElement(candidate, "centrename", report.SelectSingleNode("report/centre/name").InnerText);
-                this.AppendTextElement(candidate, "centreref", report.SelectSingleNode("report/centre/reference").InnerText);
-                this.AppendTextElement(candidate, "duration", report.SelectSingleNode("report/duration").InnerText);
-                this.AppendTextElement(candidate, "startdate", report.SelectSingleNode("report/startdate").InnerText);
-                this.AppendTextElement(candidate, "language", report.SelectSingleNode("report/language").InnerText);
+                this.AppendTextElement(candidate, "assessmentref", report.SelectSingleNode("report/reference")?.InnerText);
+                this.AppendTextElement(candidate, "qualificationname", report.SelectSingleNode("report/qualificationname")?.InnerText);
+                this.AppendTextElement(candidate, "qualificationref", report.SelectSingleNode("report/qualificationref")?.InnerText);
+                this.AppendTextElement(candidate, "centrename", report.SelectSingleNode("report/centre/name")?.InnerText);
+                this.AppendTextElement(candidate, "centreref", report.SelectSingleNode("report/centre/reference")?.InnerText);
+                this.AppendTextElement(candidate, "duration", report.SelectSingleNode("report/duration")?.InnerText);
+                this.AppendTextElement(candidate, "startdate", report.SelectSingleNode("report/startdate")?.InnerText);
+                this.AppendTextElement(candidate, "language", report.SelectSingleNode("report/language")?.InnerText);
                 this.AppendTextElement(candidate, "source", "local");
                 this.AppendTextElement(candidate, "datecomplete", report.SelectSingleNode("report/datecomplete").InnerText);
             }

@@ -16,14 +16,16 @@
           <xsl:call-template name="field"><xsl:with-param name="label">Date Completed</xsl:with-param><xsl:with-param name="value" select="datecomplete"/></xsl:call-template>
           <xsl:call-template name="field"><xsl:with-param name="label">Score</xsl:with-param><xsl:with-param name="value" select="concat(score, ' / ', outof, ' (', percentage, '%)')"/></xsl:call-template>
           <xsl:call-template name="field"><xsl:with-param name="label">Grade</xsl:with-param><xsl:with-param name="value" select="grade"/></xsl:call-template>
-          <paragraph>
-            <surpass_fragment style="label" aliased="true">Result</surpass_fragment>
-            <surpass_fragment>: </surpass_fragment>
-            <xsl:choose>
-              <xsl:when test="passed = 'true' or passed = '1'"><surpass_fragment aliased="true">Pass</surpass_fragment></xsl:when>
-              <xsl:otherwise><surpass_fragment aliased="true">Fail</surpass_fragment></xsl:otherwise>
-            </xsl:choose>
-          </paragraph>
+          <xsl:if test="passed != ''">
+            <paragraph>
+              <surpass_fragment style="label" aliased="true">Result</surpass_fragment>
+              <surpass_fragment>: </surpass_fragment>
+              <xsl:choose>
+                <xsl:when test="passed = 'true' or passed = '1'"><surpass_fragment aliased="true">Pass</surpass_fragment></xsl:when>
+                <xsl:otherwise><surpass_fragment aliased="true">Fail</surpass_fragment></xsl:otherwise>
+              </xsl:choose>
+            </paragraph>
+          </xsl:if>
         </section>
       </xsl:for-each>
     </document>
