@@ -321,7 +321,8 @@ namespace SecureClientCore.Local
         }
 
         /// <summary>
-        /// Marks each report in the given document and builds the candidate report XML.
+        /// Builds the candidate report XML from each report in the given document: its candidate, the exam's details and
+        /// the marks marking stored on its items.
         /// </summary>
         /// <param name="reportDocument">Document holding the reports of the exams.</param>
         /// <returns>The candidate report XML.</returns>
