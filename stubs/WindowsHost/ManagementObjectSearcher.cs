@@ -22,6 +22,11 @@ namespace WindowsHost
         {
             get { return m_Get(propertyName); }
         }
+
+        public object GetPropertyValue(string propertyName)
+        {
+            return m_Get(propertyName);
+        }
     }
 
     public class ManagementObjectSearcher : IDisposable
@@ -54,17 +59,62 @@ namespace WindowsHost
         private IEnumerable<ManagementObject> GetFromThisMachine()
         {
             Match from = Regex.Match(m_Query, @"\bFROM\s+(\w+)", RegexOptions.IgnoreCase);
-            switch (from.Groups[1].Value.ToLowerInvariant())
+            return FromThisMachine(from.Groups[1].Value);
+        }
+
+        /// <summary>The instances of a WMI class, from this machine's own figures.</summary>
+        internal static IEnumerable<ManagementObject> FromThisMachine(string className)
+        {
+            switch (className.ToLowerInvariant())
             {
                 case "win32_processor":
                     return Processors();
                 case "win32_operatingsystem":
                     return new[] { FromDictionary(OperatingSystem()) };
                 case "win32_computersystem":
-                    return new[] { FromDictionary(new Dictionary<string, object> { { "TotalPhysicalMemory", MemTotalBytes() } }) };
+                    return new[] { FromDictionary(new Dictionary<string, object>
+                    {
+                        { "TotalPhysicalMemory", MemTotalBytes() }, { "Manufacturer", Dmi("sys_vendor") },
+                        { "Model", Dmi("product_name") }, { "SystemFamily", Dmi("product_family") }
+                    }) };
+                case "win32_bios":
+                    // Where the firmware tables (/sys/class/dmi) are not exposed, as in some virtual machines, there is no BIOS to list.
+                    return Dmi("bios_vendor") == null ? Enumerable.Empty<ManagementObject>() : new[] { FromDictionary(new Dictionary<string, object>
+                    {
+                        { "Manufacturer", Dmi("bios_vendor") }, { "SMBIOSBIOSVersion", Dmi("bios_version") }, { "SerialNumber", Dmi("product_serial") }
+                    }) };
+                case "win32_diskdrive":
+                    return BlockDevices(name => !name.StartsWith("sr", StringComparison.Ordinal));
+                case "win32_cdromdrive":
+                    return BlockDevices(name => name.StartsWith("sr", StringComparison.Ordinal));
                 default:
                     // e.g. Win32_VideoController: no adapter memory figure is readable here.
                     return Enumerable.Empty<ManagementObject>();
+            }
+        }
+
+        private static string Dmi(string name)
+        {
+            return ReadLines("/sys/class/dmi/id/" + name).Select(l => l.Trim()).FirstOrDefault();
+        }
+
+        /// <summary>One object per drive of /sys/block whose device names its model (SCSI, ATA, NVMe), named "vendor model" as the drive reports them.</summary>
+        private static IEnumerable<ManagementObject> BlockDevices(Func<string, bool> kind)
+        {
+            if (!Directory.Exists("/sys/block"))
+            {
+                yield break;
+            }
+            foreach (string block in Directory.GetDirectories("/sys/block").Where(d => kind(Path.GetFileName(d))))
+            {
+                string model = ReadLines(Path.Combine(block, "device/model")).Select(l => l.Trim()).FirstOrDefault();
+                if (string.IsNullOrEmpty(model))
+                {
+                    continue;
+                }
+                string vendor = ReadLines(Path.Combine(block, "device/vendor")).Select(l => l.Trim()).FirstOrDefault(v => !v.StartsWith("0x", StringComparison.Ordinal));
+                string name = string.IsNullOrEmpty(vendor) ? model : vendor + " " + model;
+                yield return FromDictionary(new Dictionary<string, object> { { "Caption", name }, { "Model", name }, { "Name", name } });
             }
         }
 

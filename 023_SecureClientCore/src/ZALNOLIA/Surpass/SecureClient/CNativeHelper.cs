@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.InteropServices;
 
 namespace ZALNOLIA.Surpass.SecureClient
 {
@@ -16,8 +15,11 @@ namespace ZALNOLIA.Surpass.SecureClient
             Continuous = 0x80000000
         }
 
-        [DllImport("kernel32.dll", SetLastError = true)]
-        private static extern ExecutionState SetThreadExecutionState(ExecutionState flags);
+        /// <summary>kernel32's SetThreadExecutionState, through the host (WindowsHost.Kernel32).</summary>
+        private static ExecutionState SetThreadExecutionState(ExecutionState flags)
+        {
+            return (ExecutionState)WindowsHost.Kernel32.SetThreadExecutionState((uint)flags);
+        }
 
         /// <summary>
         /// Lets the machine sleep (true) or keeps it and its display awake while the client runs (false).

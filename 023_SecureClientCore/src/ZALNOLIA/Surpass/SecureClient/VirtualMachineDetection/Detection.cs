@@ -331,11 +331,11 @@ namespace ZALNOLIA.Surpass.SecureClient.VirtualMachineDetection
     [System.Diagnostics.CodeAnalysis.ExcludeFromCodeCoverage]
     public class ManagementClass : IManagementClass
     {
-        private readonly System.Management.ManagementClass _managementClass;
+        private readonly WindowsHost.ManagementClass _managementClass;
 
         public ManagementClass(string managementClassName)
         {
-            _managementClass = new System.Management.ManagementClass(managementClassName);
+            _managementClass = new WindowsHost.ManagementClass(managementClassName);
         }
 
         public IManagementObject[] GetInstances()
@@ -344,7 +344,7 @@ namespace ZALNOLIA.Surpass.SecureClient.VirtualMachineDetection
             var managementObjects = new ManagementObject[managementObjectCollection.Count];
             var count = -1;
 
-            foreach (System.Management.ManagementObject managementObject in managementObjectCollection)
+            foreach (WindowsHost.ManagementObject managementObject in managementObjectCollection)
             {
                 count++;
                 managementObjects[count] = new ManagementObject(managementObject);
@@ -367,9 +367,9 @@ namespace ZALNOLIA.Surpass.SecureClient.VirtualMachineDetection
     [System.Diagnostics.CodeAnalysis.ExcludeFromCodeCoverage]
     public class ManagementObject : IManagementObject
     {
-        private readonly System.Management.ManagementObject _managementObject;
+        private readonly WindowsHost.ManagementObject _managementObject;
 
-        public ManagementObject(System.Management.ManagementObject managementObject)
+        public ManagementObject(WindowsHost.ManagementObject managementObject)
         {
             _managementObject = managementObject;
         }

@@ -4,6 +4,9 @@ using System.Text;
 
 namespace Surpass.Common.Windows.UnmanagedDlls.User32
 {
+    /// <summary>
+    /// user32.dll: the window calls go through the host (WindowsHost.User32); the desktop, menu and style calls go to user32.
+    /// </summary>
     public class User32 : IUser32
     {
         public IntPtr GetThreadDesktop(uint threadId) => NativeMethods.GetThreadDesktop(threadId);
@@ -17,21 +20,21 @@ namespace Surpass.Common.Windows.UnmanagedDlls.User32
 
         public bool SwitchDesktop(IntPtr desktop) => NativeMethods.SwitchDesktop(desktop);
 
-        public IntPtr FindWindow(string lpClassName, string lpWindowName) => NativeMethods.FindWindow(lpClassName, lpWindowName);
+        public IntPtr FindWindow(string lpClassName, string lpWindowName) => WindowsHost.User32.FindWindow(lpClassName, lpWindowName);
 
         public IntPtr FindWindowEx(IntPtr parentHwnd, IntPtr childAfterHwnd, IntPtr className, string windowText)
             => NativeMethods.FindWindowEx(parentHwnd, childAfterHwnd, className, windowText);
 
-        public bool EnableWindow(IntPtr hWnd, bool bEnable) => NativeMethods.EnableWindow(hWnd, bEnable);
+        public bool EnableWindow(IntPtr hWnd, bool bEnable) => WindowsHost.User32.EnableWindow(hWnd, bEnable);
 
-        public bool ShowWindow(IntPtr hWnd, int nCmdShow) => NativeMethods.ShowWindow(hWnd, nCmdShow);
+        public bool ShowWindow(IntPtr hWnd, int nCmdShow) => WindowsHost.User32.ShowWindow(hWnd, nCmdShow);
 
-        public bool SetForegroundWindow(IntPtr hWnd) => NativeMethods.SetForegroundWindow(hWnd);
+        public bool SetForegroundWindow(IntPtr hWnd) => WindowsHost.User32.SetForegroundWindow(hWnd);
 
         public bool SetWindowPos(IntPtr hWnd, IntPtr hWndInsertAfter, int x, int y, int cx, int cy, uint uFlags)
-            => NativeMethods.SetWindowPos(hWnd, hWndInsertAfter, x, y, cx, cy, uFlags);
+            => WindowsHost.User32.SetWindowPos(hWnd, hWndInsertAfter, x, y, cx, cy, uFlags);
 
-        public bool IsWindowVisible(IntPtr hWnd) => NativeMethods.IsWindowVisible(hWnd);
+        public bool IsWindowVisible(IntPtr hWnd) => WindowsHost.User32.IsWindowVisible(hWnd);
 
         public IntPtr GetDesktopWindow() => NativeMethods.GetDesktopWindow();
 
@@ -43,17 +46,18 @@ namespace Surpass.Common.Windows.UnmanagedDlls.User32
 
         public int SetWindowLong(IntPtr hWnd, int nIndex, int dwNewLong) => NativeMethods.SetWindowLong(hWnd, nIndex, dwNewLong);
 
-        public bool GetWindowRect(IntPtr hWnd, out RECT lpRect) => NativeMethods.GetWindowRect(hWnd, out lpRect);
+        public bool GetWindowRect(IntPtr hWnd, out RECT lpRect)
+            => WindowsHost.User32.GetWindowRect(hWnd, out lpRect.Left, out lpRect.Top, out lpRect.Right, out lpRect.Bottom);
 
-        public int GetWindowText(IntPtr hWnd, StringBuilder lpString, int nMaxCount) => NativeMethods.GetWindowText(hWnd, lpString, nMaxCount);
+        public int GetWindowText(IntPtr hWnd, StringBuilder lpString, int nMaxCount) => WindowsHost.User32.GetWindowText(hWnd, lpString, nMaxCount);
 
-        public int GetWindowTextLength(IntPtr hWnd) => NativeMethods.GetWindowTextLength(hWnd);
+        public int GetWindowTextLength(IntPtr hWnd) => WindowsHost.User32.GetWindowTextLength(hWnd);
 
-        public int GetClassName(IntPtr hWnd, StringBuilder lpClassName, int nMaxCount) => NativeMethods.GetClassName(hWnd, lpClassName, nMaxCount);
+        public int GetClassName(IntPtr hWnd, StringBuilder lpClassName, int nMaxCount) => WindowsHost.User32.GetClassName(hWnd, lpClassName, nMaxCount);
 
-        public int GetWindowThreadProcessId(IntPtr hWnd, out int lpdwProcessId) => NativeMethods.GetWindowThreadProcessId(hWnd, out lpdwProcessId);
+        public int GetWindowThreadProcessId(IntPtr hWnd, out int lpdwProcessId) => WindowsHost.User32.GetWindowThreadProcessId(hWnd, out lpdwProcessId);
 
-        public int EnumWindows(CallBackPtr enumProc, int lParam) => NativeMethods.EnumWindows(enumProc, lParam);
+        public int EnumWindows(CallBackPtr enumProc, int lParam) => WindowsHost.User32.EnumWindows(hWnd => enumProc(hWnd.ToInt32(), lParam));
 
         private static class NativeMethods
         {
@@ -73,25 +77,7 @@ namespace Surpass.Common.Windows.UnmanagedDlls.User32
             internal static extern bool SwitchDesktop(IntPtr hDesktop);
 
             [DllImport("user32.dll", CharSet = CharSet.Unicode, SetLastError = true)]
-            internal static extern IntPtr FindWindow(string lpClassName, string lpWindowName);
-
-            [DllImport("user32.dll", CharSet = CharSet.Unicode, SetLastError = true)]
             internal static extern IntPtr FindWindowEx(IntPtr hwndParent, IntPtr hwndChildAfter, IntPtr lpszClass, string lpszWindow);
-
-            [DllImport("user32.dll")]
-            internal static extern bool EnableWindow(IntPtr hWnd, bool bEnable);
-
-            [DllImport("user32.dll")]
-            internal static extern bool ShowWindow(IntPtr hWnd, int nCmdShow);
-
-            [DllImport("user32.dll")]
-            internal static extern bool SetForegroundWindow(IntPtr hWnd);
-
-            [DllImport("user32.dll", SetLastError = true)]
-            internal static extern bool SetWindowPos(IntPtr hWnd, IntPtr hWndInsertAfter, int x, int y, int cx, int cy, uint uFlags);
-
-            [DllImport("user32.dll")]
-            internal static extern bool IsWindowVisible(IntPtr hWnd);
 
             [DllImport("user32.dll")]
             internal static extern IntPtr GetDesktopWindow();
@@ -107,24 +93,6 @@ namespace Surpass.Common.Windows.UnmanagedDlls.User32
 
             [DllImport("user32.dll", SetLastError = true)]
             internal static extern int SetWindowLong(IntPtr hWnd, int nIndex, int dwNewLong);
-
-            [DllImport("user32.dll", SetLastError = true)]
-            internal static extern bool GetWindowRect(IntPtr hWnd, out RECT lpRect);
-
-            [DllImport("user32.dll", CharSet = CharSet.Unicode, SetLastError = true)]
-            internal static extern int GetWindowText(IntPtr hWnd, StringBuilder lpString, int nMaxCount);
-
-            [DllImport("user32.dll", CharSet = CharSet.Unicode, SetLastError = true)]
-            internal static extern int GetWindowTextLength(IntPtr hWnd);
-
-            [DllImport("user32.dll", CharSet = CharSet.Unicode, SetLastError = true)]
-            internal static extern int GetClassName(IntPtr hWnd, StringBuilder lpClassName, int nMaxCount);
-
-            [DllImport("user32.dll", SetLastError = true)]
-            internal static extern int GetWindowThreadProcessId(IntPtr hWnd, out int lpdwProcessId);
-
-            [DllImport("user32.dll")]
-            internal static extern int EnumWindows(CallBackPtr lpEnumFunc, int lParam);
         }
     }
 }

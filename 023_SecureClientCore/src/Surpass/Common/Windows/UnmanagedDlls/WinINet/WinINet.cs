@@ -1,18 +1,13 @@
-using System.Runtime.InteropServices;
-
 namespace Surpass.Common.Windows.UnmanagedDlls.WinINet
 {
+    /// <summary>
+    /// wininet.dll, through the host (WindowsHost.WinINet).
+    /// </summary>
     public class WinINet : IWinINet
     {
         public bool InternetGetConnectedState(out int flags, int reserved)
         {
-            return NativeMethods.InternetGetConnectedState(out flags, reserved);
-        }
-
-        private static class NativeMethods
-        {
-            [DllImport("wininet.dll")]
-            internal static extern bool InternetGetConnectedState(out int flags, int reserved);
+            return WindowsHost.WinINet.InternetGetConnectedState(out flags, reserved);
         }
     }
 }
