@@ -105,11 +105,14 @@ namespace WindowsHost
             return Host.IsWindows ? NativeMethods.FindWindowEx(parentHwnd, childAfterHwnd, className, windowText) : IntPtr.Zero;
         }
 
-        /// <summary>The top-level windows: off Windows the program's own open forms, in the order they were opened.</summary>
+        /// <summary>
+        /// The top-level windows, topmost first: off Windows the program's own open forms, those kept on top first,
+        /// then the newest first (Windows Forms keeps no z-order to read).
+        /// </summary>
         public static int EnumWindows(Func<IntPtr, bool> callback)
         {
             if (Host.IsWindows) return NativeMethods.EnumWindows((hwnd, lParam) => callback(hwnd), IntPtr.Zero) ? 1 : 0;
-            foreach (IntPtr handle in OpenForms().Select(f => f.Handle).ToList())
+            foreach (IntPtr handle in OpenForms().Reverse().OrderByDescending(f => f.TopMost).Select(f => f.Handle).ToList())
             {
                 if (!callback(handle)) break;
             }
