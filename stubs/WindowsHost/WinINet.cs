@@ -11,9 +11,9 @@ namespace WindowsHost
 {
     public static class WinINet
     {
-        public const int InternetConnectionLan = 0x02;
-        public const int InternetConnectionConfigured = 0x40;
-        public const int InternetConnectionOffline = 0x20;
+        private const int InternetConnectionLan = 0x02;
+        private const int InternetConnectionConfigured = 0x40;
+        private const int InternetConnectionOffline = 0x20;
 
         public static bool InternetGetConnectedState(out int flags, int reserved)
         {
