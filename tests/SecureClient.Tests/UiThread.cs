@@ -27,15 +27,7 @@ namespace SecureClient.Tests
                     var ready = new ManualResetEventSlim();
                     var thread = new Thread(() =>
                     {
-                        Application.ThreadException += (sender, e) =>
-                        {
-                            // Windows' own libraries (user32, ntdll) are not there under Mono: those calls fail at the
-                            // host, not in the program's logic, and are left out; any other failure fails the test.
-                            if (!(e.Exception is EntryPointNotFoundException) && !(e.Exception is DllNotFoundException))
-                            {
-                                _current?.Errors.Add(e.Exception);
-                            }
-                        };
+                        Application.ThreadException += (sender, e) => _current?.Errors.Add(e.Exception);
                         _host = new Form { Text = "Host", ShowInTaskbar = false };
                         _host.Show();
                         ready.Set();
