@@ -17,6 +17,7 @@ using SecureClientCore.Data.Services.MultipleKeycodes;
 using SecureClientCore.ExternalTools;
 using SecureClientCore.Local;
 using SecureClientCore.Local.Enums;
+using SecureClientCore.SystemEventLogging;
 using SecureClientCore.Utility;
 using ZALNOLIA.Surpass.SecureClient.ChromeJsWrappers;
 using ZALNOLIA.Surpass.SecureClient.Enums;
@@ -51,6 +52,7 @@ namespace ZALNOLIA.Surpass.SecureClient
         private readonly ICommandLineArgs _commandLineArgs;
         private readonly ICommunications _communications;
         private readonly ILocalExam _localExam;
+        private readonly IPowerStatus _powerStatus;
         private readonly SecureClientUISettings _uiSettings;
         private readonly SecureClientForm _secureClientForm;
         private readonly Panel _deliveryPanel;
@@ -67,6 +69,7 @@ namespace ZALNOLIA.Surpass.SecureClient
             MainFormInfo mainFormInfo,
             IMessageHub messageHub,
             IMultipleKeycodeService multipleKeycodeService,
+            IPowerStatus powerStatus,
             ILogger logger)
             : base(formDependencies)
         {
@@ -75,6 +78,7 @@ namespace ZALNOLIA.Surpass.SecureClient
             _documentsService = documentsService;
             _messageHub = messageHub;
             _logger = logger ?? SecureClientCore.Logging.Logger.GetInstance();
+            _powerStatus = powerStatus;
             _commandLineArgs = formDependencies.CommandLineArgs;
             _communications = formDependencies.CommsLayerHandler;
             _localExam = formDependencies.LocalExam;
@@ -102,7 +106,7 @@ namespace ZALNOLIA.Surpass.SecureClient
                     _commandLineArgs.IsHtmlResilence,
                     formDependencies.ExamStructureStorage)
             };
-            SurpassWebBrowserHelper.Initialize(_browser, _communications, formDependencies.HelperMethods, documentsService);
+            SurpassWebBrowserHelper.Initialize(_browser, _communications, formDependencies.HelperMethods, documentsService, formDependencies.HtmlPackageServerManager);
             _browser.RegisterJsObjectInRepository(ApplicationCoreObjectName, CreateApplicationCoreWrapper());
             _browser.RegisterJsObjectInRepository(CommunicationsObjectName, _communications);
             _deliveryPanel.Controls.Add(_browser);
@@ -129,6 +133,8 @@ namespace ZALNOLIA.Surpass.SecureClient
             _communications.OnSwitchToFlashDriverEvent += args =>
                 _messageHub.Publish(new FormFlashSwitcherMessage { EventArgs = args });
             _communications.OnSwitchToAdminDriverEvent += args => this.InvokeOnUiThreadIfRequired(LaunchAdminConsole);
+            _communications.RequestSecureClientScoreReportWindow += (isTopMost, wrapperUrl, reportUrl) =>
+                this.InvokeOnUiThreadIfRequired(() => _secureClientForm.OnRequestSecureClientScoreReport(isTopMost, wrapperUrl, reportUrl));
         }
 
         /// <summary>The switch request that opened this window (from another driver), if any.</summary>
@@ -273,7 +279,7 @@ namespace ZALNOLIA.Surpass.SecureClient
 
         private string GetPowerInfoJson()
         {
-            PowerStatus status = SystemInformation.PowerStatus;
+            IPowerStatus status = _powerStatus;
             return JsonConvert.SerializeObject(new
             {
                 powerLineStatus = status.PowerLineStatus.ToString(),

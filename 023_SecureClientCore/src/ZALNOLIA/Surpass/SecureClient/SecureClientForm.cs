@@ -1222,7 +1222,7 @@ namespace ZALNOLIA.Surpass.SecureClient
             _adminConsoleFormCreator.LaunchAdminConsole(this);
         }
 
-        private void OnRequestSecureClientScoreReport(bool isTop, string response, string styleProfileHTML)
+        internal void OnRequestSecureClientScoreReport(bool isTop, string response, string styleProfileHTML)
         {
             TopMost = isTop;
             _reportForm = new StyleProfileReportWebBrowserForm(response, styleProfileHTML, _htmlTemplateGenerator, _commandLineArgs.ByodEnabled);
@@ -1234,7 +1234,7 @@ namespace ZALNOLIA.Surpass.SecureClient
         {
             _reportForm.Quit -= OnExitApp;
 
-            _flashCommunications.HandleRequest(new CFlashRequest("<request action=\"closeScoreReport\" />"));
+            _flashCommunications?.HandleRequest(new CFlashRequest("<request action=\"closeScoreReport\" />"));
         }
         #endregion
 

@@ -3,6 +3,7 @@ using CefSharp;
 using SecureClientCore;
 using SecureClientCore.Data.Services.Documents;
 using SecureClientCore.Utility;
+using ZALNOLIA.Surpass.SecureClient.LocalHttpServer;
 
 namespace ZALNOLIA.Surpass.SecureClient
 {
@@ -15,13 +16,15 @@ namespace ZALNOLIA.Surpass.SecureClient
         private readonly ICommunications _communications;
         private readonly IDocumentsService _documentsService;
         private readonly IHelperMethods _helperMethods;
+        private readonly IHtmlPackageServerManager _htmlPackageServerManager;
 
         public SecureClientResourceHandlerFactory(ICommunications communications, IHelperMethods helperMethods,
-            IDocumentsService documentsService)
+            IDocumentsService documentsService, IHtmlPackageServerManager htmlPackageServerManager = null)
         {
             _communications = communications;
             _helperMethods = helperMethods;
             _documentsService = documentsService;
+            _htmlPackageServerManager = htmlPackageServerManager;
         }
 
         bool IResourceRequestHandlerFactory.HasHandlers => true;
@@ -37,7 +40,7 @@ namespace ZALNOLIA.Surpass.SecureClient
             if (request.Url.IndexOf(GetContentFileHandler, System.StringComparison.OrdinalIgnoreCase) >= 0)
             {
                 resourceHandler = new AshxGetContentRequestHandler(_communications.LocalExam, _helperMethods, browser,
-                    _documentsService);
+                    _documentsService, _htmlPackageServerManager);
             }
             else if (request.Url.IndexOf(GetFileContent, System.StringComparison.OrdinalIgnoreCase) >= 0)
             {

@@ -10,6 +10,7 @@ using SecureClientCore.Utility;
 using System;
 using System.Text;
 using System.Xml;
+using ZALNOLIA.Surpass.SecureClient.LocalHttpServer;
 
 namespace ZALNOLIA.Surpass.SecureClient.ChromiumHandlers
 {
@@ -23,11 +24,13 @@ namespace ZALNOLIA.Surpass.SecureClient.ChromiumHandlers
         internal const string Bytes = "bytes";
 
         private IBrowser _browser;
+        private readonly IHtmlPackageServerManager _htmlPackageServerManager;
         private static readonly IConstantsFactory ConstantsFactory = new CConstantsFactory();
 
-        public AshxGetContentRequestHandler(ILocalExam localExam, IHelperMethods helperMethods, IBrowser browser, IDocumentsService documentsService) : base(localExam, helperMethods, documentsService)
+        public AshxGetContentRequestHandler(ILocalExam localExam, IHelperMethods helperMethods, IBrowser browser, IDocumentsService documentsService, IHtmlPackageServerManager htmlPackageServerManager = null) : base(localExam, helperMethods, documentsService)
         {
             if (browser != null) _browser = browser; else throw new ArgumentNullException(nameof(browser));
+            _htmlPackageServerManager = htmlPackageServerManager;
         }
 
         /// <summary>
@@ -104,6 +107,12 @@ namespace ZALNOLIA.Surpass.SecureClient.ChromiumHandlers
                 {
                     itemPath = LocalExam.GetItemContentPath(contentInfo.ItemId, contentInfo.ItemVersion, true);
                     filepath = CombineInsideFolder(itemPath, contentInfo.FileName);
+                }
+
+                // an HTML package item is unpacked with its item: the local package server serves it from now on
+                if (_htmlPackageServerManager != null && !string.IsNullOrEmpty(LocalExam.GetHtmlPackageFilePath(contentInfo.ItemId, int.Parse(contentInfo.ItemVersion))))
+                {
+                    _htmlPackageServerManager.RegisterHtmlPackage(contentInfo.ItemId, int.Parse(contentInfo.ItemVersion));
                 }
 
                 if (!contentInfo.FileName.ToLower().EndsWith(ConstantsFactory.GetConstants().XML_FILE_EXTENSION))

@@ -4,6 +4,7 @@ using SecureClientCore;
 using SecureClientCore.Data;
 using SecureClientCore.Data.Services.Documents;
 using SecureClientCore.Utility;
+using ZALNOLIA.Surpass.SecureClient.LocalHttpServer;
 
 namespace ZALNOLIA.Surpass.SecureClient.ExternalTools
 {
@@ -20,7 +21,8 @@ namespace ZALNOLIA.Surpass.SecureClient.ExternalTools
                                       SurpassWebBrowser webBrowser,
                                       ICommunications communications,
                                       IHelperMethods helperMethods,
-                                      IDocumentsService documentsService
+                                      IDocumentsService documentsService,
+                                      IHtmlPackageServerManager htmlPackageServerManager = null
                                      )
         {
             if (webBrowser is null)
@@ -40,7 +42,7 @@ namespace ZALNOLIA.Surpass.SecureClient.ExternalTools
 
             webBrowser.BrowserSettings = new SurpassBrowserSettings();
 
-            webBrowser.ResourceRequestHandlerFactory = new SecureClientResourceHandlerFactory(communications, helperMethods, documentsService);
+            webBrowser.ResourceRequestHandlerFactory = new SecureClientResourceHandlerFactory(communications, helperMethods, documentsService, htmlPackageServerManager);
             webBrowser.RenderProcessMessageHandler = new RenderProcessMessageHandler();
         }
     }
