@@ -1,0 +1,161 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Reflection;
+using System.Security;
+using System.Text;
+using System.Threading;
+using ICSharpCode.SharpZipLib.Zip;
+using Newtonsoft.Json.Linq;
+using SecureClientCore.Data;
+using SecureClientCore.Local;
+using SecureClientCore.Utility;
+using Surpass.Common.Encryption;
+using Surpass.Common.Encryption.FenreLia;
+using ZALNOLIA.Surpass.SecureClient;
+using Xunit;
+
+namespace SecureClient.Tests
+{
+    /// <summary>
+    /// The exam window's answers to the delivery page: the score report, the power state, and the local package server
+    /// serving an HTML package item the page asked the content handler for.
+    /// </summary>
+    public class ExamWindowPageCallsTests
+    {
+        private const BindingFlags Private = BindingFlags.Instance | BindingFlags.NonPublic;
+
+        [Fact]
+        public void The_pages_score_report_call_opens_the_report_window_on_the_address_given()
+        {
+            using (AnswerServerPing())
+            using (var program = new ProgramForms("-e -l=ABCD1234"))
+            {
+                var browser = program.BrowserOf(program.MainForm);
+                Assert.True(program.WaitForPage(browser));
+                const string address = "http://127.0.0.1:55518/reports/style-profile.xml";
+
+                var response = program.Evaluate(browser, "Communications.showStyleProfileReport(\"" + address + "\")");
+
+                Assert.True(response.Success, response.Message);
+                Assert.True(program.Ui.WaitFor(() => program.OpenForm<StyleProfileReportWebBrowserForm>() != null, TimeSpan.FromSeconds(10)));
+                var report = program.OpenForm<StyleProfileReportWebBrowserForm>();
+                Assert.Equal(address, program.Ui.Invoke(() => typeof(StyleProfileReportWebBrowserForm).GetField("_reportUrl", Private).GetValue(report)));
+                program.Ui.Invoke(() => report.Close());
+            }
+        }
+
+        [Fact]
+        public void The_page_reads_the_power_state_the_power_monitor_reads()
+        {
+            using (var program = new ProgramForms("-e -l=ABCD1234"))
+            {
+                var browser = program.BrowserOf(program.MainForm);
+                Assert.True(program.WaitForPage(browser));
+
+                var response = program.Evaluate(browser, "ApplicationCoreWrapper.getPowerInfoJson()");
+
+                Assert.True(response.Success, response.Message);
+                var power = JObject.Parse((string)response.Result);
+                var machine = new SecureClientCore.SystemEventLogging.PowerStatus();
+                Assert.Equal(machine.PowerLineStatus.ToString(), (string)power["powerLineStatus"]);
+                Assert.Equal(machine.BatteryChargeStatus.ToString(), (string)power["batteryChargeStatus"]);
+                Assert.Equal(machine.BatteryLifePercent, (float)power["batteryLifePercent"]);
+            }
+        }
+
+        [Fact]
+        public void An_HTML_package_item_the_page_asks_for_is_served_by_the_local_package_server()
+        {
+            using (var program = new ProgramForms("-e -l=ABCD1234"))
+            {
+                var browser = program.BrowserOf(program.MainForm);
+                Assert.True(program.WaitForPage(browser));
+                var localExam = (ILocalExam)typeof(SecureClientChromiumForm).GetField("_localExam", Private).GetValue(program.MainForm);
+                string itemId = "3001P" + new Random().Next(100, 999);
+                string keycode = StoreExamWithPackageItem(localExam, itemId);
+                try
+                {
+                    // the page asks the content handler for the item's XML
+                    string itemAddress = "http://127.0.0.1:8765/secureassess/getcontent.ashx?iid=" + itemId + "&iv=1&file=" + itemId + ".xml";
+                    program.Ui.Invoke(() => browser.Load(itemAddress));
+                    Assert.True(program.Ui.WaitFor(() => browser.Address == itemAddress && !browser.IsLoading, TimeSpan.FromSeconds(20)));
+
+                    using (var client = new WebClient())
+                    {
+                        Assert.Equal("<p>package " + itemId + "</p>", client.DownloadString("http://localhost:8765/htmlpackage/" + itemId + "_1/index.htm"));
+                        var missing = Assert.Throws<WebException>(() => client.DownloadString("http://localhost:8765/htmlpackage/" + itemId + "_2/index.htm"));
+                        Assert.Equal(HttpStatusCode.NotFound, ((HttpWebResponse)missing.Response).StatusCode);
+                    }
+                }
+                finally
+                {
+                    DataBaseQueries.GetInstance().DeleteExam(keycode);
+                }
+            }
+        }
+
+        /// <summary>The exam server's answer to the report window's Ping (the configured server address is 127.0.0.1:55518).</summary>
+        private static HttpListener AnswerServerPing()
+        {
+            byte[] answer = Encoding.UTF8.GetBytes("<?xml version=\"1.0\" encoding=\"utf-8\"?><soap:Envelope xmlns:soap=\"http://schemas.xmlsoap.org/soap/envelope/\"><soap:Body>" +
+                "<PingResponse xmlns=\"http://zalnolia.com/secureassess/\"><PingResult>ok</PingResult></PingResponse></soap:Body></soap:Envelope>");
+            var listener = new HttpListener();
+            listener.Prefixes.Add("http://127.0.0.1:55518/");
+            listener.Start();
+            new Thread(() =>
+            {
+                try
+                {
+                    while (listener.IsListening)
+                    {
+                        HttpListenerContext context = listener.GetContext();
+                        context.Response.ContentType = "text/xml; charset=utf-8";
+                        context.Response.OutputStream.Write(answer, 0, answer.Length);
+                        context.Response.Close();
+                    }
+                }
+                catch (HttpListenerException)
+                {
+                    // stopped
+                }
+            }) { IsBackground = true }.Start();
+            return listener;
+        }
+
+        /// <summary>
+        /// An exam as the download leaves it, taken by the window's local exam: one advanced-encrypted item whose XML
+        /// names a package item, with the package folder "(item id).zip" beside it.
+        /// </summary>
+        private static string StoreExamWithPackageItem(ILocalExam localExam, string itemId)
+        {
+            IData data = DataBaseQueries.GetInstance();
+            string keycode = "PK" + Guid.NewGuid().ToString("N").Substring(0, 12).ToUpperInvariant();
+            string itemXml = "<?xml version=\"1.0\" encoding=\"utf-8\"?><Content><PackageID>" + itemId + "</PackageID><C type=\"packageItem\" /></Content>";
+            string structure = "<Exam><Itemsxml><Item ID=\"" + itemId + "\" Version=\"1\" ItemAttempted=\"0\" UserMark=\"0\" /></Itemsxml></Exam>";
+            data.InsertExam(keycode, "<STUDENT/>", 0, "<Exam/>", "<Centre/>");
+            data.InsertStructureXml(keycode, new Encryption().Encrypt(structure, new CConstantsFactory().GetConstants().Sync_Local_Data_EncryptionKey, true), string.Empty, 4711, DateTime.Today.AddDays(1));
+            localExam.Keycode = keycode;
+            localExam.MarkHtmlExam(keycode);
+
+            // the keys the local exam reads the item with: its XML with the advanced key, its files with the item's key
+            var advancedKey = ((IEncryptionConstants)localExam.GetType().GetField("m_encryptionConstants", Private).GetValue(localExam)).GetAdvancedEncryptionKey();
+            data.StoreItem(itemId, 2, keycode.GetLastTwoChars(), new byte[0], true, null);
+            var itemKey = new DpApiEncryption().ToInsecureString((SecureString)localExam.GetType().GetMethod("GetItemEncryptionKey", Private).Invoke(localExam, new object[] { itemId, 2 }));
+
+            var package = new MemoryStream();
+            using (var zip = new ZipOutputStream(package) { IsStreamOwner = false })
+            {
+                byte[] xml = AdvancedEncryption.Encrypt(Encoding.Unicode.GetBytes(itemXml), advancedKey, "package-test-xml");
+                byte[] page = AdvancedEncryption.Encrypt(Encoding.UTF8.GetBytes("<p>package " + itemId + "</p>"), itemKey, "package-test-item");
+                zip.PutNextEntry(new ZipEntry(itemId + ".xml"));
+                zip.Write(xml, 0, xml.Length);
+                zip.PutNextEntry(new ZipEntry(itemId + ".zip/index.htm"));
+                zip.Write(page, 0, page.Length);
+            }
+
+            data.StoreItem(itemId, 1, keycode.GetLastTwoChars(), package.ToArray(), true, null);
+            return keycode;
+        }
+    }
+}
