@@ -28,9 +28,10 @@ namespace SecureClient.Tests
         [Fact]
         public void The_pages_score_report_call_opens_the_report_window_on_the_address_given()
         {
-            using (AnswerServerPing())
+            using (var server = new ExamServer.ExamServerHost("http://127.0.0.1:55518/", new ExamServer.ExamServerHost.Centre[0]))
             using (var program = new ProgramForms("-e -l=ABCD1234"))
             {
+                server.Start();
                 var browser = program.BrowserOf(program.MainForm);
                 Assert.True(program.WaitForPage(browser));
                 const string address = "http://127.0.0.1:55518/reports/style-profile.xml";
@@ -93,34 +94,6 @@ namespace SecureClient.Tests
                     DataBaseQueries.GetInstance().DeleteExam(keycode);
                 }
             }
-        }
-
-        /// <summary>The exam server's answer to the report window's Ping (the configured server address is 127.0.0.1:55518).</summary>
-        private static HttpListener AnswerServerPing()
-        {
-            byte[] answer = Encoding.UTF8.GetBytes("<?xml version=\"1.0\" encoding=\"utf-8\"?><soap:Envelope xmlns:soap=\"http://schemas.xmlsoap.org/soap/envelope/\"><soap:Body>" +
-                "<PingResponse xmlns=\"http://zalnolia.com/secureassess/\"><PingResult>ok</PingResult></PingResponse></soap:Body></soap:Envelope>");
-            var listener = new HttpListener();
-            listener.Prefixes.Add("http://127.0.0.1:55518/");
-            listener.Start();
-            new Thread(() =>
-            {
-                try
-                {
-                    while (listener.IsListening)
-                    {
-                        HttpListenerContext context = listener.GetContext();
-                        context.Response.ContentType = "text/xml; charset=utf-8";
-                        context.Response.OutputStream.Write(answer, 0, answer.Length);
-                        context.Response.Close();
-                    }
-                }
-                catch (HttpListenerException)
-                {
-                    // stopped
-                }
-            }) { IsBackground = true }.Start();
-            return listener;
         }
 
         /// <summary>
