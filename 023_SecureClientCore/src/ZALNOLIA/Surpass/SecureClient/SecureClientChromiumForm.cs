@@ -78,7 +78,6 @@ namespace ZALNOLIA.Surpass.SecureClient
             _commandLineArgs = formDependencies.CommandLineArgs;
             _communications = formDependencies.CommsLayerHandler;
             _localExam = formDependencies.LocalExam;
-            _uiSettings = new SecureClientUISettings(formDependencies.Constants, formDependencies.MachineInformation);
 
             Text = "Secure Client";
             Name = nameof(SecureClientChromiumForm);
@@ -103,7 +102,7 @@ namespace ZALNOLIA.Surpass.SecureClient
                     formDependencies.ExamStructureStorage)
             };
             SurpassWebBrowserHelper.Initialize(_browser, _communications, formDependencies.HelperMethods, documentsService);
-            _browser.RegisterJsObjectInRepository(ApplicationCoreObjectName, CreateApplicationCoreWrapper());
+            _browser.RegisterJsObjectInRepository(ApplicationCoreObjectName, CreateApplicationCoreWrapper(attachmentController));
             _browser.RegisterJsObjectInRepository(CommunicationsObjectName, _communications);
             _deliveryPanel.Controls.Add(_browser);
 
@@ -124,6 +123,7 @@ namespace ZALNOLIA.Surpass.SecureClient
             {
                 SecureClientChromiumForm = this
             };
+            _uiSettings = _localExam.SecureClientUISettings;
 
             _communications.HideDriverSwitchingOverlay += args => this.InvokeOnUiThreadIfRequired(HideOverLay);
             _communications.OnSwitchToFlashDriverEvent += args =>
@@ -223,7 +223,7 @@ namespace ZALNOLIA.Surpass.SecureClient
             return new Uri(Path.GetFullPath(page)).AbsoluteUri;
         }
 
-        private ApplicationCoreWrapper CreateApplicationCoreWrapper()
+        private ApplicationCoreWrapper CreateApplicationCoreWrapper(IAttachmentController attachmentController)
         {
             return new ApplicationCoreWrapper(
                 closeAction: preventConfirmation => this.InvokeOnUiThreadIfRequired(() => CloseFromPage(preventConfirmation)),
@@ -232,10 +232,14 @@ namespace ZALNOLIA.Surpass.SecureClient
                 launchAudioSettings: () => LogPageEvent("launchAudioSettings"),
                 unlockMode: () => this.InvokeOnUiThreadIfRequired(() => _secureClientForm.SetLockingModeFromPage(LockingMode.Unlocked)),
                 lockMode: () => this.InvokeOnUiThreadIfRequired(() => _secureClientForm.SetLockingModeFromPage(LockingMode.Locked)),
-                launchGroupedMedia: (data, toolTitle) => LogPageEvent("launchGroupedMedia " + toolTitle),
+                launchGroupedMedia: (data, toolTitle) => HandToolCall("launchTool", nameof(ToolType.MultipleImageViewer), data),
                 closeGroupedMedia: () => LogPageEvent("closeGroupedMedia"),
-                launchSharedToolsPopup: (data, selectedToolName) => LogPageEvent("launchSharedToolsPopup " + selectedToolName),
-                closeSharedToolsPopup: (ignoreSecondaryPanelCollapse, isPdfViewerReloadRequired) => LogPageEvent("closeSharedToolsPopup"),
+                launchSharedToolsPopup: (data, selectedToolName) => HandToolCall("launchTool", selectedToolName, data),
+                closeSharedToolsPopup: (ignoreSecondaryPanelCollapse, isPdfViewerReloadRequired) =>
+                {
+                    _uiSettings.IgnoreSecondaryPanelCollapse = ignoreSecondaryPanelCollapse;
+                    HandToolCall("closeTool", "sourceMaterial");
+                },
                 setStyleProfileSettings: data => (_localExam as CLocalExam)?.styleSettingChanged(data),
                 isSplitScreenEnabled: () => _uiSettings.SplitScreenEnabled,
                 queryStringForHTMLResilienceCall: GetQueryStringForHtmlResilience,
@@ -254,11 +258,22 @@ namespace ZALNOLIA.Surpass.SecureClient
                 closeDefaultMediaPlayer: () => LogPageEvent("closeDefaultMediaPlayer"),
                 isEmbeddedMp4ConversionEnabled: () => _commandLineArgs.ExternalVideoPlayer != null,
                 unregisterRawInput: () => _dependencies.RawInput.UnregisterKeyborardDevice(),
-                closeNonSharedSourceMaterials: () => LogPageEvent("closeNonSharedSourceMaterials"),
+                closeNonSharedSourceMaterials: attachmentController.CloseNonSharedSourceMaterials,
                 hideOpenedAttachmentsAfterExamPaused: () => LogPageEvent("hideOpenedAttachmentsAfterExamPaused"),
                 showOpenedAttachmentsAfterExamResumed: () => LogPageEvent("showOpenedAttachmentsAfterExamResumed"),
                 getClientVersion: () => Assembly.GetExecutingAssembly().GetName().Version.ToString(),
                 getAwaitingUploadExamCount: () => _localExam.GetAwaitingUploadExamCount());
+        }
+
+        /// <summary>
+        /// Hands a page call to the window's tool calls (SecureClientForm.SecureClientUI_FlashCall: a "toolCall" with
+        /// its method and arguments) on the UI thread.
+        /// </summary>
+        private void HandToolCall(params string[] arguments)
+        {
+            var call = new System.Xml.Linq.XElement("call", new System.Xml.Linq.XElement("arg", "toolCall"),
+                Array.ConvertAll(arguments, argument => new System.Xml.Linq.XElement("arg", argument)));
+            this.InvokeOnUiThreadIfRequired(() => _secureClientForm.SecureClientUI_FlashCall(this, call.ToString()));
         }
 
         private string GetQueryStringForHtmlResilience()

@@ -298,7 +298,7 @@ namespace SecureClientCore.Data.Services.Documents
 
         public string GetUploadedDocument(string itemId, int examSessionId, int docId, ref byte[] fileContent)
         {
-            const string Query = "gup";
+            const string Query = "File found";
 
             string result = string.Empty;
             try

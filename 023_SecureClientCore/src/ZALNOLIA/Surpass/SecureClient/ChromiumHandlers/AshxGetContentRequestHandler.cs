@@ -56,7 +56,7 @@ namespace ZALNOLIA.Surpass.SecureClient.ChromiumHandlers
                 string header = DocumentsService.GetUploadedDocument(contentInfo.ItemId, int.Parse(contentInfo.ExamSessionId), int.Parse(contentInfo.DocumentId), ref fileData);
                 var xmlMessage = new XmlDocument();
                 xmlMessage.LoadXml(header);
-                var retCode = int.Parse(xmlMessage.SelectSingleNode("payload/source/@code").Value);
+                var retCode = int.Parse(xmlMessage.SelectSingleNode("return/full/@errorCode")?.Value ?? "0");
 
                 if (retCode == 0)
                 {

@@ -64,7 +64,7 @@ namespace ZALNOLIA.Surpass.SecureClient.IoC
 			_builder = new ContainerBuilder();
 
 			RegisterSingletons(messageHub);
-			RegisterUniqueTypes(constants, minimumSpecInfo.ClientInformation);
+			RegisterUniqueTypes(constants, new CClientInformation().ClientInformation);
 			var canCaptureScreen = new EnableScreenCapturingHelper().CanCaptureScreen();
 			RegisterProcessStarters(constants, canCaptureScreen);
 			RegisterHtmlServices();

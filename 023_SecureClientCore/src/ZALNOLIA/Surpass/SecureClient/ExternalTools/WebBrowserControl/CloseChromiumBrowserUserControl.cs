@@ -103,7 +103,7 @@ namespace ZALNOLIA.Surpass.SecureClient.ExternalTools.WebBrowserControl
       this._externalToolManager.ClearControllers();
     }
 
-    private string FormatHexColor(string hexColor) => hexColor == null || !hexColor.StartsWith("0x") ? "0x" + hexColor : hexColor;
+    private string FormatHexColor(string hexColor) => hexColor == null || !hexColor.StartsWith("0x") && !hexColor.StartsWith("#") ? "0x" + hexColor : hexColor;
 
     protected override void Dispose(bool disposing)
     {
