@@ -41,9 +41,9 @@ namespace ZALNOLIA.Surpass.SecureClient.Properties
         [global::System.Configuration.DefaultSettingValue("adminconsole")]
         public string adminConsolePath => (string)this[nameof(adminConsolePath)];
 
-        /// <summary>The CMS address an organisation code is appended to.</summary>
+        /// <summary>Put before an organisation code, the keycode the CMS look-up finds the organisation's server by (it drops a keycode's first six characters).</summary>
         [global::System.Configuration.ApplicationScopedSetting]
-        [global::System.Configuration.DefaultSettingValue("http://127.0.0.1:55518/cms/")]
+        [global::System.Configuration.DefaultSettingValue("xxxxxx")]
         public string cmsServer => (string)this[nameof(cmsServer)];
 
         /// <summary>The endpoint failed deliveries are uploaded to, below the SecureAssess address.</summary>
