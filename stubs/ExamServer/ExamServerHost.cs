@@ -96,6 +96,7 @@ namespace ExamServer
             HttpListenerRequest request = context.Request;
             string path = request.Url.AbsolutePath;
             Console.WriteLine("{0} {1}", request.HttpMethod, request.Url);
+            Centre permissionCentre = CentreOfPath(path, PermissionPath), tokenCentre = CentreOfPath(path, TokenPath);
 
             if (request.HttpMethod == "GET" && path.EndsWith("/api/keycode", StringComparison.OrdinalIgnoreCase))
             {
@@ -120,9 +121,9 @@ namespace ExamServer
 
                 Reply(context, 200, "application/json", _json.Serialize(new Dictionary<string, string> { { "deliveryUrl", ServerUrl(centre) } }));
             }
-            else if (request.HttpMethod == "POST" && CentreOfPath(path, PermissionPath) != null)
+            else if (request.HttpMethod == "POST" && permissionCentre != null)
             {
-                User user = Authorised(request, CentreOfPath(path, PermissionPath));
+                User user = Authorised(request, permissionCentre);
                 if (user == null)
                 {
                     Reply(context, 401, "text/plain", "Invalid user name or password");
@@ -131,10 +132,9 @@ namespace ExamServer
 
                 Reply(context, 200, "application/json", _json.Serialize(new { Value = new { HasAccess = user.HasAccess } }));
             }
-            else if (request.HttpMethod == "GET" && CentreOfPath(path, TokenPath) != null)
+            else if (request.HttpMethod == "GET" && tokenCentre != null)
             {
-                Centre centre = CentreOfPath(path, TokenPath);
-                User user = Authorised(request, centre);
+                User user = Authorised(request, tokenCentre);
                 if (user == null || !user.HasAccess)
                 {
                     Reply(context, user == null ? 401 : 403, "text/plain", user == null ? "Invalid user name or password" : "No access");
@@ -142,7 +142,7 @@ namespace ExamServer
                 }
 
                 string token = Guid.NewGuid().ToString("N");
-                _tokens[token] = centre;
+                _tokens[token] = tokenCentre;
                 Reply(context, 200, "application/json", _json.Serialize(new { Response = new[] { new { Token = token } } }));
             }
             else if (request.HttpMethod == "POST")

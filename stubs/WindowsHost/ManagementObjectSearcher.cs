@@ -79,9 +79,10 @@ namespace WindowsHost
                     }) };
                 case "win32_bios":
                     // Where the firmware tables (/sys/class/dmi) are not exposed, as in some virtual machines, there is no BIOS to list.
-                    return Dmi("bios_vendor") == null ? Enumerable.Empty<ManagementObject>() : new[] { FromDictionary(new Dictionary<string, object>
+                    string biosVendor = Dmi("bios_vendor");
+                    return biosVendor == null ? Enumerable.Empty<ManagementObject>() : new[] { FromDictionary(new Dictionary<string, object>
                     {
-                        { "Manufacturer", Dmi("bios_vendor") }, { "SMBIOSBIOSVersion", Dmi("bios_version") }, { "SerialNumber", Dmi("product_serial") }
+                        { "Manufacturer", biosVendor }, { "SMBIOSBIOSVersion", Dmi("bios_version") }, { "SerialNumber", Dmi("product_serial") }
                     }) };
                 case "win32_diskdrive":
                     return BlockDevices(name => !name.StartsWith("sr", StringComparison.Ordinal));

@@ -19,7 +19,7 @@ namespace ZALNOLIA.Surpass.SecureClient
         private readonly IHtmlPackageServerManager _htmlPackageServerManager;
 
         public SecureClientResourceHandlerFactory(ICommunications communications, IHelperMethods helperMethods,
-            IDocumentsService documentsService, IHtmlPackageServerManager htmlPackageServerManager = null)
+            IDocumentsService documentsService, IHtmlPackageServerManager htmlPackageServerManager)
         {
             _communications = communications;
             _helperMethods = helperMethods;

@@ -27,7 +27,7 @@ namespace ZALNOLIA.Surpass.SecureClient.ChromiumHandlers
         private readonly IHtmlPackageServerManager _htmlPackageServerManager;
         private static readonly IConstantsFactory ConstantsFactory = new CConstantsFactory();
 
-        public AshxGetContentRequestHandler(ILocalExam localExam, IHelperMethods helperMethods, IBrowser browser, IDocumentsService documentsService, IHtmlPackageServerManager htmlPackageServerManager = null) : base(localExam, helperMethods, documentsService)
+        public AshxGetContentRequestHandler(ILocalExam localExam, IHelperMethods helperMethods, IBrowser browser, IDocumentsService documentsService, IHtmlPackageServerManager htmlPackageServerManager) : base(localExam, helperMethods, documentsService)
         {
             if (browser != null) _browser = browser; else throw new ArgumentNullException(nameof(browser));
             _htmlPackageServerManager = htmlPackageServerManager;
