@@ -56,8 +56,8 @@ namespace SupportLibraries.Tests
                         }
                         bool authorised = m_ExpectedProxyAuthorization == null || text.Contains("Proxy-Authorization: " + m_ExpectedProxyAuthorization);
                         string response = authorised
-                            ? "HTTP/1.1 200 OK\r\nContent-Length: 2\r\nConnection: close\r\n\r\nok"
-                            : "HTTP/1.1 407 Proxy Authentication Required\r\nProxy-Authenticate: Basic realm=\"proxy\"\r\nContent-Length: 0\r\nConnection: close\r\n\r\n";
+                            ? "HTTP/1.1 200 OK\r\nContent-Length: 2\r\nConnection: close\r\nProxy-Connection: close\r\n\r\nok"
+                            : "HTTP/1.1 407 Proxy Authentication Required\r\nProxy-Authenticate: Basic realm=\"proxy\"\r\nContent-Length: 0\r\nConnection: close\r\nProxy-Connection: close\r\n\r\n";
                         byte[] bytes = Encoding.ASCII.GetBytes(response);
                         stream.Write(bytes, 0, bytes.Length);
                     }
