@@ -185,11 +185,12 @@ namespace ProcessInvigilation
 
         /// <summary>
         /// With a browser list present, a process is killed when its name contains a browser
-        /// application name or "conhost". All others are skipped.
+        /// application name or "conhost". All others are skipped, and all are once the manager has
+        /// finished (its list is gone) while a sweep was still running.
         /// </summary>
         private void CheckProcessIsBlackListed(Process currentProcess)
         {
-            if (this._registryEntries != null && !this._registryEntries.Exists(currentProcess.ProcessName) && !
+            if (this._registryEntries == null || !this._registryEntries.Exists(currentProcess.ProcessName) && !
                 currentProcess.ProcessName.Contains("conhost"))
             {
                 return;

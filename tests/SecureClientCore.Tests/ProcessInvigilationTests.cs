@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using ProcessInvigilation;
 using SecureClient.Common.ProcessInvigilation;
@@ -57,6 +58,29 @@ namespace SecureClientCore.Tests
                 foreach (var process in new[] { consoleHost, other }.Where(p => !p.HasExited))
                 {
                     process.Kill();
+                }
+            }
+        }
+
+        [Fact]
+        public void ASweepStillRunningWhenTheManagerFinishesKillsNothingMore()
+        {
+            // Timer ticks overlap on a busy machine: one tick finishes the manager while another is mid-sweep.
+            Process other = StartCopyOfSleep("notes" + Guid.NewGuid().ToString("N").Substring(0, 6));
+            var manager = new ProcessManager(200);
+            try
+            {
+                manager.Stop();
+                typeof(ProcessManager).GetMethod("CheckProcessIsBlackListed", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .Invoke(manager, new object[] { Process.GetProcessById(other.Id) });
+
+                Assert.False(other.WaitForExit(500));
+            }
+            finally
+            {
+                if (!other.HasExited)
+                {
+                    other.Kill();
                 }
             }
         }
