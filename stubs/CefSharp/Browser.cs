@@ -154,6 +154,7 @@ namespace CefSharp
             }
 
             int generation = Interlocked.Increment(ref _generation);
+            IsLoading = true;
             Task.Run(() => Navigate(entry, addToHistory, generation));
         }
 
@@ -186,6 +187,7 @@ namespace CefSharp
             if (entry.Html == null && _control.RequestHandler != null
                 && _control.RequestHandler.OnBeforeBrowse(_control, this, _mainFrame, request, false, false))
             {
+                IsLoading = generation != _generation;
                 _control.OnLoadError(new LoadErrorEventArgs(this, _mainFrame, CefErrorCode.Aborted, "ERR_ABORTED", url));
                 return;
             }
