@@ -185,13 +185,13 @@ namespace ProcessInvigilation
 
         /// <summary>
         /// With a browser list present, a process is killed when its name contains a browser
-        /// application name or "conhost". All others are skipped, and all are once the manager has
-        /// finished (its list is gone) while a sweep was still running.
+        /// application name or "conhost". All others are skipped. A sweep still running when the
+        /// manager finishes (its list is gone) skips every process.
         /// </summary>
         private void CheckProcessIsBlackListed(Process currentProcess)
         {
-            if (this._registryEntries == null || !this._registryEntries.Exists(currentProcess.ProcessName) && !
-                currentProcess.ProcessName.Contains("conhost"))
+            if (this._registryEntries == null || (!this._registryEntries.Exists(currentProcess.ProcessName) && !
+                currentProcess.ProcessName.Contains("conhost")))
             {
                 return;
             }

@@ -187,6 +187,7 @@ namespace CefSharp
             if (entry.Html == null && _control.RequestHandler != null
                 && _control.RequestHandler.OnBeforeBrowse(_control, this, _mainFrame, request, false, false))
             {
+                // still loading only if a newer navigation (such as a redirect the handler asked for) is waiting
                 IsLoading = generation != _generation;
                 _control.OnLoadError(new LoadErrorEventArgs(this, _mainFrame, CefErrorCode.Aborted, "ERR_ABORTED", url));
                 return;
