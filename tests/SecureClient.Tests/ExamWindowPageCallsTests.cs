@@ -1,10 +1,12 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Reflection;
 using System.Security;
 using System.Text;
 using System.Threading;
+using System.Windows.Forms;
 using ICSharpCode.SharpZipLib.Zip;
 using Newtonsoft.Json.Linq;
 using SecureClientCore.Data;
@@ -14,6 +16,7 @@ using Surpass.Common.Encryption;
 using Surpass.Common.Encryption.FenreLia;
 using ZALNOLIA.Surpass.SecureClient;
 using Xunit;
+using Localization = SecureClient.Common.Localization.Localization;
 
 namespace SecureClient.Tests
 {
@@ -43,6 +46,29 @@ namespace SecureClient.Tests
                 var report = program.OpenForm<StyleProfileReportWebBrowserForm>();
                 Assert.Equal(address, program.Ui.Invoke(() => typeof(StyleProfileReportWebBrowserForm).GetField("_reportUrl", Private).GetValue(report)));
                 program.Ui.Invoke(() => report.Close());
+            }
+        }
+
+        [Fact]
+        public void With_the_exam_server_stopped_the_score_report_shows_its_error_page_and_the_exam_window_goes_on()
+        {
+            using (var program = new ProgramForms("-e -l=ABCD1234"))
+            {
+                var browser = program.BrowserOf(program.MainForm);
+                Assert.True(program.WaitForPage(browser));
+
+                var response = program.Evaluate(browser, "Communications.showStyleProfileReport(\"http://127.0.0.1:55518/reports/style-profile.xml\")");
+
+                Assert.True(response.Success, response.Message);
+                // the code's box (its Ping finds no exam server), closed as the candidate would
+                Form box = null;
+                Assert.True(program.Ui.WaitFor(() => (box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm")) != null, TimeSpan.FromSeconds(20)));
+                Assert.Equal(Localization.CommunicationError, program.Ui.Invoke(() => box.Text));
+                program.Ui.Invoke(() => box.Close());
+                // then the report window on its error page, and the exam window answers the page's next call
+                Assert.True(program.Ui.WaitFor(() => program.OpenForm<StyleProfileReportWebBrowserForm>()?.Visible == true, TimeSpan.FromSeconds(10)));
+                Assert.True(program.Evaluate(browser, "ApplicationCoreWrapper.getClientVersion()").Success);
+                program.Ui.Invoke(() => program.OpenForm<StyleProfileReportWebBrowserForm>().Close());
             }
         }
 
