@@ -122,6 +122,7 @@ namespace SecureClientCore.Local
 
                     var attr = itemXml.Attribute("UserMark");
                     attr.Value = markedPage.Mark.ToString();
+                    examStructureXml.XPathSelectElement($"{CConstants.STRUCTURE_SECTIONS_XPATH}/item[@id='{itemId}']")?.SetAttributeValue("userMark", attr.Value);
                 }
 
                 var newXml = examStructureXml.ToString(SaveOptions.DisableFormatting);
@@ -492,6 +493,21 @@ namespace SecureClientCore.Local
                                 structureResponses.AppendChild(importedResponseXml);
                             }
                         }
+                    }
+
+                    // the marking structure's item (assessment/section/item: 007, the branching picker and the section
+                    // marker read it) takes the saved answer as its page response (userData/p), the attempt and the time;
+                    // MarkHtmlExam gives it its mark
+                    var markingItem = (XmlElement)myStructureDoc.SelectSingleNode($"{CConstants.STRUCTURE_SECTIONS_XPATH}/item[@id='{itemId}']");
+                    var savedResponse = structureResponses.SelectSingleNode("ResponseXml/Response");
+                    if (markingItem != null && savedResponse != null)
+                    {
+                        var page = XElement.Parse(savedResponse.OuterXml);
+                        page.Name = "p";
+                        var userData = markingItem.SelectSingleNode("userData") ?? markingItem.AppendChild(myStructureDoc.CreateElement("userData"));
+                        userData.InnerXml = page.ToString(SaveOptions.DisableFormatting);
+                        markingItem.SetAttribute("userAttempted", userAnswered);
+                        markingItem.SetAttribute("viewingTime", viewingTime);
                     }
                 }
             }
