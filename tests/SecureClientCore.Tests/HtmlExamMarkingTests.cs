@@ -17,9 +17,9 @@ namespace SecureClientCore.Tests
 {
     /// <summary>
     /// A taken HTML exam as the page reaches the client through CCommunications: the answers the page saves are the
-    /// ones marked, a branching section hands on the item the rules pick, sections submitted in turn keep what the store
-    /// holds, and a downloaded style profile is what the page's style-profile request reads. Uses the configured local
-    /// database.
+    /// ones marked and the summary feedback grades, a branching section hands on the item the rules pick for the page's
+    /// answer, sections submitted in turn are marked from the page's answers and keep their outcomes in the store, and a
+    /// downloaded style profile is what the page's style-profile request reads. Uses the configured local database.
     /// </summary>
     [Collection(LocalStoreCollection.Name)]
     public class HtmlExamMarkingTests
@@ -31,11 +31,16 @@ namespace SecureClientCore.Tests
                 null, null, null, null);
 
         // the page's save of one item: its responses, and its attempted flag in the navigation
-        private static string Saved(string itemId, string response) =>
-            "<Exam><Response><Section ID=\"1\" currentTimer=\"80\"><Item ID=\"" + itemId + "\"><Responses><Response/></Responses>" +
+        private static string Saved(string itemId, string response, int section = 1) =>
+            "<Exam><Response><Section ID=\"" + section + "\" currentTimer=\"80\"><Item ID=\"" + itemId + "\"><Responses><Response/></Responses>" +
             "<ResponseXml>" + response + "</ResponseXml></Item></Section><ExamFeedBack />" +
             "<Exam><ResponseXml><Response><Item ID=\"" + itemId + "\" Version=\"1\" ItemAttempted=\"1\" ViewingTime=\"30\" UserMark=\"0\" Flagged=\"0\" Complete=\"1\" />" +
             "</Response></ResponseXml></Exam></Response></Exam>";
+
+        // the page's answer to a multiple choice page (A is option 1, B option 2)
+        private static string Chose(string itemId, int option) =>
+            "<Response id=\"" + itemId + "\"><s id=\"1\"><c id=\"1\" typ=\"10\"><i id=\"1\" ac=\"A\" sl=\"" + (option == 1 ? 1 : 0) + "\"/>" +
+            "<i id=\"2\" ac=\"B\" sl=\"" + (option == 2 ? 1 : 0) + "\"/></c></s></Response>";
 
         [Fact]
         public void TheAnswersThePageSavedAreMarkedAndAnItemNeverAttemptedIsSkipped()
@@ -51,14 +56,12 @@ namespace SecureClientCore.Tests
                 "<Item ID=\"" + id + "\" Version=\"1\" Section=\"1\" UserMark=\"0\" />")) + "</Itemsxml></Exam>";
             data.InsertExam(keycode, "<STUDENT/>", 0, "<Exam/>", "<Centre/>");
             data.InsertStructureXml(keycode, new Encryption().Encrypt(structure, new CConstantsFactory().GetConstants().Sync_Local_Data_EncryptionKey, true), string.Empty, 4714, DateTime.Today.AddDays(1));
-            Func<string, int, string> chose = (id, option) =>
-                "<Response id=\"" + id + "\"><s id=\"1\"><c id=\"1\"><i id=\"1\" sl=\"" + (option == 1 ? 1 : 0) + "\"/><i id=\"2\" sl=\"" + (option == 2 ? 1 : 0) + "\"/></c></s></Response>";
             try
             {
                 using (var communications = Communications(LocalExamTests.LocalExam(data, keycode, 4714, encryptionConstants)))
                 {
-                    Assert.Contains("Set successful", communications.SetExamUserNavigationAndItemResponsesSync(Saved(right, chose(right, 1))));
-                    Assert.Contains("Set successful", communications.SetExamUserNavigationAndItemResponsesSync(Saved(wrong, chose(wrong, 2))));
+                    Assert.Contains("Set successful", communications.SetExamUserNavigationAndItemResponsesSync(Saved(right, Chose(right, 1))));
+                    Assert.Contains("Set successful", communications.SetExamUserNavigationAndItemResponsesSync(Saved(wrong, Chose(wrong, 2))));
 
                     // the page's result request marks the exam first
                     communications.GetExamSummaryFeedbackResultForExamInstanceSync();
@@ -75,24 +78,87 @@ namespace SecureClientCore.Tests
             }
         }
 
-        [Fact]
-        public void NextItemRequestOfABranchingSectionNamesThePickedItemAndThenTheSectionsEnd()
+        [Theory]
+        [InlineData(2, true, "0", "1", "50", "0", "Fail")]
+        [InlineData(1, true, "0", "2", "100", "1", "Pass")]
+        [InlineData(2, false, "9008", null, null, null, null)]
+        public void SummaryFeedbackGradesTheAnswersThePageSaved(int secondOption, bool gradeBoundaries, string errorCode,
+            string userMark, string userPercentage, string passValue, string grade)
         {
             IData data = LocalExamTests.Store();
-            string keycode = LocalExamTests.StoreDownloadedExam(data, 4715, string.Format(QuestionPickerFromCoreTests.BranchingStructure, 1, 0));
+            var encryptionConstants = new EncryptionConstants(data);
+            string keycode = "HM" + Guid.NewGuid().ToString("N").Substring(0, 12).ToUpperInvariant();
+            int project = new Random().Next(100000, 999999);
+            string first = project + "P1", second = project + "P2";
+            LocalExamTests.StoreItemPackage(data, encryptionConstants, keycode, first);
+            LocalExamTests.StoreItemPackage(data, encryptionConstants, keycode, second);
+            // the exam's marking as the server sends it: its items, pass mark 60 %, grade boundaries Fail below 60 %, Pass from 60 %
+            string structure = "<Exam><Itemsxml><Section ID=\"1\" />" + string.Concat(new[] { first, second }.Select(id =>
+                    "<Item ID=\"" + id + "\" Version=\"1\" Section=\"1\" UserMark=\"0\" />")) + "</Itemsxml>" +
+                "<assessment name=\"Summary\" passMark=\"60\" passType=\"1\"><section id=\"1\" name=\"S1\" passLevelValue=\"0\" passLevelType=\"1\" itemsToMark=\"0\">" +
+                string.Concat(new[] { first, second }.Select(id => "<item id=\"" + id + "\" name=\"n\" version=\"1\" type=\"1\" totalMark=\"1\" userMark=\"0\" markingType=\"0\"" +
+                    " markingState=\"0\" userAttempted=\"0\" userCompleted=\"0\" viewingTime=\"0\" flagged=\"0\" />")) +
+                "</section></assessment><passLevelValue>60</passLevelValue><passLevelType>1</passLevelType>" +
+                (gradeBoundaries ? "<gradeBoundaryData><gradeBoundaries passLevelType=\"1\" adjustedGradeBoundaries=\"0\"><grade modifier=\"lt\" value=\"60\" description=\"Fail\" />" +
+                    "<grade modifier=\"gt\" value=\"60\" description=\"Pass\" /></gradeBoundaries></gradeBoundaryData>" : "") + "</Exam>";
+            data.InsertExam(keycode, "<STUDENT/>", 0, "<Exam/>", "<Centre/>");
+            data.InsertStructureXml(keycode, new Encryption().Encrypt(structure, new CConstantsFactory().GetConstants().Sync_Local_Data_EncryptionKey, true), string.Empty, 4718, DateTime.Today.AddDays(1));
+            try
+            {
+                using (var communications = Communications(LocalExamTests.LocalExam(data, keycode, 4718, encryptionConstants)))
+                {
+                    Assert.Contains("Set successful", communications.SetExamUserNavigationAndItemResponsesSync(Saved(first, Chose(first, 1))));
+                    Assert.Contains("Set successful", communications.SetExamUserNavigationAndItemResponsesSync(Saved(second, Chose(second, secondOption))));
+
+                    var full = XElement.Parse(communications.GetExamSummaryFeedbackResultForExamInstanceSync()).Element("full");
+
+                    Assert.Equal(errorCode, (string)full.Attribute("errorCode"));
+                    var exam = full.Element("exam");
+                    Assert.Equal(new[] { userMark, userPercentage, passValue, grade },
+                        new[] { "userMark", "userPercentage", "passValue", "grade" }.Select(name => (string)exam?.Attribute(name)));
+                }
+            }
+            finally
+            {
+                data.DeleteExam(keycode);
+            }
+        }
+
+        // section 1 is branching: Q1, then Q2 only if Q1 was answered A, then Q3; no answer is stored yet
+        private const string BranchingExam =
+            "<Exam><Itemsxml><Section ID=\"1\" /><Item ID=\"Q1\" Version=\"1\" Section=\"1\" /><Item ID=\"Q2\" Version=\"1\" Section=\"1\" />" +
+            "<Item ID=\"Q3\" Version=\"1\" Section=\"1\" /></Itemsxml><assessmentDetails>" +
+            "<AssessmentDetails><Section Id=\"1\" IsBranchingSection=\"true\" /><ExtendedXml><branching><xxl version=\"1.0\"><group name=\"S1\" sectionID=\"1\">" +
+            "<presentation item=\"Q1\"/><presentation item=\"Q2\"><condition>getResponse(\"Q1\")=\"A\"</condition></presentation><presentation item=\"Q3\"/>" +
+            "</group></xxl></branching></ExtendedXml></AssessmentDetails>" +
+            "<assessment><section id=\"1\"><item id=\"Q1\" version=\"1\"/><item id=\"Q2\" version=\"1\"/><item id=\"Q3\" version=\"1\"/></section></assessment>" +
+            "</assessmentDetails></Exam>";
+
+        [Theory]
+        [InlineData(1, "Q2")]
+        [InlineData(2, "Q3")]
+        public void NextItemRequestOfABranchingSectionNamesTheItemThePagesAnswerPicksAndThenTheSectionsEnd(int q1Option, string expectedItem)
+        {
+            IData data = LocalExamTests.Store();
+            string keycode = LocalExamTests.StoreDownloadedExam(data, 4715, BranchingExam);
             try
             {
                 using (var communications = Communications(LocalExamTests.LocalExam(data, keycode, 4715), questionPicker: new CQuestionPickerAdapterFactory()))
                 {
-                    // Q1 answered A: Q2 follows
+                    Assert.Contains("Set successful", communications.SetExamUserNavigationAndItemResponsesSync(Saved("Q1", Chose("Q1", q1Option))));
+
+                    // Q1 answered A: Q2 follows; answered B: Q3
                     var next = XElement.Parse(communications.GetNextQuestionSync(1, "Q1")).Descendants("questionItems").Single();
                     Assert.Equal("0", (string)next.Attribute("returnCode"));
-                    Assert.Equal(new[] { "Q2" }, next.Elements("questionItem").Select(item => (string)item.Attribute("path")));
+                    Assert.Equal(new[] { expectedItem }, next.Elements("questionItem").Select(item => (string)item.Attribute("path")));
 
-                    // after the last item: no next item
-                    var end = XElement.Parse(communications.GetNextQuestionSync(1, "Q3")).Descendants("questionItems").Single();
-                    Assert.Equal("1", (string)end.Attribute("returnCode"));
-                    Assert.Empty(end.Elements("questionItem"));
+                    // after the last item, and in a section the exam doesn't have: no next item
+                    foreach (var end in new[] { communications.GetNextQuestionSync(1, "Q3"), communications.GetNextQuestionSync(9, "Q1") })
+                    {
+                        var items = XElement.Parse(end).Descendants("questionItems").Single();
+                        Assert.Equal("1", (string)items.Attribute("returnCode"));
+                        Assert.Empty(items.Elements("questionItem"));
+                    }
                 }
             }
             finally
@@ -102,27 +168,45 @@ namespace SecureClientCore.Tests
         }
 
         [Fact]
-        public void SectionsSubmittedInTurnKeepBothOutcomesInTheStore()
+        public void SectionsSubmittedInTurnAreMarkedFromThePagesAnswersAndKeepBothOutcomesInTheStore()
         {
-            // cut-off 60 %: section 1 scores 2 of 2, section 2 scores 1 of 2
-            Func<int, string, string, string> section = (id, first, second) =>
+            // cut-off 60 %: the page answers both items of section 1 right (2 of 2) and one of section 2 (1 of 2)
+            int project = new Random().Next(100000, 999999);
+            string[] first = { project + "P1", project + "P2" }, second = { project + "P3", project + "P4" };
+            Func<int, string[], string> section = (id, items) =>
                 "<section id=\"" + id + "\" upperValue=\"60\" lowerValue=\"60\" valueType=\"1\">" +
-                string.Concat(new[] { first, second }.Select((mark, i) => "<item id=\"" + id + "00P" + i + "\" name=\"n\" type=\"1\" version=\"1\" totalMark=\"1\" userMark=\"" + mark +
-                    "\" markingType=\"0\" markingState=\"0\" userAttempted=\"1\" userCompleted=\"1\" />")) + "</section>";
+                string.Concat(items.Select(item => "<item id=\"" + item + "\" name=\"n\" type=\"1\" version=\"1\" totalMark=\"1\" userMark=\"0\"" +
+                    " markingType=\"0\" markingState=\"0\" userAttempted=\"0\" userCompleted=\"0\" />")) + "</section>";
             string structure = "<Exam><Itemsxml><Section ID=\"1\" /><Section ID=\"2\" />" +
-                "<Item ID=\"100P0\" Version=\"1\" Section=\"1\" /><Item ID=\"100P1\" Version=\"1\" Section=\"1\" />" +
-                "<Item ID=\"200P0\" Version=\"1\" Section=\"2\" /><Item ID=\"200P1\" Version=\"1\" Section=\"2\" /></Itemsxml>" +
-                "<assessmentDetails><assessment>" + section(1, "1", "1") + section(2, "0", "1") + "</assessment></assessmentDetails></Exam>";
+                string.Concat(first.Select(id => "<Item ID=\"" + id + "\" Version=\"1\" Section=\"1\" />")) +
+                string.Concat(second.Select(id => "<Item ID=\"" + id + "\" Version=\"1\" Section=\"2\" />")) + "</Itemsxml>" +
+                "<assessmentDetails><assessment>" + section(1, first) + section(2, second) + "</assessment></assessmentDetails></Exam>";
             IData data = LocalExamTests.Store();
-            string keycode = LocalExamTests.StoreDownloadedExam(data, 4716, structure);
+            var encryptionConstants = new EncryptionConstants(data);
+            string keycode = "HM" + Guid.NewGuid().ToString("N").Substring(0, 12).ToUpperInvariant();
+            data.InsertExam(keycode, "<STUDENT/>", 0, "<Exam/>", "<Centre/>");
+            data.InsertStructureXml(keycode, new Encryption().Encrypt(structure, new CConstantsFactory().GetConstants().Sync_Local_Data_EncryptionKey, true), string.Empty, 4716, DateTime.Today.AddDays(1));
+            foreach (var id in first.Concat(second))
+            {
+                LocalExamTests.StoreItemPackage(data, encryptionConstants, keycode, id);
+            }
+
             var server = new InterfaceFake<IAssessmentService>().On("SubmitSectionOutcome", args => "<Result>ok</Result>");
             var resolver = new InterfaceFake<IAssessmentServiceResolver>().On("GetDefault", args => server.Object);
             try
             {
-                var exam = LocalExamTests.LocalExam(data, keycode, 4716);
+                var exam = LocalExamTests.LocalExam(data, keycode, 4716, encryptionConstants);
                 Assert.True(exam.SetUpTokenAndExamInstanceForThisExam(keycode, "candidate-token"));
+                // the exam's item folder, which the exam's start sets (here MarkHtmlExam sets it, with nothing answered yet)
+                exam.MarkHtmlExam(keycode);
                 using (var communications = Communications(exam, resolver.Object))
                 {
+                    // A (right) to both items of section 1; B (wrong), then A to those of section 2
+                    foreach (var answer in new[] { Tuple.Create(first[0], 1, 1), Tuple.Create(first[1], 1, 1), Tuple.Create(second[0], 2, 2), Tuple.Create(second[1], 2, 1) })
+                    {
+                        Assert.Contains("Set successful", communications.SetExamUserNavigationAndItemResponsesSync(Saved(answer.Item1, Chose(answer.Item1, answer.Item3), answer.Item2)));
+                    }
+
                     Assert.EndsWith("Pass", communications.SubmitSectionSync("candidate-token", 4716, 1, "h"));
                     Assert.EndsWith("Fail", communications.SubmitSectionSync("candidate-token", 4716, 2, "h"));
                 }

@@ -16,7 +16,7 @@ namespace SecureClientCore.Tests
     public class QuestionPickerFromCoreTests
     {
         // section 1 is branching: Q1, then Q2 only if Q1 was answered A, then Q3
-        internal const string BranchingStructure =
+        private const string BranchingStructure =
             "<assessmentDetails>" +
             "<AssessmentDetails><Section Id=\"1\" IsBranchingSection=\"true\" />" +
             "<ExtendedXml><branching><xxl version=\"1.0\"><group name=\"S1\" sectionID=\"1\">" +
