@@ -87,6 +87,7 @@ namespace SecureClientCore.Local
 
         public override void MarkHtmlExam(string keyCode)
         {
+            m_keycode = keyCode;
             CHelperMethods.ClientCode = keyCode.Substring(11);
             m_keycodeRoot = m_helperMethods.GetLocalStoragePath()+keyCode;
             m_ItemsRoot = m_keycodeRoot + @"\" + m_constants.LOCAL_FILESTORAGE_PATH_FOR_ITEMS;
