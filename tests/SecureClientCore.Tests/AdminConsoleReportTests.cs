@@ -17,8 +17,8 @@ namespace SecureClientCore.Tests
     /// <summary>
     /// The admin console's exam list (018's AdminConsoleExamsService over CLocalAdmin) and the data of its candidate
     /// report (CLocalAdmin.GetReports, which CAdminCommunications.GetPDFReportForExams hands to 019's PDF reports), on
-    /// exams stored the way the download writes them: the row with the candidate and centre, and the HTML structure
-    /// whose items marking has marked. Uses the configured local database.
+    /// exams stored the way the download writes them: the row with the candidate and centre, and the server's structure
+    /// whose assessment items carry the marks 007 reads. Uses the configured local database.
     /// </summary>
     [Collection(LocalStoreCollection.Name)]
     public class AdminConsoleReportTests
@@ -26,8 +26,14 @@ namespace SecureClientCore.Tests
         private static string StoreExam(IData data, string firstName, string itemMarks)
         {
             string keycode = "AR" + Guid.NewGuid().ToString("N").Substring(0, 12).ToUpperInvariant();
+            // the delivery's items and the assessment's items with their marks, pass mark 60 %, Fail below 60 %, Pass from 60 %
             string structure = "<Exam><Itemsxml><Section ID=\"1\" />" + string.Concat(itemMarks.Split(',').Select((mark, i) =>
-                "<Item ID=\"1P" + i + "\" Version=\"1\" Section=\"1\" ItemAttempted=\"1\" UserMark=\"" + mark + "\" />")) + "</Itemsxml></Exam>";
+                "<Item ID=\"1P" + i + "\" Version=\"1\" Section=\"1\" ItemAttempted=\"1\" UserMark=\"" + mark + "\" />")) + "</Itemsxml>" +
+                "<assessment passMark=\"60\" passType=\"1\"><section id=\"1\" name=\"Section1\" passLevelValue=\"0\" passLevelType=\"1\" itemsToMark=\"0\">" +
+                string.Concat(itemMarks.Split(',').Select((mark, i) => "<item id=\"1P" + i + "\" name=\"Q" + i + "\" version=\"1\" totalMark=\"1\" userMark=\"" + mark +
+                "\" markingType=\"0\" userAttempted=\"1\" viewingTime=\"30\" />")) + "</section></assessment><gradeBoundaryData><gradeBoundaries passLevelType=\"1\"" +
+                " adjustedGradeBoundaries=\"0\"><grade modifier=\"lt\" value=\"60\" description=\"Fail\" /><grade modifier=\"gt\" value=\"60\" description=\"Pass\" />" +
+                "</gradeBoundaries></gradeBoundaryData></Exam>";
             data.InsertExam(keycode, "<candidate><reference>R-" + firstName + "</reference><firstname>" + firstName + "</firstname><lastname>Archer</lastname>" +
                 "<dateofbirth>2000-01-01</dateofbirth><gender>F</gender></candidate>", 0, "<Exam/>", "<centre><name>Northgate</name><reference>NG1</reference></centre>");
             data.InsertStructureXml(keycode, new Encryption().Encrypt(structure, new CConstantsFactory().GetConstants().Sync_Local_Data_EncryptionKey, true),
@@ -67,7 +73,7 @@ namespace SecureClientCore.Tests
         }
 
         [Fact]
-        public void ReportDataGivesEachCandidateTheMarksOfTheirMarkedItems()
+        public void ReportDataGivesEachCandidateTheMarkGradeAndResultMarkingGives()
         {
             IData data = LocalExamTests.Store();
             string ann = StoreExam(data, "Ann", "1,0.5,0,1");
@@ -80,9 +86,11 @@ namespace SecureClientCore.Tests
                 XmlNode annResult = report.SelectSingleNode("lockdown/reportdata/candidate[keycode='" + ann + "']");
                 Assert.Equal("Ann Archer R-Ann Northgate", annResult.SelectSingleNode("firstname").InnerText + " " + annResult.SelectSingleNode("lastname").InnerText + " " +
                     annResult.SelectSingleNode("candidateref").InnerText + " " + annResult.SelectSingleNode("centrename").InnerText);
-                Assert.Equal("2.5 / 4 (63%)", annResult.SelectSingleNode("score").InnerText + " / " + annResult.SelectSingleNode("outof").InnerText +
-                    " (" + annResult.SelectSingleNode("percentage").InnerText + "%)");
-                Assert.Equal("0", report.SelectSingleNode("lockdown/reportdata/candidate[keycode='" + bob + "']/score").InnerText);
+                // 2.5 of 4 marks, which 007 rounds to the configured places (none)
+                Assert.Equal("3 / 4 (63%) Pass 1", Result(annResult));
+                Assert.Equal("0 / 2 (0%) Fail 0", Result(report.SelectSingleNode("lockdown/reportdata/candidate[keycode='" + bob + "']")));
+                // the exam breakdown's count of the reports each item was marked in
+                Assert.Equal("2", report.SelectSingleNode("lockdown/aggregation/items/item[@id='1P0']/@marked").Value);
 
                 // an exam the store does not hold is refused, as the console is told
                 var unknown = Assert.Throws<CCoreException>(() => LocalAdmin(data).GetReports(new[] { "NOSUCHKEYCODE99" }));
@@ -93,6 +101,13 @@ namespace SecureClientCore.Tests
                 data.DeleteExam(ann);
                 data.DeleteExam(bob);
             }
+        }
+
+        // the slip's score line, grade and result as 019's style sheets read them
+        private static string Result(XmlNode candidate)
+        {
+            return candidate.SelectSingleNode("score").InnerText + " / " + candidate.SelectSingleNode("outof").InnerText + " (" +
+                candidate.SelectSingleNode("percentage").InnerText + "%) " + candidate.SelectSingleNode("grade").InnerText + " " + candidate.SelectSingleNode("passed").InnerText;
         }
     }
 }

@@ -321,8 +321,7 @@ namespace SecureClientCore.Local
         }
 
         /// <summary>
-        /// Builds the candidate report XML from each report in the given document: its candidate, the exam's details and
-        /// the marks marking stored on its items.
+        /// Marks each report in the given document and builds the candidate report XML.
         /// </summary>
         /// <param name="reportDocument">Document holding the reports of the exams.</param>
         /// <returns>The candidate report XML.</returns>
@@ -341,6 +340,7 @@ namespace SecureClientCore.Local
                 XmlDocument report = new XmlDocument();
                 report.LoadXml(reportNode.OuterXml);
 
+                XDocument reportXDocument = XDocument.Parse(report.OuterXml);
                 XmlElement candidate = outputDocument.CreateElement("candidate");
                 outputDocument.FirstChild.AppendChild(candidate);
                 this.AppendTextElement(candidate, "candidateref", report.SelectSingleNode("report/candidate/reference").InnerText);
@@ -348,17 +348,57 @@ namespace SecureClientCore.Local
                 this.AppendTextElement(candidate, "lastname", report.SelectSingleNode("report/candidate/lastname").InnerText);
                 this.AppendTextElement(candidate, "dateofbirth", report.SelectSingleNode("report/candidate/dateofbirth").InnerText);
                 this.AppendTextElement(candidate, "gender", report.SelectSingleNode("report/candidate/gender").InnerText);
-                // the marks MarkHtmlExam stored on the exam's items, each page marked out of one
-                XmlNodeList itemNodes = reportNode.SelectNodes("Itemsxml//Item");
-                decimal score = 0;
-                foreach (XmlNode itemNode in itemNodes)
+                XElement assessment = reportXDocument.XPathSelectElement("report");
+
+                MarkingSpecification markingSpecification = this.m_ExamReader.GetMarkingSpecification(new XDocument(assessment));
+                string markText = this.m_marker.MarkExam(assessment, null, null, markingSpecification).ResultData.ToString();
+
+                XmlDocument result = new XmlDocument();
+                result.LoadXml(markText);
+                this.AppendTextElement(candidate, "score", result.SelectSingleNode("exam/@userMark").Value);
+                this.AppendTextElement(candidate, "outof", result.SelectSingleNode("exam/@totalMark").Value);
+                this.AppendTextElement(candidate, "percentage", result.SelectSingleNode("exam/@userPercentage").Value);
+                this.AppendTextElement(candidate, "grade", result.SelectSingleNode("exam/@grade").Value);
+                this.AppendTextElement(candidate, "passmark", result.SelectSingleNode("exam/@passMark").Value);
+                this.AppendTextElement(candidate, "passed", result.SelectSingleNode("exam/@passValue").Value);
+                this.AppendTextElement(candidate, "markedat", result.SelectSingleNode("exam/@markedat")?.Value);
+                this.AppendTextElement(candidate, "markerversion", result.SelectSingleNode("exam/@markerversion")?.Value);
+
+                XmlNode boundaryNode = result.SelectSingleNode("exam/@closeValue");
+                if (boundaryNode == null)
                 {
-                    score += decimal.Parse(itemNode.Attributes["UserMark"]?.Value ?? "0", CultureInfo.InvariantCulture);
+                    this.AppendTextElement(candidate, "boundary", "");
+                }
+                else
+                {
+                    this.AppendTextElement(candidate, "boundary", boundaryNode.Value);
                 }
 
-                this.AppendTextElement(candidate, "score", score.ToString(CultureInfo.InvariantCulture));
-                this.AppendTextElement(candidate, "outof", itemNodes.Count.ToString(CultureInfo.InvariantCulture));
-                this.AppendTextElement(candidate, "percentage", (itemNodes.Count == 0 ? 0 : Math.Round(score * 100 / itemNodes.Count, MidpointRounding.AwayFromZero)).ToString(CultureInfo.InvariantCulture));
+                XmlNodeList itemNodes = result.SelectNodes("//item");
+                if (itemNodes.Count > 0)
+                {
+                    foreach (XmlNode itemNode in itemNodes)
+                    {
+                        string itemId = itemNode.Attributes["id"].Value;
+                        string itemVersion = itemNode.Attributes["version"].Value;
+                        XmlNode structureItem = reportNode.SelectSingleNode(".//item[@id='" + itemId + "' and @version='" + itemVersion + "']");
+
+                        if (structureItem != null)
+                        {
+                            XmlAttribute markedAttribute = structureItem.OwnerDocument.CreateAttribute("marked");
+                            markedAttribute.Value = "true";
+
+                            try
+                            {
+                                structureItem.Attributes.Append(markedAttribute);
+                            }
+                            catch (Exception ex)
+                            {
+                                Logger.GetInstance().LogException(ex, "CLocalAdmin: BuildReportXml", "BuildReportXml", 301);
+                            }
+                        }
+                    }
+                }
 
                 this.AppendTextElement(candidate, "assessmentname", report.SelectSingleNode("report/name")?.InnerText);
                 this.AppendTextElement(candidate, "keycode", reportNode.SelectSingleNode("keycode").InnerText);
