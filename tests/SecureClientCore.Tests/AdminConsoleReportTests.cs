@@ -1,5 +1,7 @@
 using System;
+using System.Diagnostics;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Xml;
@@ -15,10 +17,10 @@ using Xunit;
 namespace SecureClientCore.Tests
 {
     /// <summary>
-    /// The admin console's exam list (018's AdminConsoleExamsService over CLocalAdmin) and the data of its candidate
-    /// report (CLocalAdmin.GetReports, which CAdminCommunications.GetPDFReportForExams hands to 019's PDF reports), on
-    /// exams stored the way the download writes them: the row with the candidate and centre, and the server's structure
-    /// whose assessment items carry the marks 007 reads. Uses the configured local database.
+    /// The admin console's exam list (018's AdminConsoleExamsService over CLocalAdmin), the data of its candidate
+    /// report (CLocalAdmin.GetReports, which CAdminCommunications.GetPDFReportForExams hands to 019's PDF reports) and
+    /// the report itself, on exams stored the way the download writes them: the row with the candidate and centre, and
+    /// the server's structure whose assessment items carry the marks 007 reads. Uses the configured local database.
     /// </summary>
     [Collection(LocalStoreCollection.Name)]
     public class AdminConsoleReportTests
@@ -101,6 +103,114 @@ namespace SecureClientCore.Tests
                 data.DeleteExam(ann);
                 data.DeleteExam(bob);
             }
+        }
+
+        [Fact]
+        public void CandidateReportOfExamsTakenThroughThePageWritesEachCandidatesSlipAndNoneForAnUnknownKeycode()
+        {
+            IData data = LocalExamTests.Store();
+            string ann = StoreExam(data, "Ann", "0,0"), bob = StoreExam(data, "Bob", "0,0");
+            // the delivery's aliasing in the folder above the delivery, as in the program's folder
+            string delivery = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName(), "SRC", "Shared")).Parent.Parent.FullName;
+            File.WriteAllText(Path.Combine(delivery, "SRC", "aliasing_definition_file.xml"),
+                "<aliasing><client title=\"Acme\"/><languages><language name=\"en\" used=\"1\" def=\"1\">English</language></languages></aliasing>");
+            File.WriteAllText(Path.Combine(delivery, "SRC", "Shared", ".xml"), "<aliasing><keywords/><messages/></aliasing>");
+            string deliveryPath = delivery.Replace('/', '\\') + "\\ClientApp/delivery";
+            try
+            {
+                ClientConsole console = ClientConsole.Create();
+                // both items answered through the page's save: the first right, the second right (Ann) or wrong (Bob)
+                console.Take(ann, 1);
+                console.Take(bob, 2);
+                string[] before = console.Pdfs();
+
+                Assert.ThrowsAny<Exception>(() => console.Report(new[] { "NOSUCHKEYCODE99" }, deliveryPath));
+                Assert.Equal(before, console.Pdfs());
+
+                console.Report(new[] { ann, bob }, deliveryPath);
+                string text = string.Concat(console.Pdfs().Except(before).Select(PdfText));
+                Assert.Contains("Candidate: Ann Archer", text);
+                Assert.Contains("Candidate: Bob Archer", text);
+            }
+            finally
+            {
+                data.DeleteExam(ann);
+                data.DeleteExam(bob);
+                Directory.Delete(delivery, true);
+            }
+        }
+
+        private static string PdfText(string file)
+        {
+            using (Process pdftotext = Process.Start(new ProcessStartInfo("pdftotext", "\"" + file + "\" -") { RedirectStandardOutput = true, UseShellExecute = false }))
+            {
+                return pdftotext.StandardOutput.ReadToEnd();
+            }
+        }
+
+        /// <summary>
+        /// The console's exam service joined as the client joins it (the exam window's local exam, CAdminCommunications), in
+        /// an application domain set up like the client's: the report joins its folders (sitting, assets) straight onto
+        /// the base directory, which ends with a separator for the exe and not in the test host.
+        /// </summary>
+        public sealed class ClientConsole : MarshalByRefObject
+        {
+            // the window's own exam, none of the reported ones
+            private const string WindowKeycode = "WINDOWEXAM00ZZ";
+            private IData _data;
+            private EncryptionConstants _encryptionConstants;
+            private CLocalExamHTML _localExam;
+            private AdminConsoleExamsService _service;
+
+            public static ClientConsole Create()
+            {
+                var setup = new AppDomainSetup
+                {
+                    ApplicationBase = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/', '\\') + Path.DirectorySeparatorChar,
+                    ConfigurationFile = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile
+                };
+                AppDomain domain = AppDomain.CreateDomain("client", null, setup);
+                var console = (ClientConsole)domain.CreateInstanceAndUnwrap(typeof(ClientConsole).Assembly.FullName, typeof(ClientConsole).FullName);
+                console.Open();
+                return console;
+            }
+
+            public override object InitializeLifetimeService() => null;
+
+            /// <summary>The page's save of both items of the exam through the window's local exam, the option chosen for the second.</summary>
+            public void Take(string keycode, int secondOption)
+            {
+                LocalExamTests.StoreItemPackage(_data, _encryptionConstants, keycode, "1P0");
+                LocalExamTests.StoreItemPackage(_data, _encryptionConstants, keycode, "1P1");
+                _localExam.Keycode = keycode;
+                _localExam.SetExamUserNavigationAndItemResponses("<Exam><Response><Section ID=\"1\" currentTimer=\"80\">" + Answer("1P0", 1) + Answer("1P1", secondOption) +
+                    "</Section><ExamFeedBack /><Exam><ResponseXml><Response>" + Attempted("1P0") + Attempted("1P1") + "</Response></ResponseXml></Exam></Response></Exam>", string.Empty);
+                _localExam.Keycode = WindowKeycode;
+            }
+
+            public void Report(string[] keycodes, string deliveryPath) =>
+                _service.GenerateCandidateReport(new ReportSettings { Keycodes = keycodes, ShowSummary = true, ShowResultsSlips = true }, deliveryPath);
+
+            public string[] Pdfs()
+            {
+                string sitting = AppDomain.CurrentDomain.BaseDirectory + "sitting";
+                return Directory.Exists(sitting) ? Directory.GetFiles(sitting, "*.pdf") : new string[0];
+            }
+
+            private void Open()
+            {
+                _data = LocalExamTests.Store();
+                _encryptionConstants = new EncryptionConstants(_data);
+                _localExam = LocalExamTests.LocalExam(_data, WindowKeycode, 4716, _encryptionConstants);
+                _service = new AdminConsoleExamsService(LocalAdmin(_data), new CAdminCommunications(null, null, null, null), null, null, _localExam, null);
+            }
+
+            private static string Answer(string itemId, int option) =>
+                "<Item ID=\"" + itemId + "\"><Responses><Response/></Responses><ResponseXml><Response id=\"" + itemId + "\"><s id=\"1\"><c id=\"1\"><i id=\"1\" sl=\"" +
+                (option == 1 ? 1 : 0) + "\"/><i id=\"2\" sl=\"" + (option == 2 ? 1 : 0) + "\"/></c></s></Response></ResponseXml></Item>";
+
+            private static string Attempted(string itemId) =>
+                "<Item ID=\"" + itemId + "\" Version=\"1\" ItemAttempted=\"1\" ViewingTime=\"30\" UserMark=\"0\" Flagged=\"0\" Complete=\"1\" />";
         }
 
         // the slip's score line, grade and result as 019's style sheets read them
