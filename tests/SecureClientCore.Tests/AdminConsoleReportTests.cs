@@ -183,8 +183,8 @@ namespace SecureClientCore.Tests
                 LocalExamTests.StoreItemPackage(_data, _encryptionConstants, keycode, "1P0");
                 LocalExamTests.StoreItemPackage(_data, _encryptionConstants, keycode, "1P1");
                 _localExam.Keycode = keycode;
-                _localExam.SetExamUserNavigationAndItemResponses("<Exam><Response><Section ID=\"1\" currentTimer=\"80\">" + Answer("1P0", 1) + Answer("1P1", secondOption) +
-                    "</Section><ExamFeedBack /><Exam><ResponseXml><Response>" + Attempted("1P0") + Attempted("1P1") + "</Response></ResponseXml></Exam></Response></Exam>", string.Empty);
+                _localExam.SetExamUserNavigationAndItemResponses(HtmlExamMarkingTests.Saved("1P0", HtmlExamMarkingTests.Chose("1P0", 1)), string.Empty);
+                _localExam.SetExamUserNavigationAndItemResponses(HtmlExamMarkingTests.Saved("1P1", HtmlExamMarkingTests.Chose("1P1", secondOption)), string.Empty);
                 _localExam.Keycode = WindowKeycode;
             }
 
@@ -204,13 +204,6 @@ namespace SecureClientCore.Tests
                 _localExam = LocalExamTests.LocalExam(_data, WindowKeycode, 4716, _encryptionConstants);
                 _service = new AdminConsoleExamsService(LocalAdmin(_data), new CAdminCommunications(null, null, null, null), null, null, _localExam, null);
             }
-
-            private static string Answer(string itemId, int option) =>
-                "<Item ID=\"" + itemId + "\"><Responses><Response/></Responses><ResponseXml><Response id=\"" + itemId + "\"><s id=\"1\"><c id=\"1\"><i id=\"1\" sl=\"" +
-                (option == 1 ? 1 : 0) + "\"/><i id=\"2\" sl=\"" + (option == 2 ? 1 : 0) + "\"/></c></s></Response></ResponseXml></Item>";
-
-            private static string Attempted(string itemId) =>
-                "<Item ID=\"" + itemId + "\" Version=\"1\" ItemAttempted=\"1\" ViewingTime=\"30\" UserMark=\"0\" Flagged=\"0\" Complete=\"1\" />";
         }
 
         // the slip's score line, grade and result as 019's style sheets read them

@@ -31,14 +31,14 @@ namespace SecureClientCore.Tests
                 null, null, null, null);
 
         // the page's save of one item: its responses, and its attempted flag in the navigation
-        private static string Saved(string itemId, string response, int section = 1) =>
+        internal static string Saved(string itemId, string response, int section = 1) =>
             "<Exam><Response><Section ID=\"" + section + "\" currentTimer=\"80\"><Item ID=\"" + itemId + "\"><Responses><Response/></Responses>" +
             "<ResponseXml>" + response + "</ResponseXml></Item></Section><ExamFeedBack />" +
             "<Exam><ResponseXml><Response><Item ID=\"" + itemId + "\" Version=\"1\" ItemAttempted=\"1\" ViewingTime=\"30\" UserMark=\"0\" Flagged=\"0\" Complete=\"1\" />" +
             "</Response></ResponseXml></Exam></Response></Exam>";
 
         // the page's answer to a multiple choice page (A is option 1, B option 2)
-        private static string Chose(string itemId, int option) =>
+        internal static string Chose(string itemId, int option) =>
             "<Response id=\"" + itemId + "\"><s id=\"1\"><c id=\"1\" typ=\"10\"><i id=\"1\" ac=\"A\" sl=\"" + (option == 1 ? 1 : 0) + "\"/>" +
             "<i id=\"2\" ac=\"B\" sl=\"" + (option == 2 ? 1 : 0) + "\"/></c></s></Response>";
 
