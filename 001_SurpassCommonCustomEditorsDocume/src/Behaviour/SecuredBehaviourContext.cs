@@ -128,9 +128,12 @@ namespace Surpass.Common.CustomEditors.DocumentEditorForm.Behaviour
 
             DevExpress.XtraRichEdit.API.Native.Document document = RichEditControl.Document;
             RichEditControl.Options.DocumentCapabilities.Hyperlinks = DevExpress.XtraRichEdit.DocumentCapability.Hidden;
-            // Assumes the document defines a "Hyperlink" character style; the lookup result is
-            // passed straight to Delete.
-            document.CharacterStyles.Delete(document.CharacterStyles[HyperlinkStyleName]);
+            // The "Hyperlink" character style is deleted only when the document defines one.
+            var hyperlinkStyle = document.CharacterStyles[HyperlinkStyleName];
+            if (hyperlinkStyle is not null)
+            {
+                document.CharacterStyles.Delete(hyperlinkStyle);
+            }
 
             // Must pair with BeginUpdate above, or capability updates stay suspended.
             RichEditControl.Options.DocumentCapabilities.EndUpdate();
