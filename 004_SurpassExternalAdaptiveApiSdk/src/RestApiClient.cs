@@ -173,7 +173,7 @@ namespace Surpass.ExternalAdaptive.ApiSdk
             {
                 throw CreateHttpException(apiResponse, jsonResult, e);
             }
-            catch (JsonSerializationException e)
+            catch (JsonException e)
             {
                 throw CreateHttpException(apiResponse, jsonResult, e);
             }
