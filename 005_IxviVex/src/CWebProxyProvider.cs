@@ -470,20 +470,20 @@ namespace IxviVex
                 if ((webProxy != null))
                 {
                     uri = webProxy.GetProxy(request.RequestUri);
-                    if (uri.AbsoluteUri != m_testAddress)
+                    if (String.IsNullOrEmpty(m_proxyAddress) && uri.AbsoluteUri != m_testAddress)
                     {
                         m_proxyAddress = uri.Host;
                         Int32.TryParse(uri.Port.ToString(), out m_proxyPort);
                         m_proxyUserName = uri.UserInfo;
                     }
-                    else
+                    else if (String.IsNullOrEmpty(m_proxyAddress))
                     {
                         m_proxyAddress = "";
                         m_proxyPort = 0;
                         m_proxyUserName = "";
                     }
                 }
-                else
+                else if (String.IsNullOrEmpty(m_proxyAddress))
                 {
                     m_proxyAddress = "";
                     m_proxyPort = 0;
@@ -493,7 +493,7 @@ namespace IxviVex
                 response = request.GetResponse();
                 response.Close();
 
-                m_proxy = new WebProxy();
+                m_proxy = (uri != null && uri != request.RequestUri) ? new WebProxy(uri) : new WebProxy();
 
                 m_autoProxyResult = "Connection Success";
 
