@@ -480,7 +480,7 @@ namespace AlvoNo
                     }
 
                     //Compare information with passed parameters
-                    bool testPassed = (maxClockSpeed >= minimumClockSpeed || maxNumberOfCore > minimumCores);
+                    bool testPassed = (maxClockSpeed >= minimumClockSpeed && maxNumberOfCore >= minimumCores);
 
                     string requiredCpuLocalized, requiredCpuNotLocalized, availableCpuLocalized, availableCpuNotLocalized;
 
