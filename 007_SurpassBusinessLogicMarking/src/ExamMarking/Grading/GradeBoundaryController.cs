@@ -1,5 +1,6 @@
 using Surpass.BusinessLogic.Marking.ExamMarking.Grading.Controllers.Interfaces;
 using Surpass.Common.Model.Exams.Grading;
+using System.Security;
 using System.Xml.Linq;
 
 namespace Surpass.BusinessLogic.Marking.ExamMarking.Grading
@@ -8,12 +9,12 @@ namespace Surpass.BusinessLogic.Marking.ExamMarking.Grading
     {
         public XElement CreateXMLOutput(GradeBoundary gradeBoundary)
         {
-            // Values are inserted without escaping, so a quote or angle bracket in a value makes
-            // Parse throw.
+            // Attribute values are escaped before insertion; the user created attribute fragment
+            // is inserted as markup.
             return XElement.Parse(string.Format("<grade modifier=\"{0}\" value=\"{1}\" description=\"{2}\"{3} />",
-                gradeBoundary.Modifier,
-                gradeBoundary.Boundary,
-                gradeBoundary.GradeName,
+                SecurityElement.Escape(System.Convert.ToString(gradeBoundary.Modifier)),
+                SecurityElement.Escape(System.Convert.ToString(gradeBoundary.Boundary)),
+                SecurityElement.Escape(System.Convert.ToString(gradeBoundary.GradeName)),
                 gradeBoundary.UserCreatedAttribute));
         }
     }
