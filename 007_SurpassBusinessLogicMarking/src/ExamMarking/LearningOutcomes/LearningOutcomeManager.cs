@@ -137,9 +137,9 @@ namespace Surpass.BusinessLogic.Marking.ExamMarking.LearningOutcomes
 
             // The fail grade and a pass value of 0 are written both to the full assessment data
             // and to the result document, so the two stay in step.
-            ResultFullData.Descendants("assessment").First().Attribute("grade").SetValue(gradeBoundary.FailGradeBoundary.GradeName);
+            ResultFullData.DescendantsAndSelf("assessment").First().Attribute("grade").SetValue(gradeBoundary.FailGradeBoundary.GradeName);
             examElement.Attribute("grade").SetValue(gradeBoundary.FailGradeBoundary.GradeName);
-            ResultFullData.Descendants("assessment").First().Attribute("passValue").SetValue("0");
+            ResultFullData.DescendantsAndSelf("assessment").First().Attribute("passValue").SetValue("0");
             examElement.Attribute("passValue").SetValue("0");
 
             // originalGrade is overwritten only under standard marking.
@@ -148,7 +148,7 @@ namespace Surpass.BusinessLogic.Marking.ExamMarking.LearningOutcomes
                 return;
             }
 
-            ResultFullData.Descendants("assessment").First().Attribute("originalGrade").SetValue(gradeBoundary.FailGradeBoundary.GradeName);
+            ResultFullData.DescendantsAndSelf("assessment").First().Attribute("originalGrade").SetValue(gradeBoundary.FailGradeBoundary.GradeName);
             examElement.Attribute("originalGrade").SetValue(gradeBoundary.FailGradeBoundary.GradeName);
         }
 
