@@ -133,7 +133,7 @@ namespace Surpass.BusinessLogic.Marking.ExamMarking.Scoring
                         Max = max
                     };
                 })
-                .OrderByDescending(s => s.Id)
+                .OrderBy(s => s.Id)
                 .ToList();
         }
 
