@@ -40,8 +40,8 @@ namespace Surpass.BusinessLogic.Marking.PageMarking.Model
             {
                 var answerXml = new XElement("ANSWER");
                 // A null Value produces an ANSWER element with no value attribute, because
-                // XAttribute rejects null.
-                answerXml.Add(new XAttribute("value", Value));
+                // SetAttributeValue adds no attribute for null.
+                answerXml.SetAttributeValue("value", Value);
                 return answerXml;
             }
         }
