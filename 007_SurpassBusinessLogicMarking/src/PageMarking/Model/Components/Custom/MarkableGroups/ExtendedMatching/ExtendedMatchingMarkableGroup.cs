@@ -150,7 +150,8 @@ namespace Surpass.BusinessLogic.Marking.PageMarking.Model.Components.Custom.Mark
 
         private int MaxPossibeMark(MatchingBoxMatch matchingBoxMatch, List<MatchingBoxMatch> matchingBoxMatches)
         {
-            var matchingBoxMatchesFiltered = matchingBoxMatches.Where((fx) =>  fx.LeftBoxId != matchingBoxMatch.LeftBoxId && fx.RightBoxId != matchingBoxMatch.RightBoxId && fx.Weight > 0).OrderByDescending((fx) => fx.Weight).ToList();
+            var rightOptionsSingleMatch = MatchType == MatchType.One2One || MatchType == MatchType.One2Many;
+            var matchingBoxMatchesFiltered = matchingBoxMatches.Where((fx) =>  fx.LeftBoxId != matchingBoxMatch.LeftBoxId && (!rightOptionsSingleMatch || fx.RightBoxId != matchingBoxMatch.RightBoxId) && fx.Weight > 0).OrderByDescending((fx) => fx.Weight).ToList();
             return matchingBoxMatchesFiltered.Count > 0 ? matchingBoxMatch.Weight + this.MaxPossibeMark(matchingBoxMatchesFiltered.First(), matchingBoxMatchesFiltered) : matchingBoxMatch.Weight;
         }
 
