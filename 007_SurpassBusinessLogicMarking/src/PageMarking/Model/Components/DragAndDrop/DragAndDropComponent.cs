@@ -288,9 +288,8 @@ namespace Surpass.BusinessLogic.Marking.PageMarking.Model.Components.DragAndDrop
 
         public override XElement Serialise()
         {
-            // Mark is computed first; it returns 0 when unattempted without touching Answer, but
-            // the loops below still need InjectCandidateResponse to have run, or
-            // DefaultDragOptions and Answer are null.
+            // Mark is computed first; it returns 0 when unattempted without touching Answer, and
+            // the loops below treat a missing DefaultDragOptions or Answer as empty.
             var markValue = this.Mark();
             
             var returnValue = new XElement("c");
@@ -310,7 +309,7 @@ namespace Surpass.BusinessLogic.Marking.PageMarking.Model.Components.DragAndDrop
                 var z = new XElement("z");
                 z.Add(new XAttribute("id", option.Id));
 
-                foreach (var defOption in DefaultDragOptions)
+                foreach (var defOption in DefaultDragOptions ?? Enumerable.Empty<DragAndDropMatch>())
                 {
                     if (defOption.DropZoneId == option.Id)
                         z.Add(defOption.AsComponentItem);
@@ -327,7 +326,7 @@ namespace Surpass.BusinessLogic.Marking.PageMarking.Model.Components.DragAndDrop
                 var z = new XElement("z");
                 z.Add(new XAttribute("id", dropZoneId));
 
-                foreach (var ans in this.Answer)
+                foreach (var ans in this.Answer ?? Enumerable.Empty<DragAndDropMatch>())
                 {
                     if (ans.DropZoneId == dropZoneId)
                         z.Add(ans.AsComponentItem);
