@@ -65,9 +65,9 @@ namespace Surpass.BusinessLogic.Marking.PageMarking.Model.Components.FileAttach
         
                 if (HasData)
                 {
-                    // HasData may come from any "i", but only the first "i" is read here, so
-                    // documents under later "i" elements are never loaded.
-                    foreach (XElement element in candidateXmlDoc.Elements("i").First().Elements("documents").Elements("document"))
+                    // Documents are read from every "i", the same way HasData is worked out,
+                    // so no document that counts as data is left unloaded.
+                    foreach (XElement element in candidateXmlDoc.Elements("i").Descendants("documents").Elements("document"))
                     {
                         this.Items.Add(new FileAttachItem(element));
                     }
