@@ -31,7 +31,7 @@ namespace Surpass.BusinessLogic.Marking.PageMarking.Model.Components.VoiceCaptur
                 result.Add(new XAttribute("wei", Weight));
                 result.Add(new XAttribute("um", Mark()));
                 result.Add(new XAttribute("ua", SerialiseBool(Attempted)));
-                result.Add(Item.Serialise());
+                result.Add(Item?.Serialise());
 
                 return result;
         }
@@ -47,8 +47,8 @@ namespace Surpass.BusinessLogic.Marking.PageMarking.Model.Components.VoiceCaptur
         public override decimal Mark() => decimal.Zero;
 
         /// <summary>
-        /// With no candidate element, HasData stays false and Item stays null. Serialise then fails
-        /// on Item.Serialise(), so it relies on a response having been injected.
+        /// With no candidate element, HasData stays false and Item stays null. Serialise then leaves
+        /// out the item element.
         /// </summary>
         public override void InjectCandidateResponse(XElement candidateXmlDoc)
         {
