@@ -227,9 +227,9 @@ namespace Surpass.BusinessLogic.Marking.PageMarking.Model
                     n++;
                 }
             }
-            // The guard checks Components.Count, not n. A page that holds only hints therefore
-            // divides by zero and throws DivideByZeroException.
-            return this.Components.Count > 0 ? mark / n : mark;
+            // The guard checks n, so a page that holds only hints returns the summed mark
+            // without dividing.
+            return n > 0 ? mark / n : mark;
         }
 
         public override XElement Serialise()
