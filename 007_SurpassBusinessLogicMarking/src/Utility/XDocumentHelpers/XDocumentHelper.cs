@@ -61,7 +61,9 @@ namespace Surpass.BusinessLogic.Marking.Utility.XDocumentHelpers
                         {
                             // On this path a missing target node or attribute throws a
                             // NullReferenceException.
-                            rawXElement.XPathSelectElement(targetNodeName + childMatchingTarget)
+                            rawXElement.XPathSelectElement(childMatchingTarget == String.Empty
+                                    ? "//" + targetNodeName + targetNodeNameAttributeMatchString
+                                    : targetNodeName + childMatchingTarget)
                                 .Attribute(pair.Value).SetValue(sourceValue);
                         }
                     }
