@@ -445,7 +445,7 @@ namespace SecureClientCore.Attachments
 
         private string ReplaceApplicationNameForSourceMaterial(string executableProgramPath)
         {
-            return executableProgramPath.ToLower().Replace("excelapplication.exe", "excel.exe").Replace("wordviewApplication.exe", "WORDVIEW.EXE");
+            return executableProgramPath?.ToLower().Replace("excelapplication.exe", "excel.exe").Replace("wordviewapplication.exe", "WORDVIEW.EXE");
         }
 
         private RunningAttachment LaunchAttachmentWithDefaultProgram(string executableProgramPath, LoadingAttachmentParameters loadingAttachmentParameters, bool isVLC)
