@@ -465,7 +465,7 @@ namespace SecureClientCore
 
             try
             {
-                var xmlXDoc = XDocument.Parse(xmlString.Replace(@"/", ""));
+                var xmlXDoc = XDocument.Parse(xmlString);
                 var xml = xmlXDoc;
 
                 var sysTimeAttribute = xml.Root
