@@ -86,6 +86,8 @@ namespace SecureClientCore
 
                         return;
                     }
+
+                    return;
                 }
 
                 strResult = m_helper.BuildSuccessfulResult(ExamStatus.AVAILABLE);
@@ -132,6 +134,7 @@ namespace SecureClientCore
             {
                 Logging.Logger.GetInstance().LogException(ex, WebFuncNames.GET_STYLE_PROFILE_REPORT_URL, "CCommunications", 258);
                 buildReturnData(m_helper.BuildFullReturn(ex.Message, ex.ErrorCode), WebFuncNames.GET_STYLE_PROFILE_REPORT_URL);
+                return;
             }
             catch (Exception ex)
             {
@@ -236,7 +239,7 @@ namespace SecureClientCore
                 }
 
                 string aliasTermsResult = "{\"terms\": [" + m_aliasingController.UpdateAliasingFile(AssessmentDeliveryPath, languageCode, m_localExam.ExamDeliveryStyleName, includeExamTerms, m_localExam.GetContentManifestXmlPath()) + "]}";
-                return this.buildReturnData((buildReturnData) ? aliasTermsResult : aliasText, jsonReturn);
+                return (buildReturnData) ? this.buildReturnData(aliasTermsResult, jsonReturn) : aliasTermsResult;
             }
             catch (System.Xml.XmlException ex)
             {
