@@ -31,7 +31,7 @@ namespace SecureClientCore
                 string returnTableString = "";
                 for (int i = 0; i < returnTable.Rows.Count; i = i + 1)
                 {
-                    returnTableString = returnTableString + "<Syncs><SyncId>" + returnTable.Rows[i]["sync_id"] + "</SyncId>";
+                    returnTableString = returnTableString + "<Syncs><SyncId>" + returnTable.Rows[i]["sync_id"] + "</SyncId></Syncs>";
                 }
 
                 returnTableString += "";
