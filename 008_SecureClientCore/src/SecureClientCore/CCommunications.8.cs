@@ -193,8 +193,8 @@ namespace SecureClientCore
             {
                 SecureClientCore.Logging.Logger.GetInstance().LogCriticalError(ccoreException.Message, "SubmitExamOnThread", "SubmitExamOnThread");
                 returnString = "<Notification><Message></Message></Notification>";
-                returnString = returnString.Replace("<Message>", "<ErrorCode></ErrorCode><Message>");
-                returnString = returnString.Replace("<Message>", m_standardEncryption.Encrypt("LocalExamErrorCode: " + ccoreException.ErrorCode + " Submit failed: " + ccoreException.Message + " "));
+                returnString = returnString.Replace("<Message>", "<ErrorCode>" + Convert.ToInt32(ccoreException.ErrorCode) + "</ErrorCode><Message>");
+                returnString = returnString.Replace("<Message></Message>", "<Message>" + m_standardEncryption.Encrypt("LocalExamErrorCode: " + ccoreException.ErrorCode + " Submit failed: " + ccoreException.Message + " ") + "</Message>");
 
                 OnReturnData(returnString);
 
@@ -207,8 +207,8 @@ namespace SecureClientCore
             {
                 SecureClientCore.Logging.Logger.GetInstance().LogCriticalError(exception.Message, "SubmitExamOnThread", "SubmitExamOnThread");
                 returnString = "<Notification><Message></Message></Notification>";
-                returnString = returnString.Replace("<Message>", "<ErrorCode></ErrorCode><Message>");
-                returnString = returnString.Replace("<Message>", m_standardEncryption.Encrypt("LocalExamErrorCode: " + -2 + " Submit failed: " + exception.Message + " "));
+                returnString = returnString.Replace("<Message>", "<ErrorCode>" + -2 + "</ErrorCode><Message>");
+                returnString = returnString.Replace("<Message></Message>", "<Message>" + m_standardEncryption.Encrypt("LocalExamErrorCode: " + -2 + " Submit failed: " + exception.Message + " ") + "</Message>");
 
                 OnReturnData(returnString);
 
@@ -247,7 +247,7 @@ namespace SecureClientCore
                 }
                 else
                 {
-                    uploadFileExtension = Path.GetExtension(m_openFileDialog.FileName).Remove(0, 1).ToLower();
+                    uploadFileExtension = Path.GetExtension(m_openFileDialog.FileName).TrimStart('.').ToLower();
 
                     if (!splitExtensions.Contains(uploadFileExtension))
                     {
@@ -305,7 +305,7 @@ namespace SecureClientCore
 
             m_fileDialog.FileName = fileType;
 
-            m_fileDialog.Filter = fileExt.ToUpper() + "   |*" + fileExt + "|" + fileExt;
+            m_fileDialog.Filter = fileExt.ToUpper() + "   |*" + fileExt;
 
             if (m_fileDialog.ShowDialog() != DialogResult.OK)
             {
