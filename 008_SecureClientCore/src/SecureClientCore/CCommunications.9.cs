@@ -44,10 +44,10 @@ namespace SecureClientCore
                 }
                 scope2.AppendFormat("*.{0}", type.ToLower());
                 scope.AppendFormat("*.{0}", type.ToLower());
-                scope3.AppendFormat("{0}({1})|{1}", type.ToUpper(), type.ToLower());
+                scope3.AppendFormat("{0}({1})|*.{1}", type.ToUpper(), type.ToLower());
             }
             var fileFilter = new StringBuilder();
-            fileFilter.AppendFormat("{0} Files({1})|{1}|", scope, scope2);
+            fileFilter.AppendFormat("{0} Files({1})|{1}", scope, scope2);
             if (!firstOne)
             {
                 fileFilter.Append('|');
