@@ -321,7 +321,7 @@ namespace SecureClientCore
             }
 
             var connection = Connection;
-            connection.IsRunning = applicationExit == true;
+            connection.IsRunning = applicationExit == false;
         }
         #endregion
         #region Disposable
