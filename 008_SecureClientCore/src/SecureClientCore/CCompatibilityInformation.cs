@@ -64,7 +64,7 @@ namespace SecureClientCore
                 foreach (XmlNode node in SystemCompatibilityTestResult.ChildNodes)
                     foreach (XmlElement item in node.ChildNodes)
                     {
-                        if ((item["Status"].InnerText != "Ok")) continue;
+                        if ((item["Status"].InnerText == "Ok")) continue;
 
                         switch (item.Name.ToLower())
                         {
