@@ -392,7 +392,7 @@ namespace SecureClientCore
                         break;
 
                     case "SaveOrUpdateSync":
-                        this.m_communications.SaveOrUpdateSync(request.Arguments.GetStringArg("securityToken"), request.Arguments.GetIntArg("centreSyncId"), request.Arguments.GetIntArg("syncID"), request.Arguments.GetIntArg("isAutoSyncOn") == 0, request.Arguments.GetIntArg("autoSyncInterval"));
+                        this.m_communications.SaveOrUpdateSync(request.Arguments.GetStringArg("securityToken"), request.Arguments.GetIntArg("centreSyncId"), request.Arguments.GetIntArg("syncID"), request.Arguments.GetIntArg("isAutoSyncOn") != 0, request.Arguments.GetIntArg("autoSyncInterval"));
                         break;
 
                     case "ToggleAutoSync":
