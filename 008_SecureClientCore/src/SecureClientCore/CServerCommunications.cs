@@ -216,12 +216,12 @@ namespace SecureClientCore
         if (changedNode == null)
           throw new CCoreException(EErrorCodes.EInternalError);
         int result = -1;
-        int.TryParse(changedNode.Value, out result);
+        int.TryParse(changedNode.InnerText, out result);
         if (result == -1)
           result = 0;
         else
           --result;
-        changedNode.Value = result.ToString();
+        changedNode.InnerText = result.ToString();
       }
       m_localExam.StructureXml = structureXml;
       lock (Data.DataBaseQueries.GetInstance().StructureLock)
