@@ -166,7 +166,7 @@ namespace SecureClientCore.CommandLineArgs
 
             foreach (var arg in args)
             {
-                var arguments = arg.Split(' ');
+                var arguments = arg.Split(new[] { ' ' }, 2);
                 var argName = arguments[0].ToLower();
                 argName = argName.StartsWith("/") ? argName : "/" + argName;
                 parametersList.Add(arguments.Length > 1 ? argName + "=" + arguments[1] : argName);
