@@ -69,7 +69,7 @@ namespace SecureClientCore.Data
             {
                 Logger.GetInstance().LogException(e);
 
-				if (e.InnerException.Message.Contains("no such table: tbl_enable"))
+				if (e.InnerException != null && e.InnerException.Message.Contains("no such table: tbl_enable"))
 				{
 					Console.WriteLine(e.InnerException.Message);
 					Console.ReadLine();
