@@ -118,8 +118,7 @@ namespace SecureClientCore.Data
                         SecureString retVal = null;
                         using (var reader = command.ExecuteReader())
                         {
-                            reader.Read();
-                            var value = reader[0];
+                            var value = reader.Read() ? reader[0] : DBNull.Value;
                             if (value != DBNull.Value)
                             {
                                 retVal = new DpApiEncryption().ToSecureString((string)value);
