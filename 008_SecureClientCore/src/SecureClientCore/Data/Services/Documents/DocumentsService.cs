@@ -455,7 +455,7 @@ namespace SecureClientCore.Data.Services.Documents
 
             #region Body
 
-            if (!strReturn.Contains(Constants.CONST_RECORD_NOT_FOUND_XML))
+            if (strReturn.Contains(Constants.CONST_RECORD_NOT_FOUND_XML))
                 return new Tuple<int, XmlDocument>(documentId, xmlChecksumStatus);
 
             xmlChecksumStatus.LoadXml(strReturn);
