@@ -39,6 +39,8 @@ namespace SecureClientCore.DocumentLauncher
             {
                 using (var registryKey = officeBaseKey.OpenSubKey(key))
                 {
+                    if (registryKey == null)
+                        throw new CCoreException("Unable to find " + application, EErrorCodes.ExternalToolFileMissing);
                     var clickToRunPath = registryKey.GetValue(null).ToString();
                     officeDepartment = clickToRunPath.Split('\\').Last() + @"\Root\Office15\";
                 }
