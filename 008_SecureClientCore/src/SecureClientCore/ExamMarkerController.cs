@@ -146,7 +146,10 @@ namespace SecureClientCore
                         item.ActualUserMark = mark;
                     }
                 }
-                XmlHelper.WriteItemsToXml(structureXml, sectionId, item);
+                lock (structureXml)
+                {
+                    XmlHelper.WriteItemsToXml(structureXml, sectionId, item);
+                }
             });
                   
             return new SectionMarker().MarkSection(structureXml.Root, Convert.ToInt32(sectionId));
@@ -173,7 +176,10 @@ namespace SecureClientCore
                         item.ActualUserMark = mark;
                     }
                 }
-                XmlHelper.WriteItemsToXml(structureXml, sectionId, item);
+                lock (structureXml)
+                {
+                    XmlHelper.WriteItemsToXml(structureXml, sectionId, item);
+                }
             });
 
             return SectionMarkerProvider().MarkSection(structureXml.Root, Convert.ToInt32(sectionId)); 
