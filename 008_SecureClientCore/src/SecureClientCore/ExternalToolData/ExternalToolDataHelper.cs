@@ -52,7 +52,7 @@ namespace SecureClientCore.ExternalToolData
                     }
                     if (showControlsLang?.Value == "en-GB")
                     {
-                        var labelHide = x.Element("showControlsLabel");
+                        var labelHide = x.Element("hideControlsLabel");
                         if (labelHide != null)
                         {
                             hideControlsLabel = labelHide.Value;
