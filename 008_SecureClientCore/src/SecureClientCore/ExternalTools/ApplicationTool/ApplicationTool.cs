@@ -87,6 +87,11 @@ namespace SecureClientCore.ExternalTools.ApplicationTool
         }
         private void Kill()
         {
+            if (_runningAttachment == null)
+            {
+                return;
+            }
+
             _runningAttachment.Process.Exited -= OnClosed;
 
             if (_runningAttachment.Process.HasExited)
