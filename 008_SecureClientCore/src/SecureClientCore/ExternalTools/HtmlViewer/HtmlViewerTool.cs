@@ -107,7 +107,7 @@ namespace SecureClientCore.ExternalTools.HtmlViewer
             var newScriptString =
                 "document.body.style.webkitUserSelect='none'; " + "var head  = document.getElementsByTagName('head')[0];" +
                 "var link  = document.createElement('link');" + "link.rel  = 'stylesheet';" +
-                "link.type = 'text/css';" + "link.href = '" + themeCss.Replace("\\", "/").Replace(@" ", "/").Replace("+", "%2B") + "';" +
+                "link.type = 'text/css';" + "link.href = '" + themeCss.Replace("\\", "/").Replace(@" ", "%20").Replace("+", "%2B") + "';" +
                 "link.media = 'all';" + "head.appendChild(link);" + "document.body.style.MozUserSelect = \"none\"";
 
             WebBrowserControl.EvaluateScriptAsync(newScriptString);
