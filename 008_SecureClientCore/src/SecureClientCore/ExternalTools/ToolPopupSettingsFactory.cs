@@ -95,7 +95,7 @@ namespace SecureClientCore.ExternalTools
         {
             settings.WhitelistUrls =
                 PopulateWhitelistWithUrlsFromPath(file.PathUri.AbsoluteUri.Contains(HtmlPackageExtension)
-                    ? file.PathUri.AbsolutePath
+                    ? HttpUtility.UrlDecode(file.PathUri.AbsolutePath)
                     : file.PathUri.AbsoluteUri);
         }
 
@@ -104,7 +104,7 @@ namespace SecureClientCore.ExternalTools
             var getResponse = new HtmlWeb();
             var document = getResponse.Load(path);
 
-            return document.DocumentNode.SelectNodes("//*/@href")?.Select(o => o.Attributes["url"].Value).ToList();
+            return document.DocumentNode.SelectNodes("//*/@href")?.Select(o => o.Attributes["href"].Value).ToList();
         }
 
         private static XmlDocument LoadUrls(Uri uri)
