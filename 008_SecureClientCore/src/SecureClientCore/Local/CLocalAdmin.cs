@@ -319,7 +319,7 @@ namespace SecureClientCore.Local
                         string learningOutComeValue = node3.Attributes["number"].Value;
                         string unitValue = node3.Attributes["outcome"].Value;
                         System.Xml.XmlAttribute att17;
-                        System.Xml.XmlNode learningOutcome = xmlNode.SelectSingleNode("//learningOutcomes/learningOutcome[@number='" + learningOutComeValue + "' and @outcome='" + unitValue + "']");
+                        System.Xml.XmlNode learningOutcome = xmlNode.SelectSingleNode(".//learningOutcomes/learningOutcome[@number='" + learningOutComeValue + "' and @outcome='" + unitValue + "']");
                         if (learningOutcome != null)
                         {
                             att17 = learningOutcome.OwnerDocument.CreateAttribute("includedInResult");
@@ -337,7 +337,7 @@ namespace SecureClientCore.Local
                 }
 
                 this.appendNodeToNode(element, "forename", xmlDocument2.SelectSingleNode("//studentResult/forename").InnerText);
-                this.appendNodeToNode(element, "examName", xmlNode.SelectSingleNode("//testDetails/name").InnerText);
+                this.appendNodeToNode(element, "examName", xmlNode.SelectSingleNode(".//testDetails/name").InnerText);
                 this.appendNodeToNode(element, "surname", xmlDocument2.SelectSingleNode("//studentResult/surname").InnerText);
                 this.appendNodeToNode(element, "dateOfBirth", xmlDocument2.SelectSingleNode("//studentResult/dateOfBirth").InnerText);
                 this.appendNodeToNode(element, "gender", xmlDocument2.SelectSingleNode("//studentResult/gender").InnerText);
