@@ -273,7 +273,7 @@ namespace SecureClientCore.Local
 								resultNode.InsertBefore(importedExamInstanceNode, resultNode.ChildNodes.Item(replaceContentIndex));
 
 								// Start building new string for updated exam contents
-								string fullXml = "<?xml version=\"1.0\" encoding=\"utf-8\"?>";
+								string fullXml = "<?xml version=\"1.0\" encoding=\"utf-8\"?><RESULTS>";
 								fullXml += m_Encryptor.Encrypt(xmlLocalExamStructureFromDB.SelectSingleNode(@"//" + "RESULTS").OuterXml, m_EncryptionPasswordForLocalData, true);
 								fullXml += "</RESULTS>";
 
@@ -394,7 +394,8 @@ namespace SecureClientCore.Local
 				.Select(
 			 c =>
 			 {
-				 return getDoubleValue(c.Value);
+				 double value;
+				 return double.TryParse(c.Value, out value) ? (double?)value : null;
 			 }).FirstOrDefault();
 
 			return scheduleDurationInMinutes;
