@@ -284,7 +284,7 @@ namespace SecureClientCore.Local
             RefreshStructureXDocument();
             GetExamSection(sectionId);
             var myStructureDoc = new XDocument(StructureXDocument);
-            foreach (var element in myStructureDoc.Descendants("/useritemrefdata/itemref").Where(e => (int)e.Element("parentitem").Element("sectionref").Attribute("sectionid") != sectionId).ToList())
+            foreach (var element in myStructureDoc.Descendants("useritemrefdata").Elements("itemref").Where(e => (int)e.Element("parentitem").Element("sectionref").Attribute("sectionid") != sectionId).ToList())
             {
                 element.Remove();
             }
@@ -358,12 +358,12 @@ xsi:schemaLocation='http://www.surpass.com/secureclient/processmonitor/exam PsRe
 
                 messageDoc.LoadXml(c);
 
-                var messageNode = structureDoc.SelectSingleNode("xml/processrecord");
+                var messageNode = structureDoc.SelectSingleNode("*[local-name()='xml']/*[local-name()='processrecord']");
                 xmlNode = messageNode.LastChild;
 
                 if (xmlNode == null || xmlNode.Attributes["timestamp"].Value != messageDoc.DocumentElement.Attributes["timestamp"].Value)
                 {
-                    xmlNode = structureDoc.SelectSingleNode("xml/processrecord").AppendChild(structureDoc.ImportNode(messageDoc.DocumentElement, true));
+                    xmlNode = messageNode.AppendChild(structureDoc.ImportNode(messageDoc.DocumentElement, true));
                 }
                 else
                 {
@@ -400,7 +400,7 @@ xsi:schemaLocation='http://www.surpass.com/secureclient/processmonitor/exam PsRe
                 m_logger.LogCriticalError("Item Node Attempted find.", CLocalNativeGeneral.CATEGORY_FOR_LOCAL_EXAM_CORE, CLocalNativeGeneral.SUB_CATEGORY_FOR_GETTING_ITEM_ATTRIBUTES, 979);
                 throw new CCoreException(EErrorCodes.INVALID_ITEMS_IN_GET_RESPONSE);
             }
-            myUserAttemptedString = myUserAttemptedNode.Value;
+            myUserAttemptedString = myUserAttemptedNode.InnerText;
 
             XmlNode myViewingTimeNode = myItemNode.SelectSingleNode("useritempresentationdata/viewingtime");
             if (myViewingTimeNode == null)
@@ -408,7 +408,7 @@ xsi:schemaLocation='http://www.surpass.com/secureclient/processmonitor/exam PsRe
                 m_logger.LogCriticalError("Item Node viewing time find.", CLocalNativeGeneral.CATEGORY_FOR_LOCAL_EXAM_CORE, CLocalNativeGeneral.SUB_CATEGORY_FOR_GETTING_ITEM_ATTRIBUTES, 980);
                 throw new CCoreException(EErrorCodes.INVALID_ITEMS_IN_GET_RESPONSE);
             }
-            myViewingTimeString = myViewingTimeNode.Value;
+            myViewingTimeString = myViewingTimeNode.InnerText;
 
             XmlNode myUserMarkNode = myItemNode.SelectSingleNode("useritempresentationdata/usermark");
             if (myUserMarkNode == null)
@@ -416,7 +416,7 @@ xsi:schemaLocation='http://www.surpass.com/secureclient/processmonitor/exam PsRe
                 m_logger.LogCriticalError("Item Node User Mark find.", CLocalNativeGeneral.CATEGORY_FOR_LOCAL_EXAM_CORE, CLocalNativeGeneral.SUB_CATEGORY_FOR_GETTING_ITEM_ATTRIBUTES, 981);
                 throw new CCoreException(EErrorCodes.INVALID_ITEMS_IN_GET_RESPONSE);               
             }
-            myUserMarkString = myUserMarkNode.Value;
+            myUserMarkString = myUserMarkNode.InnerText;
 
             XmlNode myFlaggedNode = myItemNode.SelectSingleNode("useritempresentationdata/flagged");
             if (myFlaggedNode == null)
@@ -424,30 +424,30 @@ xsi:schemaLocation='http://www.surpass.com/secureclient/processmonitor/exam PsRe
                 m_logger.LogCriticalError("Item Node Flagged find.", CLocalNativeGeneral.CATEGORY_FOR_LOCAL_EXAM_CORE, CLocalNativeGeneral.SUB_CATEGORY_FOR_GETTING_ITEM_ATTRIBUTES, 982);
                 throw new CCoreException(EErrorCodes.INVALID_ITEMS_IN_GET_RESPONSE);
             }
-            myFlaggedString = myFlaggedNode.Value;
+            myFlaggedString = myFlaggedNode.InnerText;
 
             XmlNode myItemVersionNode = myItemNode.SelectSingleNode("useritempresentationdata/itemversion");
             if (myItemVersionNode != null)
             {
-                myItemVersionString = myItemVersionNode.Value;
+                myItemVersionString = myItemVersionNode.InnerText;
             }
 
             XmlNode myMediaPlaysNode = myItemNode.SelectSingleNode("useritempresentationdata/mediaplays");
             if (myMediaPlaysNode != null)
             {
-                myMediaPlaysString = myMediaPlaysNode.Value;
+                myMediaPlaysString = myMediaPlaysNode.InnerText;
             }
 
             XmlNode mySessionIndexNode = myItemNode.SelectSingleNode("useritempresentationdata/sessionindex");
             if (mySessionIndexNode != null)
             {
-                sessionIndexString = mySessionIndexNode.Value;
+                sessionIndexString = mySessionIndexNode.InnerText;
             }
 
             XmlNode myCallIndexNode = myItemNode.SelectSingleNode("useritempresentationdata/callindex");
             if (myCallIndexNode != null)
             {
-                callIndexString = myCallIndexNode.Value;
+                callIndexString = myCallIndexNode.InnerText;
             }
         }
     }
