@@ -74,26 +74,26 @@ namespace SecureClientCore.Local
                 {
                     if (itemState != null)
                     {
-                        if (targetSection.SelectSingleNode("defaultNavigation") != null)
+                        if (targetSection.Attributes["HTML_state"] != null)
                         {
                             targetSection.Attributes["HTML_state"].Value = itemState;
                         }
                         else
                         {
-                            XmlAttribute newHTML_attr = myNavDoc.CreateAttribute("HTML_state");
+                            XmlAttribute newHTML_attr = myStructureDoc.CreateAttribute("HTML_state");
                             newHTML_attr.Value = itemState;
                             targetSection.Attributes.Append(newHTML_attr);
                         }
                     }
                     if (currIndex != null)
                     {
-                        if (targetSection.SelectSingleNode("candidate_response") != null)
+                        if (targetSection.Attributes["CR_state"] != null)
                         {
                             targetSection.Attributes["CR_state"].Value = currIndex;
                         }
                         else
                         {
-                            XmlAttribute newCR_attr = myNavDoc.CreateAttribute("CR_state");
+                            XmlAttribute newCR_attr = myStructureDoc.CreateAttribute("CR_state");
                             newCR_attr.Value = currIndex;
                             targetSection.Attributes.Append(newCR_attr);
                         }
@@ -155,7 +155,7 @@ namespace SecureClientCore.Local
                     }
                     else
                     {
-                        targetItem_node.Value = itemid;
+                        targetItem_node.InnerText = itemid;
                     }
 
                     XmlNode targetItemState_node = null;
@@ -169,7 +169,7 @@ namespace SecureClientCore.Local
                     }
                     else
                     {
-                        targetItemState_node.Value = itemState2;
+                        targetItemState_node.InnerText = itemState2;
                     }
 
                     XmlNode targetItemstatus_node = null;
@@ -183,7 +183,7 @@ namespace SecureClientCore.Local
                     }
                     else
                     {
-                        targetItemstatus_node.Value = IsFlagged;
+                        targetItemstatus_node.InnerText = IsFlagged;
                     }
                     XmlNode targetItemvisited_node = null;
                     targetItemvisited_node = targetItem.SelectSingleNode("./visited");
@@ -196,7 +196,7 @@ namespace SecureClientCore.Local
                     }
                     else
                     {
-                        targetItemvisited_node.Value = IsVisited;
+                        targetItemvisited_node.InnerText = IsVisited;
                     }
                     XmlNode targetItemCR_node = null;
                     targetItemCR_node = targetItem.SelectSingleNode("./candidate_response");
@@ -209,10 +209,10 @@ namespace SecureClientCore.Local
                     }
                     else
                     {
-                        targetItemCR_node.Value = index;
+                        targetItemCR_node.InnerText = index;
                     }
                     XmlNode reloadCount_node = null;
-                    reloadCount_node = targetItem.SelectSingleNode("./reloadCount");
+                    reloadCount_node = targetItem.SelectSingleNode("./@reloadCount");
                     XmlAttribute reloadCount_attr;
                     if (reloadCount_node == null)
                     {
@@ -237,7 +237,7 @@ namespace SecureClientCore.Local
                         item_mapping_node = targetItem.SelectSingleNode("./item_mapping");
                     }
 
-                    XmlNode reviewnavtable_itemheader = myNavDoc.SelectSingleNode("./review_table/section[@id='" + sectionid + "']");
+                    XmlNode reviewnavtable_itemheader = myNavDoc.SelectSingleNode("//navigation/review_table/section[@id='" + sectionid + "']");
 
                     if (reviewnavtable_itemheader == null)
                     {
@@ -304,7 +304,7 @@ namespace SecureClientCore.Local
                     throw new CCoreException(EErrorCodes.RESPONSE_STRUCTURE_FILE_MISSING);
                 }
 
-                if (nav_state.SelectSingleNode("./nav_state") != null)
+                if (nav_state.Attributes["targetSectionID"] != null)
                 {
                     nav_state.Attributes["targetSectionID"].Value = structureTargetSectionID;
                 }
@@ -336,7 +336,7 @@ namespace SecureClientCore.Local
                         newItem_attr.Value = "null";
                         targetSecNode.Attributes.Append(newItem_attr);
                     }
-                    if (targetSecNode.SelectSingleNode("./defaultNavigation") != null)
+                    if (targetSecNode.Attributes["targetID"] != null)
                     {
                         targetSecNode.Attributes["targetID"].Value = structureTargetID;
                     }
@@ -349,7 +349,7 @@ namespace SecureClientCore.Local
 
                     if (prompt != null)
                     {
-                        if (targetSecNode.SelectSingleNode("./prompt") != null)
+                        if (targetSecNode.Attributes["promptID"] != null)
                         {
                             targetSecNode.Attributes["promptID"].Value = prompt;
                         }
@@ -363,7 +363,7 @@ namespace SecureClientCore.Local
 
                     if (doneTime != null)
                     {
-                        if (targetSecNode.SelectSingleNode("./done_time") != null)
+                        if (targetSecNode.Attributes["done_time"] != null)
                         {
                             targetSecNode.Attributes["done_time"].Value = doneTime;
                         }
@@ -411,7 +411,7 @@ namespace SecureClientCore.Local
                     XmlNode items_data = structureDoc.SelectSingleNode("/*");
                     if (items_data != null)
                     {
-                        XmlNode itemheader = items_data.SelectSingleNode(String.Format("items_data/item/itemIdNav/idref[text()='{0}']/parent::itemidnav/parent::itemheader", review_table_state.Attributes["targetItemId"].Value));
+                        XmlNode itemheader = items_data.SelectSingleNode(String.Format("items_data/item/itemIdNav/idref[text()='{0}']/parent::itemIdNav/parent::item", review_table_state.Attributes["targetItemId"].Value));
                         if (itemheader != null && itemheader.Attributes != null)
                         {
                             XmlAttribute sequence = itemheader.Attributes["sequence"];
