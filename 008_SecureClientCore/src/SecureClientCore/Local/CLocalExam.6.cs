@@ -350,7 +350,7 @@ namespace SecureClientCore.Local
                 XmlNode userNodeText = xmlDoc.SelectSingleNode("//User");
                 if (userNodeText != null)
                 {
-                    userNodeText.AppendNewAttribute("SuppressCandidateDetails", "false");
+                    userNodeText.AppendNewAttribute("SuppressCandidateDetails", "true");
                 }
             }
             return xmlDoc.OuterXml;
