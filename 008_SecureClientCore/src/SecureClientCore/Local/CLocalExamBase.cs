@@ -313,7 +313,7 @@ namespace SecureClientCore.Local
                     xmlData.Append(m_returnStringEnd);
                     var localData = new XmlDocument();
                     localData.LoadXml(xmlData.ToString());
-                    int.TryParse(localData.SelectSingleNode("localdata/examInstanceId").InnerText, out m_ExamInstanceId);
+                    int.TryParse(localData.SelectSingleNode("return/localdata/examInstanceId").InnerText, out m_ExamInstanceId);
 
                     m_data.GetCandidateInfo(m_keycode, out m_examName, out m_qualificationName, out m_candidateName);
 
@@ -646,9 +646,10 @@ namespace SecureClientCore.Local
                         xmlResponseDoc.LoadXml(serverResponse);
                     }
 
-                    if (xmlResponseDoc.SelectSingleNode("//return/exception") == null)
+                    if (xmlResponseDoc.SelectSingleNode("//return/exception") != null)
                     {
                         m_logger.LogCriticalError(xmlResponseDoc.OuterXml, "Secureclient.SyncSecureClientLogsToCentral", "SyncSecureClientLogsToCentral");
+                        return;
                     }
 
                     string completeResponseLog = logResponseKeys.ToString();
@@ -1162,7 +1163,7 @@ namespace SecureClientCore.Local
                     var cdnResourcesNode = examItemNode.SelectSingleNode("requiresCdnResources");
                     if (cdnResourcesNode is object)
                     {
-                        _cdnResourceController.DownloadCDNFilesWithReattempt(cdnResourcesNode.Value);
+                        _cdnResourceController.DownloadCDNFilesWithReattempt(cdnResourcesNode.InnerText);
                     }
 
                     int.TryParse(itemVersionNode.InnerText, out myItemVersion);
