@@ -696,6 +696,8 @@ namespace SecureClientCore.Local
             // items may be listed without the keycode attached to them if the item is from another test
             var actualKeycode = m_keycode ?? string.Empty;
             var unpackagedItemsKey = $@"{actualKeycode}\{itemId}_{itemVersion}";
+            lock (m_lock)
+            {
             if (!m_unpackagedItemPaths.ContainsKey(unpackagedItemsKey) || forceNewPath)
             {
                 lock (m_lock)
@@ -748,6 +750,7 @@ namespace SecureClientCore.Local
                 }
             }
             return m_unpackagedItemPaths[unpackagedItemsKey];
+            }
         }
 
         private void ProcessHtmlPackageFiles(string tempFolder, string itemId, string itemVersion)
