@@ -252,7 +252,7 @@ namespace SecureClientCore.Local.Models
 
                     int type = Convert.ToInt32(bankID.InnerText);
 
-                    if (Enum.IsDefined(typeof(EIgnoreQuestionTypes), Convert.ToInt32(type)))
+                    if (Enum.IsDefined(typeof(EIgnoreQuestionTypes), Convert.ToInt32(type)) && type != (int)EIgnoreQuestionTypes.MCQ && type != (int)EIgnoreQuestionTypes.ClozeText)
                     {
                         continue;
                     }
@@ -434,9 +434,9 @@ namespace SecureClientCore.Local.Models
 
                                     if (typeNode != null)
                                     {
-                                        if (!Enum.IsDefined(typeof(EIgnoreQuestionTypes), Convert.ToInt32(typeNode.Value)))
+                                        if (!Enum.IsDefined(typeof(EIgnoreQuestionTypes), Convert.ToInt32(typeNode.InnerText)))
                                         {
-                                            if (!Enum.IsDefined(typeof(EExamLogEventTypeArgs), Convert.ToInt32(typeNode.Value)))
+                                            if (!Enum.IsDefined(typeof(EExamLogEventTypeArgs), Convert.ToInt32(typeNode.InnerText)))
                                             {
                                                 return EExamLogEventTypeArgs.None;
                                             }
@@ -445,7 +445,7 @@ namespace SecureClientCore.Local.Models
 
                                     if (typeNode != null)
                                     {
-                                        if (!Enum.IsDefined(typeof(EIgnoreQuestionTypes), Convert.ToInt32(typeNode.Value)))
+                                        if (!Enum.IsDefined(typeof(EIgnoreQuestionTypes), Convert.ToInt32(typeNode.InnerText)))
                                         {
                                             node = taggedItemNode;
                                         }
@@ -474,12 +474,12 @@ namespace SecureClientCore.Local.Models
                 return Enums.EExamLogEventTypeArgs.None;
             }
 
-            if (!Enum.IsDefined(typeof(EExamLogEventTypeArgs), Convert.ToInt32(type.Value)))
+            if (!Enum.IsDefined(typeof(EExamLogEventTypeArgs), Convert.ToInt32(type.InnerText)))
             {
                 return Enums.EExamLogEventTypeArgs.None;
             }
 
-            return (EExamLogEventTypeArgs)Convert.ToInt32(type.Value);
+            return (EExamLogEventTypeArgs)Convert.ToInt32(type.InnerText);
         }
         
     }
