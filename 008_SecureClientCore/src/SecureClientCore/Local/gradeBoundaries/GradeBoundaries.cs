@@ -1,5 +1,6 @@
 using System.Xml;
 using System.Collections.Generic;
+using System.Globalization;
 using SecureClientCore.Interfaces;
 namespace SecureClientCore.Local.gradeBoundaries
 {
@@ -56,7 +57,7 @@ namespace SecureClientCore.Local.gradeBoundaries
 		{
 			_grade = ele.Attributes[mz.btt(137726)].Value;
 			_modifier = ele.Attributes[mz.btt(137610)].Value;
-			_value = decimal.Parse(ele.Attributes[mz.btt(137621)].Value);
+			_value = decimal.Parse(ele.Attributes[mz.btt(137621)].Value, CultureInfo.InvariantCulture);
 		}
 		public decimal GradeBoundaryValue
 		{
