@@ -80,7 +80,7 @@ namespace SecureClientCore.StyleProfile
 
             DownloadStyleProfileFromSa(token, keyCode, secureAssessProfileId, profileDirectory);
 
-            return relativePath;
+            return profileDirectory;
         }
 
         public string GetStyleProfileReportUrl(string token, string keyCode, int examInstance, string hash)
