@@ -24,7 +24,7 @@ namespace SecureClientCore.StyleProfile
 
 		private const string PopupSettingAttributeName = "value";
 
-		private const string DriverConfigurationEnabledNodeName = "isDriverConfigurationEnabled";
+		private const string DriverConfigurationEnabledNodeName = "//isDriverConfigurationEnabled";
 
 		private const string TestSettings = "xml/testSettings/";
 
@@ -32,9 +32,9 @@ namespace SecureClientCore.StyleProfile
 
 		private const string EnableContextMenuNodeName = TestSettings + "enableContextMenu";
 
-		private const string TextFontSizeNodeName = "textFontSize";
+		private const string TextFontSizeNodeName = "//textFontSize";
 
-		private const string DigitFontSizeNodeName = "digitFontSize";
+		private const string DigitFontSizeNodeName = "//digitFontSize";
 
         private const string AutoNavigateNodeName = TestSettings + "enableAutoNavigation";
 
@@ -158,7 +158,7 @@ namespace SecureClientCore.StyleProfile
 			}
 
 			var content = XDocument.Load(fileName);
-			var cdata = content.DescendantNodes().OfType<XCData>().FirstOrDefault(a => a.Parent.Name == ShortcutsNodeName);
+			var cdata = content.DescendantNodes().OfType<XCData>().FirstOrDefault(a => a.Parent.Name == ShortcutsNodeName || a.Parent == content.Root);
 			if (cdata != null)
 			{
 				var newDoc = XDocument.Parse(GetEncryptedData(cdata.Value));
