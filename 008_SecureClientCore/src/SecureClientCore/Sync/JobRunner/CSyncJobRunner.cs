@@ -70,12 +70,15 @@ namespace SecureClientCore.Sync.JobRunner
             {
                 if (m_currentJobsConfig == null || !newConfigObject.IsSame(m_currentJobsConfig))
                 {
-                    RemoveConfigTask();
-                    CNewConfigTask cNewConfigTask = new CNewConfigTask
+                    lock (m_internalTasks)
                     {
-                        m_configObject = newConfigObject
-                    };
-                    m_internalTasks.Add(cNewConfigTask);
+                        RemoveConfigTask();
+                        CNewConfigTask cNewConfigTask = new CNewConfigTask
+                        {
+                            m_configObject = newConfigObject
+                        };
+                        m_internalTasks.Add(cNewConfigTask);
+                    }
                     Go(newConfigObject.IsCleaningUpOnExit);
                     return;
                 }
