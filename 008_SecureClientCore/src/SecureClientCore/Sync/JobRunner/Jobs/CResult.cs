@@ -6,7 +6,7 @@ using System.Xml;
 namespace SecureClientCore.Sync.JobRunner.Jobs
 {
     /// <summary>
-    /// Wraps a service reply whose first child carries a numeric value attribute as the error code,
+    /// Wraps a service reply whose root element carries a numeric value attribute as the error code,
     /// with its inner text as the message.
     /// </summary>
     class CResult
@@ -23,7 +23,7 @@ namespace SecureClientCore.Sync.JobRunner.Jobs
             {
                 var xmlDoc = new XmlDocument();
                 xmlDoc.LoadXml(answer);
-                errorNode = xmlDoc.FirstChild;
+                errorNode = xmlDoc.DocumentElement;
                 int.TryParse(errorNode.Attributes["value"].Value, out ErrorCode);
 
                 ErrorMessage = errorNode.InnerText;
