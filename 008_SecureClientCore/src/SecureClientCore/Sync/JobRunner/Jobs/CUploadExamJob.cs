@@ -5,6 +5,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Security;
 using System.Text;
 using System.Xml;
 using System.Xml.Linq;
@@ -270,13 +271,13 @@ namespace SecureClientCore.Sync.JobRunner.Jobs
             var currentNode = GetXmlPathNode(m_structureXml, "//Data/navigation/navigation/structure", "No navigation-structure node available.", (int)EErrorCodes.XML_ERROR_NODE_NOT_FOUND);
             if (currentNode == null)
                 return;
-            var currentSection = GetXmlPathNode(currentNode, "//currentItem", "No current item node available.", (int)EErrorCodes.XML_ERROR_NODE_NOT_FOUND)?.Value;
+            var currentSection = GetXmlPathNode(currentNode, "//currentItem", "No current item node available.", (int)EErrorCodes.XML_ERROR_NODE_NOT_FOUND)?.InnerText;
             if (currentSection == null)
                 return;
             var currentItemNode = GetXmlPathNode(currentNode, "//section[@id='" + currentSection + "']/item[@visible='true']", "No currently selected item found.", (int)EErrorCodes.XML_ERROR_NODE_NOT_FOUND);
             if (currentItemNode == null)
                 return;
-            var currentItem = GetXmlPathNode(currentItemNode, "//structureFlow", "No navigation flow node available.", (int)EErrorCodes.XML_ERROR_NODE_NOT_FOUND)?.Value;
+            var currentItem = GetXmlPathNode(currentItemNode, "//structureFlow", "No navigation flow node available.", (int)EErrorCodes.XML_ERROR_NODE_NOT_FOUND)?.InnerText;
             if (currentItem == null)
                 return;
 
@@ -301,8 +302,8 @@ namespace SecureClientCore.Sync.JobRunner.Jobs
                                     (string) a.Attribute("type") != string.Empty);
             foreach (var secnode in sectionXml)
             {
-                var outcomes = secnode.Attribute("id").Value;
-                var sessionIndex = int.Parse(secnode.Attribute("type").Value);
+                var outcomes = secnode.Attribute("type").Value;
+                var sessionIndex = int.Parse(secnode.Attribute("id").Value);
                 var encryptedOutput = m_encryptor.Encrypt(outcomes,
                      ENCRYPTION_PASSWORD_FOR_LOCAL_DATA, true);
 
@@ -463,7 +464,7 @@ namespace SecureClientCore.Sync.JobRunner.Jobs
         {
             var itemAttributeObject = new CItemAttributesOfItemNode();
 
-            var attributeItemId = GetXmlPathNode(itemNode, "//Attributes/@itemId",
+            var attributeItemId = GetXmlPathNode(itemNode, ".//Attributes/@itemId",
                 "No navigation structure - no exam data node available.", (int)EErrorCodes.XML_ERROR_NODE_NOT_FOUND);
             if (attributeItemId == null)
             {
@@ -472,14 +473,14 @@ namespace SecureClientCore.Sync.JobRunner.Jobs
 
             itemAttributeObject.ItemIdString = attributeItemId.Value;
 
-            var attributeUserAttempted = GetXmlPathNode(itemNode, "//Attributes/@userAttempted", "No user attempted node available.", (int)EErrorCodes.XML_ERROR_NODE_NOT_FOUND);
+            var attributeUserAttempted = GetXmlPathNode(itemNode, ".//Attributes/@userAttempted", "No user attempted node available.", (int)EErrorCodes.XML_ERROR_NODE_NOT_FOUND);
             if (attributeUserAttempted == null)
             {
                 return null;
             }
             itemAttributeObject.UserAttemptedString = attributeUserAttempted.Value;
 
-            var attributeViewingTime = GetXmlPathNode(itemNode, "//Attributes/@viewingTime", "No viewing time node available.", (int)EErrorCodes.XML_ERROR_NODE_NOT_FOUND);
+            var attributeViewingTime = GetXmlPathNode(itemNode, ".//Attributes/@viewingTime", "No viewing time node available.", (int)EErrorCodes.XML_ERROR_NODE_NOT_FOUND);
             if (attributeViewingTime == null)
             {
                 return null;
@@ -487,7 +488,7 @@ namespace SecureClientCore.Sync.JobRunner.Jobs
             itemAttributeObject.ViewingTimeString =
                 attributeViewingTime.Value;
 
-            var attributeUserMark = GetXmlPathNode(itemNode, "//Attributes/@mark",
+            var attributeUserMark = GetXmlPathNode(itemNode, ".//Attributes/@mark",
                 "No user mark node available.", (int)EErrorCodes.XML_ERROR_NODE_NOT_FOUND);
             if (attributeUserMark == null)
             {
@@ -495,7 +496,7 @@ namespace SecureClientCore.Sync.JobRunner.Jobs
             }
             itemAttributeObject.UserMarkString = attributeUserMark.Value;
 
-            var attributeUserFlagged = GetXmlPathNode(itemNode, "//Attributes/@flagged",
+            var attributeUserFlagged = GetXmlPathNode(itemNode, ".//Attributes/@flagged",
                 "No user flagged found.", (int)EErrorCodes.XML_ERROR_NODE_NOT_FOUND);
             if (attributeUserFlagged == null)
             {
@@ -504,7 +505,7 @@ namespace SecureClientCore.Sync.JobRunner.Jobs
 
             itemAttributeObject.FlaggedString = attributeUserFlagged.Value;
 
-            var attributeVersionNumber = itemNode.SelectSingleNode("//Attributes/@version");
+            var attributeVersionNumber = itemNode.SelectSingleNode(".//Attributes/@version");
             if (attributeVersionNumber == null)
             {
                 itemAttributeObject.ItemVersionString = "";
@@ -515,21 +516,21 @@ namespace SecureClientCore.Sync.JobRunner.Jobs
             }
 
             itemAttributeObject.MediaPlaysString = "";
-            var attributeMediaPlay = itemNode.SelectSingleNode("//Attributes/@mediaPlay");
+            var attributeMediaPlay = itemNode.SelectSingleNode(".//Attributes/@mediaPlay");
             if (attributeMediaPlay != null)
             {
                 itemAttributeObject.MediaPlaysString = attributeMediaPlay.Value;
             }
 
             itemAttributeObject.SessionIndexString = "";
-            var attributeSessionIndex = itemNode.SelectSingleNode("//Attributes/@sessionIndex");
+            var attributeSessionIndex = itemNode.SelectSingleNode(".//Attributes/@sessionIndex");
             if (attributeSessionIndex != null)
             {
                 itemAttributeObject.SessionIndexString = attributeSessionIndex.Value;
             }
 
             itemAttributeObject.CallIndexString = "";
-            var attributeCallIndex = itemNode.SelectSingleNode("//Attributes/@callIndex");
+            var attributeCallIndex = itemNode.SelectSingleNode(".//Attributes/@callIndex");
             if (attributeCallIndex != null)
             {
                 itemAttributeObject.CallIndexString = attributeCallIndex.Value;
@@ -614,7 +615,6 @@ namespace SecureClientCore.Sync.JobRunner.Jobs
 
                 var sbox = new StringBuilder();
                 sbox.Append("<documents>");
-                sbox.Append("</documents>");
                 var tempDirectoryPath = Path.Combine(ConstantsFactory.GetConstants().LOCAL_UPLOADED_DOCUMENTS_CACHE_PATH,
                     DataAccessConstants.LOCAL_UPLOAD_TEMP_DIRECTORY_NAME);
 
@@ -642,6 +642,7 @@ namespace SecureClientCore.Sync.JobRunner.Jobs
                         }
                     }
                 }
+                sbox.Append("</documents>");
                 fastZipObj.Password = "";
                 {
                     var tempFilePath = Path.Combine(ConstantsFactory.GetConstants().LOCAL_UPLOADED_DOCUMENTS_CACHE_PATH, CUploadDb.TempFileName);
@@ -672,6 +673,7 @@ namespace SecureClientCore.Sync.JobRunner.Jobs
                "Exception caught while UploadDocumentsForExamSessionForSecureClient exam session - ",
                (int)EErrorCodes.ATTACHED_DOCUMENTS_NOT_SYNC);
                 result = string.Empty;
+                throw;
             }
             return result;
         }
@@ -773,7 +775,7 @@ namespace SecureClientCore.Sync.JobRunner.Jobs
                 sb.AppendFormat("<screenStatus>{0}</screenStatus>", Int32.Parse(row[AntiCheatConstants.ANTI_CHEAT_COLUMN_SCREEN_MODE].ToString()));
                 sb.AppendFormat("<timeStampUTC>{0}</timeStampUTC>", row[AntiCheatConstants.ANTI_CHEAT_COLUMN_TIMESTAMP_UTC].ToString());
                 sb.AppendFormat("<msgEventType>{0}</msgEventType>", Int32.Parse(row[AntiCheatConstants.ANTI_CHEAT_COLUMN_TYPE].ToString()));
-                sb.AppendFormat("<msgEventDesc>{0}</msgEventDesc>", row[AntiCheatConstants.ANTI_CHEAT_COLUMN_DESCRIPTION].ToString());
+                sb.AppendFormat("<msgEventDesc>{0}</msgEventDesc>", SecurityElement.Escape(row[AntiCheatConstants.ANTI_CHEAT_COLUMN_DESCRIPTION].ToString()));
                 sb.AppendFormat("<timeStampLocal>{0}</timeStampLocal>",
                     Convert.ToDateTime(row[AntiCheatConstants.ANTI_CHEAT_COLUMN_TIMESTAMP_LOCAL].ToString()).ToString("yyyy-MM-dd HH:mm:ss"));
                 sb.AppendFormat("</syncLogsEntry>");
