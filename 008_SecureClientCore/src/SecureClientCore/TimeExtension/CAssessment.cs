@@ -53,7 +53,7 @@ namespace SecureClientCore.TimeExtension
 
                 CSection section = Sections.Where(x => x.Id == sectionSelectorId).FirstOrDefault();
 
-                var selectorSection = selectionSelectors.Descendants("sectionSelector").Where(x => x.Attribute("sectionSelectorId").Value == sectionSelectorId.ToString()).FirstOrDefault();
+                var selectorSection = selectionSelectors.Where(x => x.Attribute("sectionSelectorId").Value == sectionSelectorId.ToString()).FirstOrDefault();
 
                 //check if the section already exists
 
