@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Xml;
 using System.Xml.Linq;
@@ -29,7 +30,7 @@ namespace SecureClientCore.TimeExtension
         public void ReadXml(XmlReader reader)
         {
             var id = int.Parse(reader.GetAttribute("Id"));
-            var duration = double.Parse(reader.GetAttribute("Duration"));
+            var duration = double.Parse(reader.GetAttribute("Duration"), CultureInfo.InvariantCulture);
             var isSectionSelector = reader.GetAttribute("IsSectionSelector") != null;
             var isOptionalSection = reader.GetAttribute("IsOptionalSection") == "1";
             setSectionAttributes(id, duration, isSectionSelector, isOptionalSection);
