@@ -68,6 +68,10 @@ namespace SecureClientCore.TimeExtension
         #region General methods
         public bool ProcessExamTimingData(string keycode, XmlDocument resultsData, bool extendTimeOnDownloadExam = false)
         {
+            if (m_keycode != keycode)
+            {
+                m_extensionTime = null;
+            }
             m_keycode = keycode;
             string xmlData = m_data.GetDecryptedStructureXml(keycode);
             if (extendTimeOnDownloadExam == false && resultsData != null)
@@ -80,6 +84,7 @@ namespace SecureClientCore.TimeExtension
                 if (extendTimeOnDownloadExam == false && resultsData != null)
                 {
                     TimeUpdated = UpdateExamTimingData(keycode, resultsData, xmlData);
+                    xmlData = m_data.GetDecryptedStructureXml(keycode);
                 }
                 if (m_newExtensionTime > 0 && TimeUpdated)
                 {
@@ -205,7 +210,7 @@ namespace SecureClientCore.TimeExtension
                 var updatedScheduledDuration = (int)Math.Ceiling(s.Duration + timeToAddToEachSection);
 
                 var scheduledDurationAttribute = correspondingSectionInStructure.Attribute("durationSchedule");
-                var updatedDuration = (int)Math.Ceiling(double.Parse(scheduledDurationAttribute.Value) + timeToAddToEachSection);
+                var updatedDuration = (int)Math.Ceiling(double.Parse(scheduledDurationAttribute.Value, System.Globalization.CultureInfo.InvariantCulture) + timeToAddToEachSection);
 
                 correspondingSectionInStructure.Attribute("durationInEffect").Value = updatedScheduledDuration.ToString();
                 scheduledDurationAttribute.Value = updatedDuration.ToString();
@@ -268,7 +273,7 @@ namespace SecureClientCore.TimeExtension
                 localData.SelectSingleNode("//ExtensionTime").InnerText = TempExtendTimeInt.ToString();
                 if (TempExtendTimeInt > ExtensionTime)
                 {
-                    extendSectionLevelDuration(localData, ExtensionTime, TempExtendTimeInt);
+                    extendSectionLevelDuration(localData, getTotalSectionDuration(localData), TempExtendTimeInt);
                     TimeUpdated = true;
                 }
                 localData.SelectSingleNode("//ExpectedEndTime").InnerText = ExpectedEndTime.ToString("yyyy-MM-dd HH:mm:ss");
@@ -326,8 +331,26 @@ namespace SecureClientCore.TimeExtension
             return TimeUpdated;
         }
 
+        private int getTotalSectionDuration(XmlDocument localData)
+        {
+            int totalSectionDuration = 0;
+            foreach (XmlNode sectionNode in localData.SelectNodes("//SectionDurations/Duration"))
+            {
+                var sectionDuration = sectionNode.Attributes["Minutes"];
+                if (sectionDuration != null && int.TryParse(sectionDuration.InnerText, out int sectionDurationInt))
+                {
+                    totalSectionDuration += sectionDurationInt;
+                }
+            }
+            return totalSectionDuration;
+        }
+
         private void extendSectionLevelDuration(XmlDocument localData, int ExamDuration, int TempExtendTimeInt)
         {
+            if (ExamDuration <= 0)
+            {
+                return;
+            }
             var ratioToExtend = Convert.ToSingle(TempExtendTimeInt) / Convert.ToSingle(ExamDuration);
 
             foreach (XmlNode sectionNode in localData.SelectNodes("//SectionDurations/Duration"))
@@ -420,7 +443,7 @@ namespace SecureClientCore.TimeExtension
 
                         if (candidateBreakScheduledDuration == 0)
                         {
-                            totalPooledTime = (int)(originalPooledTime + Math.Ceiling((decimal)(examExtendedBy * originalPooledTime)
+                            totalPooledTime = totalPooledBreakExtraTime == 0 ? originalPooledTime : (int)(originalPooledTime + Math.Ceiling((decimal)(examExtendedBy * originalPooledTime)
                             / totalPooledBreakExtraTime));
                         }
                         else
@@ -487,7 +510,7 @@ namespace SecureClientCore.TimeExtension
 
             if (candidateBreakNode != null)
             {
-                candidateBreakNode.SelectSingleNode(nodePath).InnerText = value;
+                candidateBreakNode.SelectSingleNode(nodePath.StartsWith("/") ? "." + nodePath : nodePath).InnerText = value;
             }
         }
 
