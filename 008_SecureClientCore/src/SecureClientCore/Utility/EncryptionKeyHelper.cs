@@ -21,7 +21,7 @@ namespace SecureClientCore.Utility
                 rngCsp.GetBytes(keyBytes);
             }
 
-            return new UTF8Encoding(true).GetString(keyBytes);
+            return System.Convert.ToBase64String(keyBytes);
         }
     }
 }
