@@ -300,7 +300,7 @@ namespace SecureClientCore.Utility
 
             if (fileContents.Length <= Constants.MAXIMUM_SIZE_TO_ENCRYPT)
             {
-                myReturnFileSb.Append($"<SurpassEnc2>{StandardEncryption.Encrypt(fileContents)}");
+                myReturnFileSb.Append($"<SurpassEnc2><CManifest>{StandardEncryption.Encrypt(fileContents)}</CManifest></SurpassEnc2>");
             }
             else
             {
@@ -511,11 +511,10 @@ namespace SecureClientCore.Utility
         /// </summary>
         private string GetXmlWithoutDeclaration(string xmlString)
         {
-            var rootElement = "<items type=\"EXAM\" version=\"\" providerId=\"Surpass\" providerVersion=\"1.0\">";
-            var firstElement = rootElement.IndexOf('<');
-            var lastElement = rootElement.LastIndexOf('>');
+            var firstElement = xmlString.IndexOf("<?xml", StringComparison.Ordinal);
+            var lastElement = firstElement < 0 ? -1 : xmlString.IndexOf("?>", firstElement, StringComparison.Ordinal);
 
-            return xmlString.Remove(firstElement, lastElement + 4);
+            return lastElement < 0 ? xmlString : xmlString.Substring(lastElement + 2);
         }
 	}
 }
