@@ -122,9 +122,9 @@ namespace SecureClientCore.Utility
                                                  {
                                                      RawScore =
                                                          Convert.ToDecimal(
-                                                     item.Elements("RawScore").FirstOrDefault().Value),
-                                                     ScaleScore = Convert.ToDecimal(item.Elements("ScaleScore").FirstOrDefault().Value),
-                                                     TagScore = nullableTagScoreElement == null || string.IsNullOrWhiteSpace(nullableTagScoreElement.Value) ? (decimal?)null : Convert.ToDecimal(nullableTagScoreElement.Value)
+                                                     item.Elements("RawScore").FirstOrDefault().Value, System.Globalization.CultureInfo.InvariantCulture),
+                                                     ScaleScore = Convert.ToDecimal(item.Elements("ScaleScore").FirstOrDefault().Value, System.Globalization.CultureInfo.InvariantCulture),
+                                                     TagScore = nullableTagScoreElement == null || string.IsNullOrWhiteSpace(nullableTagScoreElement.Value) ? (decimal?)null : Convert.ToDecimal(nullableTagScoreElement.Value, System.Globalization.CultureInfo.InvariantCulture)
                                                  };
                         scaleScore.ScaleScoreItems.Add(scaleScoreItem);
                     }
