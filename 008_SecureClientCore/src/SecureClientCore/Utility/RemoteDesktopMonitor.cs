@@ -121,8 +121,9 @@ namespace SecureClientCore.Utility
             {
                 Logger.LogError(Constants.EXCEPTION_STRING_PREFIX + e.Message, Constants.SECURECLIENT_CATEGORY, Constants.REMOTE_DESKTOP_MONITORING_THREAD_SOURCE_DETAILS, global::System.Convert.ToInt32(Constants.ERROR_EVENT_ID));
 
-                // Any other failure starts a fresh watcher thread and stores it, so Stop aborts
-                // the new thread. The running flag stays true throughout.
+                // Any other failure starts a fresh watcher thread after one interval and stores it,
+                // so Stop aborts the new thread. The running flag stays true throughout.
+                Thread.Sleep(1000 * Constants.REMOTE_DESKTOP_MONITORING_INTERVAL_IN_SECONDS);
                 RemoteDesktopMonitorThread = new Thread(RemoteDesktopMonitoringWatcher);
                 RemoteDesktopMonitorThread.Start();
             }
