@@ -77,7 +77,11 @@ namespace SecureClientCore.Utility
                                                                                                                   return String.Join(responseJoin, bzi.Select(ej => ej
                                                                                                                   .Attribute(Strings.FeedbackItemAttributeTargetEncoding).Value));
                                                                                                                 });
-                                                a.Attribute(Strings.FeedbackItemAttributeResponseDescribedby).Value = responseIsCaseSensitive.ToList().SingleOrDefault();
+                                                var weightedResponse = responseIsCaseSensitive.ToList().FirstOrDefault();
+                                                if (weightedResponse != null)
+                                                {
+                                                  a.Attribute(Strings.FeedbackItemAttributeResponseDescribedby).Value = weightedResponse;
+                                                }
                                               }
                                               return true;
                                               })
