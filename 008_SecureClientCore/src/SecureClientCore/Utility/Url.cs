@@ -50,9 +50,13 @@ namespace SecureClientCore.Utility
 
             url.Append('?');
 
+            var separator = "";
+
             foreach (var parameter in Parameters.Keys)
             {
-                url.AppendFormat("{0}={1}", parameter, Parameters[parameter]);
+                url.AppendFormat("{0}{1}={2}", separator, parameter, Parameters[parameter]);
+
+                separator = "&";
             }
 
             return url.ToString();
