@@ -21,14 +21,14 @@ namespace SecureClientCore.Utility
             }
 
             var document = new XDocument(xml);
-            return EscapeSpecialCharacters(document.ToString(SaveOptions.DisableFormatting));
+            return document.ToString(SaveOptions.DisableFormatting);
         }
 
-        public static string EscapeSpecialCharacters(string xml) => xml.Replace("&amp", "&")
-                                                                       .Replace("&gt", ">")
-                                                                       .Replace("&lt", "<")
-                                                                       .Replace("&apos", "'")
-                                                                       .Replace("&quot", "\"");
+        public static string EscapeSpecialCharacters(string xml) => xml.Replace("&gt;", ">")
+                                                                       .Replace("&lt;", "<")
+                                                                       .Replace("&apos;", "'")
+                                                                       .Replace("&quot;", "\"")
+                                                                       .Replace("&amp;", "&");
         public static string SerializeToXml<T>(T value)
         {
             var serializer = new XmlSerializer(typeof(T));
