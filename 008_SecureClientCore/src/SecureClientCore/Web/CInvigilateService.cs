@@ -102,6 +102,10 @@ namespace SecureClientCore.Web
 
                     throw new CCoreException(wex.InnerException, EErrorCodes.COMMUNICATION_FAILED);
                 }
+                catch (CCoreException)
+                {
+                    throw;
+                }
                 catch (Exception ex)
                 {
                     Logger.GetInstance().LogCriticalError(ex.Message, "CInvigilateService", "ModifyDurationForExamInstance", "728");
@@ -145,6 +149,10 @@ namespace SecureClientCore.Web
                     Logger.GetInstance().LogCriticalError(wex.Message, "CInvigilateService", "StoreFailedUploadForExamSession", "747");
 
                     throw new CCoreException(wex.InnerException, EErrorCodes.COMMUNICATION_FAILED);
+                }
+                catch (CCoreException)
+                {
+                    throw;
                 }
                 catch (Exception ex)
                 {
