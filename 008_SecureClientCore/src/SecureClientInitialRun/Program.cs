@@ -246,7 +246,7 @@ namespace SecureClientInitialRun
             var result = new List<string>();
             for (var i = 0; i < args.Length; i++)
             {
-                var parts = args[i].Split('-');
+                var parts = args[i].TrimStart('-').Split('-');
                 string first = parts[0].ToLower();
                 string firstPart = first.StartsWith("-")
                     ? first : "-" + first;
