@@ -48,7 +48,7 @@ namespace Surpass.BusinessLogic.QuestionPicker.Branching
                 return new QuestionPickerResponse
                 {
                     NextItems = itemIds,
-                    IsItemGroup = itemIds.Count > 0,
+                    IsItemGroup = itemIds.Count > 1,
                     IsEndOfSection = !itemIds.Any()
                 };
             }
@@ -69,7 +69,7 @@ namespace Surpass.BusinessLogic.QuestionPicker.Branching
                     return new QuestionPickerResponse
                     {
                         NextItems = nextItems,
-                        IsItemGroup = nextItems.Count > 0,
+                        IsItemGroup = nextItems.Count > 1,
                         IsEndOfSection = !nextItems.Any()
                     };
                 }
@@ -78,6 +78,11 @@ namespace Surpass.BusinessLogic.QuestionPicker.Branching
             {
                 exc.ItemId = ruleItem.ItemId;
                 throw;
+            }
+
+            if (!nextItems.Any())
+            {
+                return new QuestionPickerResponse {IsEndOfSection = true};
             }
 
             return GetNextItem(lastItemReponse, nextItems.Select(ex => ex.ItemId).FirstOrDefault());
