@@ -57,7 +57,7 @@ namespace Surpass.BusinessLogic.QuestionPicker.Branching.Utility
             {
                 // otherwise let look at the rules in the group
 
-                var itemIdInItemGroup = string.Join("||", itemRule.ItemGroup.Select(o => o.ItemId).ToArray());
+                var itemIdInItemGroup = itemRule.ItemGroup.Select(o => o.ItemId).ToArray();
 
                 // else we have a group of Items
                 return itemIdInItemGroup.Contains(currentItemId);
