@@ -103,11 +103,14 @@ namespace Surpass.Common.DesktopManagement
             }
 
             // Если в списке запущенных процессов нет указанного процесса, добавим его в таковой
-            if (_launchedProcesses.All(a => a.Id != process.Id))
+            lock (_launchedProcesses)
             {
-                process.Exited += ProcessExit;
-                _launchedProcesses.Add(process);
-                TryToRaiseProcessStartedEvent(process, MonitoredProcessType.Expected);
+                if (_launchedProcesses.All(a => a.Id != process.Id))
+                {
+                    process.Exited += ProcessExit;
+                    _launchedProcesses.Add(process);
+                    TryToRaiseProcessStartedEvent(process, MonitoredProcessType.Expected);
+                }
             }
 
             return process;
@@ -161,6 +164,7 @@ namespace Surpass.Common.DesktopManagement
             }
 
             _processMonitorRunning = true;
+            _processMonitorThread = new Thread(ProcessMonitorThread);
             _processMonitorThread.Start();
         }
         #endregion
@@ -187,9 +191,13 @@ namespace Surpass.Common.DesktopManagement
 
             IEnumerable<IProcess> processesWeCanControl = runningProcesses
                                                       .Where(a => a.Id != currentProcessId);
-            IProcess[] processesWeExecuted = _launchedProcesses
-            .Where(a => !a.IsExiting)
-            .ToArray();
+            IProcess[] processesWeExecuted;
+            lock (_launchedProcesses)
+            {
+                processesWeExecuted = _launchedProcesses
+                .Where(a => !a.IsExiting)
+                .ToArray();
+            }
             List<IProcess> foundUnexpectedProcesses = processesWeCanControl
                      .Except(processesWeExecuted, new ProcessEqualityComparer())
                      .Except(_monitoredExpectedProcesses, new ProcessEqualityComparer())
@@ -282,9 +290,12 @@ namespace Surpass.Common.DesktopManagement
             TryToRaiseProcessStoppedEvent(process, MonitoredProcessType.Expected);
 
             // Далее исключаем его из списка запущенных.
-            if (_launchedProcesses.Any(c => c.Id == process.Id))
+            lock (_launchedProcesses)
             {
-                _launchedProcesses.Remove(process);
+                if (_launchedProcesses.Any(c => c.Id == process.Id))
+                {
+                    _launchedProcesses.Remove(process);
+                }
             }
         }
         #endregion
