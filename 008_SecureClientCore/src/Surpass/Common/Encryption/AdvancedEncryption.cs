@@ -149,7 +149,7 @@ namespace Surpass.Common.Encryption
             #endregion Sanity Checks
 
             using (var streamIn = File.OpenRead(fileIn))
-            using (var streamOut = File.OpenWrite(fileOut))
+            using (var streamOut = File.Create(fileOut))
             {
                 Encrypt(streamIn, streamOut, password, cacheKey);
             }
@@ -281,7 +281,7 @@ namespace Surpass.Common.Encryption
             #endregion Sanity Checks
 
             using (var streamIn = File.OpenRead(fileIn))
-            using (var streamOut = File.OpenWrite(fileOut))
+            using (var streamOut = File.Create(fileOut))
             {
                 Decrypt(streamIn, streamOut, password);
             }
