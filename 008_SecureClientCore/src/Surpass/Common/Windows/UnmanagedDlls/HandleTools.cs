@@ -122,7 +122,7 @@ namespace Surpass.Common.Windows.UnmanagedDlls
                     }
 
                     // Create a string out of the memory we allocated
-                    fileName = Marshal.PtrToStringUni((IntPtr)((int)ptrObjectName + PreambleObjectNameLocationOffset), (objectNameBufferSize - PreambleObjectNameLocationOffset) / 2);
+                    fileName = Marshal.PtrToStringUni((IntPtr)((long)ptrObjectName + PreambleObjectNameLocationOffset), (objectNameBufferSize - PreambleObjectNameLocationOffset) / 2);
 
                     // The string will be an FQ name to a file, e.g \Device\HarddiskVolume5\Windows\System32\en-US\notepad.exe.mui
                     success = fileName.Length > 1;
@@ -190,7 +190,7 @@ namespace Surpass.Common.Windows.UnmanagedDlls
                     returnLength, 
                     out returnLength) == NTStatus.Success)
                 {
-                    return Marshal.PtrToStringUni((IntPtr)((int)ptrHandleTokenName + HandleNameTokenOffset));
+                    return Marshal.PtrToStringUni((IntPtr)((long)ptrHandleTokenName + HandleNameTokenOffset));
                 }
             }
             finally
@@ -211,7 +211,7 @@ namespace Surpass.Common.Windows.UnmanagedDlls
         /// <returns>True if found, otherwise false</returns>
         private bool GetHandleTypeFromToken(string token, out SystemHandleType handleType)
         {
-            for (var index = 0; index < HandleTypeTokenCount; index++)
+            for (var index = 2; index < HandleTypeTokenCount; index++)
             {
                 if (HandleTypeTokens[index] != token)
                 {
