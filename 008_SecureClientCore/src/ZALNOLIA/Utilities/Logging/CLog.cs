@@ -336,7 +336,7 @@ namespace ZALNOLIA.Utilities.Logging
                             if (firstIdx < 0) continue;
                             var secondIdx = serializedAttribute.IndexOf("</CustomText>", StringComparison.Ordinal);
                             if (secondIdx < 0) continue;
-                            customText = serializedAttribute.Substring(firstIdx + "<CustomText xsi:type=\"xsd:string\">".Length, secondIdx - firstIdx - "</CustomText>".Length + 1);
+                            customText = serializedAttribute.Substring(firstIdx + "<CustomText xsi:type=\"xsd:string\">".Length, secondIdx - firstIdx - "<CustomText xsi:type=\"xsd:string\">".Length);
                             break;
                           }
                           catch
