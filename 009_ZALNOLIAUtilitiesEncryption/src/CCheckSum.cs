@@ -20,7 +20,7 @@ namespace ZALNOLIA.Utilities.Encryption
 
                     foreach (byte b in m_SHA1Provider.Hash)
                     {
-                        sb.Append(String.Format("{0:X1}", b));
+                        sb.Append(String.Format("{0:X2}", b));
                     }
                 }
             }
