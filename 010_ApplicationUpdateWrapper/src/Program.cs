@@ -1,6 +1,7 @@
 using System;
 using System.Configuration;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Xml;
 using ZALNOLIA.Updater;
@@ -68,7 +69,7 @@ namespace Application_Update_Wrapper
 
                 try
                 {
-                    currentVersion = decimal.Parse(versionNode.InnerText);
+                    currentVersion = decimal.Parse(versionNode.InnerText, CultureInfo.InvariantCulture);
                 }
                 catch (Exception exc)
                 {
