@@ -82,7 +82,7 @@ namespace Surpass.Common.Utility.Xml.Shared {
             string stringValue = attribute.Value;
             // A missing or empty attribute gives the default; text that does not parse makes the
             // converter throw rather than fall back.
-            return String.IsNullOrEmpty (stringValue) ? defaultValue : (T)converter.ConvertFromString (stringValue);
+            return String.IsNullOrEmpty (stringValue) ? defaultValue : (T)converter.ConvertFromInvariantString (stringValue);
         }
 
         /// <summary>
@@ -100,7 +100,7 @@ namespace Surpass.Common.Utility.Xml.Shared {
             // Value concatenates all descendant text, so for <a>1<b>2</b></a> the string is "12".
             string stringValue = element.Value;
 
-            return String.IsNullOrEmpty (stringValue) ? defaultValue : (T) converter.ConvertFromString (stringValue);
+            return String.IsNullOrEmpty (stringValue) ? defaultValue : (T) converter.ConvertFromInvariantString (stringValue);
         }
 
         /// <summary>
@@ -122,7 +122,7 @@ namespace Surpass.Common.Utility.Xml.Shared {
 
             string stringValue = attribute;
 
-            return String.IsNullOrEmpty (stringValue) ? defaultValue : (T) converter.ConvertFromString (stringValue);
+            return String.IsNullOrEmpty (stringValue) ? defaultValue : (T) converter.ConvertFromInvariantString (stringValue);
         }
 
         #endregion
