@@ -66,7 +66,7 @@ namespace Surpass.BusinessLogic.QuestionPicker.Branching
       // group.
       if (string.IsNullOrEmpty(currentItemId))
       {
-        if (m_branchingSectionRules.ItemRules != null)
+        if (m_branchingSectionRules.ItemRules != null && m_branchingSectionRules.ItemRules.Any())
         {
           var nextItemRule = m_branchingSectionRules.ItemRules.FirstOrDefault();
           var nextItemIds = getNextItemIds(nextItemRule);
@@ -116,8 +116,12 @@ namespace Surpass.BusinessLogic.QuestionPicker.Branching
       }
 
       // When the condition fails, the rule is skipped by recursing as if its first item had just
-      // been delivered, which moves on to the rule after it. An empty rule gives null and ends the
-      // section.
+      // been delivered, which moves on to the rule after it. An empty rule ends the section.
+      if (!mappedResponses.Any())
+      {
+        return new QuestionPickerResponse {IsEndOfSection = true};
+      }
+
       return GetNextItem(previousResponses, mappedResponses.Select(x => x.ItemId).FirstOrDefault());
     }
 
