@@ -40,6 +40,8 @@ namespace Surpass.Common.CustomEditors.CustomEditorForm
                     return;
 
                 _saving = true;
+                try
+                {
                 var savingAttempts = new List<Exception> { };
                 var fileExtension = Path.GetExtension(fileLocation).ToLower();
                 for (var i = 0; i < MaxSavingAttempts; i++)
@@ -70,7 +72,11 @@ namespace Surpass.Common.CustomEditors.CustomEditorForm
                     }
                 }
                 
-                _saving = false;
+                }
+                finally
+                {
+                    _saving = false;
+                }
             }
         }
 
