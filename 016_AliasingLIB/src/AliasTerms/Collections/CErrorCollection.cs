@@ -17,8 +17,8 @@ namespace Aliasing.LIB.AliasTerms.Collections
         private List<CError> m_errors;
 
         /// <summary>
-        /// Lookup index keyed by error id. It is filled only by AddError, so errors that reach the
-        /// list through the Errors setter or XML deserialization are not found by GetErrorById.
+        /// Lookup index keyed by error id. Only AddError fills it, so GetErrorById falls back to the
+        /// list for errors that reach it through the Errors setter or XML deserialization.
         /// </summary>
         private Dictionary<string, CError> m_errorDictionary;
 
@@ -71,7 +71,8 @@ namespace Aliasing.LIB.AliasTerms.Collections
         {
             if (!m_errorDictionary.ContainsKey(id.ToString(CultureInfo.InvariantCulture)))
             {
-                return string.Empty;
+                CError found = m_errors.FindLast(e => e != null && e.id == id.ToString(CultureInfo.InvariantCulture));
+                return found == null ? string.Empty : found.errorMessage;
             }
 
             CError result = m_errorDictionary[id.ToString(CultureInfo.InvariantCulture)];
