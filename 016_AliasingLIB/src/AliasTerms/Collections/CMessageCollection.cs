@@ -16,8 +16,8 @@ namespace Aliasing.LIB.AliasTerms.Collections
         private List<CMessage> m_messages;
 
         /// <summary>
-        /// Index keyed by message name. Only AddMessage fills it, so messages set through the
-        /// Messages property or loaded by XmlSerializer are invisible to the lookups.
+        /// Index keyed by message name. Only AddMessage fills it, so the lookups fall back to the list
+        /// for messages set through the Messages property or loaded by XmlSerializer.
         /// </summary>
         private Dictionary<string, CMessage> m_messageDictionary;
 
@@ -78,6 +78,12 @@ namespace Aliasing.LIB.AliasTerms.Collections
                 return m_messageDictionary[messageName].Message;
             }
 
+            CMessage found = m_messages.FindLast(m => m != null && m.Name == messageName);
+            if (found != null)
+            {
+                return found.Message;
+            }
+
             return string.Empty;
         }
         /// <summary>
@@ -91,6 +97,12 @@ namespace Aliasing.LIB.AliasTerms.Collections
             if (m_messageDictionary.ContainsKey(messageName))
             {
                 return m_messageDictionary[messageName].PDFName;
+            }
+
+            CMessage found = m_messages.FindLast(m => m != null && m.Name == messageName);
+            if (found != null)
+            {
+                return found.PDFName;
             }
 
             return string.Empty;
