@@ -17,9 +17,9 @@ namespace Aliasing.LIB.AliasTerms.Collections
         private List<CPermission> m_permissions;
 
         /// <summary>
-        /// Index keyed by permission id as text. Only AddPermission fills it, so permissions
-        /// assigned through the Permissions setter or by deserialization are not found by
-        /// GetPermissionById.
+        /// Index keyed by permission id as text. Only AddPermission fills it, so GetPermissionById
+        /// falls back to the list for permissions assigned through the Permissions setter or by
+        /// deserialization.
         /// </summary>
         private Dictionary<string, CPermission> m_permissionDictionary;
 
@@ -76,6 +76,14 @@ namespace Aliasing.LIB.AliasTerms.Collections
             if (m_permissionDictionary.ContainsKey(key))
             {
                 return m_permissionDictionary[key].permission;
+            }
+
+            for (int i = m_permissions.Count - 1; i >= 0; i--)
+            {
+                if (m_permissions[i] != null && m_permissions[i].id == key)
+                {
+                    return m_permissions[i].permission;
+                }
             }
 
             return string.Empty;
