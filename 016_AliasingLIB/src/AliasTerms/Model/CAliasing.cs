@@ -62,7 +62,7 @@ namespace Aliasing.LIB.AliasTerms.Model
 
 		private void setKeywords(XmlNode keywordsXml)
 		{
-			var keywords = keywordsXml.SelectNodes("word");
+			var keywords = keywordsXml == null ? null : keywordsXml.SelectNodes("word");
 			if (keywords == null)
 			{
 				return;
@@ -289,8 +289,11 @@ namespace Aliasing.LIB.AliasTerms.Model
 
 			// Set the messages.
 			var messagesXml = aliasingXml.SelectSingleNode("//messages");
-			// A document with no <messages> element passes null here.
-			setMessages(messagesXml);
+			// A document with no <messages> element skips this step.
+			if (messagesXml != null)
+			{
+				setMessages(messagesXml);
+			}
 
 			// Set the months.
 			var monthsXml = aliasingXml.SelectSingleNode("//months");
