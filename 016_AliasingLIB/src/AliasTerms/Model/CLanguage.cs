@@ -24,8 +24,16 @@ namespace Aliasing.LIB.AliasTerms.Model
 		public String isdefault { get; set; }
 
 		// If the language is right-to-left rather than left-to-right.
-		[XmlAttribute("rtl")]
+		[XmlIgnore]
 		private String direction { get; set; }
+
+		// Serialized form of the right-to-left setting.
+		[XmlAttribute("rtl")]
+		public String rtl
+		{
+			get { return direction; }
+			set { direction = value; }
+		}
 
 		// If the documents will use this langauge.
 		[XmlAttribute("used")]
