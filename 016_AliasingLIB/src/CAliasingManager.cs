@@ -46,6 +46,8 @@ namespace Aliasing.LIB
 
         private CLanguageManager m_LanguageManager;
 
+        private readonly object m_languageLock = new object();
+
         /// <summary>
         /// Holds the most recently built terms. Callers read results from m_CachedTerms by key, not
         /// from this field.
@@ -199,17 +201,17 @@ namespace Aliasing.LIB
 
         /// <summary>
         /// Builds a new CLanguageManager each call, so its parsed language collection is never
-        /// reused across calls. m_language is only replaced when a code is given, so an earlier
-        /// language's numeral type can linger after a call with an empty code.
+        /// reused across calls. m_language is cleared when no code is given, so base files use no
+        /// language-specific numeral type.
         /// </summary>
         private void buildLanguage(string languageCode = "")
         {
-            if (!string.IsNullOrEmpty(this.m_LanguageXml))
+            lock (this.m_languageLock)
             {
-                this.m_LanguageManager = new CLanguageManager(this.m_LanguageXml);
-                if (!string.IsNullOrEmpty(languageCode))
+                if (!string.IsNullOrEmpty(this.m_LanguageXml))
                 {
-                    this.m_language = this.m_LanguageManager.GetLanguageFromCode(languageCode);
+                    this.m_LanguageManager = new CLanguageManager(this.m_LanguageXml);
+                    this.m_language = string.IsNullOrEmpty(languageCode) ? null : this.m_LanguageManager.GetLanguageFromCode(languageCode);
                 }
             }
         }
@@ -389,18 +391,24 @@ namespace Aliasing.LIB
         /// </summary>
         private CAliasTerms getAliasTerms(string languageCode, string sharedPath, string clientPath, string deliveryStylePath, bool includeDelivery, string aliasingDeltaPath)
         {
-            buildLanguage(languageCode);
-
-            var sharedAliasing = createAliasObjectFromFile(sharedPath);
-            var clientAliasing = createAliasObjectFromFile(clientPath);
+            CAliasing sharedAliasing;
+            CAliasing clientAliasing;
             CAliasing deliveryStyleAliasing = null;
-            // The delivery style layer stays null unless a style path was supplied.
-            // synchroniseData then skips it.
-            if (includeDelivery)
+            CAliasing alasingDeltaAliasing;
+            lock (this.m_languageLock)
             {
-                deliveryStyleAliasing = createAliasObjectFromFile(deliveryStylePath);
+                buildLanguage(languageCode);
+
+                sharedAliasing = createAliasObjectFromFile(sharedPath);
+                clientAliasing = createAliasObjectFromFile(clientPath);
+                // The delivery style layer stays null unless a style path was supplied.
+                // synchroniseData then skips it.
+                if (includeDelivery)
+                {
+                    deliveryStyleAliasing = createAliasObjectFromFile(deliveryStylePath);
+                }
+                alasingDeltaAliasing = this.createAliasObjectFromAliasingDeltaFile(languageCode, aliasingDeltaPath);
             }
-            var alasingDeltaAliasing = this.createAliasObjectFromAliasingDeltaFile(languageCode, aliasingDeltaPath);
 
             var aliasTerms = new CAliasTerms();
 
@@ -475,9 +483,8 @@ namespace Aliasing.LIB
                 checkingDeliveryPath = true;
                 deliveryStylePath = getDeliveryStylePath(examDeliveryStylePath, languageCode);
             }
-            // The forPackage suffix is only added on the delivery branch. A central, non-delivery
-            // package request therefore shares the "central_" key, although getSharedPath picked
-            // the package files.
+            // The forPackage suffix is added for both central and delivery keys, since
+            // getSharedPath picks the package files in either case.
             key = string.Format(CultureInfo.InvariantCulture, "central_{0}", languageCode);
             if (delivery)
             {
@@ -486,10 +493,10 @@ namespace Aliasing.LIB
                 {
                     key = string.Format(CultureInfo.InvariantCulture, "deliveryStyle_{0}_{1}", languageCode, examDeliveryStylePath);
                 }
-                if (forPackage)
-                {
-                    key += "_package";
-                }
+            }
+            if (forPackage)
+            {
+                key += "_package";
             }
             if (!string.IsNullOrEmpty(aliasingDeltaPath))
             {
@@ -634,9 +641,9 @@ namespace Aliasing.LIB
 
         public bool CheckLanguageExists(string languageCode)
         {
-            // Uses the manager from the last buildLanguage call. It is null until
-            // DefaultLanguageCode, GetAvailableLanguagesInXmlString or a terms load has run with
-            // LanguageXml set.
+            // Rebuilds the language manager from LanguageXml first, as the other language
+            // lookups do.
+            this.buildLanguage();
             return m_LanguageManager.CheckLanguageExists(languageCode);
         }
 
