@@ -63,9 +63,9 @@ namespace Aliasing.LIB.Utilities
                     serializer.Serialize(streamWriter, obj, namespaces);
                 }
 
-                // Length is read after the writer has been disposed, so it includes every flushed
-                // byte.
-                return memoryStream.Length;
+                // The byte count is read after the writer has been disposed, so it includes every
+                // flushed byte; ToArray still works on the closed MemoryStream.
+                return memoryStream.ToArray().LongLength;
             }
             catch(InvalidOperationException)
             {
