@@ -218,7 +218,7 @@ namespace ZALNOLIA.SecureAssess.Core.DocumentReport
 				isAliased = Convert.ToBoolean(tagToProcess.Attributes["aliased"].Value);
 			}
 
-			XmlText nodeTextNode = (XmlText)findTextNodeChild(tagToProcess);
+			XmlCharacterData nodeTextNode = (XmlCharacterData)findTextNodeChild(tagToProcess);
 			if (nodeTextNode == null)
 			{
 				nodeTextNode = m_DocumentToProcess.CreateTextNode(String.Empty);
@@ -273,14 +273,14 @@ namespace ZALNOLIA.SecureAssess.Core.DocumentReport
 			string formatFunction = getTextFormatOnlyFunctionFormat(configXpath);
 			string culture = getTextFormatOnlyCulture(configXpath);
 
-			XmlText tagToProcessTextNode = (XmlText)findTextNodeChild(tagToProcess);
+			XmlCharacterData tagToProcessTextNode = (XmlCharacterData)findTextNodeChild(tagToProcess);
 			if (tagToProcessTextNode == null)
 			{
 				tagToProcessTextNode = m_DocumentToProcess.CreateTextNode(String.Empty);
 				tagToProcess.AppendChild(tagToProcessTextNode);
 			}
 
-			XmlText parentTextNode = (XmlText)findTextNodeChild(tagToProcess.ParentNode);
+			XmlCharacterData parentTextNode = (XmlCharacterData)findTextNodeChild(tagToProcess.ParentNode);
 			if (parentTextNode == null)
 			{
 				parentTextNode = m_DocumentToProcess.CreateTextNode(String.Empty);
