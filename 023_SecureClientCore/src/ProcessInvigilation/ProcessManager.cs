@@ -111,7 +111,8 @@ namespace ProcessInvigilation
 
 		private void CloseProcessMatches(System.Diagnostics.Process process)
 		{
-			if (_registryEntries != null && _registryEntries.Exists(process.ProcessName) == false && process.ProcessName.Contains(Literals.SurpassSecureClient) == false)
+			var registryEntries = _registryEntries;
+			if ((registryEntries == null || registryEntries.Exists(process.ProcessName) == false) && process.ProcessName.Contains(Literals.SurpassSecureClient) == false)
 				return;
 
 			using (var handler = new Process2Monitor(new ExtendedProcess(process)))
