@@ -100,6 +100,11 @@ namespace Ralrevex.Common.DesktopManagement.ProcessStarter
                 ref startupInfo,
                 ref processInformation);
 
+            if (processInformation.DwProcessId == 0)
+            {
+                throw new InvalidOperationException(string.Format(CultureInfo.CurrentCulture, "Unable to start process {0}", path));
+            }
+
             Thread.Sleep(TimeSpan.FromSeconds(1));
 
             return processInformation.DwProcessId;
