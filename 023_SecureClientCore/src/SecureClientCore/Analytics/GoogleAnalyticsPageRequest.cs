@@ -61,7 +61,7 @@ namespace SecureClientCore.Analytics
             {
                 {"utmwv", "5.1.6"},
 
-                {"utmac", "MO-00000000-0"},
+                {"utmac", this.GoogleTrackingId},
 
                 {"utmdt", this.GoogleTrackingId},
                 {"utmvid", this.VisitorId},
@@ -92,7 +92,7 @@ namespace SecureClientCore.Analytics
                 seperator = "&";
             }
 
-            return new Uri((uri == null ? null : uri.ToString()) + sb);
+            return new Uri((uri == null ? null : uri.ToString()) + "?" + sb);
         }
     }
 }
