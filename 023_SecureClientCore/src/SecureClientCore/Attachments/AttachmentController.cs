@@ -275,7 +275,7 @@ namespace SecureClientCore.Attachments
             executableFilePath = ModifyExecutableFilePathIfSimulationEnabled(executableFilePath, loadingAttachmentParameters);
 
             if (loadingAttachmentParameters.IsSourceMaterial && _commandLineArgs.ByodEnabled &&
-                _commandLineArgs.OfficeSimulationEnabled)
+                _commandLineArgs.OfficeSimulationEnabled && !string.IsNullOrEmpty(executableFilePath))
             {
                 executableFilePath = LowerCaseExecutableFilePath(executableFilePath);
             }
