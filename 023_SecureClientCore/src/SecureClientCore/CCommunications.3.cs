@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Xml;
 using CefSharp;
 using SecureClientCore.Local;
@@ -40,13 +41,13 @@ namespace SecureClientCore
                 }
 
                 var validateKeyCodeResponseXDocument = Surpass.Common.Utility.Xml.XDocument.XDocumentZalnolia.SafeParse(validateKeyCodeResponseXml);
-                var secureStyleProfileIdElement = validateKeyCodeResponseXDocument.XPathSelectElement("./Exam/@SecureStyleProfileId");
+                var secureStyleProfileIdElement = ((System.Collections.IEnumerable)validateKeyCodeResponseXDocument.XPathEvaluate("./Exam/@SecureStyleProfileId")).Cast<XAttribute>().FirstOrDefault();
                 m_localExam.SecureAssessStyeProfileId = (secureStyleProfileIdElement == null) ? 0 : int.Parse(secureStyleProfileIdElement.Value);
 
-                var itemBankStyleProfileIdElement = validateKeyCodeResponseXDocument.XPathSelectElement("/SecureClient/@ItemBankStyleProfileId");
+                var itemBankStyleProfileIdElement = ((System.Collections.IEnumerable)validateKeyCodeResponseXDocument.XPathEvaluate("/SecureClient/@ItemBankStyleProfileId")).Cast<XAttribute>().FirstOrDefault();
                 m_localExam.ItemBankStyleProfileId = (itemBankStyleProfileIdElement == null) ? 0 : int.Parse(itemBankStyleProfileIdElement.Value);
 
-                var itemBankStyeProfileVersionElement = validateKeyCodeResponseXDocument.XPathSelectElement("./SecureClient/@ItemBankStyleProfileVersion");
+                var itemBankStyeProfileVersionElement = ((System.Collections.IEnumerable)validateKeyCodeResponseXDocument.XPathEvaluate("./SecureClient/@ItemBankStyleProfileVersion")).Cast<XAttribute>().FirstOrDefault();
                 m_localExam.ItemBankStyeProfileVersion = (itemBankStyeProfileVersionElement == null) ? 0 : int.Parse(itemBankStyeProfileVersionElement.Value);
 
                 validateKeyCodeResponseXml = refreshValidateKeycodeResponse(keycode, hash, validateKeyCodeResponseXml);
