@@ -319,8 +319,10 @@ namespace SecureClientCore
                             }
                         }
                     }
-                    catch
+                    catch (Exception ex)
                     {
+                        Logger.GetInstance().LogCriticalError(ex.Message, "SyncSecureLocalLogsintoSecureAsessCentralserverSync", "xmlParsingErrors", (int)EErrorCodes.ERR_UNKNOWN);
+                        szReturn = m_helper.BuildFullReturn(ex.Message, (int)EErrorCodes.ERR_UNKNOWN);
                     }
                 }
             }
