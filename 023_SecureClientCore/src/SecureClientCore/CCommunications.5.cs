@@ -499,7 +499,7 @@ namespace SecureClientCore
         {
             var results = "";
             string methodName = "svw";
-            results = m_documentsService.UploadDocument(documentId, itemId, examSessionId, fileName, maxFileSize, Encoding.ASCII.GetBytes(fileData));
+            results = m_documentsService.UploadDocument(documentId, itemId, examSessionId, fileName, maxFileSize, Encoding.UTF8.GetBytes(fileData));
             buildReturnData(results, methodName);
         }
 
@@ -519,7 +519,7 @@ namespace SecureClientCore
             results = m_documentsService.GetUploadedDocument(itemId, examSessionId, documentId, ref data);
             if (results.StartsWith("<?xml version") == true)
             {
-                response = Encoding.ASCII.GetString(data);
+                response = Encoding.UTF8.GetString(data);
             }
             results = string.Format("<svg document='{0}' />", response);
             buildReturnData(results, methodName);
