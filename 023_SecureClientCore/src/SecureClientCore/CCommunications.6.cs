@@ -178,8 +178,8 @@ namespace SecureClientCore
                 string filepath;
                 if (strError.ToLower().Contains("error"))
                 {
-                    filepath = filetype[1];
-                    string file = filetype[0].Trim();
+                    filepath = filetype.Length > 1 ? filetype[filetype.Length - 1] : string.Empty;
+                    string file = (filetype.Length > 1 ? string.Join(".", filetype, 0, filetype.Length - 1) : fileName).Trim();
 
                     m_fileDialog = new SaveFileDialog()
                     {
