@@ -32,7 +32,7 @@ namespace SecureClientCore
             try
             {             
                 DataTable result = m_syncController.GetCentreSyncInfoFromId(sudffix);
-                string returnString = string.Empty;
+                string returnString = "<syncinfostore>";
                 for (int i = 0; i < result.Rows.Count; i++)
                 {
                     returnString += "<syncinfo>" + result.Rows[i]["CentreId"].ToString() + "</syncinfo>";
@@ -213,6 +213,7 @@ namespace SecureClientCore
         private void AsynchronousResponseUpload()
         {
             StopScheduledResponseUploadThread();
+            m_isServerCommunicationThreadRunning = true;
             m_uploadAllCachedSubmittedExamsThread = new Thread(UploadAllCachedSubmittedExams);
             m_uploadAllCachedSubmittedExamsThread.Start();
         }
@@ -347,7 +348,7 @@ namespace SecureClientCore
             if (!m_localExam.IsDeliveryPlatformMatch(deliveryPlatform)
                 && (_switchToHtmlDriverEventArgs != null || _switchToFlashDriverEventArgs != null))
             {
-                errorCode = EErrorCodes.DELIVERYPLATFORMMISMATCH.ToString();
+                errorCode = Convert.ToInt32(EErrorCodes.DELIVERYPLATFORMMISMATCH).ToString();
             }
 
             errorAttribute.Value = errorCode;
