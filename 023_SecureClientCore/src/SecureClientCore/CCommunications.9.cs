@@ -59,7 +59,7 @@ namespace SecureClientCore
 			}
 
 			//Gets the element that tells if the exam is taken on the candidate's own device
-			XElement byodElement = instructionsBody.Element(Constants.C_BYOD_PARENT_TAG).Element(Constants.C_BYOD_SETTINGS_TAG).Element(Constants.C_BYOD_TAG);
+			XElement byodElement = instructionsBody.Element(Constants.C_BYOD_PARENT_TAG)?.Element(Constants.C_BYOD_SETTINGS_TAG)?.Element(Constants.C_BYOD_TAG);
 
 			if (byodElement != null)
 			{
@@ -350,7 +350,7 @@ namespace SecureClientCore
 
 			if (dialogResult == DialogResult.OK && !ExamTotalTimeIsComplete)
 			{
-				var fileExtension = Path.GetExtension(m_openFileDialog.FileName).Remove(0, 1).ToLower();
+				var fileExtension = Path.GetExtension(m_openFileDialog.FileName).TrimStart('.').ToLower();
 
 				if (inputFields.Contains(fileExtension))
 				{
