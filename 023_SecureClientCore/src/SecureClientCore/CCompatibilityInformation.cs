@@ -135,7 +135,7 @@ namespace SecureClientCore
                             dataRow[RequiredNode] = getLocalizedValue(childNode[RequiredNode]);
                             dataRow[AvailableNode] = getLocalizedValue(childNode[AvailableNode]);
 
-                            dataRow["image"] = convertImageToBytes(strSaveFolder);
+                            dataRow["image"] = childNode[ImageNode] != null ? convertImageToBytes(strSaveFolder + childNode[ImageNode].InnerText) : null;
 
                             dataTable.Rows.Add(dataRow);
                         }
