@@ -101,7 +101,7 @@ namespace SecureClientCore.CommandLineArgs
 
             for (var i = 0; i < originalArgs.Length; i++)
             {
-                var args = originalArgs[i].Split('=');
+                var args = originalArgs[i].Split(new[] { '=' }, 2);
                 var loweredKey = args[0].ToLower();
                 var intermediaryString =
                     loweredKey.StartsWith("-") ? loweredKey : "-" + loweredKey;
