@@ -141,6 +141,7 @@ namespace SecureClientCore.Data
             {
                 for (var i = 0; i < retryLimit; i++)
                 {
+                    var retrying = false;
                     /*
                      * https://stackoverflow.com/questions/35306647/is-connection-close-needed-in-entity-framework
                      */
@@ -156,14 +157,13 @@ namespace SecureClientCore.Data
                         }
                         else
                         {
-                            myCommand.ExecuteScalar();
                             result = 0;
                         }
                         return result != 0 ? (int)result : -1;
                     }
                     catch (SQLiteException ex)
                     {
-                        if (i >= retryLimit)
+                        if (i >= retryLimit - 1)
                         {
                             _logger.LogCriticalError(string.Format(CurrentAsm.fiw(159669), retryLimit), CurrentAsm.fiw(159612), CurrentAsm.fiw(159567), ItemResponse.eta(19));
                             if (errorCodeOnError == EErrorCodes.NULL_VALUE)
@@ -179,6 +179,7 @@ namespace SecureClientCore.Data
                         {
                             _logger.LogEvent(string.Format(CurrentAsm.fiw(159497), i), CurrentAsm.fiw(159612), CurrentAsm.fiw(159567), ItemResponse.eta(143));
                             Thread.Sleep(retryDelay);
+                            retrying = true;
                         }
                         var message = ex.Message;
                         if (ex.InnerException != null) message += ex.InnerException.Message;
@@ -189,7 +190,8 @@ namespace SecureClientCore.Data
                     }
                     finally
                     {
-                        myCommand.Dispose();
+                        if (!retrying)
+                            myCommand.Dispose();
                     }
                 }
             }
@@ -206,6 +208,7 @@ namespace SecureClientCore.Data
                 for (var i = 0; i < retryLimit; i++)
                 {
                     SQLiteDataReader reader = null;
+                    var retrying = false;
 
                     /*
                      * https://stackoverflow.com/questions/35306647/is-connection-close-needed-in-entity-framework
@@ -222,7 +225,7 @@ namespace SecureClientCore.Data
                     }
                     catch (SQLiteException ex)
                     {
-                        if (i >= retryLimit)
+                        if (i >= retryLimit - 1)
                         {
                             _logger.LogCriticalError(string.Format(CurrentAsm.fiw(159506), retryLimit), CurrentAsm.fiw(159453), CurrentAsm.fiw(159397), ItemResponse.eta(106));
                             if (errorCodeOnError == EErrorCodes.NULL_VALUE)
@@ -238,6 +241,7 @@ namespace SecureClientCore.Data
                         {
                             _logger.LogEvent(string.Format(CurrentAsm.fiw(159359), i), CurrentAsm.fiw(159453), CurrentAsm.fiw(159397), ItemResponse.eta(290));
                             Thread.Sleep(retryDelay);
+                            retrying = true;
                         }
 
                         var message = ex.Message;
@@ -248,7 +252,8 @@ namespace SecureClientCore.Data
                     }
                     finally
                     {
-                        myCommand.Dispose();
+                        if (!retrying)
+                            myCommand.Dispose();
                         if (reader != null)
                         {
                             reader.Close();
@@ -285,6 +290,7 @@ namespace SecureClientCore.Data
                 for (var i = 0; i < retryLimit; i++)
                 {
                     SQLiteDataReader reader = null;
+                    var retrying = false;
 
                     /*
                      * https://stackoverflow.com/questions/35306647/is-connection-close-needed-in-entity-framework
@@ -304,7 +310,7 @@ namespace SecureClientCore.Data
                     }
                     catch (SQLiteException ex)
                     {
-                        if (i >= retryLimit)
+                        if (i >= retryLimit - 1)
                         {
                             _logger.LogCriticalError(string.Format(CurrentAsm.fiw(159304), retryLimit), CurrentAsm.fiw(159283), CurrentAsm.fiw(159259), ItemResponse.eta(426));
                             if (errorCodeOnError == EErrorCodes.NULL_VALUE)
@@ -320,6 +326,7 @@ namespace SecureClientCore.Data
                         {
                             _logger.LogEvent(string.Format(CurrentAsm.fiw(158165), i), CurrentAsm.fiw(159283), CurrentAsm.fiw(159259), ItemResponse.eta(237));
                             Thread.Sleep(retryDelay);
+                            retrying = true;
                         }
 
                         var message = ex.Message;
@@ -330,7 +337,8 @@ namespace SecureClientCore.Data
                     }
                     finally
                     {
-                        myCommand.Dispose();
+                        if (!retrying)
+                            myCommand.Dispose();
                         if (reader != null)
                         {
                             reader.Close();
