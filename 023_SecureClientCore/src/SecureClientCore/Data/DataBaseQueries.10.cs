@@ -162,9 +162,11 @@ namespace SecureClientCore.Data
         public bool CheckForHumanMarkedExam(string examKeyCode)
         {
             string structure = GetDecryptedStructureXml(examKeyCode);
+            if (string.IsNullOrEmpty(structure))
+                return false;
             XmlDocument xmlDoc = new XmlDocument();
             xmlDoc.LoadXml(structure);
-            return xmlDoc.SelectSingleNode("//ExamSessionData/PrimaryExam/SuppressScoring").InnerText == "true";
+            return xmlDoc.SelectSingleNode("//ExamSessionData/PrimaryExam/SuppressScoring")?.InnerText == "true";
         }
 
         public string GetDecryptedStructureXml(string examKeyCode)
