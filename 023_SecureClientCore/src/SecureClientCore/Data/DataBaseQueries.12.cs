@@ -243,12 +243,13 @@ namespace SecureClientCore.Data
 
                         using (SQLiteDataReader reader = command.ExecuteReader())
                         {
-                            reader.Read();
+                            if (reader.Read())
+                            {
+                                var result = reader[0];
 
-                            var result = reader[0];
-
-                            if (result != DBNull.Value)
-                                    r = new Surpass.Common.Encryption.DpApiEncryption().ToSecureString((string)result);
+                                if (result != DBNull.Value)
+                                        r = new Surpass.Common.Encryption.DpApiEncryption().ToSecureString((string)result);
+                            }
                         }
 
 
