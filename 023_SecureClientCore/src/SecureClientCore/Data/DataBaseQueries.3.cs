@@ -45,7 +45,8 @@ namespace SecureClientCore.Data
                     c.Connection = _conn;
 
                     reader = c.ExecuteReader();
-                    reader.Read();
+                    if( !reader.Read() || reader.IsDBNull( 0 ) )
+                        throw new CCoreException( EErrorCodes.ErrorSqliteGetCompletionDate );
                     res = DateTime.Parse( reader[ 0 ].ToString() );
                     return res;
                 }
