@@ -481,19 +481,19 @@ namespace SecureClientCore.Data.Services.Documents
         {
             //read doumentsa associated for item response
             string documentsXml = GetDocumentListForItem(itemId, examSessionId);
-            documentsXml = documentsXml.ToLower();
+            documentsXml = documentsXml.ToLower().Replace("<![cdata[", "<![CDATA[");
 
             //get node belonging to itemid
             XmlDocument documents = new XmlDocument();
             documents.LoadXml(documentsXml);
             XmlNode node =
-                documents.SelectSingleNode("/ResultArea/Documents/Document[@id=\"" +
+                documents.SelectSingleNode("/resultarea/documents/document[filename=\"" +
                                            fileName.ToLower().Replace("'", "\\'") + "\"]");
 
             //check if we found a doc node and if an id is specified
             if (docId != 0 && node != null)
             {
-                return node.ParentNode.SelectSingleNode("Document[@id=\"" + docId.ToString() + "\"]") != null;
+                return node.SelectSingleNode("docid[.=\"" + docId.ToString() + "\"]") != null;
             }
 
             return node == null;
