@@ -31,7 +31,14 @@ namespace SecureClientCore.DocumentLauncher
             using (var officeKey = _registryKeyFactory.OpenBaseKey(RegistryHive.CurrentUser, RegistryView.Registry32))
             using (var excelKey = officeKey.OpenSubKey(excelKeyPath))
             {
-                officeVersion = excelKey.GetValue(null)
+                var versionValue = excelKey?.GetValue(null);
+
+                if (versionValue == null)
+                {
+                    throw new CCoreException(@"Windows registry error: cannot find path " + app, EErrorCodes.RegistryError);
+                }
+
+                officeVersion = versionValue
                                         .ToString()
                                         .Split('\\')
                                         .Last() + ".0";
