@@ -76,6 +76,11 @@ namespace SecureClientCore.ExternalTools.ApplicationTool
 
         private void KillSourceMaterialProcess()
         {
+            if (_runningAttachment is null)
+            {
+                return;
+            }
+
             _runningAttachment.Process.Exited -= Process_Exited;
 
             if (_runningAttachment.Process.HasExited)
