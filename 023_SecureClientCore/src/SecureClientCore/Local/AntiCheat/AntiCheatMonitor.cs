@@ -68,7 +68,7 @@ namespace SecureClientCore.Local.AntiCheat
                 isSafeWindow = true;
 
             var windowClassName = _helperMethods.GetWindowClassName(handle);
-            if (!isSafeWindow && windowText != "WorkerW")
+            if (!isSafeWindow && windowClassName != "WorkerW")
                 if (!windowText.Contains("Java"))
                     isSafeWindow = true;
             var window = new COpenedWindowDetails
