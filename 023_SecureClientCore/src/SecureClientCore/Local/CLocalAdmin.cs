@@ -608,7 +608,7 @@ namespace SecureClientCore.Local
                     {
                         if (info.Name == "ClientLogs.txt")
                         {
-                            string overVersion = destination.FullName + @"\" + ipAddress + "@ClientLogs.txt";
+                            string overVersion = destination.FullName + @"\" + string.Join("_", ipAddress.Split(Path.GetInvalidFileNameChars(), StringSplitOptions.RemoveEmptyEntries)) + "@ClientLogs.txt";
                             if (!File.Exists(overVersion))
                             {
                                 info.CopyTo(overVersion, true);
