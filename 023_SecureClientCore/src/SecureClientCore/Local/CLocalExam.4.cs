@@ -296,7 +296,7 @@ namespace SecureClientCore.Local
                     (int)EErrorCodes.ERROR_WHILE_RETRIEVING_ITEM_USER_ATTEMPTED);
                 throw new CCoreException(EErrorCodes.INVALID_STRUCTURE_XML);
             }
-            myUserAttemptedString = myUserAttemptedNode.Value;
+            myUserAttemptedString = myUserAttemptedNode.InnerText;
 
             XmlNode myViewingTimeNode = myItemNode.SelectSingleNode(@"AccruedFormViewingTime");
             if (myViewingTimeNode == null)
@@ -306,7 +306,7 @@ namespace SecureClientCore.Local
                     (int)EErrorCodes.ERROR_WHILE_RETRIEVING_ITEM_VIEWING_TIME);
                 throw new CCoreException(EErrorCodes.INVALID_STRUCTURE_XML);
             }
-            myViewingTimeString = myViewingTimeNode.Value;
+            myViewingTimeString = myViewingTimeNode.InnerText;
 
             XmlNode myUserMarkNode = myItemNode.SelectSingleNode(@"Review/Score");
             if (myUserMarkNode == null)
@@ -316,7 +316,7 @@ namespace SecureClientCore.Local
                     (int)EErrorCodes.ERROR_WHILE_RETRIEVING_ITEM_USER_MARK);
                 throw new CCoreException(EErrorCodes.INVALID_STRUCTURE_XML);
             }
-            myUserMarkString = myUserMarkNode.Value;
+            myUserMarkString = myUserMarkNode.InnerText;
 
             XmlNode myFlaggedNode = myItemNode.SelectSingleNode(@"Review/Flagged");
             if (myFlaggedNode == null)
@@ -326,22 +326,22 @@ namespace SecureClientCore.Local
                     (int)EErrorCodes.ERROR_WHILE_RETRIEVING_ITEM_FLAGGED);
                 throw new CCoreException(EErrorCodes.INVALID_STRUCTURE_XML);
             }
-            myFlaggedString = myFlaggedNode.Value;
+            myFlaggedString = myFlaggedNode.InnerText;
             XmlNode myVersionNode = myItemNode.SelectSingleNode(@"@version");
             if (myVersionNode != null)
                 myItemVersionString = myVersionNode.Value;
 
             XmlNode myMediaPlaysNode = myItemNode.SelectSingleNode(@"MediaPlays");
             if (myMediaPlaysNode != null)
-                myMediaPlaysString = myMediaPlaysNode.Value;
+                myMediaPlaysString = myMediaPlaysNode.InnerText;
 
             XmlNode mySessionIndexNode = myItemNode.SelectSingleNode(@"SessionIndex");
             if (mySessionIndexNode != null)
-                sessionIndexString = mySessionIndexNode.Value;
+                sessionIndexString = mySessionIndexNode.InnerText;
 
             XmlNode myCallIndexNode = myItemNode.SelectSingleNode(@"SessionIndex");
             if (myCallIndexNode != null)
-                callIndexString = myCallIndexNode.Value;
+                callIndexString = myCallIndexNode.InnerText;
         }
     }
 }
