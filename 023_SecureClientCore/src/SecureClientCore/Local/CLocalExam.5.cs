@@ -26,7 +26,7 @@ namespace SecureClientCore.Local
                 if (navExamConfigurationXPath == null || string.IsNullOrEmpty(navExamConfigurationXPath.Attributes["CurrentSectionId"].Value) ||
                     string.IsNullOrEmpty(navExamConfigurationXPath.Attributes["CurrentItemId"].Value))
                     throw new CCoreException(EErrorCodes.MISSING_SURPASS_NAVIGATION_XML_DATA);
-                XmlNode structExamConfigurationFromStructureDoc = myStructureDoc.SelectSingleNode("//surpass/exam[@id=" + "'" + "1a1a" + "']");
+                XmlNode structExamConfigurationFromStructureDoc = myStructureDoc.SelectSingleNode("//surpass/structure/exam");
                 if (structExamConfigurationFromStructureDoc == null)
                     throw new CCoreException(EErrorCodes.MISSING_SURPASS_STRUCTURE_XML_CURRENT_SECTION);
 
@@ -59,7 +59,7 @@ namespace SecureClientCore.Local
                             structExamConfigurationFromStructureDocWithSectionId.Attributes["viewedWelcomeSequence"].Value = examConfigurationNavViewedWelcomeSequence;
                         else
                         {
-                            XmlAttribute attribute = myNavDoc.CreateAttribute("viewedWelcomeSequence");
+                            XmlAttribute attribute = myStructureDoc.CreateAttribute("viewedWelcomeSequence");
                             attribute.Value = examConfigurationNavViewedWelcomeSequence;
                             structExamConfigurationFromStructureDocWithSectionId.Attributes.Append(attribute);
                         }
@@ -71,7 +71,7 @@ namespace SecureClientCore.Local
                             structExamConfigurationFromStructureDocWithSectionId.Attributes["currentSectionId"].Value = examConfigurationNavCurrentSectionValue;
                         else
                         {
-                            XmlAttribute attribute = myNavDoc.CreateAttribute("currentSectionId");
+                            XmlAttribute attribute = myStructureDoc.CreateAttribute("currentSectionId");
                             attribute.Value = examConfigurationNavCurrentSectionValue;
                             structExamConfigurationFromStructureDocWithSectionId.Attributes.Append(attribute);
                         }
