@@ -274,8 +274,8 @@ namespace SecureClientCore.Local
                     _xmlSB.AppendLine("<status>");
                     _xmlSB.AppendLine(string.Concat("    <examInstanceId>", examInstanceId.ToString(), "</examInstanceId>"));
                     _xmlSB.AppendLine(string.Concat("    <id>", _doc.DocumentElement.SelectSingleNode(@"id").InnerText, "</id>"));
-                    _xmlSB.AppendLine(string.Concat("    <current_item>", m_examIsDemoMode.ToString(), "</current_item>"));
-                    _xmlSB.AppendLine(string.Concat("    <time_remaining>", m_examIsAutoLaunched.ToString(), "</time_remaining>"));
+                    _xmlSB.AppendLine(string.Concat("    <current_item>", _doc.DocumentElement.SelectSingleNode(@"current_item").InnerText, "</current_item>"));
+                    _xmlSB.AppendLine(string.Concat("    <time_remaining>", _doc.DocumentElement.SelectSingleNode(@"time_remaining").InnerText, "</time_remaining>"));
                     _xmlSB.AppendLine("</status>");
 
                     statusXml = _xmlSB.ToString();
