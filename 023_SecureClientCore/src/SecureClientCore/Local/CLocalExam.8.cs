@@ -99,7 +99,7 @@ namespace SecureClientCore.Local
                     string hashedInput = m_helperMethods.HashStringUTF8(inputForHashing, m_salt);
                     result = m_assessmentServiceWeb.ValidateKeycodeForSecureClientAdminConsole(m_keycode, m_ExamInstanceId, secureClientAdminToken != null ? secureClientAdminToken : m_token, hashedInput);
 
-                    if (!result.StartsWith("Error("))
+                    if (result.StartsWith("Error("))
                     {
                         throw new CCoreException(result, EErrorCodes.RequestFromAdminConsoleNotCompleted);
                     }
@@ -151,7 +151,7 @@ namespace SecureClientCore.Local
 
                     XmlDocument tempStructureXmlDoc = new XmlDocument();
 
-                    if (!result.StartsWith("Error("))
+                    if (result.StartsWith("Error("))
                     {
                         m_logger.LogCriticalError(result, "SsndCandidateToken", "StartAdvancedDownloadExam", 1115);
                         throw new CCoreException(EErrorCodes.AdvDownloadStatusRequestFailed);
@@ -252,7 +252,7 @@ namespace SecureClientCore.Local
                 timeElapsedNode = extendedTimeNode.SelectSingleNode("secureClient/Send");
                 if (timeElapsedNode != null)
                 {
-                    if (timeElapsedNode.Value == "YES")
+                    if (timeElapsedNode.InnerText == "YES")
                         return;
                 }
                 int.TryParse(m_StructureXml.SelectSingleNode("/assessment/globalVariables/variable[@description='timeElapsedOnclient']").InnerText, out allowedTime);
@@ -272,14 +272,14 @@ namespace SecureClientCore.Local
             if (CConnection.GetInstance().IsConnected)
             {
                 result = m_InvigilateServiceWeb.ModifyDurationForExamInstance(m_token, m_ExamInstanceId, allowedTime, resultInsideUpload, hardStopDateTime);
-                if (!result.StartsWith("Error("))
+                if (result.StartsWith("Error("))
                 {
                     m_logger.LogCriticalError(result, "SsndCandidateToken", "ModifyDurationOnServerForUploadingByAdminConsole", 1125);
                     throw new CCoreException(EErrorCodes.RequestFromAdminConsoleNotCompleted);
                 }
                 if (timeElapsedNode != null)
                 {
-                    timeElapsedNode.Value = "YES";
+                    timeElapsedNode.InnerText = "YES";
                 }
                 //Encrypt All XML - bug 80373
                 object m_datalocker = m_data.StructureLock;
@@ -326,7 +326,7 @@ namespace SecureClientCore.Local
                     timeElapsedNode = extendedTimeNode.SelectSingleNode("secureClient/Send");
                     if (timeElapsedNode != null)
                     {
-                        if (timeElapsedNode.Value == "YES")
+                        if (timeElapsedNode.InnerText == "YES")
                         {
                             m_isExamDurationChanged = false;
                             return;
@@ -353,7 +353,7 @@ namespace SecureClientCore.Local
                 if (CConnection.GetInstance().IsConnected)
                 {
                     result = m_InvigilateServiceWeb.ModifyDurationForExamInstance(m_token, m_ExamInstanceId, allowedTime, resultInsideUpload, hardStopDateTime);
-                    if (!result.StartsWith("Error("))
+                    if (result.StartsWith("Error("))
                     {
                         m_logger.LogCriticalError(result, "SsndCandidateToken", "ModifyDurationOnServerForAutoUploading", 1129);
                     }
@@ -361,7 +361,7 @@ namespace SecureClientCore.Local
                     {
                         if (timeElapsedNode != null)
                         {
-                            timeElapsedNode.Value = "YES";
+                            timeElapsedNode.InnerText = "YES";
                         }
                         //Encrypt All XML - bug 80373
                         object m_datalocker = m_data.StructureLock;
@@ -412,7 +412,7 @@ namespace SecureClientCore.Local
                 result = m_data.ReplaceUploadedDocument(docId, itemId, examSessionId, assetName, asset);
             }
 
-            if (result == "Error(Insert or Update Document Failed)")
+            if (result != "Error(Insert or Update Document Failed)")
             {
                 return m_helperMethods.BuildSuccessfulResult("doc_id" + "|" + docId + "|" + "conversionUsed" + "|" + conversionUsed + "|" + "Insert or update asset successsful");
             }
