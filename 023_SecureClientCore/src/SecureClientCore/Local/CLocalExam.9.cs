@@ -189,6 +189,7 @@ namespace SecureClientCore.Local
                 catch (Exception e)
                 {
                     m_logger.LogError(e.Message);
+                    RegainSecureFileAccess(fullFilePath);
                     return;
                 }
 
