@@ -324,6 +324,7 @@ namespace SecureClientCore.Local.Models
                 }
             }
 
+            dataXml += "</dataxml>";
             return dataXml;
         }
 
