@@ -52,15 +52,15 @@ namespace SecureClientCore.Local.Models
 
             if (log.Data.Contains("End="))
             {
-                if (_duplicateLogs.Contains(log.Data.Replace("End=", "Request")))
+                if (_duplicateLogs.Contains(log.Data.Replace("End=", "Request=")))
                 {
-                    _duplicateLogs.Remove(_duplicateLogs.Find(r => r.Contains("Request")));
+                    _duplicateLogs.Remove(log.Data.Replace("End=", "Request="));
                 }
             }
 
             if (log.Data.Contains("Request=") && _duplicateLogs.Contains(log.Data.Replace("Request=", "End=")))
             {
-                _duplicateLogs.Remove(_duplicateLogs.Find(r => r.Contains("End")));
+                _duplicateLogs.Remove(log.Data.Replace("Request=", "End="));
             }
 
             if (!_duplicateLogs.Contains(log.Data))
