@@ -64,7 +64,7 @@ namespace SecureClientCore.Logging
         {
             if (_instance == null  && String.IsNullOrEmpty(CHelperMethods.ClientCode))
                 _instance = new Logger();
-            else if (_instance == null  || _clientCodeSet == false)
+            else if (!String.IsNullOrEmpty(CHelperMethods.ClientCode) && (_instance == null  || _clientCodeSet == false))
             {
                 var clientLogDirectory = System.AppDomain.CurrentDomain.BaseDirectory + @"logs\" + CHelperMethods.ClientCode;
                 Directory.CreateDirectory(clientLogDirectory);
