@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel.DataAnnotations;
+using System.Globalization;
 using System.Xml;
 using System.Xml.Linq;
 using System.Xml.Serialization;
@@ -64,11 +65,11 @@ namespace SecureClientCore.Model
                 {
                     return null;
                 }
-                return Convert.ToDouble(_markerUserMarkAsString);
+                return Convert.ToDouble(_markerUserMarkAsString, CultureInfo.InvariantCulture);
             }
             set
             {
-                _markerUserMarkAsString = value.HasValue ? value.ToString() : string.Empty;
+                _markerUserMarkAsString = value.HasValue ? value.Value.ToString(CultureInfo.InvariantCulture) : string.Empty;
             }
         }
 
@@ -183,11 +184,11 @@ namespace SecureClientCore.Model
                 {
                     return null;
                 }
-                return Convert.ToDecimal(_actualUserMarkAsString);
+                return Convert.ToDecimal(_actualUserMarkAsString, CultureInfo.InvariantCulture);
             }
             set
             {
-                _actualUserMarkAsString = value.HasValue ? value.ToString() : string.Empty;
+                _actualUserMarkAsString = value.HasValue ? value.Value.ToString(CultureInfo.InvariantCulture) : string.Empty;
             }
         }
 
@@ -307,7 +308,7 @@ namespace SecureClientCore.Model
                 !Equals(AsC, item.AsC) ||
                 !CSO.Equals(item.CSO) ||
                 !Equals(CSOAsString, item.CSOAsString) ||
-                (!Dirty.Equals(item.Dirty)) ||
+                !Equals(Dirty, item.Dirty) ||
                 !Equals(DisplayName, item.DisplayName) ||
                 !DisplayNumber.Equals(item.DisplayNumber) ||
                 !Flagged.Equals(item.Flagged) ||
@@ -332,7 +333,7 @@ namespace SecureClientCore.Model
                 !Equals(Unit, item.Unit) ||
                 !UserAttempted.Equals(item.UserAttempted) ||
                 !UserCompleted.Equals(item.UserCompleted) ||
-                !Equals(UserData.ToString(), item.UserData.ToString()) ||
+                !Equals(UserData == null ? null : UserData.ToString(), item.UserData == null ? null : item.UserData.ToString()) ||
                 !UserMark.Equals(item.UserMark) ||
                 !UsesMp4.Equals(item.UsesMp4) ||
                 !Version.Equals(item.Version) ||
