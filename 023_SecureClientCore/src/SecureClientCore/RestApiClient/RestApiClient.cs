@@ -106,6 +106,7 @@ namespace SecureClientCore.RestApiClient
                 try
                 {
                     var apiResult = DeserializeResultData<T>(response);
+                    await apiResult.ConfigureAwait(false);
 
                     if (apiResult.Result != null)
                     {
