@@ -73,7 +73,7 @@ namespace SecureClientCore.StyleProfile
 
             RetrieveStyleProfile(token, keyCode, secureAssessProfileId, styleProfileBasePath);
 
-            return rootPath;
+            return styleProfileBasePath;
         }
 
         /// <summary>
@@ -140,8 +140,8 @@ namespace SecureClientCore.StyleProfile
 
         private void ExtractStyleProfileZipFile(byte[] profileZipData, string outputPath)
         {
-            using (var stream = new MemoryStream(profileZipData))
-            using (var archive = new ZipArchive(stream, ZipArchiveMode.Read))
+            using (var stream = CreateWritableStream(profileZipData))
+            using (var archive = new ZipArchive(stream, ZipArchiveMode.Update))
             {
                 var contentManifestEntry = archive.Entries.Where(a => a.Name.Contains(ContentManifestNodeName));
                 if (!contentManifestEntry.Any())
@@ -154,10 +154,18 @@ namespace SecureClientCore.StyleProfile
             }
         }
 
+        private static MemoryStream CreateWritableStream(byte[] data)
+        {
+            var stream = new MemoryStream();
+            stream.Write(data, 0, data.Length);
+            stream.Position = 0;
+            return stream;
+        }
+
         private static void ReplaceContentManifestShortcutKeyNode(System.Collections.Generic.IEnumerable<ZipArchiveEntry> contentManifestEntry)
         {
             XDocument styleProfileManifest;
-            using (var reader = new StreamReader(contentManifestEntry.First(a => a.Name.Contains(ManifestFileName)).Open()))
+            using (var reader = new StreamReader(contentManifestEntry.First().Archive.Entries.First(a => a.Name.Contains(ManifestFileName)).Open()))
             {
                 styleProfileManifest = XDocument.Load(reader);
 
