@@ -21,11 +21,11 @@ namespace SecureClientCore.StyleProfile
         private const string FileAttributeName = "file";
         private const string PopupSettingNodeName = "xml/alwaysOpenSourceMaterialInPopup";
         private const string TestSettings = "xml/testSettings/";
-        private const string DriverConfigurationEnabledNodeName = "isDriverConfigurationEnabled";
+        private const string DriverConfigurationEnabledNodeName = "//isDriverConfigurationEnabled";
         private const string TimeRemainingNodeName = "xml/testSettings/timeRemaining/";
         private const string EnableContextMenuNodeName = "xml/testSettings/enableContextMenu";
-        private const string TextFontSizeNodeName = "textFontSize";
-        private const string DigitFontSizeNodeName = "digitFontSize";
+        private const string TextFontSizeNodeName = "//textFontSize";
+        private const string DigitFontSizeNodeName = "//digitFontSize";
         private const string AutoNavigateNodeName = "xml/testSettings/enableAutoNavigation";
         private const string HideNextButtonNodeName = "xml/testSettings/isMoveToNextButtonEnabled/hideNextButton";
         private const string MediaNodeName = "xml/testSettings/media/";        
@@ -99,7 +99,7 @@ namespace SecureClientCore.StyleProfile
                 }
 
                 XDocument document = XDocument.Load(shortcutsFilePath);
-                var cdataNode = document.DescendantNodes().OfType<XCData>().FirstOrDefault(a => a.Parent.Name == ShortcutsNodeName);
+                var cdataNode = document.DescendantNodes().OfType<XCData>().FirstOrDefault(a => a.Parent == document.Root);
                 if (cdataNode != null)
                 {
                     var decryptedValue = Decrypt(cdataNode.Value);
