@@ -55,9 +55,12 @@ namespace SecureClientCore.Sync.JobRunner
             {
                 if (m_currentJobsConfig == null || !newConfigObject.IsSame(m_currentJobsConfig)) 
                 {
-                    GetNextConfigTask();
-                    CNewConfigTask newConfigTask = new CNewConfigTask { m_configObject = newConfigObject };
-                    m_internalTasks.Add(newConfigTask);
+                    lock (m_internalTasks)
+                    {
+                        GetNextConfigTask();
+                        CNewConfigTask newConfigTask = new CNewConfigTask { m_configObject = newConfigObject };
+                        m_internalTasks.Add(newConfigTask);
+                    }
                     StartWork(newConfigObject.IsCleaningUpOnExit);
                 }
                 else if (m_currentJobsConfig != null) 
