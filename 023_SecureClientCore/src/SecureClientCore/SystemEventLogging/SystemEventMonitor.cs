@@ -18,7 +18,7 @@ namespace SecureClientCore.SystemEventLogging
         public bool IsRunning { get; private set; }
 
         private readonly int m_seconds;
-        private readonly Thread m_powerThread;
+        private Thread m_powerThread;
         private PowerEventArgs m_lastPowerEventArgs;
         private const int BATTERY_CRITICAL_LEVEL = 20;
         private const int BATTERY_NORMAL_STEP = 5;
@@ -105,7 +105,10 @@ namespace SecureClientCore.SystemEventLogging
 
         public void Start()
         {
+            if (IsRunning)
+                return;
             IsRunning = true;
+            m_powerThread = new Thread(powerWorker);
             m_powerThread.Start();
             SystemEvents.SessionEnded += new SessionEndedEventHandler(this.sessionEvent);
             SystemEvents.SessionEnding += new SessionEndingEventHandler(this.sessionEvent);
