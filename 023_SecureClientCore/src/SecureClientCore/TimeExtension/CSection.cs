@@ -33,7 +33,7 @@ namespace SecureClientCore.TimeExtension
         public void ReadXml(XmlReader reader)
         {
             var id = int.Parse(reader.GetAttribute("id"));
-            var duration = double.Parse(reader.GetAttribute("duration"));
+            var duration = double.Parse(reader.GetAttribute("duration"), System.Globalization.CultureInfo.InvariantCulture);
             var isOptional = reader.GetAttribute("isOptional") != null;
             var isSelected = reader.GetAttribute("selected") == "true";
 
