@@ -47,6 +47,10 @@ namespace SecureClientCore.TimeExtension
 
         public bool ProcessExamTimingData(string keycode, XmlDocument resultsData, bool extendTimeOnDownloadExam = false)
         {
+            if (m_keycode != keycode)
+            {
+                m_extensionTime = null;
+            }
             m_keycode = keycode;
 
             var assessmentXml = m_data.GetDecryptedStructureXml(keycode);
@@ -61,6 +65,7 @@ namespace SecureClientCore.TimeExtension
             if (!extendTimeOnDownloadExam && resultsData != null)
             {
                 timingChanged = AdjustRemainingSectionDurationIfRemainingTimeHasChanged(keycode, resultsData, assessmentXml);
+                assessmentXml = m_data.GetDecryptedStructureXml(keycode);
             }
 
             if (m_newExtensionTime > 0 && timingChanged)
@@ -170,7 +175,7 @@ namespace SecureClientCore.TimeExtension
                 var originalDurationRoundedUp = (int)Math.Ceiling(section.Duration + timeToAddToEachSection);
 
                 var originalDurationAttribute = sectionValue.Attribute("DURATION");
-                var extendedDurationRoundedUp = (int)Math.Ceiling(Double.Parse(originalDurationAttribute.Value) + timeToAddToEachSection);
+                var extendedDurationRoundedUp = (int)Math.Ceiling(Double.Parse(originalDurationAttribute.Value, System.Globalization.CultureInfo.InvariantCulture) + timeToAddToEachSection);
 
                 sectionValue.Attribute("DURATION").Value = originalDurationRoundedUp.ToString();
                 originalDurationAttribute.Value = extendedDurationRoundedUp.ToString();
@@ -240,13 +245,13 @@ namespace SecureClientCore.TimeExtension
 
                 timingChanged = true;
             }
-            modifiedAssesment.SelectSingleNode("ExamEndTime").InnerText = examEndTime.ToString("yyyy-MM-dd HH:mm:ss");
+            modifiedAssesment.SelectSingleNode("AssessmentResult/ExamEndTime").InnerText = examEndTime.ToString("yyyy-MM-dd HH:mm:ss");
 
             var localData = DeserialiseClientAssessment(serverResponse);
             localData.SelectSingleNode("AssessmentResult/ExamEndTime").InnerText = examEndTime.ToString("yyyy-MM-dd HH:mm:ss");
             XmlNode examEndTimeInSeconds = localData.SelectSingleNode("AssessmentResult/ExamEndTimeSeconds");
             var timeOfDay = examEndTime.TimeOfDay;
-            examEndTimeInSeconds.InnerText = timeOfDay.TotalMinutes.ToString();
+            examEndTimeInSeconds.InnerText = timeOfDay.TotalSeconds.ToString();
             modifiedAssesment.SelectSingleNode("//LocalData").InnerText =
                 m_encryptor.Encrypt(localData.SelectSingleNode("//LocalData").InnerXml, m_encryptionPasswordForLocalData, true);
 
@@ -419,7 +424,7 @@ namespace SecureClientCore.TimeExtension
 
                             if (extraDurationType == (int)ECandidateBreakExtraDurationType.Minutes)
                             {
-                                scheduledDurationValue = (int)((decimal)durationValue + Math.Ceiling((decimal)(extraDuration * durationValue) / sumOfDurations));
+                                scheduledDurationValue = sumOfDurations == 0 ? durationValue : (int)((decimal)durationValue + Math.Ceiling((decimal)(extraDuration * durationValue) / sumOfDurations));
                             }
                             else
                             {
