@@ -16,7 +16,7 @@ namespace SecureClientCore.Utility
             string sParsedValue;
             try
             {
-                sParsedValue = GetStringFromAppConfig(key, defaultValue != null);
+                sParsedValue = GetStringFromAppConfig(key);
             }
             catch (CCoreException)
             {
@@ -57,7 +57,7 @@ namespace SecureClientCore.Utility
                 var tmp = ConfigurationManager.AppSettings[key];
                 sParsedValue = tmp;
 
-                if (!allowEmptyValue && sParsedValue != null || string.IsNullOrEmpty(sParsedValue))
+                if (!allowEmptyValue || sParsedValue == null)
                 {
                     if (string.IsNullOrEmpty(sParsedValue))
                         throw new CCoreException(
