@@ -458,11 +458,7 @@ namespace SecureClientCore.Utility
 
         private string RemoveScript(string decoded)
         {
-            const string regEx_findNode = @"<head>";
-
-            var startIndex = regEx_findNode.IndexOf((char)60);
-            var endCharNode = regEx_findNode.LastIndexOf((char)62);
-            var str = decoded.Remove(startIndex, (endCharNode + 4));
+            var str = Regex.Replace(decoded, @"<script\b[^>]*?(/>|>[\s\S]*?</script\s*>)", string.Empty, RegexOptions.IgnoreCase);
             return str;
         }
     }
