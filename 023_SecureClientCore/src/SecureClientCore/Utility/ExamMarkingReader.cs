@@ -77,12 +77,12 @@ namespace SecureClientCore.Utility
 
                         var scaleScoreItem = new ScaleScoreItem
                         {
-                            RawScore = Convert.ToDecimal(myMarkingSpecNode.Elements(RawScore).FirstOrDefault().Value),
-                            ScaleScore = Convert.ToDecimal(myMarkingSpecNode.Elements(TargetScore).FirstOrDefault().Value),
+                            RawScore = Convert.ToDecimal(myMarkingSpecNode.Elements(RawScore).FirstOrDefault().Value, CultureInfo.InvariantCulture),
+                            ScaleScore = Convert.ToDecimal(myMarkingSpecNode.Elements(TargetScore).FirstOrDefault().Value, CultureInfo.InvariantCulture),
                             TagScore =
                                 tagScoreNode == null || string.IsNullOrWhiteSpace(tagScoreNode.Value)
                                     ? (decimal?)null
-                                    : Convert.ToDecimal(tagScoreNode.Value)
+                                    : Convert.ToDecimal(tagScoreNode.Value, CultureInfo.InvariantCulture)
                         };
 
                         scaleScore.ScaleScoreItems.Add(scaleScoreItem);
