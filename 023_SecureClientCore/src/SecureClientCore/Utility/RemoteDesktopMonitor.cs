@@ -136,6 +136,7 @@ namespace SecureClientCore.Utility
 
                 // Any other error starts a fresh thread running this same function, so monitoring
                 // goes on. The failed thread then returns.
+                Thread.Sleep(1000 * Constants.REMOTE_DESKTOP_MONITORING_INTERVAL_IN_SECONDS);
                 RemoteDesktopMonitorThread = new Thread(RemoteDesktopMonitoringThreadFunction);
                 RemoteDesktopMonitorThread.Start();
 
