@@ -21,7 +21,7 @@ namespace SecureClientCore.Utility
 
             var xdoc = new XDocument(xml);
            
-            return EscapeSpecialCharacters(xdoc.ToString(SaveOptions.DisableFormatting));
+            return xdoc.ToString(SaveOptions.DisableFormatting);
         }
 
         public static string EscapeSpecialCharacters(string xml)
