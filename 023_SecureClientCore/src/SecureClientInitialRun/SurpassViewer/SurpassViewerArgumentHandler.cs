@@ -58,7 +58,7 @@ namespace SecureClientInitialRun.SurpassViewer
         {
 
             var result = new List<Tuple<string, string, string>> { 
-                    new Tuple<string, string, string>  ("shell\\open\\command" , string.Empty  , appLocation + " \"%1\""),
+                    new Tuple<string, string, string>  ("shell\\open\\command" , string.Empty  , "\"" + appLocation + "\" \"%1\""),
                     new Tuple<string, string, string> ("DefaultIcon" , string.Empty , "\"" + appLocation  +  "\""+ ",1")
                 };
 
@@ -84,7 +84,7 @@ namespace SecureClientInitialRun.SurpassViewer
         {
 
             var result = new List<Tuple<string, string, string>> { 
-                    new Tuple<string, string, string>  ("shell\\open\\command" , string.Empty  , appLocation + " \"%1\""),
+                    new Tuple<string, string, string>  ("shell\\open\\command" , string.Empty  , "\"" + appLocation + "\" \"%1\""),
                     new Tuple<string, string, string> ("DefaultIcon" , string.Empty , "\"" + appLocation  +  "\""+ ",1")
                 };
 
