@@ -98,7 +98,7 @@ namespace Surpass.BusinessLogic.QuestionPicker.Branching.Conditions
             if (string.IsNullOrWhiteSpace(condition)) return true;
             try
             {
-                string FormattedString = new Regex(GetResponseRegExPattern).Replace(condition, "1").Replace("AND", "&&");
+                string FormattedString = new Regex(GetResponseRegExPattern).Replace(condition, "1");
                 return m_dataTable.Compute(FormattedString, string.Empty) is bool;
             }
             catch (DataException)
