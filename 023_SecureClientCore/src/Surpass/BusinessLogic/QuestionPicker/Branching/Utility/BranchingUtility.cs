@@ -38,7 +38,7 @@ namespace Surpass.BusinessLogic.QuestionPicker.Branching.Utility
             // if ItemId attribute has a value, check that for validity, else check ItemGroup.ItemIds attribute
             return !string.IsNullOrEmpty(itemRule.ItemId) 
                 ? itemRule.ItemId == currentItemId 
-                : string.Join(",", itemRule.ItemGroup.Select(ibg => ibg.ItemId).ToArray()).Contains(currentItemId);
+                : itemRule.ItemGroup.Any(ibg => ibg.ItemId == currentItemId);
         }
     }
 }
