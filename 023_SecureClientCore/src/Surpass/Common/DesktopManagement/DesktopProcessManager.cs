@@ -89,7 +89,10 @@ namespace Surpass.Common.DesktopManagement
             }
 
             process.Exited += this.CreatedProcessOnExited;
-            this._launchedProcesses.Add(process);
+            lock (this._launchedProcesses)
+            {
+                this._launchedProcesses.Add(process);
+            }
 
             this.OnProcessStarted(process, MonitoredProcessType.Monitored);
 
@@ -123,6 +126,7 @@ namespace Surpass.Common.DesktopManagement
             }
 
             this._processMonitorRunning = true;
+            this._processMonitorThread = new Thread(this.RunProcessMonitor);
             this._processMonitorThread.Start();
         }
 
@@ -144,9 +148,15 @@ namespace Surpass.Common.DesktopManagement
             var currentProcessId = Process.GetCurrentProcess().Id;
             var filteredProcesses = processes.Where(a => a.Id != currentProcessId);
 
+            IProcess[] launchedProcesses;
+            lock (this._launchedProcesses)
+            {
+                launchedProcesses = this._launchedProcesses.Where(a => !a.IsExiting)
+                    .ToArray();
+            }
+
             var monitoredProcesses = filteredProcesses.Except(
-                    this._launchedProcesses.Where(a => !a.IsExiting)
-                        .ToArray(),
+                    launchedProcesses,
                     new ProcessEqualityComparer())
                 .Except(this._monitoredExpectedProcesses, new ProcessEqualityComparer()).ToList();
 
@@ -230,9 +240,12 @@ namespace Surpass.Common.DesktopManagement
             }
 
             this.OnProcessStopped(process, MonitoredProcessType.Monitored);
-            if (this._launchedProcesses.Any(a => a.Id == process.Id))
+            lock (this._launchedProcesses)
             {
-                this._launchedProcesses.Remove(process);
+                if (this._launchedProcesses.Any(a => a.Id == process.Id))
+                {
+                    this._launchedProcesses.Remove(process);
+                }
             }
         }
 
