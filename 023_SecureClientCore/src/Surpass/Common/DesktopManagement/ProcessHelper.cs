@@ -44,7 +44,8 @@ namespace Surpass.Common.DesktopManagement
         public IProcess GetProcessByName(string name)
         {
             var processCollection = Process.GetProcessesByName(name);
-            return new ProcessWrapper(processCollection.OrderByDescending(a => a.StartTime).FirstOrDefault());
+            var latest = processCollection.OrderByDescending(a => a.StartTime).FirstOrDefault();
+            return latest == null ? null : new ProcessWrapper(latest);
         }
 
         public bool IsProcessRunning(string name)
