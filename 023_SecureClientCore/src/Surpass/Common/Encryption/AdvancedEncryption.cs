@@ -126,7 +126,7 @@ namespace Surpass.Common.Encryption
 
             using (FileStream streamIn = File.OpenRead(fileIn))
             {
-                using (FileStream streamOut = File.OpenWrite(fileOut))
+                using (FileStream streamOut = File.Create(fileOut))
                 {
                     Encrypt(streamIn, streamOut, password, cacheKey);
                 }
@@ -239,7 +239,7 @@ namespace Surpass.Common.Encryption
 
             using (FileStream streamIn = File.OpenRead(fileIn))
             {
-                using (FileStream streamOut = File.OpenWrite(fileOut))
+                using (FileStream streamOut = File.Create(fileOut))
                 {
                     Decrypt(streamIn, streamOut, password);
                 }
