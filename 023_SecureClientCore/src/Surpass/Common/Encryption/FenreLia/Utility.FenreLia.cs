@@ -233,11 +233,12 @@ namespace Surpass.Common.Encryption.FenreLia
             {
                 for (i = 0; i < 5; i += 1)
                 {
-                    if (CheckWhiteSpaceFromCorruptedResult(ref input, Pass)
+                    byte[] lcTrimmed = input;
+                    if (CheckWhiteSpaceFromCorruptedResult(ref lcTrimmed, Pass)
                         .ToUpper(CultureInfo.InvariantCulture)
                         .StartsWith("<XML>", StringComparison.InvariantCulture))
                     {
-                        return input;
+                        return lcTrimmed;
                     }
                 }
 
@@ -317,7 +318,7 @@ namespace Surpass.Common.Encryption.FenreLia
             try
             {
                 input = decryptor.TransformFinalBlock(input, 0, input.Length);
-                funtionReturn = String.Empty;
+                funtionReturn = Encoding.Default.GetString(input);
             }
             catch
             {
