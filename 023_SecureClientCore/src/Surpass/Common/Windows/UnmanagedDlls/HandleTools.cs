@@ -163,7 +163,9 @@ namespace Surpass.Common.Windows.UnmanagedDlls
                         handle, ObjectInformationClass.ObjectTypeInformation, buffer, length, out length)
                     == NTStatus.StatusSuccess)
                 {
-                    return Marshal.PtrToStringUni(IntPtr.Add(buffer, 94));
+                    return Marshal.PtrToStringUni(
+                        Marshal.ReadIntPtr(buffer, IntPtr.Size),
+                        (ushort)Marshal.ReadInt16(buffer) / 2);
                 }
             }
             finally
@@ -176,7 +178,7 @@ namespace Surpass.Common.Windows.UnmanagedDlls
 
         private bool GetHandleTypeByToken(string token, out SystemHandleType handleType)
         {
-            int index = 1;
+            int index = 2;
             while (index < HandleTypeTokenCount)
             {
                 if (HandleTypeTokens[index] == token)
