@@ -131,12 +131,12 @@ namespace ZALNOLIA.Surpass.SecureClient.ChromiumHandlers
                 {
                     XmlNode faultNode = aXmlDocument.CreateNode(XmlNodeType.Element,"faultcode", string.Empty);
                     faultNode.InnerText = "Success";
-                    aXmlDocument.SelectSingleNode("soapenv:Envelope").AppendChild(faultNode);
+                    aXmlDocument.SelectSingleNode("*[name()='soapenv:Envelope']").AppendChild(faultNode);
                 }
                 
                 result = WrapTextToAsmxResponse("ValidateKeycodeForHtml", aXmlDocument.OuterXml.ToString());
 
-                XmlNode aXmlNode = aXmlDocument.SelectSingleNode("soapenv:Envelope/soapenv:Body/p8278-1:main_01Response/ExecuteLear");
+                XmlNode aXmlNode = aXmlDocument.SelectSingleNode("*[name()='soapenv:Envelope']/*[name()='soapenv:Body']/*[name()='p8278-1:main_01Response']/ExecuteLear");
                 XmlAttribute statusAttribute = aXmlNode.Attributes["testResult"];
                 bool isSuccess = false;
 
