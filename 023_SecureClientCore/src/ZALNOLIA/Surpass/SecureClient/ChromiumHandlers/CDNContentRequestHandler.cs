@@ -39,6 +39,7 @@ namespace ZALNOLIA.Surpass.SecureClient.ChromiumHandlers
                         {
                             fileStream.CopyTo(memoryStream);
                         }
+                        memoryStream.Position = 0;
 
                         string decodedPath = HttpUtility.UrlDecode(url.AbsolutePath);
 
