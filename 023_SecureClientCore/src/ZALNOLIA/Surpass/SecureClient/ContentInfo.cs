@@ -132,6 +132,9 @@ namespace ZALNOLIA.Surpass.SecureClient
             if (_itemVersion != null)
                 return false;
 
+            if (_itemId == null)
+                return true;
+
             if (_itemId.Contains("ExamSessionDocuments"))
                 return false;
 
