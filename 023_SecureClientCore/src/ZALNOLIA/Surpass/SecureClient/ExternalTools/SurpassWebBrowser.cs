@@ -93,11 +93,11 @@ namespace ZALNOLIA.Surpass.SecureClient.ExternalTools
             var html = GetHtmlResponse(address.Address);
 
             this.LoadHtml(
-                          "<html><body manifest='"
+                          "<html><body style=\"position: absolute; top: 0; right: 0; left: 0; margin:"
                           + DefaultSourceMaterialPadding
-                          + "' style=\"position: absolute; top: 0; right: 0; left: 0; margin:"
+                          + "\">"
                           + html
-                          + "\"/></body></html>",
+                          + "</body></html>",
                           address.Address
                          );
         }
