@@ -176,7 +176,7 @@ namespace ZALNOLIA.Surpass.SecureClient.ExternalTools.WebBrowserControl {
             if (eventArgs.ErrorCode == CefErrorCode.FileNotFound
                 && Show404PageOnLoadError
                 && eventArgs.FailedUrl != null
-                && eventArgs.FailedUrl.EndsWith("favicon.ico")) {
+                && !eventArgs.FailedUrl.EndsWith("favicon.ico")) {
                 string html = Get404PageHtml();
 
                 if (string.IsNullOrEmpty(html)) {
