@@ -92,7 +92,7 @@ namespace ZALNOLIA.Surpass.SecureClient.ExternalTools.WebBrowserControl
       if (this._externalToolManager.Controllers.Any<IExternalTool>() && this._commandLineArgs.IsHtmlResilence)
       {
         ToolSettings settings = this._externalToolManager.Controllers.FirstOrDefault<IExternalTool>().Settings;
-        if (settings != null)
+        if (settings != null && this._localExam != null)
           this._localExam.SetUpUserInteractionLogEvent(string.Format("LEFT HTML WEB PAGE | MediaType={0},ClosedFileNames={1}", (object) settings.MediaType, (object) settings.AllContentFileNames), EExamLogEventTypeArgs.TOOL);
       }
       SecureClientSplitScreenControl control = UserControlExtensions.FindFirstControlOfType((Control) this, typeof (SecureClientSplitScreenControl)) as SecureClientSplitScreenControl;
