@@ -514,7 +514,7 @@ namespace ZALNOLIA.Surpass.SecureClient.IoC
 						CConnectionType.ICommunicationService),
 					ResolvedParameterFactory.Create<ILocalExam>(
 						"localExam",
-						CConnectionType.LocalCExamHtml)
+						CConnectionType.LocalCExam)
 				});
 
 			_builder
