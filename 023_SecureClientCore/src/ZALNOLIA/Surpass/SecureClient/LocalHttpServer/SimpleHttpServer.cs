@@ -16,7 +16,7 @@ namespace ZALNOLIA.Surpass.SecureClient.LocalHttpServer
     public class SimpleHttpServer : ISimpleHttpServer, IDisposable
     {
         private readonly HttpListener _listener;
-        private readonly Thread _listenerThread;
+        private Thread _listenerThread;
         private readonly Dictionary<string, string> _virtualPathMappings;
         private readonly object _lock = new object();
         private bool _isRunning;
@@ -67,6 +67,8 @@ namespace ZALNOLIA.Surpass.SecureClient.LocalHttpServer
                 { 
                     // Start the listener
                     _listener.Start();
+                    if (_listenerThread.ThreadState != ThreadState.Unstarted)
+                        _listenerThread = new Thread(ListenForRequests) { IsBackground = true, Name = "HttpServerListenerThread" };
                     _listenerThread.Start();
 
                     _isRunning = true;
