@@ -77,7 +77,7 @@ namespace Surpass.BusinessLogic.Marking.Utility
                 return defaultValue;
             }
 
-            object objectValue = typeConverter.ConvertFromString(attributeValue);
+            object objectValue = typeConverter.ConvertFromInvariantString(attributeValue);
             return (T)objectValue;
         }
 
@@ -104,7 +104,7 @@ namespace Surpass.BusinessLogic.Marking.Utility
                 return defaultValue;
             }
 
-            object objectValue = typeConverter.ConvertFromString(elementValue);
+            object objectValue = typeConverter.ConvertFromInvariantString(elementValue);
             return (T)objectValue;
         }
 
