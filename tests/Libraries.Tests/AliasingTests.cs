@@ -28,5 +28,42 @@ namespace Libraries.Tests
             Assert.DoesNotContain(">Finish<", terms);
             Assert.Equal("The test could not be loaded", manager.GetAliasError(string.Empty, 5));
         }
+
+        [Fact]
+        public void PackageTermsAreNotServedFromTheCentralTermsOfTheSameLanguage()
+        {
+            var dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
+            File.WriteAllText(Path.Combine(dir, "shared.xml"),
+                "<aliasing><keywords/><messages><message><name>title</name><script>Central title</script></message></messages></aliasing>");
+            File.WriteAllText(Path.Combine(dir, "packageShared.xml"),
+                "<aliasing><keywords/><messages><message><name>title</name><script>Package title</script></message></messages></aliasing>");
+
+            var manager = CAliasingManager.Instance;
+            manager.SharedPath = Path.Combine(dir, "shared");
+            manager.ClientPath = Path.Combine(dir, "client");
+            manager.SharedPathForPackage = Path.Combine(dir, "packageShared");
+            manager.ClientPathForPackage = Path.Combine(dir, "packageClient");
+
+            Assert.Equal("Central title", manager.GetAliasTerm(string.Empty, false, string.Empty, "title", false));
+            Assert.Equal("Package title", manager.GetAliasTerm(string.Empty, false, string.Empty, "title", true));
+            Assert.Equal("Central title", manager.GetAliasTerm(string.Empty, false, string.Empty, "title", false));
+        }
+
+        [Fact]
+        public void AClientFileWithoutMessagesLeavesTheSharedMessages()
+        {
+            var dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
+            File.WriteAllText(Path.Combine(dir, "shared.xml"),
+                "<aliasing><keywords/><messages><message><name>start</name><script>Start</script></message></messages></aliasing>");
+            File.WriteAllText(Path.Combine(dir, "client.xml"),
+                "<aliasing><errors><error id='7'>Not found</error></errors></aliasing>");
+
+            var manager = CAliasingManager.Instance;
+            manager.SharedPath = Path.Combine(dir, "shared");
+            manager.ClientPath = Path.Combine(dir, "client");
+
+            Assert.Equal("Start", manager.GetAliasTerm(string.Empty, "start"));
+            Assert.Equal("Not found", manager.GetAliasError(string.Empty, 7));
+        }
     }
 }
