@@ -52,5 +52,28 @@ namespace Libraries.Tests
             var component = Assert.Single(Assert.Single(page.Scenes).Components);
             Assert.Equal(2, component.Items.Count);
         }
+
+        [Fact]
+        public void MarksWrittenWithADecimalPointAreReadOnACommaDecimalMachine()
+        {
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                var component = new Surpass.Common.Model.ItemResponses.Page.Components.ResponseMcqComponentModel();
+                using (var reader = System.Xml.XmlReader.Create(new System.IO.StringReader("<c id='1' wei='1.5' ua='1' um='0.5'/>")))
+                {
+                    reader.MoveToContent();
+                    component.ReadXml(reader);
+                }
+
+                Assert.Equal(1.5, component.Weight);
+                Assert.Equal(0.5, component.UserMark);
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
     }
 }
