@@ -17,12 +17,13 @@ namespace SupportLibraries.Tests
     /// </summary>
     internal sealed class LocalHttpEndpoint : IDisposable
     {
-        private readonly TcpListener m_Listener = new TcpListener(IPAddress.Loopback, 0);
+        private readonly TcpListener m_Listener;
         private readonly string m_ExpectedProxyAuthorization;
         public readonly List<string> RequestHeads = new List<string>();
 
-        public LocalHttpEndpoint(string proxyUser = null, string proxyPassword = null)
+        public LocalHttpEndpoint(string proxyUser = null, string proxyPassword = null, int port = 0)
         {
+            m_Listener = new TcpListener(IPAddress.Loopback, port);
             if (proxyUser != null)
             {
                 m_ExpectedProxyAuthorization = "Basic " + Convert.ToBase64String(Encoding.ASCII.GetBytes(proxyUser + ":" + proxyPassword));
@@ -177,6 +178,24 @@ namespace SupportLibraries.Tests
         {
             var error = Assert.ThrowsAny<Exception>(() => new CWebProxyProvider(ServerUrl, proxyXml, EncryptionPassword));
             Assert.Equal("The proxyXmlData is supplied but is invalid", error.Message);
+        }
+
+        [Fact]
+        public void SavedProxyThatWasDownAtStart_IsUsedOnceItIsUp()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+
+            var provider = new CWebProxyProvider(ServerUrl, ProxyXml("127.0.0.1", port.ToString(), "", ""), EncryptionPassword);
+            Assert.StartsWith("Error", provider.manualProxyResult);
+
+            using (new LocalHttpEndpoint(port: port))
+            {
+                Assert.Equal(new Uri("http://127.0.0.1:" + port + "/"), provider.Proxy.Address);
+                Assert.Contains("<server>127.0.0.1</server><port>" + port + "</port>", provider.ProxyXml);
+            }
         }
     }
 }
