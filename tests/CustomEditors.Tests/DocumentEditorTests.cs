@@ -215,5 +215,33 @@ namespace CustomEditors.Tests
                 Assert.IsType<UnhandledException>(reported);
             }
         }
+
+        [Fact]
+        public void A_save_after_a_failure_whose_report_threw_is_written()
+        {
+            var folder = TestFiles.NewFolder();
+            var path = TestFiles.CreateDocx(folder, "Text.");
+            using (var ui = new UiThread())
+            {
+                var form = OpenForm(ui, path, CustomEditorFormModes.Regular);
+                ui.Invoke(() =>
+                {
+                    var reports = 0;
+                    form.UnhandledException += (sender, e) =>
+                    {
+                        if (reports++ == 0)
+                            throw new InvalidOperationException("The host's report handler failed.");
+                    };
+                    Directory.Delete(folder, true);
+                    Assert.Throws<InvalidOperationException>(() => form.Save());
+
+                    Directory.CreateDirectory(folder);
+                    TextBoxOf(form).AppendText(" Kept.");
+                    form.Save();
+                });
+
+                Assert.Equal("Text. Kept.", TestFiles.ReadDocxText(path));
+            }
+        }
     }
 }
