@@ -225,5 +225,39 @@ namespace BusinessLogic.Tests
             Assert.Throws<MarkingGradeBoundaryException>(() =>
                 new ExamMarker(2, 1, 0, false).MarkExam(structure, null, null, ClientSpecification()));
         }
+
+        // Weighted extended matching where right options may be shared (Many2One): both cities
+        // are matched to France, one mark each, so matching both cities there is full marks.
+        private const string SharedRightOptionMatchingPage =
+            "<P ID=\"3P104\" ver=\"1\"><S ID=\"1\"><C ID=\"1\" typ=\"20\" wei=\"1\"><I ID=\"1\" gTy=\"21\"><Extension>" +
+            "<v nam=\"MatchType\">Many2One</v>" +
+            "<v nam=\"Left box\"><v nam=\"Text left\">Paris</v><v nam=\"Correct answers left\">1</v><v nam=\"Weighted marking left\">1</v></v>" +
+            "<v nam=\"Left box\"><v nam=\"Text left\">Lyon</v><v nam=\"Correct answers left\">1</v><v nam=\"Weighted marking left\">1</v></v>" +
+            "<v nam=\"Right box\"><v nam=\"Text right\">France</v><v nam=\"Correct answers right\"></v></v>" +
+            "<v nam=\"Right box\"><v nam=\"Text right\">Spain</v><v nam=\"Correct answers right\"></v></v>" +
+            "</Extension></I></C></S></P>";
+
+        [Fact]
+        public void MarkPageGivesAtMostFullMarksToAnExtendedMatchingWithASharedRightOption()
+        {
+            var response = new XElement("p", new XAttribute("id", "3P104"),
+                new XElement("s", new XAttribute("id", "1"),
+                    new XElement("c", new XAttribute("id", "1"),
+                        new XElement("i", new XAttribute("id", "1"), new XElement("answers", "1\u00ac1")))));
+
+            Assert.Equal(1m, MarkPage(SharedRightOptionMatchingPage, response));
+        }
+
+        [Theory]
+        [InlineData("<C ID=\"1\" typ=\"16\" wei=\"1\"><I ID=\"1\" typ=\"16\"><FONT>Paris</FONT></I><I ID=\"2\" typ=\"17\" maI=\"1\" coD=\"1\" zoN=\"France\"/></C>")]
+        [InlineData("<C ID=\"1\" typ=\"23\" wei=\"1\"/>")]
+        public void MarkPageSerialisesAPageTheCandidateLeftUnanswered(string component)
+        {
+            var page = new PageMarker().MarkPage(XElement.Parse("<P ID=\"3P105\" ver=\"1\"><S ID=\"1\">" + component + "</S></P>"), null, 1m, true);
+
+            Assert.Equal(0m, page.Mark);
+            var serialised = page.CandidateResponseXML.Descendants("c").Single();
+            Assert.Equal("0", serialised.Attribute("ua").Value);
+        }
     }
 }
