@@ -123,7 +123,7 @@ namespace Surpass.ExternalAdaptive.ApiSdk
             {
                 throw BuildHttpException(apiResponse, responseContent, ex);
             }
-            catch (Newtonsoft.Json.JsonSerializationException ex)
+            catch (Newtonsoft.Json.JsonException ex)
             {
                 throw BuildHttpException(apiResponse, responseContent, ex);
             }
