@@ -50,6 +50,7 @@ namespace SecureClientCore
                         }
                         return;
                     }
+                    return;
                 }
                 var buildSuccessfulResult = m_helper.BuildSuccessfulResult(qb.fiw(130409));
                 buildReturnData(buildSuccessfulResult, qb.fiw(130442));
@@ -88,6 +89,7 @@ namespace SecureClientCore
             {
                 Logger.GetInstance().LogException(ex2, qb.fiw(130319), qb.fiw(130324), qe.fja(602));
                 buildReturnData(m_helper.BuildFullReturn(ex2.Message, ex2.ErrorCode), qb.fiw(130319));
+                return;
             }
             catch (Exception ex3)
             {
