@@ -151,6 +151,10 @@ namespace SecureClientCore.Web
                             "WebService/CInvigilateService.cs", 127);
                     throw new CCoreException(ex.InnerException, EErrorCodes.HostNotFound);
                 }
+                catch (CCoreException)
+                {
+                    throw;
+                }
                 catch (Exception ex)
                 {
                     Logger.GetInstance()
@@ -221,6 +225,10 @@ namespace SecureClientCore.Web
                         .LogCriticalError(ex.Message, "CInvigilateService.SubmitExamSession",
                             "WebService/CInvigilateService.cs", 163);
                     throw new CCoreException(ex.InnerException, EErrorCodes.HostNotFound);
+                }
+                catch (CCoreException)
+                {
+                    throw;
                 }
                 catch (Exception ex)
                 {
