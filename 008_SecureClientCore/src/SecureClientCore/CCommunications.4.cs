@@ -516,7 +516,7 @@ namespace SecureClientCore
         {
             var returnData = "";
 
-            returnData = m_documentsService.UploadDocument(documentId, itemId, examSessionId, fileName, maxFileSize, Encoding.ASCII.GetBytes(fileData));
+            returnData = m_documentsService.UploadDocument(documentId, itemId, examSessionId, fileName, maxFileSize, Encoding.UTF8.GetBytes(fileData));
             buildReturnData(returnData, "UploadDiagram");
         }
 
