@@ -34,7 +34,7 @@ namespace SecureClientCore
 
             if (returnString.StartsWith("<ERR>"))
             {
-                encodedImage = Encoding.ASCII.GetString(data);
+                encodedImage = Encoding.UTF8.GetString(data);
             }
             else
             {
