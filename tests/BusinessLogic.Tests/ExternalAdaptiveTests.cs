@@ -175,5 +175,17 @@ namespace BusinessLogic.Tests
 
             Assert.Throws<ArgumentException>(() => new QuestionPicker().GetNextItem(section, new UserResponseModel(), additionalData));
         }
+
+        [Fact]
+        public void NextItemCalculationPostReportsAnHtmlErrorPageWithItsStatus()
+        {
+            using (var engine = new LocalEngine(HttpStatusCode.BadGateway, "<html><body>Bad Gateway</body></html>"))
+            {
+                var error = Assert.Throws<HttpException>(() => new ExternalAdaptiveApiClient(engine.Url).NextItemCalculation
+                    .Post<NextItemCalculationInputResource, AdaptiveResultResource>(new NextItemCalculationInputResource()));
+
+                Assert.Equal(HttpStatusCode.BadGateway, error.StatusCode);
+            }
+        }
     }
 }

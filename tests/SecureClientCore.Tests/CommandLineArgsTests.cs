@@ -59,5 +59,13 @@ namespace SecureClientCore.Tests
         {
             Assert.Throws(error, () => CCommandLineArgsFactory.DecodeCommandLineParameters(commandLine));
         }
+
+        [Fact]
+        public void AValueWithAnEqualsSignIsKeptWhole()
+        {
+            var args = CCommandLineArgsFactory.DecodeCommandLineParameters(new[] { "-u=http://127.0.0.1:55518/?centre=1&lang=fr" });
+
+            Assert.Equal("http://127.0.0.1:55518/?centre=1&lang=fr", args.LocalURL);
+        }
     }
 }

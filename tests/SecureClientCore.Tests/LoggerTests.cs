@@ -51,5 +51,11 @@ namespace SecureClientCore.Tests
         {
             Assert.Throws<CCoreException>(() => new Logger(NewLogFile(), level, 0, 0, true));
         }
+
+        [Fact]
+        public void BeforeAClientCodeIsSetTheLoggerIsMadeOnce()
+        {
+            Assert.Same(Logger.GetInstance(), Logger.GetInstance());
+        }
     }
 }
