@@ -13,7 +13,7 @@ namespace SecureClientCore.SystemEventLogging
         public event EventHandler<PowerEventArgs> PowerEvent;
 
         private readonly int m_seconds;
-        private readonly Thread m_powerThread;
+        private Thread m_powerThread;
 
         public bool IsRunning { get; private set; }
 
@@ -124,11 +124,14 @@ namespace SecureClientCore.SystemEventLogging
 
         public void Start()
         {
+            if (IsRunning)
+                return;
             IsRunning = true;
 
             SystemEvents.SessionSwitch += SystemEvents_SessionSwitch;
             SystemEvents.SessionEnding += SystemEvents_SessionEnding;
             SystemEvents.SessionEnded += SystemEvents_SessionEnded;
+            m_powerThread = new Thread(powerWorker);
             m_powerThread.Start();
         }
 
