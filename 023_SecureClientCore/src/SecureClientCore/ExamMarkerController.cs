@@ -151,7 +151,10 @@ namespace SecureClientCore
                                  var result = Math.Round(markResult.UserMark * item.TotalMark, 9);
                                  item.ActualUserMark = result;
                              }
-                             XmlHelper.WriteItemsToXml(structureXml, sectionId, item);
+                             lock (structureXml)
+                             {
+                                 XmlHelper.WriteItemsToXml(structureXml, sectionId, item);
+                             }
                          }
                      });
 
@@ -178,7 +181,10 @@ namespace SecureClientCore
                                  var result = Math.Round(markResult.UserMark * item.TotalMark, 9);
                                  item.ActualUserMark = result;
                              }
-                             XmlHelper.WriteItemsToXml(structureXml, sectionId, item);
+                             lock (structureXml)
+                             {
+                                 XmlHelper.WriteItemsToXml(structureXml, sectionId, item);
+                             }
                          }
                      });
 
