@@ -17,7 +17,7 @@ namespace SecureClientCore.Sync.JobRunner.Jobs
             {
                 XmlDocument tempDoc = new XmlDocument();
                 tempDoc.LoadXml(xmlString);
-                XmlNode errorNode = tempDoc.FirstChild;
+                XmlNode errorNode = tempDoc.DocumentElement;
                 int.TryParse(errorNode.Attributes[CoreConstants.ERROR_CODE_LOCATION].Value, out ErrorCode);
                 ErrorMessage = errorNode.InnerText;
                 Result = tempDoc;
