@@ -595,7 +595,6 @@ namespace SecureClientCore.Sync.JobRunner.Jobs
                 var documentAttachmentXmlSb = new StringBuilder();
                 documentAttachmentXmlSb.Append("<attachedDocuments>");
                 documentAttachmentXmlSb.Append("<documents>");
-                documentAttachmentXmlSb.Append("</documents>");
 
                 var folderToZip = System.IO.Path.Combine(ConstantsFactory.GetConstants().LOCAL_UPLOADED_DOCUMENTS_CACHE_PATH, @"Secure");
                 if (!System.IO.Directory.Exists(folderToZip))
@@ -623,7 +622,9 @@ namespace SecureClientCore.Sync.JobRunner.Jobs
                             System.IO.File.WriteAllText(System.IO.Path.Combine(folderToZip, chunkFileName), contentBytes);
                         }
                     }
+                    documentAttachmentXmlSb.Append("</document>");
                 }
+                documentAttachmentXmlSb.Append("</documents>");
                 fastZip.Password = ENCRYPTION_PASSWORD_FOR_LOCAL_DATA;
 
                 var tempFileNameToZip = System.IO.Path.Combine(ConstantsFactory.GetConstants().LOCAL_UPLOADED_DOCUMENTS_CACHE_PATH,
@@ -647,7 +648,6 @@ namespace SecureClientCore.Sync.JobRunner.Jobs
                     System.IO.File.Delete(tempFileNameToZip);
                 }
 
-                documentAttachmentXmlSb.Append("</document>");
                 documentAttachmentXmlSb.Append("</attachedDocuments>");
                 xml = documentAttachmentXmlSb.ToString();
             }
@@ -656,6 +656,7 @@ namespace SecureClientCore.Sync.JobRunner.Jobs
             {
                 SecureClientCore.Logging.Logger.GetInstance().LogException(e, "ZipAttachedDocuments is having an erroe", "ZipAttachedDocuments", 961);
                 xml = string.Empty;
+                throw;
             }
             return xml;
         }
