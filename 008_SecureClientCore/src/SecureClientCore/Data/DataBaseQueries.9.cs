@@ -131,11 +131,13 @@ namespace SecureClientCore.Data
         public bool CheckForHumanMarkedExam(string examKeyCode)
         {
             var rawXmlOfExamStructure = this.GetDecryptedStructureXml(examKeyCode);
+            if (string.IsNullOrEmpty(rawXmlOfExamStructure))
+                return false;
 
             XmlDocument examDoc = new XmlDocument();
             examDoc.LoadXml(rawXmlOfExamStructure);
 
-            return examDoc.SelectSingleNode("//Test").InnerText == "HUMMARK_DC";
+            return examDoc.SelectSingleNode("//Test")?.InnerText == "HUMMARK_DC";
         }
 
         public string GetDecryptedStructureXml(string examKeyCode)
