@@ -37,7 +37,8 @@ namespace SecureClientCore.Data {
 
                         cmd.Connection = _conn;
                         myReader = cmd.ExecuteReader();
-                        myReader.Read();
+                        if (!myReader.Read() || myReader[ColumnNames.COMPLETED_ON_COLUMN] == DBNull.Value)
+                            throw new CCoreException(EErrorCodes.CCST005);
 
                         result = DateTime.Parse(myReader[ColumnNames.COMPLETED_ON_COLUMN].ToString());
                     } catch (SQLiteException ex) {
