@@ -137,5 +137,14 @@ namespace SecureClientCore.Tests
             Assert.DoesNotContain(data.GetAllEntriesDirty().Rows.Cast<DataRow>(),
                 r => r["EXAM_SESSION_ID"].ToString() == examSessionId.ToString());
         }
+
+        [Fact]
+        public void ItemTheStoreDoesNotHoldHasNoEncryptionKey()
+        {
+            var data = Data();
+            string itemId = "3001P" + new Random().Next(100000, 999999);
+
+            Assert.Null(data.GetEncryptedItemEncryptionKey(itemId, 1, "a"));
+        }
     }
 }

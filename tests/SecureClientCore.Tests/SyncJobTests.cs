@@ -228,19 +228,7 @@ namespace SecureClientCore.Tests
         {
             IData data = Store();
             string keycode = "DL" + Guid.NewGuid().ToString("N").Substring(0, 6).ToUpperInvariant();
-            var details = new XmlDocument();
-            details.LoadXml("<exam><ItemFilterPass1/><ItemFilterPass2/><EnvironmentDetails/></exam>");
-            var items = new XmlDocument();
-            items.LoadXml("<items><itm ic=\"3001P1\" vn=\"1\"/></items>");
-            var job = new CDownloadExamJob(null)
-            {
-                KeyCode = keycode,
-                ExamInstanceId = 4711,
-                PreCachedExamDetails = details,
-                DownloadInfo = items,
-                ConfigObject = new CSyncJobRunnerConfigSync { UserName = "sync-admin", Password = "sync-secret" },
-                JobConfigObject = new CJobConfigObject()
-            };
+            CDownloadExamJob job = DownloadJob(keycode);
 
             using (var server = new SoapServer((operation, request) => answer))
             {
@@ -256,6 +244,23 @@ namespace SecureClientCore.Tests
             Assert.Equal(keycode, error.KeyCode);
             Assert.Equal((int)EErrorCodes.UserNotAuthorized, error.ErrorCode);
             Assert.Equal(0, data.ValidateKeyCode(keycode).Rows.Count);
+        }
+
+        private static CDownloadExamJob DownloadJob(string keycode)
+        {
+            var details = new XmlDocument();
+            details.LoadXml("<exam><ItemFilterPass1/><ItemFilterPass2/><EnvironmentDetails/></exam>");
+            var items = new XmlDocument();
+            items.LoadXml("<items><itm ic=\"3001P1\" vn=\"1\"/></items>");
+            return new CDownloadExamJob(null)
+            {
+                KeyCode = keycode,
+                ExamInstanceId = 4711,
+                PreCachedExamDetails = details,
+                DownloadInfo = items,
+                ConfigObject = new CSyncJobRunnerConfigSync { UserName = "sync-admin", Password = "sync-secret" },
+                JobConfigObject = new CJobConfigObject()
+            };
         }
 
         private const int ExamStateFinished = 41;
@@ -275,6 +280,28 @@ namespace SecureClientCore.Tests
         private static List<string> ForDeletion(IData data)
         {
             return data.GetExamsForDeletion().Rows.Cast<DataRow>().Select(row => row["ExamPakKeycode"].ToString()).ToList();
+        }
+
+        [Fact]
+        public void DownloadJobTakesASignInReplyThatStartsWithAnXmlDeclaration()
+        {
+            IData data = Store();
+            string keycode = "DL" + Guid.NewGuid().ToString("N").Substring(0, 6).ToUpperInvariant();
+            CDownloadExamJob job = DownloadJob(keycode);
+
+            using (var server = new SoapServer((operation, request) => operation == "ValidateUser"
+                       ? "<?xml version=\"1.0\" encoding=\"utf-8\"?><result value=\"0\"><Token>sync-token</Token></result>"
+                       : "<result value=\"0\"/>"))
+            {
+                job.Run(data, new ServicesAt(server.Url));
+
+                Assert.Equal("ValidateUser", server.Requests.First().Key);
+            }
+
+            // signed in: the job went on past the sign-in, which it would report as refused
+            Assert.DoesNotContain(job.Errors, error => error.ErrorCode == (int)EErrorCodes.UserNotAuthorized);
+
+            data.DeleteExam(keycode);
         }
     }
 

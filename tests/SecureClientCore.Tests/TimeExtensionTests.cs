@@ -97,5 +97,21 @@ namespace SecureClientCore.Tests
             Assert.Equal((int)EErrorCodes.GeneralXmlError, error.ErrorCode);
             Assert.Null(store.StoredExtension);
         }
+
+        [Fact]
+        public void ASecondExamIsExtendedByItsOwnAllowanceNotTheFirstExamsOne()
+        {
+            var store = new Store { StructureXml = new Encryption().Encrypt(Structure, Password, true), ExtensionTime = 5 };
+            var timeExtension = new CTimeExtension(store.Data(), new Encryption(), Password, NullLoggerFactory.Create());
+            Assert.True(timeExtension.ProcessExamTimingData(Keycode, Result("15")));
+
+            // the next exam (the same instance): 12 minutes granted already, 15 now
+            store.StructureXml = new Encryption().Encrypt(Structure, Password, true);
+            store.ExtensionTime = 12;
+            Assert.True(timeExtension.ProcessExamTimingData("TIMEKC02", Result("15")));
+
+            Assert.Equal(63, ScheduledMinutes(store));
+            Assert.Equal(15, store.StoredExtension);
+        }
     }
 }
