@@ -270,7 +270,8 @@ namespace SecureClientCore.Tests
                 data.DeleteExam(keycode);
                 if (stored != null)
                 {
-                    Directory.Delete(AppDomain.CurrentDomain.BaseDirectory + stored, true);
+                    // the key code's folder that holds the stored profile folder
+                    Directory.Delete(AppDomain.CurrentDomain.BaseDirectory + constants.Style_Profiles_Path + @"\" + keycode.Substring(6), true);
                 }
             }
         }
