@@ -88,7 +88,7 @@ namespace SecureClientCore.ExternalTools
 
         private static void SetInfoFromHtmlFile(ToolSettings settings, ExternalToolFile file)
         {
-            settings.WhitelistUrls = GetHtmlOrHtmlPackageWhitelistFromHtmlFile(file.PathUri.AbsoluteUri.Contains(".htmlpackage") ? file.PathUri.AbsolutePath : file.PathUri.AbsoluteUri);
+            settings.WhitelistUrls = GetHtmlOrHtmlPackageWhitelistFromHtmlFile(file.PathUri.AbsoluteUri.Contains(".htmlpackage") ? HttpUtility.UrlDecode(file.PathUri.AbsolutePath) : file.PathUri.AbsoluteUri);
         }
 
         private static ICollection<string> GetHtmlOrHtmlPackageWhitelistFromHtmlFile(string htmlFileUrl)
