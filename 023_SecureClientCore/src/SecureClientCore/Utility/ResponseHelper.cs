@@ -86,7 +86,9 @@ namespace SecureClientCore.Utility
                     .Where(a => a.HasAttributes && a.Attribute(qb.fiw(97387)) != null && a.Attribute(qb.fiw(97387)).Value == option.Attribute(qb.fiw(97382)).Value)
                     .Select(a => a.Descendants(qb.fiw(97402)))
                     .Select(items => string.Join(qb.fiw(97397), items.Select(a => a.Attribute(qb.fiw(97392)).Value)));
-                option.Attribute(qb.fiw(97422)).Value = areaResponses.ToList().SingleOrDefault();
+                var areaResponse = areaResponses.ToList().FirstOrDefault();
+                if (areaResponse != null)
+                    option.Attribute(qb.fiw(97422)).Value = areaResponse;
             }
             return true;
         }
