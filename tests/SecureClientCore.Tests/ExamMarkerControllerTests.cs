@@ -97,5 +97,24 @@ namespace SecureClientCore.Tests
                 ExamMarkerController.ConstantsFactory = saved;
             }
         }
+
+        [Fact]
+        public void ScaleScoresOfTheMarkedStructureAreReadTheSameOnAMachineWithADecimalComma()
+        {
+            var structure = XDocument.Parse("<ExtendedXml><Branching><ScaleScoreItem><RawScore>1.5</RawScore><ScaleScore>42.5</ScaleScore>" +
+                "<TagScore>0.25</TagScore></ScaleScoreItem></Branching></ExtendedXml>");
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                var item = ExamMarkingReader.GetInstance().GetMarkingSpecification(structure).ScaleScoreMappings.Single();
+
+                Assert.Equal(new decimal?[] { 1.5m, 42.5m, 0.25m }, new decimal?[] { item.RawScore, item.ScaleScore, item.TagScore });
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
     }
 }
