@@ -275,5 +275,27 @@ namespace SecureClientCore.Tests
                 }
             }
         }
+
+        [Fact]
+        public void StyleProfileShortcutsOfTheStoredContentManifestAreRead()
+        {
+            LocalExamTests.Store();
+            string folder = Path.Combine(Path.GetTempPath(), "sp" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            try
+            {
+                File.WriteAllText(Path.Combine(folder, "contentmanifest_ib.xml"),
+                    "<xml><shortcuts><shortcut><key name=\"Alt\" /><key name=\"N\" /></shortcut></shortcuts></xml>");
+
+                var manifest = new StyleProfileManifest("<manifest><profile><contentmanifest file=\"contentmanifest_ib.xml\" /></profile></manifest>", folder);
+
+                Assert.Equal(new[] { (int)System.Windows.Forms.Keys.Menu, (int)System.Windows.Forms.Keys.N },
+                    manifest.ContentManifest.ProfileShortcuts.Shortcuts.Single().Keys);
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+        }
     }
 }
