@@ -47,9 +47,8 @@ namespace Libraries.Tests
         public void ChecksumIsTheSha1OfTheBytes()
         {
             var bytes = Encoding.ASCII.GetBytes("abc");
-            // SHA1("abc") = a9993e36 4706816a ba3e2571 7850c26c 9cd0d89d; each byte is written
-            // without zero padding ({0:X1}), so 06 becomes 6.
-            Assert.Equal("A9993E36476816ABA3E25717850C26C9CD0D89D", new CCheckSum().GetSHA1CheckSumFromByteArray(ref bytes));
+            // SHA1("abc") = a9993e36 4706816a ba3e2571 7850c26c 9cd0d89d; each byte is two hex digits.
+            Assert.Equal("A9993E364706816ABA3E25717850C26C9CD0D89D", new CCheckSum().GetSHA1CheckSumFromByteArray(ref bytes));
         }
     }
 }
