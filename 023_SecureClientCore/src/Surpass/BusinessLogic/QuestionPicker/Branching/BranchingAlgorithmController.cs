@@ -48,7 +48,7 @@ namespace Surpass.BusinessLogic.QuestionPicker.Branching
 
             if (string.IsNullOrEmpty(currentItemId))
             {
-                if (m_branchingSectionRules.ItemRules == null)
+                if (m_branchingSectionRules.ItemRules == null || !m_branchingSectionRules.ItemRules.Any())
                 {
                     return new QuestionPickerResponse { IsEndOfSection = true };
                 }
@@ -80,6 +80,11 @@ namespace Surpass.BusinessLogic.QuestionPicker.Branching
             {
                 branchingConditionEvaluationException.ItemId = itemRule.ItemId;
                 throw;
+            }
+
+            if (!nextItemIdsList.Any())
+            {
+                return new QuestionPickerResponse { IsEndOfSection = true };
             }
 
             return GetNextItem(itemResponse, nextItemIdsList.Select(a => a.ItemId).FirstOrDefault());
