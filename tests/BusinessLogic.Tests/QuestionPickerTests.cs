@@ -105,5 +105,15 @@ namespace BusinessLogic.Tests
             Assert.Throws<ArgumentException>(() => new QuestionPicker().GetNextItem(both, new UserResponseModel(), "Q1"));
             Assert.Throws<QuestionPickerException>(() => new QuestionPicker().GetNextItem(neither, new UserResponseModel(), "Q1"));
         }
+
+        [Fact]
+        public void GetNextItemEndsTheSectionWhenASkippedRuleHasNoItems()
+        {
+            var xml = BranchingXml.Replace("<presentation item=\"Q2\"><condition>", "<presentation><condition>");
+
+            var response = new QuestionPicker().GetNextItem(BranchingSection(xml), Responses("B"), "Q1");
+
+            Assert.True(response.IsEndOfSection);
+        }
     }
 }
