@@ -129,6 +129,11 @@ namespace Surpass.Common.DesktopManagement.ProcessStarter
                 ref startupInfo,
                 ref processInformation);
 
+            if (processInformation.DwProcessId == 0)
+            {
+                throw new InvalidOperationException(string.Format(CultureInfo.CurrentCulture, "Unable to start process {0}", path));
+            }
+
             Thread.Sleep(TimeSpan.FromSeconds(1));
 
             return processInformation.DwProcessId;
