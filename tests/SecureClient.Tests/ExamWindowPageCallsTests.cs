@@ -156,5 +156,29 @@ namespace SecureClient.Tests
             data.StoreItem(itemId, 1, keycode.GetLastTwoChars(), package.ToArray(), true, null);
             return keycode;
         }
+
+        [Fact]
+        public void The_local_package_server_serves_again_after_it_was_stopped()
+        {
+            string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
+            File.WriteAllText(Path.Combine(folder, "index.htm"), "<p>again</p>");
+            var server = new ZALNOLIA.Surpass.SecureClient.LocalHttpServer.SimpleHttpServer(55521);
+            server.RegisterPath("/htmlpackage/again/", folder);
+            server.Start();
+            server.Stop();
+            try
+            {
+                server.Start();
+
+                using (var client = new WebClient())
+                {
+                    Assert.Equal("<p>again</p>", client.DownloadString("http://localhost:55521/htmlpackage/again/index.htm"));
+                }
+            }
+            finally
+            {
+                server.Stop();
+            }
+        }
     }
 }
