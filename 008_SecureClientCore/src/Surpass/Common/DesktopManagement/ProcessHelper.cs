@@ -48,7 +48,8 @@ namespace Surpass.Common.DesktopManagement
         public IProcess GetProcessByName(string name)
         {
             var processes = Process.GetProcessesByName(name);
-            return new ProcessWrapper(processes.OrderByDescending(a => a.StartTime).FirstOrDefault());
+            var latest = processes.OrderByDescending(a => a.StartTime).FirstOrDefault();
+            return latest == null ? null : new ProcessWrapper(latest);
         }
 
         /// <inheritdoc />
