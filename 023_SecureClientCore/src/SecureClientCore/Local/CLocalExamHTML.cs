@@ -651,6 +651,8 @@ namespace SecureClientCore.Local
         {
             var key = $@"{m_keycode ?? string.Empty}-{itemId}-{itemVersion}";
 
+            lock (m_lock)
+            {
             if (!m_unpackagedItemPaths.ContainsKey(key) || forceNewPath)
             {
                 var lockTaken = false;
@@ -715,6 +717,7 @@ namespace SecureClientCore.Local
             }
 
             return m_unpackagedItemPaths[key];
+            }
         }
 
         private void extractItemFilesToItemFolder(
