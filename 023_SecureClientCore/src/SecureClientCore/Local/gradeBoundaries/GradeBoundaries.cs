@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 
 namespace SecureClientCore.Local.gradeBoundaries {
@@ -67,7 +68,7 @@ namespace SecureClientCore.Local.gradeBoundaries {
 
         public GradeBoundary(XmlNode gradeBoundaryNode) {
             _grade = gradeBoundaryNode.Attributes["grade"].Value;
-            _value = decimal.Parse(gradeBoundaryNode.Attributes["value"].Value);
+            _value = decimal.Parse(gradeBoundaryNode.Attributes["value"].Value, CultureInfo.InvariantCulture);
             _modifier = gradeBoundaryNode.Attributes["modifier"].Value;
         }
 
