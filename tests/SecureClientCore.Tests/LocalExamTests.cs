@@ -235,5 +235,47 @@ namespace SecureClientCore.Tests
                 data.DeleteExam(keycode);
             }
         }
+
+        [Fact]
+        public void CandidateReplacingTheirSavedAnswerFileIsToldItWasSaved()
+        {
+            IData data = Store();
+            int examInstanceId = new Random().Next(1000, int.MaxValue);
+            string keycode = StoreDownloadedExam(data, examInstanceId);
+            try
+            {
+                var exam = LocalExam(data, keycode, examInstanceId);
+                int examSessionId = new Random().Next(100000, 999999);
+
+                string first = exam.InsertAsset(0, "3001P1", examSessionId, "Candidate", new byte[] { 1, 2 }, 0);
+                Assert.DoesNotContain("errorCode", first);
+                int docId = int.Parse(first.Split('|')[1]);
+
+                // the second save of the same answer replaces the stored document
+                string replaced = exam.InsertAsset(docId, "3001P1", examSessionId, "Candidate", new byte[] { 3, 4 }, 0);
+                Assert.DoesNotContain("errorCode", replaced);
+                Assert.Contains("doc_id|" + docId + "|", replaced);
+                data.DeleteDocument("3001P1", examSessionId, docId);
+            }
+            finally
+            {
+                data.DeleteExam(keycode);
+            }
+        }
+
+        [Fact]
+        public void RequestLoggedAgainAfterItsEndIsNotTakenForARepeat()
+        {
+            Func<string, string, Local.Enums.EExamLogEventTypeArgs, Local.Models.CandidateInteractionLogs> log = (itemId, logData, type) =>
+                new Local.Models.CandidateInteractionLogs(4711, itemId, logData, type, Local.Enums.EFlashCommunicationTypes.FromJavascript);
+            Local.Models.CandidateInteractionLogsHandler.ClearDuplicatePuvLogs();
+            Local.Models.CandidateInteractionLogsHandler.IsLastSubmittedXMLSameAsPrevious(log("3001P1", "page", (Local.Enums.EExamLogEventTypeArgs)10));
+
+            const Local.Enums.EExamLogEventTypeArgs puv = Local.Enums.EExamLogEventTypeArgs.AllItemsAndToolsDownloaded;
+            Assert.False(Local.Models.CandidateInteractionLogsHandler.IsLastSubmittedXMLSameAsPrevious(log("3001P2", "Request=video1", puv)));
+            Assert.False(Local.Models.CandidateInteractionLogsHandler.IsLastSubmittedXMLSameAsPrevious(log("3001P2", "End=video1", puv)));
+            // the candidate plays the video again: a new request, to be logged
+            Assert.False(Local.Models.CandidateInteractionLogsHandler.IsLastSubmittedXMLSameAsPrevious(log("3001P2", "Request=video1", puv)));
+        }
     }
 }
