@@ -133,7 +133,7 @@ namespace ZALNOLIA.Updater.Utility
             {
                 try
                 {
-                    decimal version = decimal.Parse(myDir.Name, NumberStyles.Float);                    
+                    decimal version = decimal.Parse(myDir.Name, NumberStyles.Float, CultureInfo.InvariantCulture);                    
                     CLog.WriteDebug("---------------------ADDING VERSIONS TEST account:" + version.ToString());
                     output.Add(version);
                 }
