@@ -63,7 +63,7 @@ namespace Updater
             string updaterDirectory = CHardDiskStorage.AddSlashToDirectoryPath(CHardDiskStorage.AddSlashToDirectoryPath(Application.StartupPath) + CConstants.UPDATER_DIRECTORY_NAME);
             var applicationInfo = new XmlDocument();
             applicationInfo.Load(updaterDirectory + CConstants.APPLICATION_INFO_FILENAME);
-            return decimal.Parse(applicationInfo.SelectSingleNode("/Application/CurrentVersion").InnerText);
+            return decimal.Parse(applicationInfo.SelectSingleNode("/Application/CurrentVersion").InnerText, System.Globalization.CultureInfo.InvariantCulture);
         }
     }
 }
