@@ -648,7 +648,7 @@ namespace ZALNOLIA.Updater
 
                     try
                     {
-                        _currentVersionOfLocal = decimal.Parse(sys);
+                        _currentVersionOfLocal = decimal.Parse(sys, CultureInfo.InvariantCulture);
                         Utilities.Logging.CLog.WriteDebug("Node value: " + _currentVersionOfLocal);
                     }
                     catch
