@@ -98,7 +98,7 @@ namespace ZALNOLIA.Updater
                 {
                     try
                     {
-                        version = decimal.Parse(currentVersionNumberNode.InnerText);
+                        version = decimal.Parse(currentVersionNumberNode.InnerText, System.Globalization.CultureInfo.InvariantCulture);
                     }
                     catch (Exception ex)
                     {
