@@ -138,7 +138,7 @@ namespace ZALNOLIA.Updater.Remote
 
 			if (versionsList.Count > 0)
 			{
-				var sortableArray = versionsList.ConvertAll(version => decimal.Parse(version));
+				var sortableArray = versionsList.ConvertAll(version => decimal.Parse(version, CultureInfo.InvariantCulture));
 				sortableArray.Sort();
 				return sortableArray.ToArray();
 			}
