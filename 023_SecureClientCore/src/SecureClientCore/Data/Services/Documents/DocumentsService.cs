@@ -151,7 +151,7 @@ namespace SecureClientCore.Data.Services.Documents
             else
             {
                 // We update
-                if (_data.ReplaceUploadedDocument(docId, itemId, examSessionId, fileName, fileData) == "OK")
+                if (_data.ReplaceUploadedDocument(docId, itemId, examSessionId, fileName, fileData) != "0")
                 {
                     result = docId.ToString();
                 }
