@@ -2023,7 +2023,6 @@ namespace SecureClientCore.Local
                 var filesListXml = new StringBuilder();
                 filesListXml.Append("<files>");
                 filesListXml.Append(@"<file name=""__documents.xml""/>");
-                filesListXml.Append("</files>");
 
                 string path = Path.Combine($@"{m_constants.LOCAL_UPLOADED_DOCUMENTS_CACHE_PATH}", "extract");
                 if (!Directory.Exists(path))
