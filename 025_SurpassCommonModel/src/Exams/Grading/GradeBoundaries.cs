@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Security;
 using Surpass.Common.Model.Exams.Enums;
 using Surpass.Common.Model.Exams.Grading.Interfaces;
 
@@ -92,7 +93,7 @@ namespace Surpass.Common.Model.Exams.Grading
         public string AwardedGrade
         {
             // Fragment uses the lower-case "awardedGrade" attribute name.
-            get { return string.IsNullOrEmpty(_awardedGrade) ? string.Empty : string.Format(CultureInfo.InvariantCulture, " awardedGrade=\"{0}\"", _awardedGrade); }
+            get { return string.IsNullOrEmpty(_awardedGrade) ? string.Empty : string.Format(CultureInfo.InvariantCulture, " awardedGrade=\"{0}\"", SecurityElement.Escape(_awardedGrade)); }
             set { _awardedGrade = value; }
         }
         public string AwardedGradeValue { get { return _awardedGrade; } }
