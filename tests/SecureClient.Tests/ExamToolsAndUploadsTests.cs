@@ -82,6 +82,20 @@ namespace SecureClient.Tests
             }
         }
 
+        [Fact]
+        public void A_candidate_replacing_an_uploaded_document_keeps_its_id_and_reads_back_the_new_content()
+        {
+            using (var program = new ProgramForms("-e -l=ABCD1234"))
+            {
+                var browser = OpenDelivery(program);
+                string item = "R" + Guid.NewGuid().ToString("N");
+                int first = Upload(browser, item, "answer18.txt", "First answer T18");
+
+                Assert.Equal(first, Upload(browser, item, "answer18.txt", "Second answer T18", first));
+                Assert.Equal("Second answer T18", Send(browser, GetContent(item, first, "answer18.txt")));
+            }
+        }
+
         private static ChromiumWebBrowser OpenDelivery(ProgramForms program)
         {
             var browser = program.BrowserOf(program.MainForm);
@@ -114,9 +128,9 @@ namespace SecureClient.Tests
                 .OfType<WebBrowserBasedExternalToolUserControl>().Where(c => c.Visible).ToArray();
         }
 
-        private static int Upload(ChromiumWebBrowser browser, string itemId, string fileName, string content)
+        private static int Upload(ChromiumWebBrowser browser, string itemId, string fileName, string content, int documentId = 0)
         {
-            var request = new Request(Server + "candidateUpload.ashx?iid=" + itemId + "&examSessionId=18&documentId=0&file=" + fileName + "&maxFileSize=1", "POST")
+            var request = new Request(Server + "candidateUpload.ashx?iid=" + itemId + "&examSessionId=18&documentId=" + documentId + "&file=" + fileName + "&maxFileSize=1", "POST")
             {
                 PostData = new PostData()
             };
