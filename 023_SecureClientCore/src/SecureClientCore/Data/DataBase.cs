@@ -138,10 +138,10 @@ namespace SecureClientCore.Data
         {
             long result;
             lock (_threadLocker)
+            using (myCommand)
             {
                 for (var i = 0; i < retryLimit; i++)
                 {
-                    var retrying = false;
                     /*
                      * https://stackoverflow.com/questions/35306647/is-connection-close-needed-in-entity-framework
                      */
@@ -179,7 +179,6 @@ namespace SecureClientCore.Data
                         {
                             _logger.LogEvent(string.Format(CurrentAsm.fiw(159497), i), CurrentAsm.fiw(159612), CurrentAsm.fiw(159567), ItemResponse.eta(143));
                             Thread.Sleep(retryDelay);
-                            retrying = true;
                         }
                         var message = ex.Message;
                         if (ex.InnerException != null) message += ex.InnerException.Message;
@@ -187,11 +186,6 @@ namespace SecureClientCore.Data
                         _logger.LogError(
                         message, CurrentAsm.fiw(159612), CurrentAsm.fiw(159567), ItemResponse.eta(362));
                         _conn.Close();
-                    }
-                    finally
-                    {
-                        if (!retrying)
-                            myCommand.Dispose();
                     }
                 }
             }
@@ -204,11 +198,11 @@ namespace SecureClientCore.Data
             var table = new DataTable();
 
             lock (_threadLocker)
+            using (myCommand)
             {
                 for (var i = 0; i < retryLimit; i++)
                 {
                     SQLiteDataReader reader = null;
-                    var retrying = false;
 
                     /*
                      * https://stackoverflow.com/questions/35306647/is-connection-close-needed-in-entity-framework
@@ -241,7 +235,6 @@ namespace SecureClientCore.Data
                         {
                             _logger.LogEvent(string.Format(CurrentAsm.fiw(159359), i), CurrentAsm.fiw(159453), CurrentAsm.fiw(159397), ItemResponse.eta(290));
                             Thread.Sleep(retryDelay);
-                            retrying = true;
                         }
 
                         var message = ex.Message;
@@ -252,8 +245,6 @@ namespace SecureClientCore.Data
                     }
                     finally
                     {
-                        if (!retrying)
-                            myCommand.Dispose();
                         if (reader != null)
                         {
                             reader.Close();
@@ -286,11 +277,11 @@ namespace SecureClientCore.Data
         {
             string result = null;
             lock (_threadLocker)
+            using (myCommand)
             {
                 for (var i = 0; i < retryLimit; i++)
                 {
                     SQLiteDataReader reader = null;
-                    var retrying = false;
 
                     /*
                      * https://stackoverflow.com/questions/35306647/is-connection-close-needed-in-entity-framework
@@ -326,7 +317,6 @@ namespace SecureClientCore.Data
                         {
                             _logger.LogEvent(string.Format(CurrentAsm.fiw(158165), i), CurrentAsm.fiw(159283), CurrentAsm.fiw(159259), ItemResponse.eta(237));
                             Thread.Sleep(retryDelay);
-                            retrying = true;
                         }
 
                         var message = ex.Message;
@@ -337,8 +327,6 @@ namespace SecureClientCore.Data
                     }
                     finally
                     {
-                        if (!retrying)
-                            myCommand.Dispose();
                         if (reader != null)
                         {
                             reader.Close();
