@@ -151,10 +151,7 @@ namespace SecureClientCore
                                  var result = Math.Round(markResult.UserMark * item.TotalMark, 9);
                                  item.ActualUserMark = result;
                              }
-                             lock (structureXml)
-                             {
-                                 XmlHelper.WriteItemsToXml(structureXml, sectionId, item);
-                             }
+                             XmlHelper.WriteItemsToXml(structureXml, sectionId, item);
                          }
                      });
 
@@ -181,10 +178,7 @@ namespace SecureClientCore
                                  var result = Math.Round(markResult.UserMark * item.TotalMark, 9);
                                  item.ActualUserMark = result;
                              }
-                             lock (structureXml)
-                             {
-                                 XmlHelper.WriteItemsToXml(structureXml, sectionId, item);
-                             }
+                             XmlHelper.WriteItemsToXml(structureXml, sectionId, item);
                          }
                      });
 

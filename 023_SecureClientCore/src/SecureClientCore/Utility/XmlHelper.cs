@@ -72,15 +72,17 @@ namespace SecureClientCore.Utility
             if (item == null)
                 throw new ArgumentNullException("item");
 
-            var elementToUpdate = document.Descendants("section")
-                .Where(a => a.Attribute("id").Value == sectionId)
-                .Elements("item")
-                .FirstOrDefault(a => a.Attribute("id").Value == item.Id);
-
             var updateWith = XDocument.Parse(SerializeToXml(item)).Root;
 
+            // The lookup shares the lock with the replace, so items marked in parallel don't read
+            // the document while another one is replaced.
             lock (ReplaceWithLock)
             {
+                var elementToUpdate = document.Descendants("section")
+                    .Where(a => a.Attribute("id").Value == sectionId)
+                    .Elements("item")
+                    .FirstOrDefault(a => a.Attribute("id").Value == item.Id);
+
                 elementToUpdate.ReplaceWith(updateWith);
             }
         }
