@@ -73,18 +73,8 @@ namespace Aliasing.LIB.AliasTerms.Collections
         {
             // A null messageName makes ContainsKey throw ArgumentNullException. An unknown name
             // returns an empty string.
-            if (m_messageDictionary.ContainsKey(messageName))
-            {
-                return m_messageDictionary[messageName].Message;
-            }
-
-            CMessage found = m_messages.FindLast(m => m != null && m.Name == messageName);
-            if (found != null)
-            {
-                return found.Message;
-            }
-
-            return string.Empty;
+            CMessage found = FindMessage(messageName);
+            return found == null ? string.Empty : found.Message;
         }
         /// <summary>
         /// Gets the message PDF style 
@@ -94,18 +84,18 @@ namespace Aliasing.LIB.AliasTerms.Collections
         {
             // Same lookup rules as GetMessageByName, so a missing name gives an empty style rather
             // than null.
+            CMessage found = FindMessage(messageName);
+            return found == null ? string.Empty : found.PDFName;
+        }
+
+        private CMessage FindMessage(string messageName)
+        {
             if (m_messageDictionary.ContainsKey(messageName))
             {
-                return m_messageDictionary[messageName].PDFName;
+                return m_messageDictionary[messageName];
             }
 
-            CMessage found = m_messages.FindLast(m => m != null && m.Name == messageName);
-            if (found != null)
-            {
-                return found.PDFName;
-            }
-
-            return string.Empty;
+            return m_messages.FindLast(m => m != null && m.Name == messageName);
         }
     }
 }

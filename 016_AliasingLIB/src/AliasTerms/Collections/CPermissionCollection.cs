@@ -78,15 +78,8 @@ namespace Aliasing.LIB.AliasTerms.Collections
                 return m_permissionDictionary[key].permission;
             }
 
-            for (int i = m_permissions.Count - 1; i >= 0; i--)
-            {
-                if (m_permissions[i] != null && m_permissions[i].id == key)
-                {
-                    return m_permissions[i].permission;
-                }
-            }
-
-            return string.Empty;
+            CPermission found = m_permissions.FindLast(p => p != null && p.id == key);
+            return found == null ? string.Empty : found.permission;
         }
     }
 }
