@@ -115,7 +115,7 @@ namespace ZALNOLIA.Surpass.SecureClient
                 if (!String.IsNullOrEmpty(CommandLineArgs.KeyCode))
                     queryString.Append(@"&keycode=").Append(CommandLineArgs.KeyCode);
                 if (!String.IsNullOrEmpty(CommandLineArgs.KeyCode) && CommandLineArgs.PreventAutoStart)
-                    queryString.Append(@"&autoStart=true");
+                    queryString.Append(@"&autoStart=false");
                 if (CommandLineArgs.BackgroundColor != null && CommandLineArgs.TextColor != null)
                 {
                     queryString.Append(@"&BackgroundColour=").Append(CommandLineArgs.BackgroundColor.Replace(@"#", @"%23"));
