@@ -76,7 +76,7 @@ namespace ZALNOLIA.Surpass.SecureClient
                         else if (column.Name == "ld")
                         {
                             column.MinimumWidth = 36;
-                            w = w + 36;
+                            w = w + 200;
                         }
                         else
                         {
