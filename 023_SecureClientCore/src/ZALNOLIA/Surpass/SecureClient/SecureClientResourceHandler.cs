@@ -28,7 +28,7 @@ namespace ZALNOLIA.Surpass.SecureClient
                         var uri = new Uri(request.Url);
                         if (request.Url.ToLower().Contains(@"sec://app-media/"))
                         {
-                           url = AppDomain.CurrentDomain.BaseDirectory + @"SecureClient\Dependencies\NextGen\Media\";
+                           url = AppDomain.CurrentDomain.BaseDirectory + @"SecureClient\Dependencies\NextGen\Media\" + HttpUtility.UrlDecode(uri.AbsolutePath).TrimStart('/');
                         }
                         else if (request.Url.Contains(@"https") || request.Url.Contains(@"http"))
                         {
