@@ -56,7 +56,7 @@ namespace ZALNOLIA.Surpass.SecureClient
             else if (request.Url.Contains(@"ga.asmx"))
                 return null;
 
-            else if (request.Url.Contains(GetContentFileHandler) && !request.Url.Contains(@"AssessmentHandler.ashx"))
+            else if (request.Url.Contains(@"SecureClientHandler.ashx") && !request.Url.Contains(@"AssessmentHandler.ashx"))
             {
                 if (request.Url.Contains(@"SecureClientHandler.ashx"))
                 {
