@@ -58,7 +58,7 @@ namespace ZALNOLIA.Surpass.SecureClient.SplitScreen
 
         public void ClearControls()
         {
-            foreach(Control control in _splitterPanel.Controls)
+            foreach(Control control in _splitterPanel.Controls.Cast<Control>().ToList())
             {
                 control.Dispose();
             }
