@@ -96,7 +96,8 @@ namespace ZALNOLIA.Surpass.SecureClient.SurpassViewer
                     Top = 1,
                     Width = 1,
                     Height = 1,
-                    DownloadHandler = new DownloadHandler()
+                    DownloadHandler = new DownloadHandler(),
+                    RequestHandler = new ViewerRequestHandler(_webViewerWhitelist, _constants, PopupRedirected)
                 };
 
                 Controls.Add(_chromePopup);
