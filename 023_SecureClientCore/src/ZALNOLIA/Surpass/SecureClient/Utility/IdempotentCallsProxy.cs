@@ -22,11 +22,17 @@ namespace ZALNOLIA.Surpass.SecureClient.Utility
                     return;
                 }
             }
-            call();
-            monitor = _hashsetLock;
-            lock (monitor)
+            try
             {
-                _datas.Remove(key);
+                call();
+            }
+            finally
+            {
+                monitor = _hashsetLock;
+                lock (monitor)
+                {
+                    _datas.Remove(key);
+                }
             }
         }
     }
