@@ -91,8 +91,11 @@ namespace ZALNOLIA.Surpass.SecureClient.Utility
             {
                 if (_notepadProcess == null)
                     return;
-                if (!_notepadProcess.WaitForExit(317))
-                    return;
+                while (!_notepadProcess.WaitForExit(317))
+                {
+                    if (cancellationToken.IsCancellationRequested)
+                        return;
+                }
 
                 if (!cancellationToken.IsCancellationRequested)
                 {
