@@ -63,6 +63,7 @@ namespace ZALNOLIA.Surpass.SecureClient.Utility
             _systemEventMonitor.PowerEvent -= SystemEventMonitor_OnPower;
             _systemEventMonitor.Stop();
             _systemEventMonitor.SessionEndedEvent -= SystemEventMonitor_OnSessionEnded;
+            _hasEventsSubscribe = false;
         }
 
         private void SystemEventMonitor_OnPower(object sender, PowerEventArgs args)
