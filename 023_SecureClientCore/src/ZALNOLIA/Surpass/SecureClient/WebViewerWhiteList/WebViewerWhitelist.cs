@@ -36,7 +36,8 @@ namespace ZALNOLIA.Surpass.SecureClient.WebViewerWhiteList
                return true;
             foreach (var whitelistedDomain in _whitelistedDomains)
             {
-                if (uri.Host.EndsWith(whitelistedDomain))
+                if (uri.Host == whitelistedDomain || uri.Host.EndsWith("." + whitelistedDomain) ||
+                    (whitelistedDomain.StartsWith(".") && uri.Host.EndsWith(whitelistedDomain)))
                     return true;
             }
             return false;
