@@ -91,7 +91,6 @@ namespace ZALNOLIA.Utilities.Logging
                     sbFile.Append(".");
                     sbFile.Append(fileParts[x]);
                 }
-                sbFile.Append("_{0:yyyyMMdd_HHmmssffff}.{2}");
 
                 for (int x = 0; x < parts.Length - 1; x++) { sb.Append(parts[x]); sb.Append("\\"); }
 
@@ -226,7 +225,8 @@ namespace ZALNOLIA.Utilities.Logging
                                 // any top-level file in the log folder with the archive extension,
                                 // including archives from earlier rollovers.
                                 TimeSpan age = (DateTime.Now - File.GetCreationTime(logFile)); 
-                                if (age.TotalMinutes >= m_MaxAgeOfLogFileArchivesInMinutes)
+                                if (age.TotalMinutes >= m_MaxAgeOfLogFileArchivesInMinutes &&
+                                    !string.Equals(Path.GetFullPath(logFile), Path.GetFullPath(m_FilePathToLog), StringComparison.OrdinalIgnoreCase))
                                 {
                                     Archive(logFile);
                                 }
