@@ -75,7 +75,7 @@ namespace Surpass.Common.Model.Exams.Grading
         {
             // Returns a ready-made attribute fragment with a leading space, or empty when unset.
             // Use EditedUserNameValue for the raw value.
-            get { return string.IsNullOrEmpty(_editedUserName) ? string.Empty : string.Format(CultureInfo.InvariantCulture, " EditedUserName=\"{0}\"", _editedUserName); }
+            get { return string.IsNullOrEmpty(_editedUserName) ? string.Empty : string.Format(CultureInfo.InvariantCulture, " EditedUserName=\"{0}\"", SecurityElement.Escape(_editedUserName)); }
             set { _editedUserName = value; }
         }
         public string EditedUserNameValue { get { return _editedUserName; } }
