@@ -48,7 +48,6 @@ namespace Surpass.Common.Model.ItemResponses.Page.Scene
             // A self-closing scene has no end tag to stop the loop on.
             if (reader.IsEmptyElement)
             {
-                reader.Read();
                 return;
             }
 
