@@ -107,25 +107,24 @@ namespace LanteZo
                         if (CParameters.IISType == "7")
                         {
                             // IIS 7 lines are expected to hold a quoted name and a parenthesised
-                            // list whose second item has three colon-separated parts and whose
-                            // third item is "state:Started"; a shorter line throws and ends the
-                            // whole parse with code 3.
+                            // list of the id, one item per binding and a "state:" item; a line
+                            // without the state throws and ends the whole parse with code 3.
                             if (line.IndexOf("SITE") > -1)
                             {
                                 string name = CUtility.GetStringBetweenDelimiters(originalText, '"', '"', true);
                                 originalText = CUtility.GetStringBetweenDelimiters(originalText, '(', ')', true);
                                 string[] items = originalText.Split(',');
-                                string state = items[2].ToString();
+                                string state = items.First(item => item.StartsWith("state:"));
                                 string[] valueManipulator = state.Split(':');
                                 bool started = (valueManipulator[1].ToString() == "Started");
-                                if (started)
+                                // Every binding (the items between the id and the state) is
+                                // checked; the port is the middle part of an "ip:port:host", so
+                                // "*:8080:" gives "8080" (bindings of other shapes, such as
+                                // "net.pipe/*", have none).
+                                for (int i = 1; started && i < items.Length - 1; i++)
                                 {
-                                    string address = items[1].ToString();
-                                    string[] addressValue = address.Split(':');
-                                    // The port is the middle part of an "ip:port:host" binding, so
-                                    // "*:8080:" gives "8080".
-                                    string port = addressValue[2].ToString();
-                                    if (CParameters.TCPPort == port)
+                                    string[] addressValue = items[i].Split(':');
+                                    if (addressValue.Length > 2 && CParameters.TCPPort == addressValue[addressValue.Length - 2])
                                     {
                                         _result = false;
                                         siteName = name;
@@ -135,9 +134,8 @@ namespace LanteZo
                         }
                         else if (CParameters.IISType == "6")
                         {
-                            // This is a substring test, so port "80" also matches a line
-                            // containing "8080".
-                            if (originalText.Contains("STARTED") & originalText.Contains(CParameters.TCPPort))
+                            // The port must match a whole whitespace-separated field of the line.
+                            if (originalText.Contains("STARTED") & originalText.Split(new char[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries).Contains(CParameters.TCPPort))
                             {
                                 string[] items = line.Split('(');
                                 // The site name is everything before the first "(", trimmed of
