@@ -238,7 +238,8 @@ namespace ZALNOLIA.Utilities.Logging
                                 // Age is taken from the file's creation time against local now;
                                 // with MaxAgeOfLogFileArchivesInMinutes at 0 every archive is
                                 // zipped.
-                                if (fileCreationDateDiff.TotalMinutes >= m_MaxAgeOfLogFileArchivesInMinutes)
+                                if (fileCreationDateDiff.TotalMinutes >= m_MaxAgeOfLogFileArchivesInMinutes &&
+                                    !string.Equals(Path.GetFullPath(fileArchived), Path.GetFullPath(m_FilePathToLog), StringComparison.OrdinalIgnoreCase))
                                 {
                                     Archive(fileArchived);
                                 }
