@@ -29,11 +29,9 @@ namespace Surpass.Common.Model.ItemResponses.Page.Components
             UserAttempted = reader.GetAttributeValue<bool>("ua");
             UserMark = reader.GetAttributeValue<double>("um");
 
-            // A self-closing component has no end tag, so it is consumed here to avoid scanning
-            // past it.
+            // A self-closing component has no end tag to stop the loop on.
             if (reader.IsEmptyElement)
             {
-                reader.Read();
                 return;
             }
 
