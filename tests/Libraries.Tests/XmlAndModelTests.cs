@@ -54,6 +54,19 @@ namespace Libraries.Tests
         }
 
         [Fact]
+        public void SelfClosingScenesAndComponentsDoNotSwallowTheNextScene()
+        {
+            var responses = XmlSerialisation.Deserialize<UserResponseModel>(
+                "<assessmentDetails><p id='101P1'><s id='1'/>" +
+                "<s id='2'><c id='1' typ='10'/></s>" +
+                "<s id='3'><c id='1' typ='10'><i id='1' sl='1' ac='A' ca='1'/></c></s></p></assessmentDetails>");
+
+            var page = Assert.Single(responses.ItemResponses);
+
+            Assert.Equal(new[] { 2, 3 }, page.Scenes.Select(s => s.Id));
+        }
+
+        [Fact]
         public void MarksWrittenWithADecimalPointAreReadOnACommaDecimalMachine()
         {
             var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
