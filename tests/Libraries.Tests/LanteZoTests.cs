@@ -38,6 +38,7 @@ namespace Libraries.Tests
         [Theory]
         [InlineData("7", "SITE \"Default Web Site\" (id:1,bindings:http/*:8080:,state:Started)", "Default Web Site")]
         [InlineData("6", "Exams Site (W3SVC/2)   STARTED   All Unassigned   8080   N/A", "Exams Site")]
+        [InlineData("7", "SITE \"Exams Site\" (id:2,bindings:https/*:443:,http/*:8080:,state:Started)", "Exams Site")]
         public void PortCheckReportsTheStartedSiteUsingThePort(string iisType, string listing, string site)
         {
             var file = TempFile(listing);
@@ -49,6 +50,7 @@ namespace Libraries.Tests
         [InlineData("7", "SITE \"Default Web Site\" (id:1,bindings:http/*:80:,state:Started)")]
         [InlineData("7", "SITE \"Old Site\" (id:2,bindings:http/*:8080:,state:Stopped)")]
         [InlineData("6", "Exams Site (W3SVC/2)   STOPPED   All Unassigned   8080   N/A")]
+        [InlineData("6", "Exams Site (W3SVC/2)   STARTED   All Unassigned   18080   N/A")]
         public void PortCheckExitsZeroWhenNoStartedSiteUsesThePort(string iisType, string listing)
         {
             var file = TempFile(listing);
