@@ -8,6 +8,7 @@ using Surpass.BusinessLogic.Marking.ExamMarking;
 using Surpass.BusinessLogic.Marking.ExamMarking.Grading.Irt;
 using Surpass.BusinessLogic.Marking.PageMarking;
 using Surpass.BusinessLogic.Marking.SectionMarking;
+using Surpass.Common.Model.Exams.Grading;
 using Surpass.Common.Model.Exams.ScaleScoring;
 using Surpass.Common.Model.Sections.Enums;
 using Xunit;
@@ -224,6 +225,19 @@ namespace BusinessLogic.Tests
 
             Assert.Throws<MarkingGradeBoundaryException>(() =>
                 new ExamMarker(2, 1, 0, false).MarkExam(structure, null, null, ClientSpecification()));
+        }
+
+        [Fact]
+        public void MarkExamWritesNewGradeBoundariesEditedByANameWithAnAmpersand()
+        {
+            var specification = ClientSpecification();
+            specification.GradeBoundaries = new GradeBoundaries(false, new GradeBoundary("Fail", "lt", 50, true),
+                new List<GradeBoundary> { new GradeBoundary("Pass", "gt", 50, true) }, "1", "Smith & Jones");
+            var structure = ExamStructure(1, 1);
+
+            new ExamMarker(2, 1, 0, false).MarkExam(structure, null, null, specification);
+
+            Assert.Equal("Smith & Jones", structure.Descendants("gradeBoundaries").Last().Attribute("EditedUserName").Value);
         }
 
         // Weighted extended matching where right options may be shared (Many2One): both cities
