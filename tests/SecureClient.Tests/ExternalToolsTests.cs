@@ -12,6 +12,7 @@ using SecureClientCore.Enums;
 using SecureClientCore.ExternalTools;
 using SecureClientCore.Logging;
 using ZALNOLIA.Surpass.SecureClient.ExternalTools.WebBrowserControl;
+using ZALNOLIA.Surpass.SecureClient.Utility;
 using Xunit;
 
 namespace SecureClient.Tests
@@ -79,6 +80,18 @@ namespace SecureClient.Tests
 
                 listener.Stop();
             }
+        }
+
+        [Fact]
+        public void A_tool_call_that_failed_runs_again_when_the_page_repeats_it()
+        {
+            var toolCalls = new IdempotentCallsProxy<string>();
+            int runs = 0;
+
+            Assert.Throws<InvalidOperationException>(() => toolCalls.Call("<call><arg>toolCall</arg></call>", () => { runs++; throw new InvalidOperationException(); }));
+            toolCalls.Call("<call><arg>toolCall</arg></call>", () => runs++);
+
+            Assert.Equal(2, runs);
         }
 
         private static void Serve(HttpListener listener, ConcurrentQueue<string> served)
