@@ -112,7 +112,7 @@ namespace SecureClient.Tests
         }
 
         /// <summary>One of the core's large interfaces answering only the members a test names (getters as "get_Name").</summary>
-        private sealed class Fake<T> : RealProxy where T : class
+        internal sealed class Fake<T> : RealProxy where T : class
         {
             private readonly Dictionary<string, Func<object[], object>> _members = new Dictionary<string, Func<object[], object>>();
 

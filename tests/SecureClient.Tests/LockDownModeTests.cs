@@ -2,6 +2,11 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Windows.Forms;
+using Microsoft.Win32;
+using SecureClientCore.CommandLineArgs;
+using SecureClientCore.Local;
+using SecureClientCore.SystemEventLogging;
+using ZALNOLIA.Surpass.SecureClient.Utility;
 using Xunit;
 
 namespace SecureClient.Tests
@@ -51,6 +56,24 @@ namespace SecureClient.Tests
             }
         }
 
+        [Fact]
+        public void The_system_monitor_set_up_again_after_a_stop_still_reports_a_session_switch()
+        {
+            var systemEvents = new SystemEventsStandIn();
+            var monitor = new SecureClientSystemMonitor(systemEvents,
+                new ChromiumHandlersTests.Fake<ICommandLineArgs>().On("get_ByodEnabled", args => false).Object,
+                new ChromiumHandlersTests.Fake<ILocalExam>().On("get_Keycode", args => string.Empty).Object);
+            int changes = 0;
+            monitor.SessionStateChanged += (sender, e) => changes++;
+
+            monitor.SetupSystemEventMonitor();
+            monitor.StopSystemEventMonitor();
+            monitor.SetupSystemEventMonitor();
+            systemEvents.Switch();
+
+            Assert.Equal(1, changes);
+        }
+
         /// <summary>A copy of sleep named conhost, the Windows console host the invigilator watches for.</summary>
         private Process StartConsoleHost()
         {
@@ -61,6 +84,20 @@ namespace SecureClient.Tests
                 Process.Start("chmod", "+x \"" + path + "\"").WaitForExit();
             }
             return Process.Start(new ProcessStartInfo(path, "60") { UseShellExecute = false });
+        }
+
+        /// <summary>The host's session events, a session switch raised by the test.</summary>
+        private sealed class SystemEventsStandIn : ISystemEventMonitor
+        {
+            public event EventHandler<SessionSwitchEventArgs> SessionSwitchEvent;
+            public event EventHandler<SessionEndingEventArgs> SessionEndingEvent { add { } remove { } }
+            public event EventHandler<SessionEndedEventArgs> SessionEndedEvent { add { } remove { } }
+            public event EventHandler<PowerEventArgs> PowerEvent { add { } remove { } }
+            public bool IsRunning { get; private set; }
+            public void Start() => IsRunning = true;
+            public void Stop() => IsRunning = false;
+            public void Dispose() { }
+            public void Switch() => SessionSwitchEvent?.Invoke(this, new SessionSwitchEventArgs(SessionSwitchReason.SessionLock));
         }
     }
 }
