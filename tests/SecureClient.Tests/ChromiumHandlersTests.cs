@@ -74,6 +74,19 @@ namespace SecureClient.Tests
             Assert.DoesNotContain("secret-content", page.Text);
         }
 
+        [Fact]
+        public void An_app_media_request_is_answered_with_the_named_file_of_the_media_folder()
+        {
+            string mediaFolder = BaseDirectory + @"SecureClient\Dependencies\NextGen\Media\";
+            Directory.CreateDirectory(Path.GetDirectoryName(mediaFolder));
+            File.WriteAllText(mediaFolder + "caption.txt", "Caption of the media");
+
+            var page = OpenInToolBrowser("sec://app-media/caption.txt");
+
+            Assert.Equal(200, page.Status);
+            Assert.Contains("Caption of the media", page.Text);
+        }
+
         /// <summary>
         /// Opens the address in a source material browser as the program makes one (HTML resilience: the client's
         /// resource handlers), with a local exam whose item folder is <see cref="ItemFolder"/>; waits for the page's
