@@ -83,6 +83,7 @@ namespace SecureClient.Tests
         [InlineData("http://docs.example.org/paper", true)]
         [InlineData("https://www.docs.example.org/paper", true)]
         [InlineData("http://example.com/paper", false)]
+        [InlineData("http://mydocs.example.org/paper", false)]
         public void A_listed_domain_admits_its_sub_domains_and_local_files_are_always_admitted(string url, bool admitted)
         {
             var whiteList = new WebViewerWhitelist(new XElement("Whitelist", new XElement("Domain", new XAttribute("Value", "docs.example.org"))));
