@@ -5,6 +5,7 @@ using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using System.Xml.Linq;
+using CefSharp;
 using SecureClientCore.Utility;
 using ZALNOLIA.Surpass.SecureClient.SurpassViewer;
 using ZALNOLIA.Surpass.SecureClient.WebViewerWhiteList;
@@ -89,6 +90,32 @@ namespace SecureClient.Tests
             var whiteList = new WebViewerWhitelist(new XElement("Whitelist", new XElement("Domain", new XAttribute("Value", "docs.example.org"))));
 
             Assert.Equal(admitted, whiteList.CheckUrlOnWhitelist(url));
+        }
+
+        [Fact]
+        public void A_new_window_link_to_an_address_not_on_the_white_list_is_refused()
+        {
+            string whiteListPath = new CConstants().VIEWER_WHITELIST_FILE_PATH;
+            Directory.CreateDirectory(Path.GetDirectoryName(whiteListPath));
+            new XDocument(new XElement("Whitelist", new XElement("Domain", new XAttribute("Value", "127.0.0.1")))).Save(whiteListPath);
+            string page = Path.Combine(Path.GetTempPath(), "viewer-paper.html");
+            File.WriteAllText(page, "<html><head><title>Paper</title></head><body>Source paper</body></html>");
+
+            using (var program = new ProgramForms("-e -n=" + new Uri(page).AbsoluteUri))
+            {
+                var browser = program.BrowserOf(program.MainForm);
+                Assert.True(program.WaitForPage(browser));
+
+                // the engine hands a new-window link to the viewer's life span handler
+                program.Ui.Invoke(() =>
+                {
+                    bool noJavascriptAccess = false;
+                    browser.LifeSpanHandler.OnBeforePopup(browser, browser.GetBrowser(), null, "http://localhost:1/other.html", null,
+                        WindowOpenDisposition.NewPopup, true, null, null, null, ref noJavascriptAccess, out IWebBrowser _);
+                });
+
+                Assert.True(program.Ui.WaitFor(() => browser.Address.EndsWith("app-assets/html/URLWhitelistBlock.html"), TimeSpan.FromSeconds(20)));
+            }
         }
 
         private static int FreePort()
