@@ -122,10 +122,12 @@ namespace BusinessLogic.Tests
             }
         }
 
-        [Fact]
-        public void NextItemCalculationPostReportsAReplyOfAnotherShapeWithItsStatus()
+        [Theory]
+        [InlineData("[\"engine down\"]")]
+        [InlineData("<html><body>Bad Gateway</body></html>")]
+        public void NextItemCalculationPostReportsAReplyOfAnotherShapeWithItsStatus(string reply)
         {
-            using (var engine = new LocalEngine(HttpStatusCode.BadGateway, "[\"engine down\"]"))
+            using (var engine = new LocalEngine(HttpStatusCode.BadGateway, reply))
             {
                 var error = Assert.Throws<HttpException>(() => new ExternalAdaptiveApiClient(engine.Url).NextItemCalculation
                     .Post<NextItemCalculationInputResource, AdaptiveResultResource>(new NextItemCalculationInputResource()));
@@ -174,18 +176,6 @@ namespace BusinessLogic.Tests
             object additionalData = passItemIdAsTheClientDoes ? (object)"3P100" : Request("not a url");
 
             Assert.Throws<ArgumentException>(() => new QuestionPicker().GetNextItem(section, new UserResponseModel(), additionalData));
-        }
-
-        [Fact]
-        public void NextItemCalculationPostReportsAnHtmlErrorPageWithItsStatus()
-        {
-            using (var engine = new LocalEngine(HttpStatusCode.BadGateway, "<html><body>Bad Gateway</body></html>"))
-            {
-                var error = Assert.Throws<HttpException>(() => new ExternalAdaptiveApiClient(engine.Url).NextItemCalculation
-                    .Post<NextItemCalculationInputResource, AdaptiveResultResource>(new NextItemCalculationInputResource()));
-
-                Assert.Equal(HttpStatusCode.BadGateway, error.StatusCode);
-            }
         }
     }
 }
