@@ -9,7 +9,7 @@ namespace Libraries.Tests
         [Fact]
         public void ClientTermsOverrideSharedTermsAndKeywordsAreReplaced()
         {
-            var dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
+            var dir = NewFolder();
             File.WriteAllText(Path.Combine(dir, "shared.xml"),
                 "<aliasing><keywords><word><name>exam</name><singular>test</singular><plural>tests</plural></word></keywords>" +
                 "<messages><client><message><name>start</name><script>Start the [exam]</script></message>" +
@@ -18,9 +18,7 @@ namespace Libraries.Tests
             File.WriteAllText(Path.Combine(dir, "client.xml"),
                 "<aliasing><keywords/><messages><client><message><name>finish</name><script>Hand in</script></message></client></messages></aliasing>");
 
-            var manager = CAliasingManager.Instance;
-            manager.SharedPath = Path.Combine(dir, "shared");
-            manager.ClientPath = Path.Combine(dir, "client");
+            var manager = ManagerReading(dir);
 
             var terms = manager.GetAliasTermsAsXmlString(string.Empty, false);
             Assert.Contains("Start the Test", terms);
@@ -32,15 +30,13 @@ namespace Libraries.Tests
         [Fact]
         public void PackageTermsAreNotServedFromTheCentralTermsOfTheSameLanguage()
         {
-            var dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
+            var dir = NewFolder();
             File.WriteAllText(Path.Combine(dir, "shared.xml"),
                 "<aliasing><keywords/><messages><message><name>title</name><script>Central title</script></message></messages></aliasing>");
             File.WriteAllText(Path.Combine(dir, "packageShared.xml"),
                 "<aliasing><keywords/><messages><message><name>title</name><script>Package title</script></message></messages></aliasing>");
 
-            var manager = CAliasingManager.Instance;
-            manager.SharedPath = Path.Combine(dir, "shared");
-            manager.ClientPath = Path.Combine(dir, "client");
+            var manager = ManagerReading(dir);
             manager.SharedPathForPackage = Path.Combine(dir, "packageShared");
             manager.ClientPathForPackage = Path.Combine(dir, "packageClient");
 
@@ -52,18 +48,27 @@ namespace Libraries.Tests
         [Fact]
         public void AClientFileWithoutMessagesLeavesTheSharedMessages()
         {
-            var dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
+            var dir = NewFolder();
             File.WriteAllText(Path.Combine(dir, "shared.xml"),
                 "<aliasing><keywords/><messages><message><name>start</name><script>Start</script></message></messages></aliasing>");
             File.WriteAllText(Path.Combine(dir, "client.xml"),
                 "<aliasing><errors><error id='7'>Not found</error></errors></aliasing>");
 
-            var manager = CAliasingManager.Instance;
-            manager.SharedPath = Path.Combine(dir, "shared");
-            manager.ClientPath = Path.Combine(dir, "client");
+            var manager = ManagerReading(dir);
 
             Assert.Equal("Start", manager.GetAliasTerm(string.Empty, "start"));
             Assert.Equal("Not found", manager.GetAliasError(string.Empty, 7));
+        }
+
+        private static string NewFolder() => Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
+
+        /// <summary>The aliasing manager reading shared.xml and client.xml of the folder.</summary>
+        private static IAliasingManager ManagerReading(string dir)
+        {
+            var manager = CAliasingManager.Instance;
+            manager.SharedPath = Path.Combine(dir, "shared");
+            manager.ClientPath = Path.Combine(dir, "client");
+            return manager;
         }
     }
 }
