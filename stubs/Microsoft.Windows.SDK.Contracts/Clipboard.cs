@@ -1,6 +1,6 @@
 // A stand-in for the Windows Runtime clipboard (Windows.ApplicationModel.DataTransfer.Clipboard, reached from
 // .NET Framework through Microsoft.Windows.SDK.Contracts, which is not served), written from its caller in
-// 014_SecureClientUWPDesktop: IsHistoryEnabled() and IsRoamingEnabled(). It reads the current user's clipboard
+// SecureClient.UWPDesktop: IsHistoryEnabled() and IsRoamingEnabled(). It reads the current user's clipboard
 // settings (HKCU\Software\Microsoft\Clipboard: EnableClipboardHistory, EnableCloudClipboard; 1 = on). Where the
 // host has no such settings (no Windows clipboard history, e.g. under Mono on Linux) both answer false.
 using Microsoft.Win32;

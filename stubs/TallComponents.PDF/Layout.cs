@@ -1,5 +1,5 @@
 // Stand-in for TallComponents.PDF.Layout (TallPDF.NET), written from the callers in
-// 019_ZALNOLIASecureAssessCoreDocument. Document.Read takes the layout XML the report style sheets
+// ZALNOLIA.SecureAssess.Core.DocumentReport. Document.Read takes the layout XML the report style sheets
 // write (document > section > paragraph > fragment, matched by local name); Document.Write hands the
 // layout on to PDFsharp.
 using System;

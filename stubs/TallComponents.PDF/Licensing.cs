@@ -1,5 +1,5 @@
 // Stand-in for TallComponents.Licensing (TallPDF.NET), written from the callers in
-// 019_ZALNOLIASecureAssessCoreDocument. The stand-in needs no licence; it keeps the keys it is given.
+// ZALNOLIA.SecureAssess.Core.DocumentReport. The stand-in needs no licence; it keeps the keys it is given.
 using System.Collections.Generic;
 
 namespace TallComponents.Licensing

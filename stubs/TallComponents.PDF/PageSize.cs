@@ -1,5 +1,5 @@
 // Stand-in for TallComponents.PDF (TallPDF.NET), written from the callers in
-// 019_ZALNOLIASecureAssessCoreDocument; reading, writing and concatenating hand on to PDFsharp.
+// ZALNOLIA.SecureAssess.Core.DocumentReport; reading, writing and concatenating hand on to PDFsharp.
 namespace TallComponents.PDF
 {
     /// <summary>Page width and height in points.</summary>

@@ -1,5 +1,5 @@
 // Stand-in for TallComponents.PDF.Layout.Paragraphs (TallPDF.NET), written from the callers in
-// 019_ZALNOLIASecureAssessCoreDocument; drawn with PDFsharp.
+// ZALNOLIA.SecureAssess.Core.DocumentReport; drawn with PDFsharp.
 using System.Collections.Generic;
 using TallComponents.PDF.Layout.Shapes;
 

@@ -1,5 +1,5 @@
 // Stand-in for TallComponents.PDF.Layout.Shapes (TallPDF.NET), written from the callers in
-// 019_ZALNOLIASecureAssessCoreDocument; pages of existing PDFs are read with PDFsharp.
+// ZALNOLIA.SecureAssess.Core.DocumentReport; pages of existing PDFs are read with PDFsharp.
 using PdfSharp.Drawing;
 using PdfSharp.Pdf;
 using PdfSharp.Pdf.IO;

@@ -1,5 +1,5 @@
 // Stand-in for the Windows host's WMI (System.Management) and registry (Microsoft.Win32.Registry),
-// written from the callers in 006_AlvoNo. On Windows under the .NET Framework it hands every call
+// written from the callers in AlvoNo. On Windows under the .NET Framework it hands every call
 // on to the real WMI and registry. Under Mono or on another OS, where WMI throws
 // NotImplementedException and the registry holds none of Windows' keys, it answers the few
 // queries the callers make from this machine's own figures (/proc, /etc/os-release, the runtime's

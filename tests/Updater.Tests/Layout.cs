@@ -35,7 +35,7 @@ namespace Updater.Tests
                 }
             }
 
-            File.Copy(Path.Combine(RepoRoot(), "010_ApplicationUpdateWrapper", "App.config"), Path.Combine(UpdaterDir, WrapperExe + ".config"));
+            File.Copy(Path.Combine(RepoRoot(), "Application_Update_Wrapper", "App.config"), Path.Combine(UpdaterDir, WrapperExe + ".config"));
         }
 
         public const string WrapperExe = "Application Update Wrapper.exe";
