@@ -53,7 +53,7 @@ namespace SecureClientCore
         }
 
         /// <summary>
-        /// Texts and values of the submit, upload, file dialog and logging code (CCommunications.9, .5).
+        /// Texts and values of the submit, upload, file dialog and logging code (CCommunications.SubmitAndAttachHelpers, .SubmitAndAssets).
         /// </summary>
         private static class Constants
         {
