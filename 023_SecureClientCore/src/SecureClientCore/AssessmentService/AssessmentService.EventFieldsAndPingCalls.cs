@@ -9,7 +9,7 @@ namespace SecureClientCore.AssessmentService {
     /// <remarks/>
     public partial class AssessmentService : System.Web.Services.Protocols.SoapHttpClientProtocol {
         
-        // The completion handlers in AssessmentService.11-.13 raise the events below under these names.
+        // The completion handlers in AssessmentService.KeycodeAndScriptCalls, .NavigationCalls and .SubmitAndDocumentCalls raise the events below under these names.
         private GetAliasTermsForExamCompletedEventHandler dzx {
             get {
                 return this.GetAliasTermsForExamCompleted;
