@@ -630,7 +630,7 @@ namespace Surpass.BusinessLogic.Marking.ExamMarking
                             .Take(myItemsToMark).ToList();
                     // The comma-joined ids are matched later with string Contains, so one id that
                     // is a substring of another (for example "1" inside "12") counts as marked.
-                    itemsThatGotMarkedElements = String.Join(",", processedSectionItems.Select(x => ((Item)x.ItemResult).ID));
+                    itemsThatGotMarkedElements = String.Join(",", processedSectionItems.Select(x => x.ItemResult.ID));
                 }
                 // Totals come only from the items actually counted, so best-of sections total just
                 // their top items.
