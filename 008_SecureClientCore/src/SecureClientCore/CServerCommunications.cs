@@ -258,7 +258,7 @@ namespace SecureClientCore
         {
           if (hasChanged != 0)
           {
-            Logging.Logger.GetInstance().LogDebugEvent(string.Format("UploadUserNavigationAndItemResponsesToServer, Item marked as changed but has no response. XML is:{0}", (object) structureXml), "CServerCommunications", nameof (UploadExamUserNavigationAndItemResponsesToServer), 699);
+            Logging.Logger.GetInstance().LogDebugEvent(string.Format("UploadUserNavigationAndItemResponsesToServer, Item marked as changed but has no response. XML is:{0}", structureXml), "CServerCommunications", nameof (UploadExamUserNavigationAndItemResponsesToServer), 699);
             throw new CCoreException(EErrorCodes.EDataStorageError);
           }
         }
@@ -369,9 +369,9 @@ namespace SecureClientCore
           }
           catch (CCoreException ex)
           {
-            Logging.Logger.GetInstance().LogException((Exception) ex, nameof (CServerCommunications), "UploadExamUserNavigationAndItemResponsesToServer", 864);
-            m_localExam.SetupServerMessageLogsEvent(((Exception) ex).Message, Local.Enums.EExamLogEventTypeArgs.Warning);
-            return (string) null;
+            Logging.Logger.GetInstance().LogException(ex, nameof (CServerCommunications), "UploadExamUserNavigationAndItemResponsesToServer", 864);
+            m_localExam.SetupServerMessageLogsEvent(ex.Message, Local.Enums.EExamLogEventTypeArgs.Warning);
+            return null;
           }
           result = m_assessmentServiceResolver.GetDefault().SetExamUserNavigationAndItemResponses(m_localExam.CandidateToken, m_localExam.ExamInstanceId, xmlString, stringUtF8, AssessmentService.EResponseType.Submit);
           if (result.Contains(SUCCESSFUL_RETURN))
@@ -443,7 +443,7 @@ namespace SecureClientCore
         {
           stringBuilder.Append("<selectedSections>");
           foreach (XmlNode xmlNode in selectedSections)
-            stringBuilder.AppendFormat("<selectedSection section=\"{0}\" />", (object) xmlNode.Attributes["mSectionRelativePath"].Value);
+            stringBuilder.AppendFormat("<selectedSection section=\"{0}\" />", xmlNode.Attributes["mSectionRelativePath"].Value);
           stringBuilder.Append("</selectedSections>");
         }
       }
@@ -559,7 +559,7 @@ namespace SecureClientCore
       }
       catch (CCoreException ex)
       {
-        Logging.Logger.GetInstance().LogException((Exception) ex, nameof (CServerCommunications), "SetExamInstanceStatusOnServer", 1208);
+        Logging.Logger.GetInstance().LogException(ex, nameof (CServerCommunications), "SetExamInstanceStatusOnServer", 1208);
         throw new CCoreException((EErrorCodes) ex.ErrorCode);
       }
       return result;
@@ -632,14 +632,14 @@ namespace SecureClientCore
         }
         catch (CCoreException ex)
         {
-          Logging.Logger.GetInstance().LogException((Exception) ex, nameof (CServerCommunications), nameof (SetUploadedDocument), 1670);
+          Logging.Logger.GetInstance().LogException(ex, nameof (CServerCommunications), nameof (SetUploadedDocument), 1670);
           throw ex;
         }
         catch (Exception ex)
         {
           Logging.Logger.GetInstance().LogException(ex, nameof (CServerCommunications), nameof (SetUploadedDocument), 1674);
           CCoreException uploadFailed = new CCoreException(EErrorCodes.EDataUploadFailed);
-          statusFromResponse = "<result errorCode=\"" + uploadFailed.ErrorCode.ToString() + "\" id=\"" + ((Exception) uploadFailed).Message + "\"><return>false</return></result>";
+          statusFromResponse = "<result errorCode=\"" + uploadFailed.ErrorCode.ToString() + "\" id=\"" + uploadFailed.Message + "\"><return>false</return></result>";
         }
         return statusFromResponse;
       }
@@ -650,7 +650,7 @@ namespace SecureClientCore
       else
       {
         CCoreException uploadFailed = new CCoreException(EErrorCodes.EDataUploadFailed);
-        statusFromResponse = "<result errorCode=\"" + uploadFailed.ErrorCode.ToString() + "\" id=\"" + ((Exception) uploadFailed).Message + "\"><return>false</return></result>";
+        statusFromResponse = "<result errorCode=\"" + uploadFailed.ErrorCode.ToString() + "\" id=\"" + uploadFailed.Message + "\"><return>false</return></result>";
       }
       return statusFromResponse;
     }
