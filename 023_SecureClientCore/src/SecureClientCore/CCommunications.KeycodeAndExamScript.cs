@@ -95,7 +95,7 @@ namespace SecureClientCore
 
                 Logging.Errors.GetInstance(Res.DefaultErrorsXml).GetErrorMessage(EErrorCodes.AuthenticationServiceBlocked);
 
-                throw new CCoreException(string.Format(Res.InLockoutPleaseWait, lockedOutDuration), (EErrorCodes)EErrorCodes.AuthenticationServiceBlocked);
+                throw new CCoreException(string.Format(Res.InLockoutPleaseWait, lockedOutDuration), EErrorCodes.AuthenticationServiceBlocked);
             }
 
             try
@@ -126,7 +126,7 @@ namespace SecureClientCore
             catch (CCoreException ex)
             {
                 Logger.GetInstance().LogException(ex, "CCommunications", "ValidateKeycodeSync", 494);
-                throw new CCoreException(ex.Message, (EErrorCodes)EErrorCodes.InvalidKeycodePleaseCheckKeycodeWasTypedCorrectlyAndTryAgain);
+                throw new CCoreException(ex.Message, EErrorCodes.InvalidKeycodePleaseCheckKeycodeWasTypedCorrectlyAndTryAgain);
             }
             catch (Exception ex)
             {

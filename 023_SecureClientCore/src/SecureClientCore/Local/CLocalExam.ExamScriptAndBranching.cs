@@ -229,7 +229,7 @@ namespace SecureClientCore.Local
                     if (structItemElementMappingNumberNode == null)
                     {
                         XmlNode structItemElementMappingNumberAttribute = myStructureDoc.CreateNode(XmlNodeType.Element, "mappingNumber", "");
-                        structExamConfigurationFromStructureDocWithSectionIdOfItem.AppendChild((XmlNode)structItemElementMappingNumberAttribute);
+                        structExamConfigurationFromStructureDocWithSectionIdOfItem.AppendChild(structItemElementMappingNumberAttribute);
                         structItemElementMappingNumberNode = structExamConfigurationFromStructureDocWithSectionIdOfItem.SelectSingleNode("mappingNumber");
                     }
 

@@ -123,7 +123,7 @@ namespace SecureClientCore.Logging
                 [CallerFilePath] string sourceFilePath = "",
                 [CallerLineNumber] int sourceLineNumber = 0)
         {
-            return LogError(string.Concat((string)message," : ", ex.Message), memberName, sourceFilePath, sourceLineNumber);
+            return LogError(string.Concat(message," : ", ex.Message), memberName, sourceFilePath, sourceLineNumber);
         }
 
         public bool LogCriticalError(string errorMessage, [CallerMemberName] string memberName = "",

@@ -356,7 +356,7 @@ namespace SecureClientCore.TimeExtension
                     }
                     else
                     {
-                        var decimalValue = Math.Ceiling((decimal)((decimal)candidateBreak.OriginalBreakPooledTime * Convert.ToDecimal(extraDuration)) / Convert.ToDecimal(100));
+                        var decimalValue = Math.Ceiling(((decimal)candidateBreak.OriginalBreakPooledTime * Convert.ToDecimal(extraDuration)) / Convert.ToDecimal(100));
                         breakDuration = candidateBreak.OriginalBreakPooledTime + (int)decimalValue;
                     }
 

@@ -25,7 +25,7 @@ namespace SecureClientCore.Utility
             {
                 _networkManager = new NetworkManager();
                 _networkManager.ConnectivityChangesEvent += LogConnectivityChangesEvent;
-                _networkListManager = new NetworkListManager() as INetworkListManager;
+                _networkListManager = new NetworkListManager();
                 _cookie = 0;
                 InitEvents();
                 _logger = SecureClientCore.Logging.Logger.GetInstance();

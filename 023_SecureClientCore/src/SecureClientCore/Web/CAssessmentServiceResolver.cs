@@ -42,13 +42,13 @@ namespace SecureClientCore.Web
             {
                 if (m_assessmentService.GetType() == typeof(CAssessmentServiceWebHTML))
                 {
-                    ((CAssessmentServiceWebHTML)m_assessmentService).AssessmentService.Proxy = (IWebProxy)CConnection.GetInstance().BuildProxy(url);
+                    ((CAssessmentServiceWebHTML)m_assessmentService).AssessmentService.Proxy = CConnection.GetInstance().BuildProxy(url);
                     ((CAssessmentServiceWebHTML)m_assessmentService).AssessmentService.Url = url;
                 }
                 else if (m_assessmentService.GetType() == typeof(CAssessmentServiceWeb))
                 {
                     ((CAssessmentServiceWeb)m_assessmentService).AssessmentService.Url = url;
-                    ((CAssessmentServiceWeb)m_assessmentService).AssessmentService.Proxy = (IWebProxy)CConnection.GetInstance().BuildProxy(url);
+                    ((CAssessmentServiceWeb)m_assessmentService).AssessmentService.Proxy = CConnection.GetInstance().BuildProxy(url);
                 }
             }
 

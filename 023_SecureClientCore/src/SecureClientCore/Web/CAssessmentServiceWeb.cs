@@ -1201,7 +1201,7 @@ namespace SecureClientCore.Web
 
                             retVal =
                                     "\r\nFailed to save Student Responses\r\n\r\n" +
-                                    "Error No : [" + (int)cce.ErrorCode + "]\r\n" +
+                                    "Error No : [" + cce.ErrorCode + "]\r\n" +
                                     "Error Message : " + cce.Message + "\r\n\r\n" +
                                     "Results from the Student Component will not be uploaded, if re-Activation is not possible contact the exams team.\r\n" +
                                     "Your local results can be sent to your exams contact via email.\r\n\r\n" +

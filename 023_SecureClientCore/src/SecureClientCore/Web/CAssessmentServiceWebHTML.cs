@@ -191,7 +191,7 @@ namespace SecureClientCore.Web
             logger.LogDebugEvent("Keycode is " + keyCode, "ValidateKeycodeUnified", CConstants.ERROR_CATEGORY, ErrorID: 229);
             logger.LogDebugEvent("Hash " + hash, "ValidateKeycodeUnified", CConstants.ERROR_CATEGORY, ErrorID: 769);
             logger.LogDebugEvent($"Precache Mode {preCacheMode}", "ValidateKeycodeUnified", CConstants.ERROR_CATEGORY, ErrorID: 770);
-            logger.LogDebugEvent($"Engine Type {(EDeliveryEngine)EDeliveryEngine.HTML}", "ValidateKeycodeUnified", CConstants.ERROR_CATEGORY, ErrorID: 442);
+            logger.LogDebugEvent($"Engine Type {EDeliveryEngine.HTML}", "ValidateKeycodeUnified", CConstants.ERROR_CATEGORY, ErrorID: 442);
             logger.LogDebugEvent($"Assessment Name Query {(DataBase.AssessmentQueryName ?? "null")}", "ValidateKeycodeUnified", CConstants.ERROR_CATEGORY, ErrorID: 771);
             logger.LogDebugEvent($"Assessment Name Query ID {DataBase.EngineID}", "ValidateKeycodeUnified", CConstants.ERROR_CATEGORY, ErrorID: 447);
             logger.LogDebugEvent($"Challenge {(challenge ?? "null")}", "ValidateKeycodeUnified", CConstants.ERROR_CATEGORY, ErrorID: 772);

@@ -173,7 +173,7 @@ namespace Surpass.Common.DesktopManagement
 
         private void OnAutosave(object sender, SavedEventArgs e)
         {
-            int innerExceptionCount = ((AggregateException)e.Exception).InnerExceptions.Count;
+            int innerExceptionCount = e.Exception.InnerExceptions.Count;
             string message = string.Format(CultureInfo.CurrentCulture, "Autosave with editorID {0} has failed with error(s) {1}", e.Path, innerExceptionCount > 0 ? string.Format(CultureInfo.CurrentCulture, "[{0}]", e.Exception) : "Unknown.");
 
             if (innerExceptionCount > 0)

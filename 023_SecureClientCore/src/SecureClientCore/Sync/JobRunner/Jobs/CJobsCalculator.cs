@@ -74,7 +74,7 @@ namespace SecureClientCore.Sync.JobRunner.Jobs
             foreach (var wItem in m_data.GetListOfDatabasesSuffixes())
             {
                 m_data.ChangeToPointAtSuffix(wItem);
-                var wExamTable = m_data.GetExamsOfState((int)ExamState.INVIGILATION_ARCHIVED);
+                var wExamTable = m_data.GetExamsOfState(ExamState.INVIGILATION_ARCHIVED);
                 for (int i = 0; i < wExamTable.Rows.Count; i++)
                 {
                     var wRow = wExamTable.Rows[i];
@@ -100,7 +100,7 @@ namespace SecureClientCore.Sync.JobRunner.Jobs
             foreach (var wItem in m_data.GetListOfDatabasesSuffixes())
             {
                 m_data.ChangeToPointAtSuffix(wItem);
-                var wExamTable = m_data.GetExamsOfState((int)ExamState.FAILED_UPLOAD);
+                var wExamTable = m_data.GetExamsOfState(ExamState.FAILED_UPLOAD);
                 for (int i = 0; i < wExamTable.Rows.Count; i++)
                 {
                     var wRow = wExamTable.Rows[i];
