@@ -38,7 +38,7 @@ namespace ZALNOLIA.Surpass.SecureClient
                 throw new ArgumentNullException(nameof(postData));
 
             // Only the first post element's body is read.
-            string body = ((IPostDataElement)postData.Elements.ToList().Take(1).ElementAt(0)).GetBody();
+            string body = postData.Elements.ToList().Take(1).ElementAt(0).GetBody();
 
             string[] stringSeparators = new string[] { "json=" };
             string[] result; 

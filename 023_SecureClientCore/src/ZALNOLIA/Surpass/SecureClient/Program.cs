@@ -158,7 +158,7 @@ namespace ZALNOLIA.Surpass.SecureClient
 
                 culture.NumberFormat.NumberDecimalSeparator = ".";
                 CultureInfo.DefaultThreadCurrentCulture = culture;
-                global::Surpass.Common.Errors.CBaseException.ErrorLookup = (global::Surpass.Common.Errors.IErrorLookup)SecureClientCore.Logging.Errors.GetInstance(CommandLineArgs.Language);
+                global::Surpass.Common.Errors.CBaseException.ErrorLookup = SecureClientCore.Logging.Errors.GetInstance(CommandLineArgs.Language);
                 new TlsManager(
                         Logger,
                         "CLIENT_SIDE_SECRET_PLACEHOLDER")

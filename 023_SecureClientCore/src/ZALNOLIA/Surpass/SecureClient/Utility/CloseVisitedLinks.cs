@@ -47,7 +47,7 @@ namespace ZALNOLIA.Surpass.SecureClient.Utility
 
                 while (result == NTStatus.InfoLengthMismatch)
                 {
-                    handleInfoSize = (nLength + 0x1000) & -(int)0x1000;
+                    handleInfoSize = (nLength + 0x1000) & -0x1000;
                     RuntimeHelpers.PrepareConstrainedRegions();
                     try
                     {

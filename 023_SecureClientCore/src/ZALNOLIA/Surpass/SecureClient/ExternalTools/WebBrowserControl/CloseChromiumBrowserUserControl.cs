@@ -36,7 +36,7 @@ namespace ZALNOLIA.Surpass.SecureClient.ExternalTools.WebBrowserControl
       ICommandLineArgs commandLineArgs)
     {
       this.InitializeComponent();
-      this.closeButtonTooltip.SetToolTip((Control) this.CloseButton, global::SecureClient.Common.Localization.Localization.CloseSourceMaterial_Close);
+      this.closeButtonTooltip.SetToolTip(this.CloseButton, global::SecureClient.Common.Localization.Localization.CloseSourceMaterial_Close);
       this.CloseButton.AccessibleName = global::SecureClient.Common.Localization.Localization.CloseSourceMaterial_Close;
       this.Dock = DockStyle.Top;
       this._controller = controller;
@@ -84,7 +84,7 @@ namespace ZALNOLIA.Surpass.SecureClient.ExternalTools.WebBrowserControl
     {
       this.Invalidate();
       StyleSettings styleSettings = new JavaScriptSerializer().Deserialize<StyleSettings>(e);
-      this.HandleStyleProfileChanged((IStyles) styleSettings);
+      this.HandleStyleProfileChanged(styleSettings);
     }
 
     private void CloseButton_Click(object sender, EventArgs e)
@@ -93,12 +93,12 @@ namespace ZALNOLIA.Surpass.SecureClient.ExternalTools.WebBrowserControl
       {
         ToolSettings settings = this._externalToolManager.Controllers.FirstOrDefault<IExternalTool>().Settings;
         if (settings != null && this._localExam != null)
-          this._localExam.SetUpUserInteractionLogEvent(string.Format("LEFT HTML WEB PAGE | MediaType={0},ClosedFileNames={1}", (object) settings.MediaType, (object) settings.AllContentFileNames), EExamLogEventTypeArgs.TOOL);
+          this._localExam.SetUpUserInteractionLogEvent(string.Format("LEFT HTML WEB PAGE | MediaType={0},ClosedFileNames={1}", settings.MediaType, settings.AllContentFileNames), EExamLogEventTypeArgs.TOOL);
       }
-      SecureClientSplitScreenControl control = UserControlExtensions.FindFirstControlOfType((Control) this, typeof (SecureClientSplitScreenControl)) as SecureClientSplitScreenControl;
+      SecureClientSplitScreenControl control = UserControlExtensions.FindFirstControlOfType(this, typeof (SecureClientSplitScreenControl)) as SecureClientSplitScreenControl;
       if (control != null)
         control.HideSecondaryPanel(true);
-      if (UserControlExtensions.FindFirstControlOfType((Control) control, typeof (SecureClientChromiumForm)) is SecureClientChromiumForm controlOfType)
+      if (UserControlExtensions.FindFirstControlOfType(control, typeof (SecureClientChromiumForm)) is SecureClientChromiumForm controlOfType)
         controlOfType.DeselectSourceMaterialsOnClose();
       this._externalToolManager.ClearControllers();
     }
@@ -114,7 +114,7 @@ namespace ZALNOLIA.Surpass.SecureClient.ExternalTools.WebBrowserControl
 
     private void InitializeComponent()
     {
-      this.components = (IContainer) new Container();
+      this.components = new Container();
       this.CloseButton = new CustomIconButton();
       this.closeButtonTooltip = new ToolTip(this.components);
       this.SuspendLayout();
@@ -135,13 +135,13 @@ namespace ZALNOLIA.Surpass.SecureClient.ExternalTools.WebBrowserControl
       this.CloseButton.Rotation = 0.0;
       this.CloseButton.Size = new Size(123, 123);
       this.CloseButton.TabIndex = 3;
-      this.closeButtonTooltip.SetToolTip((Control) this.CloseButton, "Close Source Materials Window");
+      this.closeButtonTooltip.SetToolTip(this.CloseButton, "Close Source Materials Window");
       this.CloseButton.UseVisualStyleBackColor = false;
       this.CloseButton.Click += new EventHandler(this.CloseButton_Click);
       this.AutoScaleDimensions = new SizeF(6f, 13f);
       this.AutoScaleMode = AutoScaleMode.Font;
       this.BackColor = Color.FromArgb(237, 237, 237);
-      this.Controls.Add((Control) this.CloseButton);
+      this.Controls.Add(this.CloseButton);
       this.Name = nameof (CloseChromiumBrowserUserControl);
       this.Size = new Size(148, 124);
       this.ResumeLayout(false);
@@ -155,10 +155,10 @@ namespace ZALNOLIA.Surpass.SecureClient.ExternalTools.WebBrowserControl
       Type targetType)
     {
       if (currentControl == null)
-        return (Control) null;
+        return null;
       if (currentControl.GetType() == targetType)
         return currentControl;
-      return currentControl.Parent != null ? UserControlExtensions.FindFirstControlOfType(currentControl.Parent, targetType) : (Control) null;
+      return currentControl.Parent != null ? UserControlExtensions.FindFirstControlOfType(currentControl.Parent, targetType) : null;
     }
   }
 
