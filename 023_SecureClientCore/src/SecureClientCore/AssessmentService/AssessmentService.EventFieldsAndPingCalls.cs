@@ -10,179 +10,179 @@ namespace SecureClientCore.AssessmentService {
     public partial class AssessmentService : System.Web.Services.Protocols.SoapHttpClientProtocol {
         
         // The completion handlers in AssessmentService.KeycodeAndScriptCalls, .NavigationCalls and .SubmitAndDocumentCalls raise the events below under these names.
-        private GetAliasTermsForExamCompletedEventHandler dzx {
+        private GetAliasTermsForExamCompletedEventHandler getAliasTermsForExamCompleted {
             get {
                 return this.GetAliasTermsForExamCompleted;
             }
         }
         
-        private ValidateKeyCodeForSecureClientAdminConsoleCompletedEventHandler dzy {
+        private ValidateKeyCodeForSecureClientAdminConsoleCompletedEventHandler validateKeyCodeForSecureClientAdminConsoleCompleted {
             get {
                 return this.ValidateKeyCodeForSecureClientAdminConsoleCompleted;
             }
         }
         
-        private ValidateKeycodeCompletedEventHandler dzz {
+        private ValidateKeycodeCompletedEventHandler validateKeycodeCompleted {
             get {
                 return this.ValidateKeycodeCompleted;
             }
         }
         
-        private ValidateKeycodeForHtmlCompletedEventHandler eaa {
+        private ValidateKeycodeForHtmlCompletedEventHandler validateKeycodeForHtmlCompleted {
             get {
                 return this.ValidateKeycodeForHtmlCompleted;
             }
         }
         
-        private ConfirmCandidateDetailsCompletedEventHandler eab {
+        private ConfirmCandidateDetailsCompletedEventHandler confirmCandidateDetailsCompleted {
             get {
                 return this.ConfirmCandidateDetailsCompleted;
             }
         }
         
-        private ConfirmCandidateDetailsForHtmlCompletedEventHandler eac {
+        private ConfirmCandidateDetailsForHtmlCompletedEventHandler confirmCandidateDetailsForHtmlCompleted {
             get {
                 return this.ConfirmCandidateDetailsForHtmlCompleted;
             }
         }
         
-        private ConfirmCandidateDetailsForSecureClientCompletedEventHandler ead {
+        private ConfirmCandidateDetailsForSecureClientCompletedEventHandler confirmCandidateDetailsForSecureClientCompleted {
             get {
                 return this.ConfirmCandidateDetailsForSecureClientCompleted;
             }
         }
         
-        private GetExamScriptForSecureClientCompletedEventHandler eae {
+        private GetExamScriptForSecureClientCompletedEventHandler getExamScriptForSecureClientCompleted {
             get {
                 return this.GetExamScriptForSecureClientCompleted;
             }
         }
         
-        private GetExamScriptForSecureClient_v2CompletedEventHandler eaf {
+        private GetExamScriptForSecureClient_v2CompletedEventHandler getExamScriptForSecureClient_v2Completed {
             get {
                 return this.GetExamScriptForSecureClient_v2Completed;
             }
         }
         
-        private GetExamScriptCompletedEventHandler eag {
+        private GetExamScriptCompletedEventHandler getExamScriptCompleted {
             get {
                 return this.GetExamScriptCompleted;
             }
         }
         
-        private GetResultForExamInstanceCompletedEventHandler eah {
+        private GetResultForExamInstanceCompletedEventHandler getResultForExamInstanceCompleted {
             get {
                 return this.GetResultForExamInstanceCompleted;
             }
         }
         
-        private GetExamSummaryFeedbackResultForExamInstanceCompletedEventHandler eai {
+        private GetExamSummaryFeedbackResultForExamInstanceCompletedEventHandler getExamSummaryFeedbackResultForExamInstanceCompleted {
             get {
                 return this.GetExamSummaryFeedbackResultForExamInstanceCompleted;
             }
         }
         
-        private GetSectionSummaryFeedbackResultForExamInstanceCompletedEventHandler eaj {
+        private GetSectionSummaryFeedbackResultForExamInstanceCompletedEventHandler getSectionSummaryFeedbackResultForExamInstanceCompleted {
             get {
                 return this.GetSectionSummaryFeedbackResultForExamInstanceCompleted;
             }
         }
         
-        private ValidatePinCompletedEventHandler eak {
+        private ValidatePinCompletedEventHandler validatePinCompleted {
             get {
                 return this.ValidatePinCompleted;
             }
         }
         
-        private GetSystemTimeCompletedEventHandler eal {
+        private GetSystemTimeCompletedEventHandler getSystemTimeCompleted {
             get {
                 return this.GetSystemTimeCompleted;
             }
         }
         
-        private SetExamUserNavigationAndItemResponsesCompletedEventHandler eam {
+        private SetExamUserNavigationAndItemResponsesCompletedEventHandler setExamUserNavigationAndItemResponsesCompleted {
             get {
                 return this.SetExamUserNavigationAndItemResponsesCompleted;
             }
         }
         
-        private SetExamUserNavigationAndItemResponsesForSecureClientAdminCompletedEventHandler ean {
+        private SetExamUserNavigationAndItemResponsesForSecureClientAdminCompletedEventHandler setExamUserNavigationAndItemResponsesForSecureClientAdminCompleted {
             get {
                 return this.SetExamUserNavigationAndItemResponsesForSecureClientAdminCompleted;
             }
         }
         
-        private SetExamUserNavigationAndItemResponsesForSecureClientAdminHTMLCompletedEventHandler eao {
+        private SetExamUserNavigationAndItemResponsesForSecureClientAdminHTMLCompletedEventHandler setExamUserNavigationAndItemResponsesForSecureClientAdminHTMLCompleted {
             get {
                 return this.SetExamUserNavigationAndItemResponsesForSecureClientAdminHTMLCompleted;
             }
         }
         
-        private SetExamUserNavigationAndItemResponsesForSecureClientResilianceCompletedEventHandler eap {
+        private SetExamUserNavigationAndItemResponsesForSecureClientResilianceCompletedEventHandler setExamUserNavigationAndItemResponsesForSecureClientResilianceCompleted {
             get {
                 return this.SetExamUserNavigationAndItemResponsesForSecureClientResilianceCompleted;
             }
         }
         
-        private SetExamUserNavigationAndItemResponsesForSecureClientResiliance_v2CompletedEventHandler eaq {
+        private SetExamUserNavigationAndItemResponsesForSecureClientResiliance_v2CompletedEventHandler setExamUserNavigationAndItemResponsesForSecureClientResiliance_v2Completed {
             get {
                 return this.SetExamUserNavigationAndItemResponsesForSecureClientResiliance_v2Completed;
             }
         }
         
-        private GetItemResponseCompletedEventHandler ear {
+        private GetItemResponseCompletedEventHandler getItemResponseCompleted {
             get {
                 return this.GetItemResponseCompleted;
             }
         }
         
-        private GetItemResultCompletedEventHandler eas {
+        private GetItemResultCompletedEventHandler getItemResultCompleted {
             get {
                 return this.GetItemResultCompleted;
             }
         }
         
-        private GetExamInstanceStatusCompletedEventHandler eat {
+        private GetExamInstanceStatusCompletedEventHandler getExamInstanceStatusCompleted {
             get {
                 return this.GetExamInstanceStatusCompleted;
             }
         }
         
-        private GetExamInstanceStatusFromKeycodeCompletedEventHandler eau {
+        private GetExamInstanceStatusFromKeycodeCompletedEventHandler getExamInstanceStatusFromKeycodeCompleted {
             get {
                 return this.GetExamInstanceStatusFromKeycodeCompleted;
             }
         }
         
-        private SubmitExamCompletedEventHandler eav {
+        private SubmitExamCompletedEventHandler submitExamCompleted {
             get {
                 return this.SubmitExamCompleted;
             }
         }
         
-        private SubmitExamForHtmlCompletedEventHandler eaw;
+        private SubmitExamForHtmlCompletedEventHandler submitExamForHtmlCompleted;
         
-        private UploadDocumentsForExamSessionForSecureClientResilenceCompletedEventHandler eax;
+        private UploadDocumentsForExamSessionForSecureClientResilenceCompletedEventHandler uploadDocumentsForExamSessionForSecureClientResilenceCompleted;
         
-        private CreateContentPackageForExamInstanceCompletedEventHandler eay;
+        private CreateContentPackageForExamInstanceCompletedEventHandler createContentPackageForExamInstanceCompleted;
         
-        private DownloadItemContentPackageCompletedEventHandler eaz;
+        private DownloadItemContentPackageCompletedEventHandler downloadItemContentPackageCompleted;
         
-        private CreatePackageForDocumentInstanceCompletedEventHandler eba;
+        private CreatePackageForDocumentInstanceCompletedEventHandler createPackageForDocumentInstanceCompleted;
         
-        private DownloadExamSessionDocumentsCompletedEventHandler ebb;
+        private DownloadExamSessionDocumentsCompletedEventHandler downloadExamSessionDocumentsCompleted;
         
-        private GetDocumentListForItemCompletedEventHandler ebc;
+        private GetDocumentListForItemCompletedEventHandler getDocumentListForItemCompleted;
         
-        private GetDocumentListForItemHtmlCompletedEventHandler ebd;
+        private GetDocumentListForItemHtmlCompletedEventHandler getDocumentListForItemHtmlCompleted;
         
-        private DeleteDocumentCompletedEventHandler ebe;
+        private DeleteDocumentCompletedEventHandler deleteDocumentCompleted;
         
-        private RenameDocumentCompletedEventHandler ebf;
+        private RenameDocumentCompletedEventHandler renameDocumentCompleted;
         
-        private SetExamStatusInProgressForSecureClientCompletedEventHandler ebg;
+        private SetExamStatusInProgressForSecureClientCompletedEventHandler setExamStatusInProgressForSecureClientCompleted;
         
-        private SetExamStatusInProgressForSecureClientHTMLCompletedEventHandler ebh;
+        private SetExamStatusInProgressForSecureClientHTMLCompletedEventHandler setExamStatusInProgressForSecureClientHTMLCompleted;
         
         /// <remarks/>
         [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://zalnolia.com/secureassess/Ping", RequestNamespace="http://zalnolia.com/secureassess/", ResponseNamespace="http://zalnolia.com/secureassess/", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
@@ -465,16 +465,16 @@ namespace SecureClientCore.AssessmentService {
         }
         
         private void OnSetExamStatusInProgressForSecureClientHTMLOperationCompleted(object arg) {
-            if ((this.ebh != null)) {
+            if ((this.setExamStatusInProgressForSecureClientHTMLCompleted != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.ebh(this, new SetExamStatusInProgressForSecureClientHTMLCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.setExamStatusInProgressForSecureClientHTMLCompleted(this, new SetExamStatusInProgressForSecureClientHTMLCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
-        private void edt(object arg) {
-            if ((this.ebg != null)) {
+        private void OnSetExamStatusInProgressForSecureClientOperationCompleted(object arg) {
+            if ((this.setExamStatusInProgressForSecureClientCompleted != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.ebg(this, new SetExamStatusInProgressForSecureClientCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.setExamStatusInProgressForSecureClientCompleted(this, new SetExamStatusInProgressForSecureClientCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         

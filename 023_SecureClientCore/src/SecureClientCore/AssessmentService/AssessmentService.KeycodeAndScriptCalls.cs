@@ -41,9 +41,9 @@ namespace SecureClientCore.AssessmentService {
         }
 
         private void OnGetAliasTermsForExamOperationCompleted(object arg) {
-            if ((this.dzx != null)) {
+            if ((this.getAliasTermsForExamCompleted != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.dzx(this, new GetAliasTermsForExamCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.getAliasTermsForExamCompleted(this, new GetAliasTermsForExamCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -87,9 +87,9 @@ namespace SecureClientCore.AssessmentService {
         }
 
         private void OnValidateKeyCodeForSecureClientAdminConsoleOperationCompleted(object arg) {
-            if ((this.dzy != null)) {
+            if ((this.validateKeyCodeForSecureClientAdminConsoleCompleted != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.dzy(this, new ValidateKeyCodeForSecureClientAdminConsoleCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.validateKeyCodeForSecureClientAdminConsoleCompleted(this, new ValidateKeyCodeForSecureClientAdminConsoleCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -133,9 +133,9 @@ namespace SecureClientCore.AssessmentService {
         }
 
         private void OnValidateKeycodeOperationCompleted(object arg) {
-            if ((this.dzz != null)) {
+            if ((this.validateKeycodeCompleted != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.dzz(this, new ValidateKeycodeCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.validateKeycodeCompleted(this, new ValidateKeycodeCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -179,9 +179,9 @@ namespace SecureClientCore.AssessmentService {
         }
 
         private void OnValidateKeycodeForHtmlOperationCompleted(object arg) {
-            if ((this.eaa != null)) {
+            if ((this.validateKeycodeForHtmlCompleted != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.eaa(this, new ValidateKeycodeForHtmlCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.validateKeycodeForHtmlCompleted(this, new ValidateKeycodeForHtmlCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -219,9 +219,9 @@ namespace SecureClientCore.AssessmentService {
         }
 
         private void OnConfirmCandidateDetailsOperationCompleted(object arg) {
-            if ((this.eab != null)) {
+            if ((this.confirmCandidateDetailsCompleted != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.eab(this, new ConfirmCandidateDetailsCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.confirmCandidateDetailsCompleted(this, new ConfirmCandidateDetailsCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -259,9 +259,9 @@ namespace SecureClientCore.AssessmentService {
         }
 
         private void OnConfirmCandidateDetailsForHtmlOperationCompleted(object arg) {
-            if ((this.eac != null)) {
+            if ((this.confirmCandidateDetailsForHtmlCompleted != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.eac(this, new ConfirmCandidateDetailsForHtmlCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.confirmCandidateDetailsForHtmlCompleted(this, new ConfirmCandidateDetailsForHtmlCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -301,9 +301,9 @@ namespace SecureClientCore.AssessmentService {
         }
 
         private void OnConfirmCandidateDetailsForSecureClientOperationCompleted(object arg) {
-            if ((this.ead != null)) {
+            if ((this.confirmCandidateDetailsForSecureClientCompleted != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.ead(this, new ConfirmCandidateDetailsForSecureClientCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.confirmCandidateDetailsForSecureClientCompleted(this, new ConfirmCandidateDetailsForSecureClientCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -337,9 +337,9 @@ namespace SecureClientCore.AssessmentService {
         }
 
         private void OnGetExamScriptForSecureClientOperationCompleted(object arg) {
-            if ((this.eae != null)) {
+            if ((this.getExamScriptForSecureClientCompleted != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.eae(this, new GetExamScriptForSecureClientCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.getExamScriptForSecureClientCompleted(this, new GetExamScriptForSecureClientCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -373,9 +373,9 @@ namespace SecureClientCore.AssessmentService {
         }
 
         private void OnGetExamScriptForSecureClient_v2OperationCompleted(object arg) {
-            if ((this.eaf != null)) {
+            if ((this.getExamScriptForSecureClient_v2Completed != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.eaf(this, new GetExamScriptForSecureClient_v2CompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.getExamScriptForSecureClient_v2Completed(this, new GetExamScriptForSecureClient_v2CompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -409,9 +409,9 @@ namespace SecureClientCore.AssessmentService {
         }
 
         private void OnGetExamScriptOperationCompleted(object arg) {
-            if ((this.eag != null)) {
+            if ((this.getExamScriptCompleted != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.eag(this, new GetExamScriptCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.getExamScriptCompleted(this, new GetExamScriptCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -445,9 +445,9 @@ namespace SecureClientCore.AssessmentService {
         }
 
         private void OnGetResultForExamInstanceOperationCompleted(object arg) {
-            if ((this.eah != null)) {
+            if ((this.getResultForExamInstanceCompleted != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.eah(this, new GetResultForExamInstanceCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.getResultForExamInstanceCompleted(this, new GetResultForExamInstanceCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         

@@ -8,9 +8,9 @@ namespace SecureClientCore.AssessmentService {
     public partial class AssessmentService : System.Web.Services.Protocols.SoapHttpClientProtocol {
         
         private void OnGetExamSummaryFeedbackResultForExamInstanceOperationCompleted(object arg) {
-            if ((this.eai != null)) {
+            if ((this.getExamSummaryFeedbackResultForExamInstanceCompleted != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.eai(this, new GetExamSummaryFeedbackResultForExamInstanceCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.getExamSummaryFeedbackResultForExamInstanceCompleted(this, new GetExamSummaryFeedbackResultForExamInstanceCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -40,9 +40,9 @@ namespace SecureClientCore.AssessmentService {
         }
         
         private void OnGetSectionSummaryFeedbackResultForExamInstanceOperationCompleted(object arg) {
-            if ((this.eaj != null)) {
+            if ((this.getSectionSummaryFeedbackResultForExamInstanceCompleted != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.eaj(this, new GetSectionSummaryFeedbackResultForExamInstanceCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.getSectionSummaryFeedbackResultForExamInstanceCompleted(this, new GetSectionSummaryFeedbackResultForExamInstanceCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -72,9 +72,9 @@ namespace SecureClientCore.AssessmentService {
         }
         
         private void OnValidatePinOperationCompleted(object arg) {
-            if ((this.eak != null)) {
+            if ((this.validatePinCompleted != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.eak(this, new ValidatePinCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.validatePinCompleted(this, new ValidatePinCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -98,9 +98,9 @@ namespace SecureClientCore.AssessmentService {
         }
         
         private void OnGetSystemTimeOperationCompleted(object arg) {
-            if ((this.eal != null)) {
+            if ((this.getSystemTimeCompleted != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.eal(this, new GetSystemTimeCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.getSystemTimeCompleted(this, new GetSystemTimeCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -130,9 +130,9 @@ namespace SecureClientCore.AssessmentService {
         }
         
         private void OnSetExamUserNavigationAndItemResponsesOperationCompleted(object arg) {
-            if ((this.eam != null)) {
+            if ((this.setExamUserNavigationAndItemResponsesCompleted != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.eam(this, new SetExamUserNavigationAndItemResponsesCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.setExamUserNavigationAndItemResponsesCompleted(this, new SetExamUserNavigationAndItemResponsesCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -178,9 +178,9 @@ namespace SecureClientCore.AssessmentService {
         }
         
         private void OnSetExamUserNavigationAndItemResponsesForSecureClientAdminOperationCompleted(object arg) {
-            if ((this.ean != null)) {
+            if ((this.setExamUserNavigationAndItemResponsesForSecureClientAdminCompleted != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.ean(this, new SetExamUserNavigationAndItemResponsesForSecureClientAdminCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.setExamUserNavigationAndItemResponsesForSecureClientAdminCompleted(this, new SetExamUserNavigationAndItemResponsesForSecureClientAdminCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -226,9 +226,9 @@ namespace SecureClientCore.AssessmentService {
         }
         
         private void OnSetExamUserNavigationAndItemResponsesForSecureClientAdminHTMLOperationCompleted(object arg) {
-            if ((this.eao != null)) {
+            if ((this.setExamUserNavigationAndItemResponsesForSecureClientAdminHTMLCompleted != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.eao(this, new SetExamUserNavigationAndItemResponsesForSecureClientAdminHTMLCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.setExamUserNavigationAndItemResponsesForSecureClientAdminHTMLCompleted(this, new SetExamUserNavigationAndItemResponsesForSecureClientAdminHTMLCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -261,9 +261,9 @@ namespace SecureClientCore.AssessmentService {
         }
         
         private void OnSetExamUserNavigationAndItemResponsesForSecureClientResilianceOperationCompleted(object arg) {
-            if ((this.eap != null)) {
+            if ((this.setExamUserNavigationAndItemResponsesForSecureClientResilianceCompleted != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.eap(this, new SetExamUserNavigationAndItemResponsesForSecureClientResilianceCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.setExamUserNavigationAndItemResponsesForSecureClientResilianceCompleted(this, new SetExamUserNavigationAndItemResponsesForSecureClientResilianceCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -296,9 +296,9 @@ namespace SecureClientCore.AssessmentService {
         }
         
         private void OnSetExamUserNavigationAndItemResponsesForSecureClientResiliance_v2OperationCompleted(object arg) {
-            if ((this.eaq != null)) {
+            if ((this.setExamUserNavigationAndItemResponsesForSecureClientResiliance_v2Completed != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.eaq(this, new SetExamUserNavigationAndItemResponsesForSecureClientResiliance_v2CompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.setExamUserNavigationAndItemResponsesForSecureClientResiliance_v2Completed(this, new SetExamUserNavigationAndItemResponsesForSecureClientResiliance_v2CompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -330,9 +330,9 @@ namespace SecureClientCore.AssessmentService {
         }
         
         private void OnGetItemResponseOperationCompleted(object arg) {
-            if ((this.ear != null)) {
+            if ((this.getItemResponseCompleted != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.ear(this, new GetItemResponseCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.getItemResponseCompleted(this, new GetItemResponseCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -362,9 +362,9 @@ namespace SecureClientCore.AssessmentService {
         }
         
         private void OnGetItemResultOperationCompleted(object arg) {
-            if ((this.eas != null)) {
+            if ((this.getItemResultCompleted != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.eas(this, new GetItemResultCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.getItemResultCompleted(this, new GetItemResultCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         

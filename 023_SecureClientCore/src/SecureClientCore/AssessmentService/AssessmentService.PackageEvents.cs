@@ -9,126 +9,126 @@ namespace SecureClientCore.AssessmentService {
         
         public event SubmitExamForHtmlCompletedEventHandler SubmitExamForHtmlCompleted {
             add {
-                SubmitExamForHtmlCompletedEventHandler current = eaw;
+                SubmitExamForHtmlCompletedEventHandler current = submitExamForHtmlCompleted;
                 SubmitExamForHtmlCompletedEventHandler previous;
                 do {
                     previous = current;
                     SubmitExamForHtmlCompletedEventHandler combined = (SubmitExamForHtmlCompletedEventHandler)Delegate.Combine(previous, value);
-                    current = System.Threading.Interlocked.CompareExchange(ref eaw, combined, previous);
+                    current = System.Threading.Interlocked.CompareExchange(ref submitExamForHtmlCompleted, combined, previous);
                 } while ((object)current != (object)previous);
             }
             remove {
-                SubmitExamForHtmlCompletedEventHandler current = eaw;
+                SubmitExamForHtmlCompletedEventHandler current = submitExamForHtmlCompleted;
                 SubmitExamForHtmlCompletedEventHandler previous;
                 do {
                     previous = current;
                     SubmitExamForHtmlCompletedEventHandler reduced = (SubmitExamForHtmlCompletedEventHandler)Delegate.Remove(previous, value);
-                    current = System.Threading.Interlocked.CompareExchange(ref eaw, reduced, previous);
+                    current = System.Threading.Interlocked.CompareExchange(ref submitExamForHtmlCompleted, reduced, previous);
                 } while ((object)current != (object)previous);
             }
         }
         
         public event UploadDocumentsForExamSessionForSecureClientResilenceCompletedEventHandler UploadDocumentsForExamSessionForSecureClientResilenceCompleted {
             add {
-                UploadDocumentsForExamSessionForSecureClientResilenceCompletedEventHandler current = eax;
+                UploadDocumentsForExamSessionForSecureClientResilenceCompletedEventHandler current = uploadDocumentsForExamSessionForSecureClientResilenceCompleted;
                 UploadDocumentsForExamSessionForSecureClientResilenceCompletedEventHandler previous;
                 do {
                     previous = current;
                     UploadDocumentsForExamSessionForSecureClientResilenceCompletedEventHandler combined = (UploadDocumentsForExamSessionForSecureClientResilenceCompletedEventHandler)Delegate.Combine(previous, value);
-                    current = System.Threading.Interlocked.CompareExchange(ref eax, combined, previous);
+                    current = System.Threading.Interlocked.CompareExchange(ref uploadDocumentsForExamSessionForSecureClientResilenceCompleted, combined, previous);
                 } while ((object)current != (object)previous);
             }
             remove {
-                UploadDocumentsForExamSessionForSecureClientResilenceCompletedEventHandler current = eax;
+                UploadDocumentsForExamSessionForSecureClientResilenceCompletedEventHandler current = uploadDocumentsForExamSessionForSecureClientResilenceCompleted;
                 UploadDocumentsForExamSessionForSecureClientResilenceCompletedEventHandler previous;
                 do {
                     previous = current;
                     UploadDocumentsForExamSessionForSecureClientResilenceCompletedEventHandler reduced = (UploadDocumentsForExamSessionForSecureClientResilenceCompletedEventHandler)Delegate.Remove(previous, value);
-                    current = System.Threading.Interlocked.CompareExchange(ref eax, reduced, previous);
+                    current = System.Threading.Interlocked.CompareExchange(ref uploadDocumentsForExamSessionForSecureClientResilenceCompleted, reduced, previous);
                 } while ((object)current != (object)previous);
             }
         }
         
         public event CreateContentPackageForExamInstanceCompletedEventHandler CreateContentPackageForExamInstanceCompleted {
             add {
-                CreateContentPackageForExamInstanceCompletedEventHandler current = eay;
+                CreateContentPackageForExamInstanceCompletedEventHandler current = createContentPackageForExamInstanceCompleted;
                 CreateContentPackageForExamInstanceCompletedEventHandler previous;
                 do {
                     previous = current;
                     CreateContentPackageForExamInstanceCompletedEventHandler combined = (CreateContentPackageForExamInstanceCompletedEventHandler)Delegate.Combine(previous, value);
-                    current = System.Threading.Interlocked.CompareExchange(ref eay, combined, previous);
+                    current = System.Threading.Interlocked.CompareExchange(ref createContentPackageForExamInstanceCompleted, combined, previous);
                 } while ((object)current != (object)previous);
             }
             remove {
-                CreateContentPackageForExamInstanceCompletedEventHandler current = eay;
+                CreateContentPackageForExamInstanceCompletedEventHandler current = createContentPackageForExamInstanceCompleted;
                 CreateContentPackageForExamInstanceCompletedEventHandler previous;
                 do {
                     previous = current;
                     CreateContentPackageForExamInstanceCompletedEventHandler reduced = (CreateContentPackageForExamInstanceCompletedEventHandler)Delegate.Remove(previous, value);
-                    current = System.Threading.Interlocked.CompareExchange(ref eay, reduced, previous);
+                    current = System.Threading.Interlocked.CompareExchange(ref createContentPackageForExamInstanceCompleted, reduced, previous);
                 } while ((object)current != (object)previous);
             }
         }
         
         public event DownloadItemContentPackageCompletedEventHandler DownloadItemContentPackageCompleted {
             add {
-                DownloadItemContentPackageCompletedEventHandler current = eaz;
+                DownloadItemContentPackageCompletedEventHandler current = downloadItemContentPackageCompleted;
                 DownloadItemContentPackageCompletedEventHandler previous;
                 do {
                     previous = current;
                     DownloadItemContentPackageCompletedEventHandler combined = (DownloadItemContentPackageCompletedEventHandler)Delegate.Combine(previous, value);
-                    current = System.Threading.Interlocked.CompareExchange(ref eaz, combined, previous);
+                    current = System.Threading.Interlocked.CompareExchange(ref downloadItemContentPackageCompleted, combined, previous);
                 } while ((object)current != (object)previous);
             }
             remove {
-                DownloadItemContentPackageCompletedEventHandler current = eaz;
+                DownloadItemContentPackageCompletedEventHandler current = downloadItemContentPackageCompleted;
                 DownloadItemContentPackageCompletedEventHandler previous;
                 do {
                     previous = current;
                     DownloadItemContentPackageCompletedEventHandler reduced = (DownloadItemContentPackageCompletedEventHandler)Delegate.Remove(previous, value);
-                    current = System.Threading.Interlocked.CompareExchange(ref eaz, reduced, previous);
+                    current = System.Threading.Interlocked.CompareExchange(ref downloadItemContentPackageCompleted, reduced, previous);
                 } while ((object)current != (object)previous);
             }
         }
         
         public event CreatePackageForDocumentInstanceCompletedEventHandler CreatePackageForDocumentInstanceCompleted {
             add {
-                CreatePackageForDocumentInstanceCompletedEventHandler current = eba;
+                CreatePackageForDocumentInstanceCompletedEventHandler current = createPackageForDocumentInstanceCompleted;
                 CreatePackageForDocumentInstanceCompletedEventHandler previous;
                 do {
                     previous = current;
                     CreatePackageForDocumentInstanceCompletedEventHandler combined = (CreatePackageForDocumentInstanceCompletedEventHandler)Delegate.Combine(previous, value);
-                    current = System.Threading.Interlocked.CompareExchange(ref eba, combined, previous);
+                    current = System.Threading.Interlocked.CompareExchange(ref createPackageForDocumentInstanceCompleted, combined, previous);
                 } while ((object)current != (object)previous);
             }
             remove {
-                CreatePackageForDocumentInstanceCompletedEventHandler current = eba;
+                CreatePackageForDocumentInstanceCompletedEventHandler current = createPackageForDocumentInstanceCompleted;
                 CreatePackageForDocumentInstanceCompletedEventHandler previous;
                 do {
                     previous = current;
                     CreatePackageForDocumentInstanceCompletedEventHandler reduced = (CreatePackageForDocumentInstanceCompletedEventHandler)Delegate.Remove(previous, value);
-                    current = System.Threading.Interlocked.CompareExchange(ref eba, reduced, previous);
+                    current = System.Threading.Interlocked.CompareExchange(ref createPackageForDocumentInstanceCompleted, reduced, previous);
                 } while ((object)current != (object)previous);
             }
         }
         
         public event DownloadExamSessionDocumentsCompletedEventHandler DownloadExamSessionDocumentsCompleted {
             add {
-                DownloadExamSessionDocumentsCompletedEventHandler current = ebb;
+                DownloadExamSessionDocumentsCompletedEventHandler current = downloadExamSessionDocumentsCompleted;
                 DownloadExamSessionDocumentsCompletedEventHandler previous;
                 do {
                     previous = current;
                     DownloadExamSessionDocumentsCompletedEventHandler combined = (DownloadExamSessionDocumentsCompletedEventHandler)Delegate.Combine(previous, value);
-                    current = System.Threading.Interlocked.CompareExchange(ref ebb, combined, previous);
+                    current = System.Threading.Interlocked.CompareExchange(ref downloadExamSessionDocumentsCompleted, combined, previous);
                 } while ((object)current != (object)previous);
             }
             remove {
-                DownloadExamSessionDocumentsCompletedEventHandler current = ebb;
+                DownloadExamSessionDocumentsCompletedEventHandler current = downloadExamSessionDocumentsCompleted;
                 DownloadExamSessionDocumentsCompletedEventHandler previous;
                 do {
                     previous = current;
                     DownloadExamSessionDocumentsCompletedEventHandler reduced = (DownloadExamSessionDocumentsCompletedEventHandler)Delegate.Remove(previous, value);
-                    current = System.Threading.Interlocked.CompareExchange(ref ebb, reduced, previous);
+                    current = System.Threading.Interlocked.CompareExchange(ref downloadExamSessionDocumentsCompleted, reduced, previous);
                 } while ((object)current != (object)previous);
             }
         }

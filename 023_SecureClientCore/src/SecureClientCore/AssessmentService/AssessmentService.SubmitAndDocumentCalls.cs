@@ -2,9 +2,9 @@ namespace SecureClientCore.AssessmentService {
     public partial class AssessmentService : System.Web.Services.Protocols.SoapHttpClientProtocol {
         
         private void OnGetExamInstanceStatusOperationCompleted(object arg) {
-            if ((this.eat != null)) {
+            if ((this.getExamInstanceStatusCompleted != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.eat(this, new GetExamInstanceStatusCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.getExamInstanceStatusCompleted(this, new GetExamInstanceStatusCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -33,9 +33,9 @@ namespace SecureClientCore.AssessmentService {
         }
         
         private void OnGetExamInstanceStatusFromKeycodeOperationCompleted(object arg) {
-            if ((this.eau != null)) {
+            if ((this.getExamInstanceStatusFromKeycodeCompleted != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.eau(this, new GetExamInstanceStatusFromKeycodeCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.getExamInstanceStatusFromKeycodeCompleted(this, new GetExamInstanceStatusFromKeycodeCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -66,9 +66,9 @@ namespace SecureClientCore.AssessmentService {
         }
         
         private void OnSubmitExamOperationCompleted(object arg) {
-            if ((this.eav != null)) {
+            if ((this.submitExamCompleted != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.eav(this, new SubmitExamCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.submitExamCompleted(this, new SubmitExamCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -99,9 +99,9 @@ namespace SecureClientCore.AssessmentService {
         }
         
         private void OnSubmitExamForHtmlOperationCompleted(object arg) {
-            if ((this.eaw != null)) {
+            if ((this.submitExamForHtmlCompleted != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.eaw(this, new SubmitExamForHtmlCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.submitExamForHtmlCompleted(this, new SubmitExamForHtmlCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -136,9 +136,9 @@ namespace SecureClientCore.AssessmentService {
         }
         
         private void OnUploadDocumentsForExamSessionForSecureClientResilenceOperationCompleted(object arg) {
-            if ((this.eax != null)) {
+            if ((this.uploadDocumentsForExamSessionForSecureClientResilenceCompleted != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.eax(this, new UploadDocumentsForExamSessionForSecureClientResilenceCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.uploadDocumentsForExamSessionForSecureClientResilenceCompleted(this, new UploadDocumentsForExamSessionForSecureClientResilenceCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -171,9 +171,9 @@ namespace SecureClientCore.AssessmentService {
         }
         
         private void OnCreateContentPackageForExamInstanceOperationCompleted(object arg) {
-            if ((this.eay != null)) {
+            if ((this.createContentPackageForExamInstanceCompleted != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.eay(this, new CreateContentPackageForExamInstanceCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.createContentPackageForExamInstanceCompleted(this, new CreateContentPackageForExamInstanceCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -207,9 +207,9 @@ namespace SecureClientCore.AssessmentService {
         }
         
         private void OnDownloadItemContentPackageOperationCompleted(object arg) {
-            if ((this.eaz != null)) {
+            if ((this.downloadItemContentPackageCompleted != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.eaz(this, new DownloadItemContentPackageCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.downloadItemContentPackageCompleted(this, new DownloadItemContentPackageCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -238,9 +238,9 @@ namespace SecureClientCore.AssessmentService {
         }
         
         private void OnCreatePackageForDocumentInstanceOperationCompleted(object arg) {
-            if ((this.eba != null)) {
+            if ((this.createPackageForDocumentInstanceCompleted != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.eba(this, new CreatePackageForDocumentInstanceCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.createPackageForDocumentInstanceCompleted(this, new CreatePackageForDocumentInstanceCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -274,9 +274,9 @@ namespace SecureClientCore.AssessmentService {
         }
         
         private void OnDownloadExamSessionDocumentsOperationCompleted(object arg) {
-            if ((this.ebb != null)) {
+            if ((this.downloadExamSessionDocumentsCompleted != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.ebb(this, new DownloadExamSessionDocumentsCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.downloadExamSessionDocumentsCompleted(this, new DownloadExamSessionDocumentsCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -307,9 +307,9 @@ namespace SecureClientCore.AssessmentService {
         }
         
         private void OnGetDocumentListForItemOperationCompleted(object arg) {
-            if ((this.ebc != null)) {
+            if ((this.getDocumentListForItemCompleted != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.ebc(this, new GetDocumentListForItemCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.getDocumentListForItemCompleted(this, new GetDocumentListForItemCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -340,9 +340,9 @@ namespace SecureClientCore.AssessmentService {
         }
         
         private void OnGetDocumentListForItemHtmlOperationCompleted(object arg) {
-            if ((this.ebd != null)) {
+            if ((this.getDocumentListForItemHtmlCompleted != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.ebd(this, new GetDocumentListForItemHtmlCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.getDocumentListForItemHtmlCompleted(this, new GetDocumentListForItemHtmlCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -375,9 +375,9 @@ namespace SecureClientCore.AssessmentService {
         }
         
         private void OnDeleteDocumentOperationCompleted(object arg) {
-            if ((this.ebe != null)) {
+            if ((this.deleteDocumentCompleted != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.ebe(this, new DeleteDocumentCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.deleteDocumentCompleted(this, new DeleteDocumentCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -412,9 +412,9 @@ namespace SecureClientCore.AssessmentService {
         }
         
         private void OnRenameDocumentOperationCompleted(object arg) {
-            if ((this.ebf != null)) {
+            if ((this.renameDocumentCompleted != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.ebf(this, new RenameDocumentCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.renameDocumentCompleted(this, new RenameDocumentCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -435,7 +435,7 @@ namespace SecureClientCore.AssessmentService {
 
         public void SetExamStatusInProgressForSecureClientAsync(string token, int examInstanceId, int status, string hash, object userState) {
             if ((this.SetExamStatusInProgressForSecureClientOperationCompleted == null)) {
-                this.SetExamStatusInProgressForSecureClientOperationCompleted = new System.Threading.SendOrPostCallback(this.edt);
+                this.SetExamStatusInProgressForSecureClientOperationCompleted = new System.Threading.SendOrPostCallback(this.OnSetExamStatusInProgressForSecureClientOperationCompleted);
             }
             string operationName = qb.fiw(92502);
             object[] parameters = new object[qe.fja(9)];
