@@ -130,7 +130,7 @@ namespace SecureClientCore
             };
 
             _switchToHtmlDriverEventArgs = e;
-            dto.Invoke(e);
+            m_onSwitchToHTMLDriverEvent.Invoke(e);
         }
 
         public void SwitchToFlashDriver(string keycode, string validateKeyCodeResponseXDocument)
@@ -145,7 +145,7 @@ namespace SecureClientCore
             };
 
             _switchToFlashDriverEventArgs = e;
-            dtp.Invoke(e);
+            m_onSwitchToFlashDriverEvent.Invoke(e);
         }
 
         // EVENT: SwitchToHTMLDriver event
@@ -154,22 +154,22 @@ namespace SecureClientCore
             add
             {
                 Action<SwitchToHtmlDriverEventArgs> prev;
-                Action<SwitchToHtmlDriverEventArgs> curr = dto;
+                Action<SwitchToHtmlDriverEventArgs> curr = m_onSwitchToHTMLDriverEvent;
                 do
                 {
                     prev = curr;
-                    curr = Interlocked.CompareExchange(ref dto, (Action<SwitchToHtmlDriverEventArgs>)Delegate.Combine(curr, value), prev);
+                    curr = Interlocked.CompareExchange(ref m_onSwitchToHTMLDriverEvent, (Action<SwitchToHtmlDriverEventArgs>)Delegate.Combine(curr, value), prev);
                 }
                 while (curr != prev);
             }
             remove
             {
                 Action<SwitchToHtmlDriverEventArgs> prev;
-                Action<SwitchToHtmlDriverEventArgs> curr = dto;
+                Action<SwitchToHtmlDriverEventArgs> curr = m_onSwitchToHTMLDriverEvent;
                 do
                 {
                     prev = curr;
-                    curr = Interlocked.CompareExchange(ref dto, (Action<SwitchToHtmlDriverEventArgs>)Delegate.Remove(curr, value), prev);
+                    curr = Interlocked.CompareExchange(ref m_onSwitchToHTMLDriverEvent, (Action<SwitchToHtmlDriverEventArgs>)Delegate.Remove(curr, value), prev);
                 }
                 while (curr != prev);
             }
@@ -181,22 +181,22 @@ namespace SecureClientCore
             add
             {
                 Action<SwitchToFlashDriverEventArgs> prev;
-                Action<SwitchToFlashDriverEventArgs> curr = dtp;
+                Action<SwitchToFlashDriverEventArgs> curr = m_onSwitchToFlashDriverEvent;
                 do
                 {
                     prev = curr;
-                    curr = Interlocked.CompareExchange(ref dtp, (Action<SwitchToFlashDriverEventArgs>)Delegate.Combine(curr, value), prev);
+                    curr = Interlocked.CompareExchange(ref m_onSwitchToFlashDriverEvent, (Action<SwitchToFlashDriverEventArgs>)Delegate.Combine(curr, value), prev);
                 }
                 while (curr != prev);
             }
             remove
             {
                 Action<SwitchToFlashDriverEventArgs> prev;
-                Action<SwitchToFlashDriverEventArgs> curr = dtp;
+                Action<SwitchToFlashDriverEventArgs> curr = m_onSwitchToFlashDriverEvent;
                 do
                 {
                     prev = curr;
-                    curr = Interlocked.CompareExchange(ref dtp, (Action<SwitchToFlashDriverEventArgs>)Delegate.Remove(curr, value), prev);
+                    curr = Interlocked.CompareExchange(ref m_onSwitchToFlashDriverEvent, (Action<SwitchToFlashDriverEventArgs>)Delegate.Remove(curr, value), prev);
                 }
                 while (curr != prev);
             }
@@ -208,22 +208,22 @@ namespace SecureClientCore
             add
             {
                 Action<SwitchToAdminDriverEventArgs> prev;
-                Action<SwitchToAdminDriverEventArgs> curr = dtq;
+                Action<SwitchToAdminDriverEventArgs> curr = m_onSwitchToAdminDriverEvent;
                 do
                 {
                     prev = curr;
-                    curr = Interlocked.CompareExchange(ref dtq, (Action<SwitchToAdminDriverEventArgs>)Delegate.Combine(curr, value), prev);
+                    curr = Interlocked.CompareExchange(ref m_onSwitchToAdminDriverEvent, (Action<SwitchToAdminDriverEventArgs>)Delegate.Combine(curr, value), prev);
                 }
                 while (curr != prev);
             }
             remove
             {
                 Action<SwitchToAdminDriverEventArgs> prev;
-                Action<SwitchToAdminDriverEventArgs> curr = dtq;
+                Action<SwitchToAdminDriverEventArgs> curr = m_onSwitchToAdminDriverEvent;
                 do
                 {
                     prev = curr;
-                    curr = Interlocked.CompareExchange(ref dtq, (Action<SwitchToAdminDriverEventArgs>)Delegate.Remove(curr, value), prev);
+                    curr = Interlocked.CompareExchange(ref m_onSwitchToAdminDriverEvent, (Action<SwitchToAdminDriverEventArgs>)Delegate.Remove(curr, value), prev);
                 }
                 while (curr != prev);
             }
@@ -240,7 +240,7 @@ namespace SecureClientCore
             var e = new SwitchToAdminDriverEventArgs();
             
             _switchToAdminDriverEventArgs = e;
-            dtq.Invoke(e);
+            m_onSwitchToAdminDriverEvent.Invoke(e);
         }
     }
 }

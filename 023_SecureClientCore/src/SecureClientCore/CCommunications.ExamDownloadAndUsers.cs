@@ -10,15 +10,15 @@ namespace SecureClientCore
     {
         public event Action<EventArgs> HideDriverSwitchingOverlay
         {
-            add { dtr += value; }
-            remove { dtr -= value; }
+            add { m_hideDriverSwitchingOverlay += value; }
+            remove { m_hideDriverSwitchingOverlay -= value; }
         }
 
         private void RaiseHideDriverSwitchingOverlay()
         {
-            if (dtr != null)
+            if (m_hideDriverSwitchingOverlay != null)
             {
-                dtr(EventArgs.Empty);
+                m_hideDriverSwitchingOverlay(EventArgs.Empty);
             }
         }
 

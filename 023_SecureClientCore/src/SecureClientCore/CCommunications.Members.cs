@@ -19,10 +19,10 @@ namespace SecureClientCore
     public partial class CCommunications : CCommunicationsCommon, ICommunications, IDisposable
     {
         // backing fields of OnSwitchToHTMLDriverEvent, OnSwitchToFlashDriverEvent, OnSwitchToAdminDriverEvent, HideDriverSwitchingOverlay
-        private Action<SwitchToHtmlDriverEventArgs> dto;
-        private Action<SwitchToFlashDriverEventArgs> dtp;
-        private Action<SwitchToAdminDriverEventArgs> dtq;
-        private Action<EventArgs> dtr;
+        private Action<SwitchToHtmlDriverEventArgs> m_onSwitchToHTMLDriverEvent;
+        private Action<SwitchToFlashDriverEventArgs> m_onSwitchToFlashDriverEvent;
+        private Action<SwitchToAdminDriverEventArgs> m_onSwitchToAdminDriverEvent;
+        private Action<EventArgs> m_hideDriverSwitchingOverlay;
 
         private Thread WaitForDriversThreadHandler;
 

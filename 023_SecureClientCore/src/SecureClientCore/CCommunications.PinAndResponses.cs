@@ -31,7 +31,7 @@ namespace SecureClientCore
             {
                 String xmlResult = "";
                 XmlNode vdom;
-                String ddm, item3SyncId, docVersion;
+                String docNodeId, item3SyncId, docVersion;
 
                 if (!m_connection.IsConnected)
                     throw new CCoreException(EErrorCodes.ERR_NO_CONNECTION);
@@ -56,11 +56,11 @@ namespace SecureClientCore
                             url = ConstantsFactory.GetConstants().SERVER_ROOT + ConstantsFactory.GetConstants().CONTENT_URL;
 
                         item3SyncId = vdom.SelectSingleNode("item3SyncId").InnerText;
-                        ddm = vdom.SelectSingleNode("docNodeId").InnerText;
+                        docNodeId = vdom.SelectSingleNode("docNodeId").InnerText;
                         docVersion = vdom.SelectSingleNode("docVersion").InnerText;
                         url += "?item=" + item3SyncId;
                         url += "&tkn=" + m_localExam.CandidateToken;
-                        url += "&doc=" + ddm;
+                        url += "&doc=" + docNodeId;
                         url += "&ver=" + docVersion;
                         url += "&f=load";
 
@@ -133,8 +133,8 @@ namespace SecureClientCore
             try
             {
                 bool serverAccess = false;
-                String ddm = m_localExam.ValidatePin(pinNumber, out serverAccess);
-                return buildReturnData(ddm, "document");
+                String validationResult = m_localExam.ValidatePin(pinNumber, out serverAccess);
+                return buildReturnData(validationResult, "document");
             }
             catch (XmlException e)
             {
@@ -204,8 +204,8 @@ namespace SecureClientCore
             try
             {
                 bool serverAccess = false;
-                String ddm = m_localExam.ValidateResumeCode(resumeCode, out serverAccess);
-                return buildReturnData(ddm, "document");
+                String validationResult = m_localExam.ValidateResumeCode(resumeCode, out serverAccess);
+                return buildReturnData(validationResult, "document");
             }
             catch (XmlException e)
             {

@@ -20,13 +20,13 @@ namespace SecureClientCore
         /// </summary>
         /// <param name="ResourceId">The resource id.</param>
         /// <param name="SimulationObjSecondCardinality">The simulation object second cardinality.</param>
-        /// <param name="dxs">The digraph xml string.</param>
+        /// <param name="hash">The hash.</param>
         /// <returns></returns>
-        private string getItemResponse(string ResourceId, int SimulationObjSecondCardinality, string dxs) //NOSONAR
+        private string getItemResponse(string ResourceId, int SimulationObjSecondCardinality, string hash) //NOSONAR
         {
             try
             {
-                return m_localExam.GetItemResponse(ResourceId, SimulationObjSecondCardinality, dxs);
+                return m_localExam.GetItemResponse(ResourceId, SimulationObjSecondCardinality, hash);
             }
             catch (System.Xml.XmlException exception)
             {
@@ -80,12 +80,12 @@ namespace SecureClientCore
 
         public string SubmitSectionSync(string token, int examInstanceId, int sectionId, string hash) // NOSONAR
         {
-            string rd = null;
+            string returnData = null;
             try
             {
                 var markingResult = m_localExam.GetMarkedSectionOutcome(sectionId);
                 m_serverCommunications.SubmitSectionOutcome(token, examInstanceId, sectionId, markingResult.Outcome, hash);
-                rd = string.Format("Outcome of section has been marked: {0}", Enum.Format(typeof(ESectionOutcome), markingResult.Outcome, "G"));
+                returnData = string.Format("Outcome of section has been marked: {0}", Enum.Format(typeof(ESectionOutcome), markingResult.Outcome, "G"));
             }
 
             catch (System.Xml.XmlException exception)
@@ -96,14 +96,14 @@ namespace SecureClientCore
             catch (CCoreException cce)
             {
                 Logger.GetInstance().LogException(cce, "tff", "fur", "1430");
-                rd = BuildReturnDataOnError(m_helper.BuildFullReturn(cce.Message, cce.ErrorCode));
+                returnData = BuildReturnDataOnError(m_helper.BuildFullReturn(cce.Message, cce.ErrorCode));
             }
             catch (Exception exception)
             {
                 Logger.GetInstance().LogCriticalError(exception.Message, "tff", "fur", "1431");
                 throw new CCoreException(exception.InnerException, EErrorCodes.AssessmentServiceException);
             }
-            return rd;
+            return returnData;
         }
 
         /// <summary>
@@ -208,17 +208,17 @@ namespace SecureClientCore
 
         private string GetExamSummaryFeedbackResult()
         {
-            string rw = null;
-            string rd = null;
+            string examResult = null;
+            string returnData = null;
 
             try
             {
                 Stopwatch watch = new Stopwatch();
                 watch.Start();
-                rw = m_localExam.GetResultForExam(true);
+                examResult = m_localExam.GetResultForExam(true);
                 Logger.GetInstance().LogDebugEvent(string.Format("Time {0}", watch.ElapsedMilliseconds), "ude", "bsu", "1439");
                 watch.Stop();
-                rd = buildReturnData(rw, "dug");
+                returnData = buildReturnData(examResult, "dug");
             }
             catch (System.Xml.XmlException exception)
             {
@@ -228,7 +228,7 @@ namespace SecureClientCore
             catch (CCoreException cce)
             {
                 Logger.GetInstance().LogException(cce, "ude", "bsu", "1441");
-                rd = BuildReturnDataOnError(m_helper.BuildFullReturn(cce.Message, cce.ErrorCode));
+                returnData = BuildReturnDataOnError(m_helper.BuildFullReturn(cce.Message, cce.ErrorCode));
             }
             catch (Exception exception)
             {
@@ -236,7 +236,7 @@ namespace SecureClientCore
                 throw new CCoreException(exception.InnerException, EErrorCodes.AssessmentServiceException);
             }
 
-            return rd;
+            return returnData;
         }
 
         /// <summary>
