@@ -14,7 +14,7 @@ namespace SecureClientCore.Local
         /// <summary>
         /// Backing delegate of StyleSettingChanged.
         /// </summary>
-        private EventHandler<string> evx;
+        private EventHandler<string> m_styleSettingChanged;
 
         private bool m_examIsDemoMode;
 

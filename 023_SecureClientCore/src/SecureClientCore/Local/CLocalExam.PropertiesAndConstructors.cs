@@ -45,33 +45,33 @@ namespace SecureClientCore.Local
         {
             add
             {
-                EventHandler<string> current = evx;
+                EventHandler<string> current = m_styleSettingChanged;
                 EventHandler<string> previous;
                 do
                 {
                     previous = current;
                     EventHandler<string> combined = (EventHandler<string>)Delegate.Combine(previous, value);
-                    current = Interlocked.CompareExchange(ref evx, combined, previous);
+                    current = Interlocked.CompareExchange(ref m_styleSettingChanged, combined, previous);
                 } while (current != previous);
             }
             remove
             {
-                EventHandler<string> current = evx;
+                EventHandler<string> current = m_styleSettingChanged;
                 EventHandler<string> previous;
                 do
                 {
                     previous = current;
                     EventHandler<string> removed = (EventHandler<string>)Delegate.Remove(previous, value);
-                    current = Interlocked.CompareExchange(ref evx, removed, previous);
+                    current = Interlocked.CompareExchange(ref m_styleSettingChanged, removed, previous);
                 } while (current != previous);
             }
         }
 
         public void styleSettingChanged(string styling)
         {
-            if (evx != null)
+            if (m_styleSettingChanged != null)
             {
-                evx(this, styling);
+                m_styleSettingChanged(this, styling);
             }
         }
         #endregion
