@@ -398,7 +398,7 @@ namespace ZALNOLIA.Utilities.Logging
         {
             if (m_LogExceptions)
             {
-                CLog.Write(LoggingLevels.Critical, logMessage + dmp(ex), STACK_FRAME_FOR_WRAPPER_METHOD);
+                CLog.Write(LoggingLevels.Critical, logMessage + PrepareExceptionForLogging(ex), STACK_FRAME_FOR_WRAPPER_METHOD);
             }
             else
             {
@@ -410,7 +410,7 @@ namespace ZALNOLIA.Utilities.Logging
         {
             if (m_LogExceptions)
             {
-                CLog.Write(LoggingLevels.Error, logMessage + dmp(ex), STACK_FRAME_FOR_WRAPPER_METHOD);
+                CLog.Write(LoggingLevels.Error, logMessage + PrepareExceptionForLogging(ex), STACK_FRAME_FOR_WRAPPER_METHOD);
             }
             else
             {
@@ -422,7 +422,7 @@ namespace ZALNOLIA.Utilities.Logging
         {
             if (m_LogExceptions)
             {
-                CLog.Write(LoggingLevels.Warning, logMessage + dmp(ex), STACK_FRAME_FOR_WRAPPER_METHOD);
+                CLog.Write(LoggingLevels.Warning, logMessage + PrepareExceptionForLogging(ex), STACK_FRAME_FOR_WRAPPER_METHOD);
             }
             else
             {
@@ -434,7 +434,7 @@ namespace ZALNOLIA.Utilities.Logging
         {
             if (m_LogExceptions)
             {
-                CLog.Write(LoggingLevels.Information, logMessage + dmp(ex), STACK_FRAME_FOR_WRAPPER_METHOD);
+                CLog.Write(LoggingLevels.Information, logMessage + PrepareExceptionForLogging(ex), STACK_FRAME_FOR_WRAPPER_METHOD);
             }
             else
             {
@@ -446,7 +446,7 @@ namespace ZALNOLIA.Utilities.Logging
         {
             if (m_LogExceptions)
             {
-                CLog.Write(LoggingLevels.Debug, logMessage + dmp(ex), STACK_FRAME_FOR_WRAPPER_METHOD);
+                CLog.Write(LoggingLevels.Debug, logMessage + PrepareExceptionForLogging(ex), STACK_FRAME_FOR_WRAPPER_METHOD);
             }
             else
             {
@@ -458,7 +458,7 @@ namespace ZALNOLIA.Utilities.Logging
         /// Lists the type and message of the exception, then of each inner exception, outermost
         /// first, separated by CRLF. Stack traces are not included.
         /// </summary>
-        private static string dmp(Exception ex)
+        private static string PrepareExceptionForLogging(Exception ex)
         {
             StringBuilder dump = new StringBuilder(string.Format("Exception Type: {0}\r\nException Message: {1}", ex.GetType(), ex.Message));
 
