@@ -132,8 +132,8 @@ namespace SecureClientCore
         {
             try
             {
-                bool serverAccess = false;
-                String validationResult = m_localExam.ValidatePin(pinNumber, out serverAccess);
+                bool pinValid = false;
+                String validationResult = m_localExam.ValidatePin(pinNumber, out pinValid);
                 return buildReturnData(validationResult, "document");
             }
             catch (XmlException e)
@@ -194,17 +194,17 @@ namespace SecureClientCore
 
         public bool ValidateResumeCodeHtmlDelivery(String resumeCode)
         {
-            bool serverAccess = false;
-            m_localExam.ValidateResumeCode(resumeCode, out serverAccess);
-            return serverAccess;
+            bool resumeCodeValid = false;
+            m_localExam.ValidateResumeCode(resumeCode, out resumeCodeValid);
+            return resumeCodeValid;
         }
 
         private String validateResumeCode(String resumeCode)
         {
             try
             {
-                bool serverAccess = false;
-                String validationResult = m_localExam.ValidateResumeCode(resumeCode, out serverAccess);
+                bool resumeCodeValid = false;
+                String validationResult = m_localExam.ValidateResumeCode(resumeCode, out resumeCodeValid);
                 return buildReturnData(validationResult, "document");
             }
             catch (XmlException e)

@@ -18,15 +18,15 @@ namespace SecureClientCore
         /// <summary>
         /// Gets the item response.
         /// </summary>
-        /// <param name="ResourceId">The resource id.</param>
-        /// <param name="SimulationObjSecondCardinality">The simulation object second cardinality.</param>
+        /// <param name="itemId">The item id.</param>
+        /// <param name="itemVersion">The item version.</param>
         /// <param name="hash">The hash.</param>
         /// <returns></returns>
-        private string getItemResponse(string ResourceId, int SimulationObjSecondCardinality, string hash) //NOSONAR
+        private string getItemResponse(string itemId, int itemVersion, string hash) //NOSONAR
         {
             try
             {
-                return m_localExam.GetItemResponse(ResourceId, SimulationObjSecondCardinality, hash);
+                return m_localExam.GetItemResponse(itemId, itemVersion, hash);
             }
             catch (System.Xml.XmlException exception)
             {
