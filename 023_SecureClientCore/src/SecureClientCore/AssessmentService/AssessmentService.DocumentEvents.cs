@@ -3,139 +3,127 @@ namespace SecureClientCore.AssessmentService {
         
         public event GetDocumentListForItemCompletedEventHandler GetDocumentListForItemCompleted {
             add {
-                GetDocumentListForItemCompletedEventHandler h0;
-                GetDocumentListForItemCompletedEventHandler h2 = getDocumentListForItemCompleted;
+                GetDocumentListForItemCompletedEventHandler previous;
+                GetDocumentListForItemCompletedEventHandler current = getDocumentListForItemCompleted;
                 do {
-                    h0 = h2;
-                    GetDocumentListForItemCompletedEventHandler h1 = h0;
-                    h1 += value;
-                    h2 = System.Threading.Interlocked.CompareExchange(ref getDocumentListForItemCompleted, h1, h0);
-                } while (!ReferenceEquals(h2, h0));
+                    previous = current;
+                    GetDocumentListForItemCompletedEventHandler combined = previous + value;
+                    current = System.Threading.Interlocked.CompareExchange(ref getDocumentListForItemCompleted, combined, previous);
+                } while (!ReferenceEquals(current, previous));
             }
             remove {
-                GetDocumentListForItemCompletedEventHandler h0;
-                GetDocumentListForItemCompletedEventHandler h2 = getDocumentListForItemCompleted;
+                GetDocumentListForItemCompletedEventHandler previous;
+                GetDocumentListForItemCompletedEventHandler current = getDocumentListForItemCompleted;
                 do {
-                    h0 = h2;
-                    GetDocumentListForItemCompletedEventHandler h1 = h0;
-                    h1 -= value;
-                    h2 = System.Threading.Interlocked.CompareExchange(ref getDocumentListForItemCompleted, h1, h0);
-                } while (!ReferenceEquals(h2, h0));
+                    previous = current;
+                    GetDocumentListForItemCompletedEventHandler reduced = previous - value;
+                    current = System.Threading.Interlocked.CompareExchange(ref getDocumentListForItemCompleted, reduced, previous);
+                } while (!ReferenceEquals(current, previous));
             }
         }
         
         public event GetDocumentListForItemHtmlCompletedEventHandler GetDocumentListForItemHtmlCompleted {
             add {
-                GetDocumentListForItemHtmlCompletedEventHandler h0;
-                GetDocumentListForItemHtmlCompletedEventHandler h2 = getDocumentListForItemHtmlCompleted;
+                GetDocumentListForItemHtmlCompletedEventHandler previous;
+                GetDocumentListForItemHtmlCompletedEventHandler current = getDocumentListForItemHtmlCompleted;
                 do {
-                    h0 = h2;
-                    GetDocumentListForItemHtmlCompletedEventHandler h1 = h0;
-                    h1 += value;
-                    h2 = System.Threading.Interlocked.CompareExchange(ref getDocumentListForItemHtmlCompleted, h1, h0);
-                } while (!ReferenceEquals(h2, h0));
+                    previous = current;
+                    GetDocumentListForItemHtmlCompletedEventHandler combined = previous + value;
+                    current = System.Threading.Interlocked.CompareExchange(ref getDocumentListForItemHtmlCompleted, combined, previous);
+                } while (!ReferenceEquals(current, previous));
             }
             remove {
-                GetDocumentListForItemHtmlCompletedEventHandler h0;
-                GetDocumentListForItemHtmlCompletedEventHandler h2 = getDocumentListForItemHtmlCompleted;
+                GetDocumentListForItemHtmlCompletedEventHandler previous;
+                GetDocumentListForItemHtmlCompletedEventHandler current = getDocumentListForItemHtmlCompleted;
                 do {
-                    h0 = h2;
-                    GetDocumentListForItemHtmlCompletedEventHandler h1 = h0;
-                    h1 -= value;
-                    h2 = System.Threading.Interlocked.CompareExchange(ref getDocumentListForItemHtmlCompleted, h1, h0);
-                } while (!ReferenceEquals(h2, h0));
+                    previous = current;
+                    GetDocumentListForItemHtmlCompletedEventHandler reduced = previous - value;
+                    current = System.Threading.Interlocked.CompareExchange(ref getDocumentListForItemHtmlCompleted, reduced, previous);
+                } while (!ReferenceEquals(current, previous));
             }
         }
         
         public event DeleteDocumentCompletedEventHandler DeleteDocumentCompleted {
             add {
-                DeleteDocumentCompletedEventHandler h0;
-                DeleteDocumentCompletedEventHandler h2 = deleteDocumentCompleted;
+                DeleteDocumentCompletedEventHandler previous;
+                DeleteDocumentCompletedEventHandler current = deleteDocumentCompleted;
                 do {
-                    h0 = h2;
-                    DeleteDocumentCompletedEventHandler h1 = h0;
-                    h1 += value;
-                    h2 = System.Threading.Interlocked.CompareExchange(ref deleteDocumentCompleted, h1, h0);
-                } while (!ReferenceEquals(h2, h0));
+                    previous = current;
+                    DeleteDocumentCompletedEventHandler combined = previous + value;
+                    current = System.Threading.Interlocked.CompareExchange(ref deleteDocumentCompleted, combined, previous);
+                } while (!ReferenceEquals(current, previous));
             }
             remove {
-                DeleteDocumentCompletedEventHandler h0;
-                DeleteDocumentCompletedEventHandler h2 = deleteDocumentCompleted;
+                DeleteDocumentCompletedEventHandler previous;
+                DeleteDocumentCompletedEventHandler current = deleteDocumentCompleted;
                 do {
-                    h0 = h2;
-                    DeleteDocumentCompletedEventHandler h1 = h0;
-                    h1 -= value;
-                    h2 = System.Threading.Interlocked.CompareExchange(ref deleteDocumentCompleted, h1, h0);
-                } while (!ReferenceEquals(h2, h0));
+                    previous = current;
+                    DeleteDocumentCompletedEventHandler reduced = previous - value;
+                    current = System.Threading.Interlocked.CompareExchange(ref deleteDocumentCompleted, reduced, previous);
+                } while (!ReferenceEquals(current, previous));
             }
         }
         
         public event RenameDocumentCompletedEventHandler RenameDocumentCompleted {
             add {
-                RenameDocumentCompletedEventHandler h0;
-                RenameDocumentCompletedEventHandler h2 = renameDocumentCompleted;
+                RenameDocumentCompletedEventHandler previous;
+                RenameDocumentCompletedEventHandler current = renameDocumentCompleted;
                 do {
-                    h0 = h2;
-                    RenameDocumentCompletedEventHandler h1 = h0;
-                    h1 += value;
-                    h2 = System.Threading.Interlocked.CompareExchange(ref renameDocumentCompleted, h1, h0);
-                } while (!ReferenceEquals(h2, h0));
+                    previous = current;
+                    RenameDocumentCompletedEventHandler combined = previous + value;
+                    current = System.Threading.Interlocked.CompareExchange(ref renameDocumentCompleted, combined, previous);
+                } while (!ReferenceEquals(current, previous));
             }
             remove {
-                RenameDocumentCompletedEventHandler h0;
-                RenameDocumentCompletedEventHandler h2 = renameDocumentCompleted;
+                RenameDocumentCompletedEventHandler previous;
+                RenameDocumentCompletedEventHandler current = renameDocumentCompleted;
                 do {
-                    h0 = h2;
-                    RenameDocumentCompletedEventHandler h1 = h0;
-                    h1 -= value;
-                    h2 = System.Threading.Interlocked.CompareExchange(ref renameDocumentCompleted, h1, h0);
-                } while (!ReferenceEquals(h2, h0));
+                    previous = current;
+                    RenameDocumentCompletedEventHandler reduced = previous - value;
+                    current = System.Threading.Interlocked.CompareExchange(ref renameDocumentCompleted, reduced, previous);
+                } while (!ReferenceEquals(current, previous));
             }
         }
         
         public event SetExamStatusInProgressForSecureClientCompletedEventHandler SetExamStatusInProgressForSecureClientCompleted {
             add {
-                SetExamStatusInProgressForSecureClientCompletedEventHandler h0;
-                SetExamStatusInProgressForSecureClientCompletedEventHandler h2 = setExamStatusInProgressForSecureClientCompleted;
+                SetExamStatusInProgressForSecureClientCompletedEventHandler previous;
+                SetExamStatusInProgressForSecureClientCompletedEventHandler current = setExamStatusInProgressForSecureClientCompleted;
                 do {
-                    h0 = h2;
-                    SetExamStatusInProgressForSecureClientCompletedEventHandler h1 = h0;
-                    h1 += value;
-                    h2 = System.Threading.Interlocked.CompareExchange(ref setExamStatusInProgressForSecureClientCompleted, h1, h0);
-                } while (!ReferenceEquals(h2, h0));
+                    previous = current;
+                    SetExamStatusInProgressForSecureClientCompletedEventHandler combined = previous + value;
+                    current = System.Threading.Interlocked.CompareExchange(ref setExamStatusInProgressForSecureClientCompleted, combined, previous);
+                } while (!ReferenceEquals(current, previous));
             }
             remove {
-                SetExamStatusInProgressForSecureClientCompletedEventHandler h0;
-                SetExamStatusInProgressForSecureClientCompletedEventHandler h2 = setExamStatusInProgressForSecureClientCompleted;
+                SetExamStatusInProgressForSecureClientCompletedEventHandler previous;
+                SetExamStatusInProgressForSecureClientCompletedEventHandler current = setExamStatusInProgressForSecureClientCompleted;
                 do {
-                    h0 = h2;
-                    SetExamStatusInProgressForSecureClientCompletedEventHandler h1 = h0;
-                    h1 -= value;
-                    h2 = System.Threading.Interlocked.CompareExchange(ref setExamStatusInProgressForSecureClientCompleted, h1, h0);
-                } while (!ReferenceEquals(h2, h0));
+                    previous = current;
+                    SetExamStatusInProgressForSecureClientCompletedEventHandler reduced = previous - value;
+                    current = System.Threading.Interlocked.CompareExchange(ref setExamStatusInProgressForSecureClientCompleted, reduced, previous);
+                } while (!ReferenceEquals(current, previous));
             }
         }
         
         public event SetExamStatusInProgressForSecureClientHTMLCompletedEventHandler SetExamStatusInProgressForSecureClientHTMLCompleted {
             add {
-                SetExamStatusInProgressForSecureClientHTMLCompletedEventHandler h0;
-                SetExamStatusInProgressForSecureClientHTMLCompletedEventHandler h2 = setExamStatusInProgressForSecureClientHTMLCompleted;
+                SetExamStatusInProgressForSecureClientHTMLCompletedEventHandler previous;
+                SetExamStatusInProgressForSecureClientHTMLCompletedEventHandler current = setExamStatusInProgressForSecureClientHTMLCompleted;
                 do {
-                    h0 = h2;
-                    SetExamStatusInProgressForSecureClientHTMLCompletedEventHandler h1 = h0;
-                    h1 += value;
-                    h2 = System.Threading.Interlocked.CompareExchange(ref setExamStatusInProgressForSecureClientHTMLCompleted, h1, h0);
-                } while (!ReferenceEquals(h2, h0));
+                    previous = current;
+                    SetExamStatusInProgressForSecureClientHTMLCompletedEventHandler combined = previous + value;
+                    current = System.Threading.Interlocked.CompareExchange(ref setExamStatusInProgressForSecureClientHTMLCompleted, combined, previous);
+                } while (!ReferenceEquals(current, previous));
             }
             remove {
-                SetExamStatusInProgressForSecureClientHTMLCompletedEventHandler h0;
-                SetExamStatusInProgressForSecureClientHTMLCompletedEventHandler h2 = setExamStatusInProgressForSecureClientHTMLCompleted;
+                SetExamStatusInProgressForSecureClientHTMLCompletedEventHandler previous;
+                SetExamStatusInProgressForSecureClientHTMLCompletedEventHandler current = setExamStatusInProgressForSecureClientHTMLCompleted;
                 do {
-                    h0 = h2;
-                    SetExamStatusInProgressForSecureClientHTMLCompletedEventHandler h1 = h0;
-                    h1 -= value;
-                    h2 = System.Threading.Interlocked.CompareExchange(ref setExamStatusInProgressForSecureClientHTMLCompleted, h1, h0);
-                } while (!ReferenceEquals(h2, h0));
+                    previous = current;
+                    SetExamStatusInProgressForSecureClientHTMLCompletedEventHandler reduced = previous - value;
+                    current = System.Threading.Interlocked.CompareExchange(ref setExamStatusInProgressForSecureClientHTMLCompleted, reduced, previous);
+                } while (!ReferenceEquals(current, previous));
             }
         }
     }
