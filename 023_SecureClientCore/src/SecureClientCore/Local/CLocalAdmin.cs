@@ -172,7 +172,7 @@ namespace SecureClientCore.Local
         /// <summary>
         /// Deletes Exams.
         /// </summary>
-        /// <param name="examkeycodes">Keycodes of exams to delete.</param>
+        /// <param name="examKeycodes">Keycodes of exams to delete.</param>
         public void DeleteExams(string[] examKeycodes)
         {
             DateTime t0 = default(DateTime), t1 = default(DateTime);
