@@ -132,8 +132,8 @@ namespace SecureClientCore.CommandLineArgs
                     (string _) => { commandLineArgs.KeycodeSuffix = _; });
                 keycodeOptions.Add(
                     Constants.SuppressCandidateDetailsForKeycodesArg.ToLower(),
-                    (string _) => commandLineArgs.FirstKeycodeParams =
-                        commandLineArgs.MultipleKeyCodes.KeyCodes[0]);
+                    (string _) => commandLineArgs.MultipleKeyCodes.KeyCodes.ForEach(k =>
+                        k.SuppressCandidateDetails = _ != null));
             }
             else
             {
