@@ -202,9 +202,10 @@ namespace SecureClientCore.Local {
                         KillProcess(item.Process);
                     }
                 }
+
+                sb.Append(ReturnCodeConstants.FilesStillOpenClientConstant);
             }
 
-            sb.Append(ReturnCodeConstants.FilesStillOpenClientConstant);
             return sb.ToString();
         }
 
