@@ -31,9 +31,9 @@ namespace SecureClientCore.TimeExtension
         {
             var id = int.Parse(reader.GetAttribute("Id"));
             var duration = double.Parse(reader.GetAttribute("Duration"), CultureInfo.InvariantCulture);
-            var isSectionSelector = reader.GetAttribute("IsSectionSelector") != null;
             var isOptionalSection = reader.GetAttribute("IsOptionalSection") == "1";
-            setSectionAttributes(id, duration, isSectionSelector, isOptionalSection);
+            var selected = reader.GetAttribute("Selected") == "1";
+            setSectionAttributes(id, duration, isOptionalSection, selected);
         }
 
         public void SetSectionSelector(XElement sectionSelector)
