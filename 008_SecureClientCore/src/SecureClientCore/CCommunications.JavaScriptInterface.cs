@@ -362,8 +362,8 @@ namespace SecureClientCore
                     if (!IsLockedMode)
                     {
                         buildReturnData(m_localExam.CheckAnyProcessRunning()
-                            ? m_helper.BuildSuccessfulResult(m_localExam.BuildPreNavigateReturn(false, isTimeUp))
-                            : m_helper.BuildSuccessfulResult(m_localExam.BuildPreNavigateReturn(true, true)),
+                            ? m_helper.BuildSuccessfulResult(m_localExam.BuildPreNavigateReturn(true, isTimeUp))
+                            : m_helper.BuildSuccessfulResult(m_localExam.BuildPreNavigateReturn(false, true)),
                             WebFuncNames.PRE_NAVIGATE_REQUEST);
                     }
                     else
