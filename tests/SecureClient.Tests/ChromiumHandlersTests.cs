@@ -87,6 +87,18 @@ namespace SecureClient.Tests
             Assert.Contains("Caption of the media", page.Text);
         }
 
+        [Fact]
+        public void A_local_file_outside_the_app_folder_is_not_served()
+        {
+            string outside = Path.Combine(Path.GetTempPath(), "outside-app-folder.txt");
+            File.WriteAllText(outside, "outside-content");
+
+            var page = OpenInToolBrowser(new Uri(outside).AbsoluteUri);
+
+            Assert.Equal(404, page.Status);
+            Assert.DoesNotContain("outside-content", page.Text);
+        }
+
         /// <summary>
         /// Opens the address in a source material browser as the program makes one (HTML resilience: the client's
         /// resource handlers), with a local exam whose item folder is <see cref="ItemFolder"/>; waits for the page's

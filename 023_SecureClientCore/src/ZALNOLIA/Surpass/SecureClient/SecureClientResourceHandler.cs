@@ -39,6 +39,11 @@ namespace ZALNOLIA.Surpass.SecureClient
                             url = HttpUtility.UrlDecode(uri.AbsolutePath);
                         }
 
+                        if (!Path.GetFullPath(url).StartsWith(AppDomain.CurrentDomain.BaseDirectory, StringComparison.OrdinalIgnoreCase))
+                        {
+                            throw new DirectoryNotFoundException();
+                        }
+
                         var stream = new MemoryStream();
                         using (var fs = File.OpenRead(url))
                         {
