@@ -47,6 +47,7 @@ namespace SecureClientCore.Sync.JobRunner.Jobs
         {
             m_styleProfile = styleProfile;
             m_priority = EJobPriorities.Normal;
+            m_helperMethods = new CHelperMethods(new Surpass.Common.Windows.UnmanagedDlls.UnmanagedDllFactory());
         }
 
         /// <summary>
