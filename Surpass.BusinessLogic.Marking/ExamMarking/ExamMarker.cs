@@ -753,13 +753,12 @@ namespace Surpass.BusinessLogic.Marking.ExamMarking
             int? potentialExamPassValue = null;
             if (sectionOutcomes.Contains(ESectionOutcome.Fail))
             {
-                // A Fail outcome anywhere sets 1 and a Pass outcome sets 0; these values are the
-                // reverse of the enum names and are used as they stand.
-                potentialExamPassValue = 1;
+                // A Fail outcome anywhere fails the exam (0); otherwise a Pass outcome passes it (1).
+                potentialExamPassValue = 0;
             }
             else if (sectionOutcomes.Contains(ESectionOutcome.Pass))
             {
-                potentialExamPassValue = 0;
+                potentialExamPassValue = 1;
             }
 
             if (examPassType == EExamPassType.TotalMark)

@@ -102,6 +102,18 @@ namespace BusinessLogic.Tests
             Assert.Equal(expectedPass ? "1" : "0", result.ResultData.Attribute("passValue").Value);
         }
 
+        [Fact]
+        public void MarkExamFailsAnExamWithASectionOutcomeOfFail()
+        {
+            var structure = ExamStructure(1, 1);
+            structure.Descendants("section").First().SetAttributeValue("outcome", (int)ESectionOutcome.Fail);
+
+            var result = new ExamMarker(2, 1, 0, false).MarkExam(structure, null, null, ClientSpecification());
+
+            Assert.False(result.PassValue);
+            Assert.Equal("Fail", result.Grade);
+        }
+
         [Theory]
         [InlineData(new[] { 1 }, 1)]
         [InlineData(new[] { 2 }, 0)]
