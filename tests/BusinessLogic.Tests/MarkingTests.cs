@@ -285,5 +285,20 @@ namespace BusinessLogic.Tests
             var serialised = page.CandidateResponseXML.Descendants("c").Single();
             Assert.Equal("0", serialised.Attribute("ua").Value);
         }
+
+        [Fact]
+        public void MarkPageSerialisesAVoiceRecordingWhereItIsReadBack()
+        {
+            var response = new XElement("p", new XAttribute("id", "3P106"),
+                new XElement("s", new XAttribute("id", "1"),
+                    new XElement("c", new XAttribute("id", "1"),
+                        new XElement("i", new XAttribute("id", "1"), new XAttribute("rcD", "4000"),
+                            new XElement("data", new XAttribute("sr", "44100"), new XAttribute("uc", "2"), new XElement("h", new XAttribute("v", "0,5,9")))))));
+
+            var page = new PageMarker().MarkPage(XElement.Parse("<P ID=\"3P106\" ver=\"1\"><S ID=\"1\"><C ID=\"1\" typ=\"23\" wei=\"1\"/></S></P>"), response, 1m, true);
+
+            var data = page.CandidateResponseXML.Descendants("data").Single();
+            Assert.Equal(new[] { "44100", "2" }, new[] { (string)data.Attribute("sr"), (string)data.Attribute("uc") });
+        }
     }
 }

@@ -52,8 +52,6 @@ namespace Surpass.BusinessLogic.Marking.PageMarking.Model.Components.VoiceCaptur
             result.Add(new XAttribute("upI", Upi));
             result.Add(new XAttribute("coU", FileType));
             result.Add(new XAttribute("att", Att));
-            result.Add(new XAttribute("uc", Uc));
-            result.Add(new XAttribute("sr", Sr));
 
             result.Add(this.SerialiseDataElement());
 
@@ -64,6 +62,8 @@ namespace Surpass.BusinessLogic.Marking.PageMarking.Model.Components.VoiceCaptur
         {
             var result = new XElement("data");
 
+            result.Add(new XAttribute("uc", Uc));
+            result.Add(new XAttribute("sr", Sr));
             result.Add(this.SerialiseWaveFormElement());
 
             return result;
