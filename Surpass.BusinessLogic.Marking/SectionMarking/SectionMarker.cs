@@ -88,9 +88,8 @@ namespace Surpass.BusinessLogic.Marking.SectionMarking
                 // available total, so the percentage here is user marks over total marks.
                 decimal sectionMarkTotal = scoredItems.Sum(i => getUserMark(i));
                 decimal sectionUserMark = scoredItems.Sum(i => i.GetAttributeValue("totalMark", 0m));
-                // This branch never sets Passed or Failed; it only reports marks and the
-                // percentage.
-                result.Outcome = ESectionOutcome.NoValue;
+                // Marks reaching the pass level pass the section; fewer fail it.
+                result.Outcome = sectionMarkTotal >= passValue ? ESectionOutcome.Passed : ESectionOutcome.Failed;
                 // Example: 6 marks out of 8 gives 75; a total of 0 gives 0 instead of dividing by
                 // zero.
                 result.UserPercentage = sectionUserMark > 0m ? (sectionMarkTotal / sectionUserMark) * 100 : 0m;

@@ -190,12 +190,12 @@ namespace BusinessLogic.Tests
         }
 
         [Fact]
-        public void MarkSectionOnUserMarkReportsThePercentageWithoutAnOutcome()
+        public void MarkSectionOnUserMarkFailsMarksBelowThePassLevelAndReportsThePercentage()
         {
             var result = new SectionMarker().MarkSectionForMarkingDetails(
                 SectionStructure("sectionPassType=\"0\" passLevelValue=\"50\""), 7);
 
-            Assert.Equal(ESectionOutcome.NoValue, result.Outcome);
+            Assert.Equal(ESectionOutcome.Failed, result.Outcome);
             Assert.Equal(75m, result.UserPercentage);
             Assert.Equal(3m, result.UserMark);
             Assert.Equal(4m, result.TotalMark);
