@@ -22,13 +22,13 @@ namespace ZALNOLIA.Updater.Utility
             {
                 CLog.WriteDebug("cur mem: " + System.Reflection.Assembly.GetExecutingAssembly().Location);
                 CLog.WriteDebug("app path: " + appPath);
-                FileInfo aFile = new FileInfo(appPath + @"..\Application\");
+                DirectoryInfo aFile = new DirectoryInfo(appPath + @"..\Application\");
                 string appPath1 = string.Empty;
                 if (aFile.Exists)
                     appPath1 = appPath;
-                else if (new FileInfo(appPath + @"..\Client\").Exists)
+                else if (new DirectoryInfo(appPath + @"..\Client\").Exists)
                     appPath1 = appPath + @"..\Client\";
-                else if (new FileInfo(appPath + @"..\ZALNOLIATerminalClient\").Exists)
+                else if (new DirectoryInfo(appPath + @"..\ZALNOLIATerminalClient\").Exists)
                     appPath1 = appPath + @"..\ZALNOLIATerminalClient\";
 
                 if (appPath1.Length > 0)

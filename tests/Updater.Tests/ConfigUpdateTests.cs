@@ -7,7 +7,7 @@ namespace Updater.Tests
 {
     /// <summary>
     /// The config patch an update carries (configUpdates.xml): a modify changes a value the site kept
-    /// at its default, or any value when forced.
+    /// at its default, or any value when forced; the extra patch (UpdateExtra.xml) left in the client's folder.
     /// </summary>
     public class ConfigUpdateTests
     {
@@ -30,6 +30,24 @@ namespace Updater.Tests
             var document = new XmlDocument();
             document.Load(config);
             Assert.Equal(expected, document.SelectSingleNode("/configuration/appSettings/add[@key='k']/@value").Value);
+        }
+
+        [Fact]
+        public void ExtraUpdateBesideTheClientFolderIsAppliedAndRemoved()
+        {
+            string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "hup-" + Path.GetRandomFileName())).FullName;
+            string client = Directory.CreateDirectory(Path.Combine(dir, "Client")).FullName;
+            Directory.CreateDirectory(Path.Combine(dir, "UpdaterProgramme"));
+            File.WriteAllText(Path.Combine(client, "app.config"), "<configuration><appSettings><add key=\"k\" value=\"old\" /></appSettings></configuration>");
+            File.WriteAllText(Path.Combine(client, "UpdateExtra.xml"),
+                "<update_extra><edit_attr filename=\"app.config\" xpath=\"/configuration/appSettings/add[@key='k']/@value\" w_value=\"new\" /></update_extra>");
+
+            CExtraUpdater.CheckAndRunExtraUpdate(Path.Combine(dir, "UpdaterProgramme") + Path.DirectorySeparatorChar);
+
+            var document = new XmlDocument();
+            document.Load(Path.Combine(client, "app.config"));
+            Assert.Equal("new", document.SelectSingleNode("/configuration/appSettings/add[@key='k']/@value").Value);
+            Assert.False(File.Exists(Path.Combine(client, "UpdateExtra.xml")));
         }
     }
 }
