@@ -102,9 +102,9 @@ namespace ZALNOLIA.Updater
                     }
 
                     {
-                        if (File.Exists(_systemPath + AppOffline))
+                        if (File.Exists(_systemPath + AppOffline) && File.ReadAllText(_systemPath + AppOffline) == AppUpdateInProgress)
                         {
-                            // This means that the system is updating - should never be the case
+                            // This means that the system is updating - should never be the case (a failed update leaves its error in the file and may be retried)
                             return false;
                         }
                     }

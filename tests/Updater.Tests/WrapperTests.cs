@@ -1,12 +1,18 @@
+using System;
 using System.IO;
+using System.Reflection;
 using UpdateService;
 using Xunit;
+using ZALNOLIA.Updater;
+using ZALNOLIA.Updater.Configuration;
+using ZALNOLIA.Utilities.Encryption;
 
 namespace Updater.Tests
 {
     /// <summary>
     /// The update wrapper (UpdaterProgramme\Application Update Wrapper.exe) run as the splash runs it,
-    /// against the update service stand-in on 127.0.0.1.
+    /// against the update service stand-in on 127.0.0.1; and the updater library's update of a host
+    /// system (CLocalUpdate).
     /// </summary>
     public class WrapperTests
     {
@@ -99,6 +105,39 @@ namespace Updater.Tests
             Assert.False(File.Exists(Path.Combine(layout.AppDir, "readme.txt")));
             Assert.Equal("1.0", layout.CurrentVersion());
             Assert.Contains("Unexpected Error", Layout.ReadLog(Path.Combine(layout.UpdaterDir, "SoftwareUpdate.log")));
+        }
+
+        [Fact]
+        public void HostSystemUpdateIsRetriedAfterItsDatabaseScriptFailed()
+        {
+            string site = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "hup-" + Path.GetRandomFileName())).FullName;
+            string update = Path.Combine(CConstants.UPDATES_STORAGE_PATH, "9.9");
+            Directory.CreateDirectory(update);
+            File.WriteAllText(Path.Combine(update, "page.html"), "9.9");
+            File.WriteAllText(Path.Combine(update, "sqlUpdates.sql"), "UPDATE T SET V = 1");
+            var localUpdate = new CLocalUpdate();
+            string key = (string)typeof(CLocalUpdate).GetField("_encryptionPassword", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(localUpdate);
+            string details = new CEncryption().Encrypt(
+                "<Settings><CommunicationKey>key</CommunicationKey><CentralAddress>http://127.0.0.1:1/</CentralAddress>" +
+                "<ProxySetting><ApplyProxy>false</ApplyProxy></ProxySetting><HostSystemPath>" + site + "</HostSystemPath>" +
+                "<DatabaseConnectionString>no database</DatabaseConnectionString><CurrentVersionNumber>1.0</CurrentVersionNumber>" +
+                "<WebServicesTimeout>1000</WebServicesTimeout></Settings>", key);
+            try
+            {
+                localUpdate.Update(details, string.Empty, string.Empty, "http://127.0.0.1:1/");
+                Assert.Contains("An error has occurred during system update", File.ReadAllText(Path.Combine(site, "App_Offline.htm")));
+
+                File.Delete(Path.Combine(update, "sqlUpdates.sql"));
+                localUpdate.Update(details, string.Empty, string.Empty, "http://127.0.0.1:1/");
+
+                Assert.False(File.Exists(Path.Combine(site, "App_Offline.htm")));
+                Assert.True(File.Exists(Path.Combine(update, "updateCompleted.txt")));
+            }
+            finally
+            {
+                Directory.Delete(update, true);
+                Directory.Delete(CConstants.BACKUP_DIRECTORY_PATH, true);
+            }
         }
 
         [Fact]
