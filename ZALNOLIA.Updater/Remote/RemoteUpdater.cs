@@ -295,7 +295,9 @@ namespace ZALNOLIA.Updater.Remote
 					proxySettings = new WebProxy(proxyAddress);
 				}
 
-				if (proxyBypassLocal)
+				proxySettings.BypassProxyOnLocal = proxyBypassLocal;
+
+				if (proxyUserName != string.Empty)
 				{
 					proxySettings.Credentials = new NetworkCredential(proxyUserName, proxyPassword);
 				}

@@ -1,6 +1,8 @@
 using System;
 using System.IO;
+using System.Net;
 using System.Reflection;
+using System.Runtime.Serialization;
 using UpdateService;
 using Xunit;
 using ZALNOLIA.Updater;
@@ -12,7 +14,7 @@ namespace Updater.Tests
     /// <summary>
     /// The update wrapper (UpdaterProgramme\Application Update Wrapper.exe) run as the splash runs it,
     /// against the update service stand-in on 127.0.0.1; and the updater library's update of a host
-    /// system (CLocalUpdate).
+    /// system (CLocalUpdate) and its central service client.
     /// </summary>
     public class WrapperTests
     {
@@ -138,6 +140,21 @@ namespace Updater.Tests
                 Directory.Delete(update, true);
                 Directory.Delete(CConstants.BACKUP_DIRECTORY_PATH, true);
             }
+        }
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void CentralServiceProxyTakesItsCredentialsAndBypassLocal(bool bypassLocal)
+        {
+            Type central = typeof(CLocalUpdate).Assembly.GetType("ZALNOLIA.Updater.Remote.CCentral");
+            var proxy = (WebProxy)central.GetMethod("ParseProxySettings", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(
+                FormatterServices.GetUninitializedObject(central), new object[] { "<Proxy><ApplyProxy>true</ApplyProxy><ProxyAddress>127.0.0.1</ProxyAddress>" +
+                "<ProxyPort>3128</ProxyPort><ProxyBypassLocal>" + bypassLocal.ToString().ToLower() + "</ProxyBypassLocal>" +
+                "<ProxyUserName>user</ProxyUserName><ProxyPassword>secret</ProxyPassword></Proxy>" });
+
+            Assert.Equal("user", (proxy.Credentials as NetworkCredential)?.UserName);
+            Assert.Equal(bypassLocal, proxy.BypassProxyOnLocal);
         }
 
         [Fact]
