@@ -192,9 +192,9 @@ namespace Surpass.BusinessLogic.Marking.ExamMarking
                 passValue = passValue && this.m_learningOutcomeManager.IsPass;
                 resultDataXml = this.m_learningOutcomeManager.ResultData;
                 fullResultDataXml = this.m_learningOutcomeManager.ResultFullData;
-                // Reparsed from the LO-updated XML; section results set earlier are not reparsed
-                // here.
+                // Reparsed from the LO-updated XML, section results included.
                 examResult = (ExamResult)this.m_examResultParser.ParseXElement(fullResultDataXml);
+                examResult.SectionResults = this.m_examResultParser.ParseSections(fullResultDataXml, this.m_roundingDecimalPlaces).ToList();
             }
 
             examResult.ResultData = resultDataXml.Root;

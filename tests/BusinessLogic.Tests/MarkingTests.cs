@@ -9,6 +9,7 @@ using Surpass.BusinessLogic.Marking.ExamMarking.Grading.Irt;
 using Surpass.BusinessLogic.Marking.PageMarking;
 using Surpass.BusinessLogic.Marking.SectionMarking;
 using Surpass.Common.Model.Exams.Grading;
+using Surpass.Common.Model.Exams.LOBoundaries;
 using Surpass.Common.Model.Exams.ScaleScoring;
 using Surpass.Common.Model.Sections.Enums;
 using Xunit;
@@ -112,6 +113,17 @@ namespace BusinessLogic.Tests
 
             Assert.False(result.PassValue);
             Assert.Equal("Fail", result.Grade);
+        }
+
+        [Fact]
+        public void MarkExamWithLearningOutcomesKeepsTheSectionResults()
+        {
+            var specification = ClientSpecification();
+            specification.LearningOutcome = new LearningOutcome();
+
+            var result = new ExamMarker(2, 1, 0, false).MarkExam(ExamStructure(1, 1), null, null, specification);
+
+            Assert.Equal(new[] { 1, 2 }, result.SectionResults.Select(s => s.Id));
         }
 
         [Theory]
