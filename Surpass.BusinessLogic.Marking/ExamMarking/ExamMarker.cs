@@ -617,16 +617,14 @@ namespace Surpass.BusinessLogic.Marking.ExamMarking
                 userTotalTime = sectionItems.Sum(x => x.UserTotalTime);
                 examTotalTimeSpent += userTotalTime;
 
-                // Non-scored items are excluded unless best-of marking applies, which rebuilds the
-                // list from all items.
+                // Non-scored items are excluded, under best-of marking too.
                 List<ItemResultWrapper> processedSectionItems = sectionItems.Where(x => !x.ItemResult.NonScored).ToList();
                 if (isLimitedItemMarking)
                 {
-                    // Best-of marking ranks every item by mark, non-scored ones included, and
-                    // keeps the top itemsToMark; with marks 4, 3, 1 and itemsToMark 2 the section
-                    // scores 7.
+                    // Best-of marking ranks the scored items by mark and keeps the top
+                    // itemsToMark; with marks 4, 3, 1 and itemsToMark 2 the section scores 7.
                     processedSectionItems =
-                        sectionItems.OrderByDescending(x => x.Mark)
+                        processedSectionItems.OrderByDescending(x => x.Mark)
                             .Take(myItemsToMark).ToList();
                     // The comma-joined ids are matched later with string Contains, so one id that
                     // is a substring of another (for example "1" inside "12") counts as marked.

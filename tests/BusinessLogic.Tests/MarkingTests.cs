@@ -126,6 +126,24 @@ namespace BusinessLogic.Tests
             Assert.Equal(new[] { 1, 2 }, result.SectionResults.Select(s => s.Id));
         }
 
+        // One best-of section marking its top itemsToMark items of 10 marks each.
+        private static XElement BestOfStructure(int itemsToMark, params string[] idMarkNonScored) =>
+            XElement.Parse("<exam><assessment name=\"x\"><section id=\"1\" name=\"s\" passLevelValue=\"0\" passLevelType=\"0\" itemsToMark=\"" + itemsToMark + "\">" +
+                string.Concat(idMarkNonScored.Select(i => i.Split(' ')).Select(i => "<item id=\"" + i[0] + "\" name=\"i\" version=\"1\" totalMark=\"10\" userMark=\"" + i[1] +
+                    "\" nonScored=\"" + i[2] + "\" markingType=\"0\" viewingTime=\"1\" userAttempted=\"1\"/>")) +
+                "</section></assessment><gradeBoundaryData><gradeBoundaries passLevelType=\"1\" adjustedGradeBoundaries=\"0\">" +
+                "<grade modifier=\"lt\" value=\"50\" description=\"Fail\"/><grade modifier=\"gt\" value=\"50\" description=\"Pass\"/>" +
+                "</gradeBoundaries></gradeBoundaryData></exam>");
+
+        [Fact]
+        public void MarkExamBestOfLeavesOutNonScoredItems()
+        {
+            var result = new ExamMarker(2, 1, 0, false).MarkExam(BestOfStructure(2, "3P1 0.2 0", "3P2 0.5 0", "3P3 1 1"), null, null, ClientSpecification());
+
+            Assert.Equal(7m, result.UserMark);
+            Assert.Equal(20m, result.TotalMark);
+        }
+
         [Theory]
         [InlineData(new[] { 1 }, 1)]
         [InlineData(new[] { 2 }, 0)]
