@@ -626,8 +626,8 @@ namespace Surpass.BusinessLogic.Marking.ExamMarking
                     processedSectionItems =
                         processedSectionItems.OrderByDescending(x => x.Mark)
                             .Take(myItemsToMark).ToList();
-                    // The comma-joined ids are matched later with string Contains, so one id that
-                    // is a substring of another (for example "1" inside "12") counts as marked.
+                    // The comma-joined ids are split again later and matched whole, so "1" is not
+                    // taken as marked because "12" is.
                     itemsThatGotMarkedElements = String.Join(",", processedSectionItems.Select(x => x.ItemResult.ID));
                 }
                 // Totals come only from the items actually counted, so best-of sections total just
@@ -700,7 +700,7 @@ namespace Surpass.BusinessLogic.Marking.ExamMarking
                     var item = wrapper.ItemResult;
                     CopyItemElementAttributes(wrapper, optimisedXmlWriter, myItemElement);
 
-                    if (isLimitedItemMarking && !itemsThatGotMarkedElements.Contains(item.ID))
+                    if (isLimitedItemMarking && !itemsThatGotMarkedElements.Split(',').Contains(item.ID))
                     {
                         optimisedXmlWriter.WriteAttributeString("markingIgnored", "1");
                     }

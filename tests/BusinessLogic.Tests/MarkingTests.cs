@@ -136,6 +136,14 @@ namespace BusinessLogic.Tests
                 "</gradeBoundaries></gradeBoundaryData></exam>");
 
         [Fact]
+        public void MarkExamBestOfIgnoresAnUnmarkedItemWhoseIdIsPartOfAMarkedOne()
+        {
+            var result = new ExamMarker(2, 1, 0, false).MarkExam(BestOfStructure(1, "3P1 0.2 0", "3P12 1 0"), null, null, ClientSpecification());
+
+            Assert.Equal(new[] { "3P1" }, result.IgnoredItemList.Root.Elements("item").Select(i => i.Value));
+        }
+
+        [Fact]
         public void MarkExamBestOfLeavesOutNonScoredItems()
         {
             var result = new ExamMarker(2, 1, 0, false).MarkExam(BestOfStructure(2, "3P1 0.2 0", "3P2 0.5 0", "3P3 1 1"), null, null, ClientSpecification());
