@@ -264,6 +264,24 @@ namespace SecureClientCore.Tests
         }
 
         [Fact]
+        public void ItemAttributesOfTheFlashStructureTakeTheCallIndexFromItsOwnNode()
+        {
+            IConstants constants = new CConstantsFactory().GetConstants();
+            var helperMethods = new CHelperMethods(new UnmanagedDllFactory());
+            var desktopProcessManager = new DesktopProcessManager((IProcessStarterBase)null, new ProcessHelper(), new RunnerTypeDetector(), 5);
+            var commandLineArgs = new CommandLineArgs.CommandLineArgs();
+            var exam = new CLocalExam(constants, null, null, Store(), null, null, new ExamMarkerController(), helperMethods, null, desktopProcessManager, commandLineArgs, null, null,
+                new AttachmentController(constants, helperMethods, desktopProcessManager, commandLineArgs, null, null, null), null, new CandidateTokenStorage(), ExecutionWithRetriesService.Instance, null, null);
+            var item = new XmlDocument();
+            item.LoadXml("<item id=\"3001P1\"><UserAttempted>1</UserAttempted><AccruedFormViewingTime>9</AccruedFormViewingTime>" +
+                         "<Review><Score>0</Score><Flagged>0</Flagged></Review><SessionIndex>2</SessionIndex><CallIndex>5</CallIndex></item>");
+
+            exam.GetItemAttributeData(item.DocumentElement, out _, out _, out _, out _, out _, out _, out _, out _, out string sessionIndex, out string callIndex);
+
+            Assert.Equal(("2", "5"), (sessionIndex, callIndex));
+        }
+
+        [Fact]
         public void RequestLoggedAgainAfterItsEndIsNotTakenForARepeat()
         {
             Func<string, string, Local.Enums.EExamLogEventTypeArgs, Local.Models.CandidateInteractionLogs> log = (itemId, logData, type) =>

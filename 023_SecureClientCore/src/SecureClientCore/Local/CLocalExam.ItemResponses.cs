@@ -339,7 +339,7 @@ namespace SecureClientCore.Local
             if (mySessionIndexNode != null)
                 sessionIndexString = mySessionIndexNode.InnerText;
 
-            XmlNode myCallIndexNode = myItemNode.SelectSingleNode(@"SessionIndex");
+            XmlNode myCallIndexNode = myItemNode.SelectSingleNode(@"CallIndex");
             if (myCallIndexNode != null)
                 callIndexString = myCallIndexNode.InnerText;
         }
