@@ -10,6 +10,7 @@ using System.Windows.Forms;
 using CefSharp;
 using SecureClientCore.Enums;
 using SecureClientCore.ExternalTools;
+using SecureClientCore.ExternalTools.HtmlViewer;
 using SecureClientCore.Logging;
 using ZALNOLIA.Surpass.SecureClient.ExternalTools.WebBrowserControl;
 using ZALNOLIA.Surpass.SecureClient.Utility;
@@ -92,6 +93,21 @@ namespace SecureClient.Tests
             toolCalls.Call("<call><arg>toolCall</arg></call>", () => runs++);
 
             Assert.Equal(2, runs);
+        }
+
+        [Fact]
+        public void A_pdf_the_candidate_picks_in_the_viewer_is_reported_as_a_pdf_selection_change()
+        {
+            var proxy = new HtmlViewerToolProxy("{}");
+            var control = new ChromiumHandlersTests.Fake<IWebBrowserControl>().On("RegisterJsObject", args => null).On("add_AddressChanged", args => null);
+            IWebBrowserExternalTool tool = new HtmlViewerTool(null, control.Object, new ToolSettings(ToolType.DisplayMedia, "viewer"), proxy);
+            var reported = new List<string>();
+            tool.ToolPdfFileSelectionChangedEvent += order => reported.Add("order " + order);
+            tool.ExternalToolEvent += (id, data, type) => reported.Add(type + " " + data);
+
+            proxy.SelectedPdfFileOrder(1);
+
+            Assert.Equal(new[] { "order 1", "ToolPdfFileSelectionChanged 1" }, reported);
         }
 
         private static void Serve(HttpListener listener, ConcurrentQueue<string> served)

@@ -85,6 +85,7 @@ namespace SecureClientCore.ExternalTools
 
         protected void RaiseToolPdfFileSelectionChangeEvent(int order)
         {
+            ToolPdfFileSelectionChangedEvent?.Invoke(order);
             ExternalToolEvent?.Invoke("ToolPdfFileSelection", order.ToString(), ECallBackHandlerType.OnToolPdfSelectionChanged);
         }
     }

@@ -183,7 +183,8 @@ namespace SecureClientCore.ExternalTools
 
         protected void RaiseToolPdfFileSelectionChangeEvent(int order)
         {
-            ExternalToolEvent?.Invoke("ToolPdfFileSelectionChange", order.ToString(), ECallBackHandlerType.ToolFileOrderSelectionChanged);
+            ToolPdfFileSelectionChangedEvent?.Invoke(order);
+            ExternalToolEvent?.Invoke("ToolPdfFileSelectionChange", order.ToString(), ECallBackHandlerType.ToolPdfFileSelectionChanged);
         }
 
         #endregion Protected methods
