@@ -10,7 +10,6 @@ namespace SecureClientCore.ExternalTools
         Unloaded,
         Processed,
         DataSubmission,
-        AutoSave,
-        ToolFileOrderSelectionChanged
+        AutoSave
     }
 }
