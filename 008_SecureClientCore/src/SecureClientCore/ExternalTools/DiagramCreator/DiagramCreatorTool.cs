@@ -16,9 +16,9 @@ namespace SecureClientCore.ExternalTools.DiagramCreator
             IDiagramCreatorToolManager toolManager)
             : base(webBrowserControl, settings)
         {
-            if (settings.ToolType != ToolType.DiagramCreatorTool)
+            if (settings.ToolType != ToolType.DiagramCreator)
                 throw new ArgumentException(
-                    $"tool type should be {nameof(ToolType.DiagramCreatorTool)} but instead of {settings.ToolType.ToString()}",
+                    $"tool type should be {nameof(ToolType.DiagramCreator)} but instead of {settings.ToolType.ToString()}",
                     nameof(toolManager));
 
             _toolManager = toolManager;
