@@ -142,8 +142,8 @@ namespace SecureClientCore.Local
         protected SecureClientCore.Data.FileStorage.IStorage m_storage;
 
         // Allow event logging from XML
-        private static readonly string defaultServerLogEventsXMl;
-        private static readonly string defaultExternalToolLogEventsXMl;
+        private static readonly string defaultServerLogEventsXMl = "<serverEvent eventType=\"{0}\">{1}</serverEvent>";
+        private static readonly string defaultExternalToolLogEventsXMl = "<externalToolEvent eventType=\"{0}\">{1}</externalToolEvent>";
 
         // <t></t>otal units and <a></a>ctual units so far
         private const string m_ProgressStringTemplate = @"<return><downloadProgress total=""{0}"" actual=""{1}""/><keycode>{2}</keycode></return>";
