@@ -83,7 +83,7 @@ namespace SecureClientInitialRun
 							if (new FileInfo(AppDomain.CurrentDomain.BaseDirectory + "byod.txt").Exists)
 							{
 								_logger.LogDebugEvent("BYOD file found.", nameof(SecureClientSplash), nameof(ShowSplash), 79);
-								_byodEnabled = false;
+								_byodEnabled = true;
 							}
 							StartClient();
 						}
