@@ -299,6 +299,10 @@ namespace SecureClientInitialRun
 					{
 						string pacFilePath = AppDomain.CurrentDomain.BaseDirectory + "pacFile.pac";
 						_logger.LogDebugEvent("Reading the pac file.", nameof(SecureClientSplash), nameof(CheckForProxy), 119);
+						if (!File.Exists(pacFilePath))
+						{
+							throw exception;
+						}
 						XDocument pacFile = XDocument.Load(pacFilePath);
 						bool found = false;
 						foreach (XElement element in pacFile.Descendants("url"))
