@@ -66,5 +66,21 @@ namespace Updater.Tests
                 Assert.Equal(1, wrapperRuns);
             }
         }
+
+        [Fact]
+        public void LauncherStartsTheClientInByodModeWhenItsFileIsThere()
+        {
+            using var layout = new Layout();
+            layout.InstallLauncher();
+            layout.WriteApplicationInformation("1.0");
+            File.WriteAllText(Path.Combine(layout.AppDir, "byod.txt"), string.Empty);
+            using (var service = new UpdateServiceHost(layout.ServiceUrl, layout.Packages, "update-token"))
+            {
+                service.Start();
+                Assert.Equal(0, layout.RunLauncher());
+            }
+
+            Assert.Equal(new[] { Path.Combine(layout.AppDir, "SecureClient.exe") + " IsUpdaterLaunch html masterConnection byodEnabled -desktopName=SecureClientDesktop" }, layout.StopClients());
+        }
     }
 }
