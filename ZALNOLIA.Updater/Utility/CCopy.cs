@@ -139,6 +139,7 @@ namespace ZALNOLIA.Updater.Utility
             catch (Exception e)
             {
                 CLog.WriteDebug("Issue while casting: ", e);
+                throw;
             }
         }
 
@@ -175,6 +176,7 @@ namespace ZALNOLIA.Updater.Utility
             catch (Exception e)
             {
                 CLog.WriteError("Issue while copying directory: ", e);
+                throw;
             }
         }
 

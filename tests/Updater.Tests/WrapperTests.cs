@@ -83,6 +83,24 @@ namespace Updater.Tests
             Assert.False(File.Exists(Path.Combine(layout.UpdaterDir, "RUNAGAIN.TRUE")));
         }
 
+        [Fact]
+        public void ASubfolderThatCannotBeCopiedFailsTheUpdate()
+        {
+            using var layout = new Layout();
+            layout.WriteApplicationInformation("1.0");
+            File.WriteAllText(Path.Combine(layout.AppDir, "assets"), "a file where the update has a folder");
+            layout.AddPackageFile("1.1", "assets/page.html", "<html/>");
+
+            using (var service = new UpdateServiceHost(layout.ServiceUrl, layout.Packages, "update-token"))
+            {
+                service.Start();
+                layout.RunWrapper("key", string.Empty, "TLSv1.2");
+            }
+
+            Assert.True(File.Exists(Path.Combine(layout.UpdaterDir, "ERROR.TRUE")));
+            Assert.Equal("1.0", layout.CurrentVersion());
+        }
+
         [Theory]
         [InlineData("update-token", false)]
         [InlineData("another-token", true)]
