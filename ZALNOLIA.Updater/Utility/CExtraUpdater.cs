@@ -111,8 +111,8 @@ namespace ZALNOLIA.Updater.Utility
                                 else
                                 {
                                     var newAttr = adConfigXMLDoc.CreateAttribute("value");
-                                    aConfigNode.Attributes.Append(newAttr);
-                                    aConfigNode.Attributes["value"].Value = updateValue;
+                                    newEl.Attributes.Append(newAttr);
+                                    newEl.Attributes["value"].Value = updateValue;
                                 }
                                 aConfigNode.AppendChild(newEl);
                             }

@@ -49,5 +49,20 @@ namespace Updater.Tests
             Assert.Equal("new", document.SelectSingleNode("/configuration/appSettings/add[@key='k']/@value").Value);
             Assert.False(File.Exists(Path.Combine(client, "UpdateExtra.xml")));
         }
+
+        [Fact]
+        public void ExtraEditAddsAnElementHoldingItsValue()
+        {
+            string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "hup-" + Path.GetRandomFileName())).FullName + Path.DirectorySeparatorChar;
+            File.WriteAllText(dir + "app.config", "<configuration><appSettings /></configuration>");
+            File.WriteAllText(dir + "UpdateExtra.xml",
+                "<update_extra><edit filename=\"app.config\" xpath=\"/configuration/appSettings\" name=\"add\" w_value=\"v\" /></update_extra>");
+
+            CExtraUpdater.CheckAndRunExtraUpdate(dir, dir + "UpdateExtra.xml");
+
+            var document = new XmlDocument();
+            document.Load(dir + "app.config");
+            Assert.Equal("<appSettings><add value=\"v\" /></appSettings>", document.SelectSingleNode("/configuration/appSettings").OuterXml);
+        }
     }
 }
