@@ -125,7 +125,7 @@ namespace ZALNOLIA.Updater.Utility
                             updateValue = updateChildNode.Attributes["w_value"].Value;
 
                             var parentNode = adConfigXMLDoc.SelectSingleNode(searchXpath);
-                            XmlElement newElInParent = (XmlElement)parentNode.SelectSingleNode("./" + name + "[@type='child']");
+                            XmlElement newElInParent = (XmlElement)parentNode.SelectSingleNode("./note[@type='" + name + "']");
 
                             if (newElInParent == null)
                             {

@@ -64,5 +64,21 @@ namespace Updater.Tests
             document.Load(dir + "app.config");
             Assert.Equal("<appSettings><add value=\"v\" /></appSettings>", document.SelectSingleNode("/configuration/appSettings").OuterXml);
         }
+
+        [Fact]
+        public void ExtraEditElementRunTwiceKeepsOneElement()
+        {
+            string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "hup-" + Path.GetRandomFileName())).FullName + Path.DirectorySeparatorChar;
+            File.WriteAllText(dir + "app.config", "<configuration><notes /></configuration>");
+            File.WriteAllText(dir + "UpdateExtra.xml",
+                "<update_extra><edit_el filename=\"app.config\" xpath=\"/configuration/notes\" name=\"n\" w_value=\"v\" /></update_extra>");
+
+            CExtraUpdater.CheckAndRunExtraUpdate(dir, dir + "UpdateExtra.xml");
+            CExtraUpdater.CheckAndRunExtraUpdate(dir, dir + "UpdateExtra.xml");
+
+            var document = new XmlDocument();
+            document.Load(dir + "app.config");
+            Assert.Equal("<notes><note type=\"n\" value=\"v\" /></notes>", document.SelectSingleNode("/configuration/notes").OuterXml);
+        }
     }
 }
