@@ -1,6 +1,9 @@
+using System;
 using SecureClientCore.CommandLineArgs;
 using SecureClientCore.Exceptions;
+using SecureClientCore.ExternalTools;
 using SecureClientCore.Utility;
+using ZALNOLIA.Surpass.SecureClient;
 using Xunit;
 
 namespace SecureClient.Tests
@@ -61,6 +64,46 @@ namespace SecureClient.Tests
         public void The_command_line_is_split_as_Windows_splits_it(string commandLine, string[] expected)
         {
             Assert.Equal(expected, Arguments.SplitCommandLine(commandLine));
+        }
+
+        [Theory]
+        [InlineData("-e -t -l=ABCD1234", false)]
+        [InlineData("-e -t -h -l=ABCD1234", true)]
+        public void The_hide_admin_console_switch_hides_the_admin_button_of_the_HTML_delivery(string commandLine, bool hidden)
+        {
+            using (var form = new DeliveryForm { CommandLineArgs = Read(commandLine) })
+            {
+                Assert.Equal(hidden, form.Open().Contains("&ShowAdminButton=False"));
+            }
+        }
+
+        private sealed class DeliveryForm : SecureClientBaseWebForm
+        {
+            private string _address;
+
+            public DeliveryForm() : base(false, null, null)
+            {
+            }
+
+            public string Open()
+            {
+                RefreshBrowser();
+                return _address;
+            }
+
+            public override void AttachOpenAttachmentEventHandler(EventHandler attachmentOpenEventHandler)
+            {
+            }
+
+            public override void DetachOpenAttachmentEventHandler(EventHandler attachmentOpenEventHandler)
+            {
+            }
+
+            protected override string GetBasePath() => "http://127.0.0.1:1/";
+
+            protected override string GetLocalHTMLDeliveryPath() => "/delivery/";
+
+            protected override void RefreshBrowserUrl(ToolAddress uri) => _address = uri.Address;
         }
     }
 }

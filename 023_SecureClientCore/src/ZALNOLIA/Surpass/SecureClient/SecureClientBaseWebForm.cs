@@ -126,7 +126,7 @@ namespace ZALNOLIA.Surpass.SecureClient
                 if (CommandLineArgs.IsHtmlResilence)
                 {
                     queryString.Append(@"&SessionUID=#SessionUID");
-                    if (!CommandLineArgs.HideAdminConsole)
+                    if (CommandLineArgs.HideAdminConsole)
                     {
                         queryString.Append(@"&ShowAdminButton=False");
                     }
