@@ -50,6 +50,20 @@ namespace SecureClient.Tests
         }
 
         [Fact]
+        public void The_pdf_report_window_writes_its_page_with_the_pdf_it_was_given()
+        {
+            string folder = AppDomain.CurrentDomain.BaseDirectory;
+            File.WriteAllText(folder + "TextPdf.html", "<embed src=\"{0}\">");
+            Directory.CreateDirectory(Path.Combine(folder, "PdfViewer"));
+            using (var form = new SecureClentPdfReportWebBrowserForm("report.pdf", false))
+            {
+                form.ShowPdf();
+            }
+
+            Assert.Contains(Directory.GetFiles(Path.Combine(folder, "PdfViewer")), f => File.ReadAllText(f) == "<embed src=\"report.pdf\">");
+        }
+
+        [Fact]
         public void With_the_exam_server_stopped_the_score_report_shows_its_error_page_and_the_exam_window_goes_on()
         {
             using (var program = new ProgramForms("-e -l=ABCD1234"))

@@ -22,11 +22,11 @@ namespace ZALNOLIA.Surpass.SecureClient
 			{
 				string html = System.IO.File.ReadAllText(System.AppDomain.CurrentDomain.BaseDirectory + "TextPdf.html");
 				string path = System.AppDomain.CurrentDomain.BaseDirectory + "\\PdfViewer\\" + System.Guid.NewGuid().ToString() + ".html";
+				html = string.Format(html, _pdfInstancePath);
 
 				System.IO.File.WriteAllText(path, html);
 				System.Uri myWebAddress = new System.Uri(path);
 				webBrowser.Url = myWebAddress;
-				html = string.Format(html, _pdfInstancePath);
 			}
 			catch (System.Exception exception)
 			{
