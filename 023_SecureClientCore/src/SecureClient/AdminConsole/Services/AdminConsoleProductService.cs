@@ -25,13 +25,13 @@ namespace SecureClient.AdminConsole.Services
             var buildVersion = ConfigurationManager.AppSettings["ProductBuildVersion"];
             if (string.IsNullOrWhiteSpace(buildVersion) == false)
             {
-                if (buildVersion.Length >= 124)
+                if (buildVersion.Length >= 11)
                 {
                     version =
                         buildVersion.Substring(0, 2) + '.' +
                         buildVersion.Substring(3, 2) + '.' +
                         buildVersion.Substring(5, 3) + '.' +
-                        buildVersion.Substring(45, 3);
+                        buildVersion.Substring(8, 3);
                 }
             }
             return version;
