@@ -50,35 +50,24 @@ namespace Updater.Tests
             Assert.False(File.Exists(Path.Combine(client, "UpdateExtra.xml")));
         }
 
-        [Fact]
-        public void ExtraEditAddsAnElementHoldingItsValue()
+        [Theory]
+        [InlineData("edit", "add", 1, "<appSettings><add value=\"v\" /></appSettings>")]
+        [InlineData("edit_el", "n", 2, "<appSettings><note type=\"n\" value=\"v\" /></appSettings>")]
+        public void ExtraEditsAddTheirElementOnceHoldingItsValue(string edit, string name, int runs, string expected)
         {
             string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "hup-" + Path.GetRandomFileName())).FullName + Path.DirectorySeparatorChar;
             File.WriteAllText(dir + "app.config", "<configuration><appSettings /></configuration>");
             File.WriteAllText(dir + "UpdateExtra.xml",
-                "<update_extra><edit filename=\"app.config\" xpath=\"/configuration/appSettings\" name=\"add\" w_value=\"v\" /></update_extra>");
+                "<update_extra><" + edit + " filename=\"app.config\" xpath=\"/configuration/appSettings\" name=\"" + name + "\" w_value=\"v\" /></update_extra>");
 
-            CExtraUpdater.CheckAndRunExtraUpdate(dir, dir + "UpdateExtra.xml");
-
-            var document = new XmlDocument();
-            document.Load(dir + "app.config");
-            Assert.Equal("<appSettings><add value=\"v\" /></appSettings>", document.SelectSingleNode("/configuration/appSettings").OuterXml);
-        }
-
-        [Fact]
-        public void ExtraEditElementRunTwiceKeepsOneElement()
-        {
-            string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "hup-" + Path.GetRandomFileName())).FullName + Path.DirectorySeparatorChar;
-            File.WriteAllText(dir + "app.config", "<configuration><notes /></configuration>");
-            File.WriteAllText(dir + "UpdateExtra.xml",
-                "<update_extra><edit_el filename=\"app.config\" xpath=\"/configuration/notes\" name=\"n\" w_value=\"v\" /></update_extra>");
-
-            CExtraUpdater.CheckAndRunExtraUpdate(dir, dir + "UpdateExtra.xml");
-            CExtraUpdater.CheckAndRunExtraUpdate(dir, dir + "UpdateExtra.xml");
+            for (int run = 0; run < runs; run++)
+            {
+                CExtraUpdater.CheckAndRunExtraUpdate(dir, dir + "UpdateExtra.xml");
+            }
 
             var document = new XmlDocument();
             document.Load(dir + "app.config");
-            Assert.Equal("<notes><note type=\"n\" value=\"v\" /></notes>", document.SelectSingleNode("/configuration/notes").OuterXml);
+            Assert.Equal(expected, document.SelectSingleNode("/configuration/appSettings").OuterXml);
         }
     }
 }
