@@ -96,7 +96,8 @@ namespace Updater.Tests
 
         /// <summary>
         /// Puts the launcher as built beside the application (its exe and config, the secure client and the
-        /// dlls, Updater.dll among them), its connection check pointed at the update service stand-in.
+        /// dlls, Updater.dll among them) and the updater's information file at 1.0, its connection check
+        /// pointed at the update service stand-in.
         /// </summary>
         public void InstallLauncher()
         {
@@ -114,6 +115,9 @@ namespace Updater.Tests
             File.Copy(Path.Combine(bin, "Images", "progress.gif"), Path.Combine(AppDir, "Images", "progress.gif"));
             string config = Path.Combine(AppDir, LauncherExe + ".config");
             File.WriteAllText(config, File.ReadAllText(config).Replace("http://127.0.0.1:8731/", ServiceUrl));
+            File.WriteAllText(Path.Combine(UpdaterDir, "data.txt"),
+                "<Application><CurrentVersion>1.0</CurrentVersion><UpdateWebServiceURL>" + ServiceUrl +
+                "UpdateService.asmx</UpdateWebServiceURL><WebServiceTimeout>10000</WebServiceTimeout></Application>");
         }
 
         /// <summary>
@@ -180,14 +184,7 @@ namespace Updater.Tests
 
         public static int RunMono(string arguments, string workingDirectory)
         {
-            // Output not redirected: a program the launcher starts would hold a redirected pipe open.
-            var startInfo = new ProcessStartInfo("mono", arguments)
-            {
-                UseShellExecute = false,
-                WorkingDirectory = workingDirectory
-            };
-            startInfo.EnvironmentVariables["MONO_IOMAP"] = "all";
-            using (Process process = Process.Start(startInfo))
+            using (Process process = StartMono(arguments, workingDirectory))
             {
                 if (!process.WaitForExit(120000))
                 {
@@ -197,6 +194,18 @@ namespace Updater.Tests
 
                 return process.ExitCode;
             }
+        }
+
+        public static Process StartMono(string arguments, string workingDirectory)
+        {
+            // Output not redirected: a program the launcher starts would hold a redirected pipe open.
+            var startInfo = new ProcessStartInfo("mono", arguments)
+            {
+                UseShellExecute = false,
+                WorkingDirectory = workingDirectory
+            };
+            startInfo.EnvironmentVariables["MONO_IOMAP"] = "all";
+            return Process.Start(startInfo);
         }
 
         public static string RepoRoot([CallerFilePath] string sourceFile = "")

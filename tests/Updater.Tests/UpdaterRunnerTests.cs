@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using System.IO;
 using System.Text.RegularExpressions;
 using System.Xml;
@@ -24,9 +25,6 @@ namespace Updater.Tests
             using var layout = new Layout();
             layout.InstallLauncher();
             layout.WriteApplicationInformation("1.1");
-            File.WriteAllText(Path.Combine(layout.UpdaterDir, "data.txt"),
-                "<Application><CurrentVersion>1.0</CurrentVersion><UpdateWebServiceURL>" + layout.ServiceUrl +
-                "UpdateService.asmx</UpdateWebServiceURL><WebServiceTimeout>10000</WebServiceTimeout></Application>");
             string update = Path.Combine(layout.UpdaterDir, "Updates", "1.1");
             Directory.CreateDirectory(Path.Combine(layout.UpdaterDir, "Updates"));
             if (applicationUpdate != "none")
@@ -81,6 +79,37 @@ namespace Updater.Tests
             }
 
             Assert.Equal(new[] { Path.Combine(layout.AppDir, "SecureClient.exe") + " IsUpdaterLaunch html masterConnection byodEnabled -desktopName=SecureClientDesktop" }, layout.StopClients());
+        }
+
+        [Fact]
+        public void LauncherReportsAnUpdateWrapperThatCannotStartAndStartsNoClient()
+        {
+            using var layout = new Layout();
+            layout.InstallLauncher();
+            layout.WriteApplicationInformation("1.0");
+            File.Delete(Path.Combine(layout.UpdaterDir, Layout.WrapperExe));
+            string log = Path.Combine(layout.AppDir, "logs.");
+            bool reported = false;
+            using (var service = new UpdateServiceHost(layout.ServiceUrl, layout.Packages, "update-token"))
+            {
+                service.Start();
+                using (Process launcher = Layout.StartMono("\"" + Path.Combine(layout.AppDir, Layout.LauncherExe) + "\"", layout.AppDir))
+                {
+                    // The error box is modal: the launcher waits on it until it is stopped here.
+                    for (int i = 0; i < 240 && !reported && !launcher.WaitForExit(500); i++)
+                    {
+                        reported = Layout.ReadLog(log).Contains("The update could not be run.");
+                    }
+
+                    if (!launcher.HasExited)
+                    {
+                        launcher.Kill();
+                    }
+                }
+            }
+
+            Assert.True(reported);
+            Assert.Empty(layout.StopClients());
         }
     }
 }

@@ -28,7 +28,7 @@ namespace SecureClientInitialRun
 
 		private readonly string _byodSettingDisableKey;
 
-		private readonly bool _errorsOccurredChecker;
+		private bool _errorsOccurredChecker;
 
 		private readonly bool _runUpdater;
 
@@ -187,6 +187,7 @@ namespace SecureClientInitialRun
 			catch (Exception ex)
 			{
 				_logger.LogException(ex, nameof(SecureClientSplash), nameof(CheckForUpdates), 100);
+				_errorsOccurredChecker = true;
 				return false;
 			}
 		}
