@@ -177,7 +177,8 @@ namespace ZALNOLIA.Updater.Utility
             string search = keyName != string.Empty ? string.Format(Configuration.CConstants.OPERATION_REMOVE_BY_KEY, path, tagName, keyName, keyValue) : string.Format(Configuration.CConstants.OPERATION_REMOVE_WITHOUT_KEY, path, tagName);
             XmlNode deadNode = document.SelectSingleNode(search);
 
-            deadNode.ParentNode.RemoveChild(deadNode);
+            if (deadNode != null)
+                deadNode.ParentNode.RemoveChild(deadNode);
         }
 
         void ChangeNodeValue(string tagName, string keyName, string keyValue, string valueName, string defaultValue, string newValue, bool forceChange, string path, XmlDocument document)

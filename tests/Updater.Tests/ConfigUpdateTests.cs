@@ -33,6 +33,25 @@ namespace Updater.Tests
         }
 
         [Fact]
+        public void RemovingASettingTheConfigNoLongerHoldsKeepsTheOtherChanges()
+        {
+            string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "hup-" + Path.GetRandomFileName())).FullName;
+            string config = Path.Combine(dir, "app.config");
+            File.WriteAllText(config, "<configuration><appSettings><add key=\"k\" value=\"old\" /></appSettings></configuration>");
+            string script = Path.Combine(dir, "configUpdates.xml");
+            File.WriteAllText(script,
+                "<configUpdates><remove path=\"configuration/appSettings\" tagName=\"add\" keyName=\"key\" keyValue=\"gone\" />" +
+                "<add path=\"configuration/appSettings\" name=\"\" key=\"n\" value=\"new\" valueName=\"value\" /></configUpdates>");
+
+            new CConfigUpdate(config, script).DoConfigUpdate();
+
+            var document = new XmlDocument();
+            document.Load(config);
+            Assert.Equal("<appSettings><add key=\"k\" value=\"old\" /><add key=\"n\" value=\"new\" /></appSettings>",
+                document.SelectSingleNode("/configuration/appSettings").OuterXml);
+        }
+
+        [Fact]
         public void ExtraUpdateBesideTheClientFolderIsAppliedAndRemoved()
         {
             string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "hup-" + Path.GetRandomFileName())).FullName;
